@@ -1,0 +1,327 @@
+using Microsoft.AspNetCore.SignalR.Client;
+using ParkingManager.DataModel.Enums;
+using ParkingManager.Models;
+using ParkingManager.Services;
+using ParkingManager.Shared.DTOs.Garage;
+using ParkingManager.Windows;
+using System.Net.NetworkInformation;
+using System.Security.Cryptography;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace ParkingManager
+{
+    public partial class MainWindow : Window
+    {
+        /// <summary>
+        /// Opens the release dialog for an occupied spot and the park dialog for a free one. Only
+        /// the release path changes state directly in this method.
+        /// </summary>
+        private async Task A(ParkingSpot garage, UIElement? sourceElement = null)
+        {
+            if (garage.Status != SpotStatus.Free)
+            {
+                ReleaseSpotDialog dialog = new(garage, this.xl)
+                {
+                    Owner = this
+                };
+
+                bool? result = dialog.ShowDialog();
+                // A cancelled or blocked dialog returns before anything is touched, so the spot
+                // keeps its occupant and nothing is queued or logged.
+                if (result != true || dialog.IsBlocked) return;
+
+                // These values are captured now because the reset below clears the plate, the
+                // session id and ReservedFrom. The sync calls and the audit line still need them
+                // afterwards.
+                var licensePlate = garage.LicensePlate;
+                var sessionApiId = garage.ActiveSessionApiId;
+                // A spot with no start time uses the current moment. The offline session then
+                // covers zero time instead of failing on a null.
+                var reservedFrom = garage.ReservedFrom ?? DateTime.Now;
+
+                // Zapisz completed session offline (przed czyszczeniem miejsca).
+                if (garage.ApiId is { } attId && dialog.IsPaid && dialog.FinalAmount > 0)
+                {
+                    OfflineSyncService.SaveCompletedSession(
+                        attendanceId: attId,
+                        spotId: garage.SpotId,
+                        licensePlate: licensePlate,
+                        parkedAt: reservedFrom,
+                        leftAt: DateTime.Now,
+                        isMonthly: !garage.IsHourly,
+                        paymentMade: dialog.IsPaid,
+                        totalPrice: dialog.FinalAmount);
+                }
+
+                // This resets the spot to an empty free state. IsHourly and ApiId are deliberately
+                // left alone, so the later !garage.IsHourly and ApiId checks still describe the
+                // session that just ended.
+                garage.Status = SpotStatus.Free;
+                garage.ActiveSessionApiId = null;
+                garage.LicensePlate = string.Empty;
+                garage.CarModel = string.Empty;
+                garage.OwnerName = string.Empty;
+                garage.OwnerLastName = string.Empty;
+                garage.OwnerPhone = garage.OwnerEmail = string.Empty;
+                garage.ReservedFrom = garage.ReservedTo = null;
+                garage.IsPaid = false;
+
+                if (garage.ApiId is { } a_releaseBlock)
+                {
+                    // The released ApiId is kept both in memory and in the local store, so the
+                    // release survives a restart.
+                    this.yb.Add(a_releaseBlock);
+                    LocalReleasedSpotsService.Add(a_releaseBlock);
+                }
+
+                // Only a paid release with a positive amount is recorded in yc. A free or unpaid
+                // release leaves no entry, and releasing the same spot again overwrites its
+                // earlier amount.
+                if (garage.ApiId is { } id_release && dialog.IsPaid && dialog.FinalAmount > 0)
+                    this.yc[id_release] = dialog.FinalAmount;
+
+                this.A($"Kierowco, zwolniono miejsce {garage.SpotId} - {licensePlate} - {dialog.FinalAmount:F2} PLN");
+                // The selection is cleared before the views are refreshed, so nothing keeps
+                // pointing at the spot that was just released.
+                this.ye = null;
+                this.M();
+                // xg is rebuilt as the flat list of all spots on all floors. The searches and
+                // quick park below read xg, not xf.
+                this.xg = this.xf.SelectMany(floor => floor.Spots).ToList();
+                this.l();
+                this.A((decimal?)null!);
+                this.d();
+
+                if (garage.ApiId is { } apiId)
+                {
+                    // If the matching park has not reached the server yet, it is turned into a
+                    // closed session in the queue. Only when nothing is pending to convert is a
+                    // separate release queued, so one departure never produces both.
+                    if (!OfflineSyncService.TryConvertPendingParkToClose(
+                            apiId, dialog.SelectedPayment, dialog.IsPaid, dialog.FinalAmount,
+                            garage.SpotId, licensePlate, DateTime.Now, !garage.IsHourly))
+                    {
+                        OfflineSyncService.EnqueueRelease(apiId, sessionApiId, dialog.SelectedPayment, dialog.IsPaid,
+                            dialog.FinalAmount, garage.SpotId, licensePlate, reservedFrom, !garage.IsHourly);
+                    }
+
+                    // The audit entry is written only for spots that have an ApiId. It records the
+                    // paid flag, the amount and the current user.
+                    LocalAuditService.Log(AuditAction.Departure, "Wymeldowanie",
+                        garage.SpotId,
+                        $"{garage.SpotId} - {licensePlate} - {(dialog.IsPaid ? "Opłacono" : "Nieopłacono")} - {dialog.FinalAmount:F2} PLN - wg: {SessionContext.Current.UserName}",
+                        this.xw);
+                    this.a(false);
+                }
+
+                // This runs for every release, including spots without an ApiId. It receives the
+                // values captured before the reset.
+                this.A(garage.ApiId, sessionApiId, garage.SpotId, licensePlate, reservedFrom, !garage.IsHourly, dialog.SelectedPayment, dialog.IsPaid, dialog.FinalAmount);
+            }
+            else
+            {
+                // The floor name is null when no floor contains this spot instance.
+                var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this.xl, this.xf.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
+                {
+                    Owner = this
+                };
+
+                if (dialog.ShowDialog() is true)
+                    await this.A(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
+            }
+        }
+
+        private async void C(object? sender, RoutedEventArgs routedEventArgs)
+        {
+            var dialog = new PricingDialog(this.xl, this.xw);
+            if (dialog.ShowDialog() == true)
+            {
+                // The server update sends xl, which the pricing dialog has worked on.
+                var result = await ApiService.Instance.UpdatePricingAsync(this.xl);
+                if (result.Success)
+                {
+                    // After a successful update the prices are reloaded from the server. If the
+                    // reload returns null, the local xl is kept.
+                    var updated = await ApiService.Instance.GetPricingAsync();
+                    if (updated != null)
+                        this.xl = updated;
+
+                    LocalAuditService.Log(AuditAction.PricingChange, "Aktualizacja cen", "", "Zmieniono ceny za godzinę i miesiąc - wg: " + SessionContext.Current.UserName, false);
+                    this.A("Ceny zostały zaktualizowane na serwerze.");
+                }
+                else
+                {
+                    MessageBox.Show(
+                        "Ceny zostały zapisane lokalnie, ale nie udało się je wysłać na serwer:\n\n" +
+                        (result.Error ?? "Nieznany błąd") +
+                        "\n\nPodawany rachunek drukuje się na cenach ze swojej lokalnej bazy. Najbezpieczniej sprawdzić, co dokładnie widnieje w tabeli 'Pricing' tej bazy — SQL Express tutaj zawsze, PostgreSQL na serwerze admina (jeśli tam uruchomiona kopia).",
+                        "Ceny nie wysłane na serwer",
+                        MessageBoxButton.OK,
+                        MessageBoxImage.Warning);
+                    // Only the text before the first colon of the error goes into the status line.
+                    // The full message was already shown in the dialog above.
+                    this.A("Ceny zapisane lokalnie — serwer nie potwierdził zmiany: " + result.Error?.Split(':')[0]);
+                }
+            }
+        }
+
+        private async Task QuickParkOnFreeSpotAsync()
+        {
+            ParkingSpot? garage;
+            // A free spot that is already selected wins over any automatic choice.
+            if (this.ye?.Status == SpotStatus.Free)
+            {
+                garage = this.ye;
+            }
+            else
+            {
+                // Prefer free spot on currently selected floor
+                var currentFloor = this.xf.ElementAtOrDefault(this.yd)?.FloorNumber ?? 0;
+                // This picks the free spot with the lowest SpotId on the current floor, skipping
+                // spots with a future reservation. For example, free spots B3 and A7 on the floor
+                // give A7 if it sorts first by SpotId.
+                garage = this.xg
+                    .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !IsFutureReservation(g))
+                    .OrderBy(g => g.SpotId)
+                    .FirstOrDefault();
+
+                // Fallback: from whole garage
+                if (garage == null && LocalAppConfig.Instance.QuickParkFromGarage)
+                    garage = this.xg
+                        .Where(g => g.Status == SpotStatus.Free && !IsFutureReservation(g))
+                        .OrderBy(g => g.Floor)
+                        .ThenBy(g => g.SpotId)
+                        .FirstOrDefault();
+            }
+
+            if (garage == null)
+            {
+                MessageBox.Show("Brak wolnych miejsc parkingowych.",
+                                "Informacja", MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
+
+            var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this.xl, this.xf.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
+            {
+                Owner = this
+            };
+
+            if (dialog.ShowDialog() is true)
+                await this.A(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
+        }
+
+        private async void D(object? sender, RoutedEventArgs routedEventArgs)
+        {
+            // An occupied selection sends this button to the release flow instead of parking.
+            if (this.ye != null && this.ye.Status != SpotStatus.Free)
+            {
+                await this.A(this.ye, null);
+                return;
+            }
+
+            ParkingSpot? garage;
+            if (this.ye?.Status == SpotStatus.Free)
+            {
+                garage = this.ye;
+            }
+            else
+            {
+                // Prefer free spot on currently selected floor
+                var currentFloor = this.xf.ElementAtOrDefault(this.yd)?.FloorNumber ?? 0;
+                garage = this.xg
+                    .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !IsFutureReservation(g))
+                    .OrderBy(g => g.SpotId)
+                    .FirstOrDefault();
+
+                // Fallback: from whole garage
+                if (garage == null && LocalAppConfig.Instance.QuickParkFromGarage)
+                    garage = this.xg
+                        .Where(g => g.Status == SpotStatus.Free && !IsFutureReservation(g))
+                        .OrderBy(g => g.Floor)
+                        .ThenBy(g => g.SpotId)
+                        .FirstOrDefault();
+            }
+
+            if (garage == null)
+            {
+                MessageBox.Show("Brak wolnych miejsc parkingowych dostępnych do rezerwacji.",
+                                "Informacja", MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
+
+            var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this.xl, this.xf.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
+            {
+                Owner = this
+            };
+
+            if (dialog.ShowDialog() is true)
+                await this.A(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
+        }
+
+        private async Task E()
+        {
+            var dialog = new QuickReleaseSearchDialog(this.xg, this.xf) { Owner = this };
+            // Nothing happens unless the dialog is confirmed with a spot actually chosen.
+            if (dialog.ShowDialog() == true && dialog.SelectedSpot != null)
+                await this.A(dialog.SelectedSpot, null);
+        }
+
+        private async void Window_KeyDown(object sender, KeyEventArgs e)
+        {
+            // Only Enter triggers a search, and an empty or all-blank plate is ignored.
+            if (e.Key != Key.Enter) return;
+            var licensePlate = this.zz.Text?.Trim();
+            if (string.IsNullOrEmpty(licensePlate)) return;
+
+            bool serverOnly = this.zv.IsChecked == true;
+            // Both sides are lowercased, so the match is a case-insensitive substring. For
+            // example, "kr1" finds "KR12345". Free spots and spots without a plate never match.
+            string escaped = licensePlate.ToLower();
+            var results = serverOnly
+                ? this.xg.Where(s => s.Status != SpotStatus.Free
+                                     && !string.IsNullOrWhiteSpace(s.LicensePlate)
+                                     && s.LicensePlate.ToLower().Contains(escaped)).ToList()
+                : this.xg.Where(s => s.Status != SpotStatus.Free
+                                     && !string.IsNullOrWhiteSpace(s.LicensePlate)
+                                     && s.LicensePlate.ToLower().Contains(escaped)).ToList();
+
+            if (results.Count == 0)
+            {
+                this.zx.Text = $"[!] Brak wyników: {licensePlate}";
+                this.zx.Foreground = new SolidColorBrush(Color.FromRgb(220, 80, 80));
+                return;
+            }
+
+            this.zx.Text = $"[+] Znaleziono wyników: {results.Count}";
+            this.zx.Foreground = new SolidColorBrush(Color.FromRgb(80, 200, 80));
+
+            // A single hit goes straight to the release or park flow. Several hits open the search
+            // window instead.
+            if (results.Count == 1)
+            {
+                await this.A(results[0], null);
+                // The search box and result text are cleared only after the dialog closes, so the
+                // count stays visible while it is open.
+                this.O();
+                this.zz.Text = "";
+                this.zx.Text = "";
+            }
+            else
+            {
+                var win = new SearchVehicleWindow(this.xg, this.xh, this.xl, licensePlate)
+                {
+                    Owner = this,
+                    OnNotification = msg => this.A(msg)
+                };
+                win.ShowDialog();
+                this.O();
+                this.zz.Text = "";
+                this.zx.Text = "";
+            }
+        }
+    }
+}

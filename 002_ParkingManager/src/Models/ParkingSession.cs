@@ -1,0 +1,64 @@
+using System;
+
+namespace ParkingManager.Models
+{
+    public class ParkingSession
+    {
+        public Guid Id { get; set; } = Guid.NewGuid();
+        public string SpotId { get; set; } = string.Empty;
+        public string CarModel { get; set; } = string.Empty;
+        public string LicensePlate { get; set; } = string.Empty;
+        public string OwnerName { get; set; } = string.Empty;
+        public string OwnerPhone { get; set; } = string.Empty;
+
+        // Customer link. CustomerId stays null for walk-up / guest parking.
+        public string? CustomerEmail { get; set; }
+        public Guid? CustomerId { get; set; }
+
+        public DateTime StartTime { get; set; }
+        public DateTime? EndTime { get; set; }
+        public DateTime? MonthlyPaidUntil { get; set; }
+        public bool IsMonthly { get; set; }
+        public bool IsDaily { get; set; }        // Separate daily term (overrides hourly)
+
+        // Floor (0 = first, 1 = second, etc.)
+        public int Floor { get; set; }
+
+        // Per-session payment outcome.
+        public decimal AmountPaid { get; set; }
+        public DataModel.Enums.PaymentMethod Payment { get; set; }
+
+        /// <summary>True once the charge has been confirmed.</summary>
+        public bool IsPaid { get; set; }
+
+        /// <summary>Number of loyalty points this payment earned for the customer.</summary>
+        public int LoyaltyPointsEarned { get; set; }
+
+        public TimeSpan Duration => (EndTime.HasValue ? EndTime.Value : DateTime.Now) - StartTime;
+
+        public string RentalTypeLabel =>
+            IsMonthly ? "Mjesečni" : IsDaily ? "Dnevni" : "Satni";
+
+        public string StatusLabel
+        {
+            get
+            {
+                if (MonthlyPaidUntil == null) return "—";
+                if (MonthlyPaidUntil < DateTime.Now) return "Isteklo";
+                if (MonthlyPaidUntil < DateTime.Now.AddDays(7)) return "Ističe uskoro";
+                return "Aktivno";
+            }
+        }
+
+        public string StatusColor
+        {
+            get
+            {
+                if (MonthlyPaidUntil == null) return "#9E9E9E";
+                if (MonthlyPaidUntil < DateTime.Now) return "#F44336";
+                if (MonthlyPaidUntil < DateTime.Now.AddDays(7)) return "#FF9800";
+                return "#4CAF50";
+            }
+        }
+    }
+}

@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http.Headers;
+using ParkingManagement.Shared.Requests.Auth;
+using ParkingManagement.Shared.Requests.Blacklist;
+using ParkingManagement.Shared.Requests.Configuration;
+using ParkingManagement.Shared.Requests.Customers;
+using ParkingManagement.Shared.Requests.LostTickets;
+using ParkingManagement.Shared.Requests.Refunds;
+using ParkingManagement.Shared.Requests.Sessions;
+using ParkingManagement.Shared.Requests.Spaces;
+using ParkingManagement.Shared.Requests.Super.OfflineSync;
+using ParkingManagement.Shared.Requests.Tenants;
+using ParkingManagement.Shared.Requests.Tickets;
+using ParkingManagement.Shared.Requests.Users;
+using ParkingManagement.Shared.Responses;
+using ParkingManager.Models;
+using ParkingManager.Models.DTOs;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Threading.Tasks;
+using ParkingManager.DataModel;
+using ParkingManager.DataModel.Enums;
+using ParkingManagement.Shared.DTOs;
+using ParkingManagement.Shared.DTOs.Super.OfflineSync;
+
+namespace ParkingManager.Services;
+
+public sealed partial class ApiService
+{
+    public async Task<string?> GetExitPlateAsync()
+    {
+        try
+        {
+            EnsureHttpClient();
+            // The POST has no body; the server decides the plate. Any non-success status gives
+            // null, the same as an exception does.
+            var response = await _httpClient.PostAsync("parking/generate-exit", null);
+            if (!response.IsSuccessStatusCode) return null;
+
+            var result = await response.Content.ReadFromJsonAsync<ApiResponse<string>>(_jsonOptions);
+            // This is null when the body has no Data as well as on failure, so callers cannot tell
+            // the two apart.
+            return result?.Data;
+        }
+        catch
+        {
+            return null;
+        }
+    }
+
+    public async Task<bool> PayMonthlySessionAsync(Guid id, decimal amountPaid, PaymentMethod paymentMethod, bool makeOwnerPayment)
+    {
+        // This runs before the try, so anything EnsureHttpClient throws reaches the caller instead
+        // of becoming false. GetExitPlateAsync and GetBlacklistAsync call it inside the try, where
+        // such a failure becomes null or an empty list.
+        EnsureHttpClient();
+        try
+        {
+            // makeOwnerPayment is sent as IsPaid; the amount and method are sent whichever way it
+            // is set.
+            var request = new ExtendMonthlySessionRequest
+            {
+                AmountPaid = amountPaid,
+                PaymentMethod = paymentMethod,
+                IsPaid = makeOwnerPayment
+            };
+            // The session id goes into the route, and only the payment details go in the body. The
+            // result is just the HTTP status, so a rejected extension and a network failure both
+            // come back as false.
+            var response = await _httpClient.PostAsJsonAsync($"sessions/{id}/extend", request, _jsonOptions);
+            return response.IsSuccessStatusCode;
+        }
+        catch
+        {
+            return false;
+        }
+    }
+
+    public async Task<List<BlacklistEntryDto>> GetBlacklistAsync()
+    {
+        try
+        {
+            EnsureHttpClient();
+            var result = await _httpClient.GetFromJsonAsync<ApiResponse<IEnumerable<BlacklistEntryDto>>>(
+                "blacklist", _jsonOptions);
+
+            // A missing envelope or null Data gives an empty list, the same as a failed request,
+            // so an empty result does not prove the blacklist is empty.
+            return result?.Data?.ToList() ?? new List<BlacklistEntryDto>();
+        }
+        catch
+        {
+            return new List<BlacklistEntryDto>();
+        }
+    }
+
+    public async Task<List<ParkingSession>> GetRecentSessionsAsync(int count = 50)
+    {
+        EnsureHttpClient();
+        try
+        {
+            var result = await _httpClient.GetFromJsonAsync<ApiResponse<IEnumerable<ParkingSessionDto>>>(
+                "sessions/recent", _jsonOptions);
+
+            var dtos = result?.Data?.ToList() ?? new List<ParkingSessionDto>();
+
+            // SessionType is mapped from the DTO's Type field; the other fields are copied by
+            // matching name.
+            return dtos.Select(dto => new ParkingSession
+            {
+                Id = dto.Id,
+                TenantId = TenantId,
+                PlateNumber = dto.PlateNumber,
+                EntryTime = dto.EntryTime,
+                ExitTime = dto.ExitTime,
+                CustomerId = dto.CustomerId,
+                ParkingSpaceId = dto.ParkingSpaceId,
+                TicketId = dto.TicketId,
+                SubscriptionPlanId = dto.SubscriptionPlanId,
+                TotalAmount = dto.TotalAmount,
+                AmountPaid = dto.AmountPaid,
+                SessionType = dto.Type,
+                ExitOfflineTicketId = dto.ExitOfflineTicketId
+            }).ToList();
+        }
+        catch
+        {
+            return new List<ParkingSession>();
+        }
+    }
+
+    public async Task<List<AuditLog>> GetAuditLogsByDateRangeAsync(DateTime startDate, DateTime endDate)
+    {
+        EnsureHttpClient();
+        try
+        {
+            // The round-trip "o" format contains ':' and, for local or unspecified kinds, may
+            // contain '+' or '-' offsets; escaping keeps '+' from being read as a space in the
+            // query string.
+            var start = Uri.EscapeDataString(startDate.ToString("o"));
+            var end = Uri.EscapeDataString(endDate.ToString("o"));
+            var result = await _httpClient.GetFromJsonAsync<ApiResponse<IEnumerable<AuditLogDto>>>(
+                $"audit-logs/by-date-range?start={start}&end={end}", _jsonOptions);
+
+            var dtos = result?.Data?.ToList() ?? new List<AuditLogDto>();
+
+            return dtos.Select(dto => new AuditLog
+            {
+                Id = dto.Id,
+                TenantId = TenantId,
+                CreatedAt = dto.CreatedAt,
+                UserId = dto.UserId,
+                UserName = dto.UserName,
+                Action = dto.Action,
+                EntityName = dto.EntityName,
+                EntityId = dto.EntityId,
+                PrimaryKey = dto.PrimaryKey,
+                Changes = dto.Changes,
+                ChangesJson = dto.ChangesJson
+            }).ToList();
+        }
+        catch
+        {
+            return new List<AuditLog>();
+        }
+    }
+
+    public async Task<List<AuditLog>> GetRecentAuditLogsAsync(int count = 500)
+    {
+        EnsureHttpClient();
+        try
+        {
+            // count goes to the server as a query value without any local limit, so the server
+            // decides how it treats zero or negative values.
+            var result = await _httpClient.GetFromJsonAsync<ApiResponse<IEnumerable<AuditLogDto>>>(
+                $"audit-logs/recent?count={count}", _jsonOptions);
+
+            var dtos = result?.Data?.ToList() ?? new List<AuditLogDto>();
+
+            return dtos.Select(dto => new AuditLog
+            {
+                Id = dto.Id,
+                TenantId = TenantId,
+                CreatedAt = dto.CreatedAt,
+                UserId = dto.UserId,
+                UserName = dto.UserName,
+                Action = dto.Action,
+                EntityName = dto.EntityName,
+                EntityId = dto.EntityId,
+                PrimaryKey = dto.PrimaryKey,
+                Changes = dto.Changes,
+                ChangesJson = dto.ChangesJson
+            }).ToList();
+        }
+        catch
+        {
+            return new List<AuditLog>();
+        }
+    }
+
+    /// <summary>
+    /// Gets the EntryTime for a ticket's session by ticket number.
+    /// Returns null if the session is not found.
+    /// </summary>
+    public async Task<DateTime?> GetSessionEntryTimeByTicketNumberAsync(string ticketNumber)
+    {
+        EnsureHttpClient();
+        try
+        {
+            // Escaping keeps a ticket number that contains '/' or '?' inside a single route
+            // segment.
+            var result = await _httpClient.GetFromJsonAsync<ApiResponse<IssuedTicketDto>>(
+                $"issued-tickets/by-number/{Uri.EscapeDataString(ticketNumber)}", _jsonOptions);
+            return result?.Data?.EntryTime;
+        }
+        catch
+        {
+            return null;
+        }
+    }
+
+    public async Task<List<RecycleBinTenantDto>> GetRecycleBinAsync()
+    {
+        EnsureHttpClient();
+        try
+        {
+            var result = await _httpClient.GetFromJsonAsync<ApiResponse<List<RecycleBinTenantDto>>>(
+                "admin/tenants/recycle-bin", _jsonOptions);
+            // The list from Data is returned as it is, not copied. An empty list is returned only
+            // when Data is null or the call fails.
+            return result?.Data ?? new List<RecycleBinTenantDto>();
+        }
+        catch
+        {
+            return new List<RecycleBinTenantDto>();
+        }
+    }
+}

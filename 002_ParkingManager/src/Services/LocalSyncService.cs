@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using Microsoft.EntityFrameworkCore;
+using ParkingManager.LocalDb;
+using ParkingManager.LocalDb.Entities;
+using ParkingManager.Models;
+
+namespace ParkingManager.Services
+{
+    public static class LocalSyncService
+    {
+        /// <summary>
+        /// Case-insensitive names and string enums must match on save and load, or old snapshots
+        /// stop reading back.
+        /// </summary>
+        private static readonly JsonSerializerOptions _jsonOpts = new()
+        {
+            PropertyNameCaseInsensitive = true,
+            Converters = { new JsonStringEnumConverter() },
+            ReferenceHandler = ReferenceHandler.IgnoreCycles
+        };
+
+        // ── Floor snapshot ────────────────────────────
+        public static void SaveFloors(string tenantId, List<ParkingFloor> floors)
+        {
+            try
+            {
+                using var db = new LocalDbContext();
+                var json = JsonSerializer.Serialize(floors, _jsonOpts);
+                // One snapshot per tenant: a later save overwrites the JSON and time instead of
+                // adding a row.
+                var existing = db.FloorSnapshots.FirstOrDefault(f => f.TenantId == tenantId);
+                if (existing != null)
+                {
+                    existing.FloorsJson = json;
+                    existing.SavedAt    = DateTime.UtcNow;
+                }
+                else
+                {
+                    db.FloorSnapshots.Add(new LocalFloorSnapshot
+                    {
+                        TenantId   = tenantId,
+                        FloorsJson = json,
+                        SavedAt    = DateTime.UtcNow
+                    });
+                }
+                db.SaveChanges();
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Returns (null, null) both when nothing is saved and when reading or parsing fails.
+        /// </summary>
+        public static (List<ParkingFloor>? floors, DateTime? savedAt) LoadFloors(string tenantId)
+        {
+            try
+            {
+                using var db = new LocalDbContext();
+                var snapshot = db.FloorSnapshots.FirstOrDefault(f => f.TenantId == tenantId);
+                if (snapshot == null) return (null, null);
+                // A stored "null" JSON gives null floors with a non-null savedAt.
+                var floors = JsonSerializer.Deserialize<List<ParkingFloor>>(snapshot.FloorsJson, _jsonOpts);
+                return (floors, snapshot.SavedAt);
+            }
+            catch { return (null, null); }
+        }
+    }
+}

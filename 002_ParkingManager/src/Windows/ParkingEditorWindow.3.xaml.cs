@@ -1,0 +1,520 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using lr;
+using ParkingManager.DataModel.Enums;
+using ParkingManager.Models;
+
+namespace ParkingManager.Windows;
+
+public partial class ParkingEditorWindow : Window
+{
+    private void L(object y, RoutedEventArgs z)
+    {
+        // Renumbering works on the current floor only. It stops before the dialog opens when that
+        // floor is missing or has no spots, which keeps the averages below from running on an
+        // empty list.
+        ParkingFloor parkingFloor = awf.FirstOrDefault(f => f.Floor == avr);
+        if (parkingFloor == null || parkingFloor.Spots.Count == 0)
+        {
+            MessageBox.Show(sr.Dm(), sr.cT(), MessageBoxButton.OK, MessageBoxImage.Information);
+            return;
+        }
+        var window = new Window
+        {
+            Title = sr.DN(),
+            Width = 340.0,
+            SizeToContent = SizeToContent.Height,
+            WindowStartupLocation = WindowStartupLocation.CenterOwner,
+            Owner = this,
+            ResizeMode = ResizeMode.NoResize,
+            Background = (Brush)Application.Current.Resources[sr.aV()]
+        };
+        var stackPanel = new StackPanel
+        {
+            Margin = new Thickness(16.0)
+        };
+        Func<string, TextBlock> func = delegate(string t)
+        {
+            TextBlock textBlock = new TextBlock();
+            textBlock.Text = t;
+            textBlock.Foreground = Brushes.LightGray;
+            textBlock.FontSize = 12.0;
+            textBlock.Margin = new Thickness(0.0, 0.0, 0.0, 4.0);
+            return textBlock;
+        };
+        Func<string, TextBox> func2 = (string h) => new TextBox
+        {
+            Text = h,
+            Margin = new Thickness(0.0, 0.0, 0.0, 10.0),
+            Foreground = Brushes.White,
+            Background = (Brush)(object)new SolidColorBrush(Color.FromRgb(15, 52, 96)),
+            BorderBrush = (Brush)(object)new SolidColorBrush(Color.FromRgb(30, 60, 114))
+        };
+        stackPanel.Children.Add(func(sr.Dn()));
+        TextBox textBox = func2(sr.DO());
+        stackPanel.Children.Add(textBox);
+        stackPanel.Children.Add(func(sr.Do()));
+        var comboBox = new ComboBox
+        {
+            Margin = new Thickness(0.0, 0.0, 0.0, 10.0)
+        };
+        comboBox.Items.Add(new ComboBoxItem
+        {
+            Content = sr.DP(),
+            IsSelected = true
+        });
+        comboBox.Items.Add(new ComboBoxItem
+        {
+            Content = sr.Dp()
+        });
+        comboBox.SelectedIndex = 0;
+        stackPanel.Children.Add(comboBox);
+        stackPanel.Children.Add(func(sr.DQ()));
+        var comboBox2 = new ComboBox
+        {
+            Margin = new Thickness(0.0, 0.0, 0.0, 10.0)
+        };
+        comboBox2.Items.Add(new ComboBoxItem
+        {
+            Content = sr.Dq(),
+            IsSelected = true
+        });
+        comboBox2.Items.Add(new ComboBoxItem
+        {
+            Content = sr.DR()
+        });
+        comboBox2.SelectedIndex = 0;
+        stackPanel.Children.Add(comboBox2);
+        var checkBox = new CheckBox
+        {
+            IsChecked = true,
+            Margin = new Thickness(0.0, 0.0, 0.0, 6.0),
+            Content = new TextBlock
+            {
+                Text = sr.Dr(),
+                Foreground = Brushes.White
+            }
+        };
+        stackPanel.Children.Add(checkBox);
+        Grid prefixGrid = new Grid
+        {
+            Margin = new Thickness(0.0, 0.0, 0.0, 10.0)
+        };
+        prefixGrid.ColumnDefinitions.Add(new ColumnDefinition());
+        prefixGrid.ColumnDefinitions.Add(new ColumnDefinition
+        {
+            Width = new GridLength(10.0)
+        });
+        prefixGrid.ColumnDefinitions.Add(new ColumnDefinition());
+        StackPanel stackPanel2 = new StackPanel();
+        stackPanel2.Children.Add(func(sr.DS()));
+        TextBox firstPrefix = func2(sr.bV());
+        stackPanel2.Children.Add(firstPrefix);
+        Grid.SetColumn(stackPanel2, 0);
+        prefixGrid.Children.Add(stackPanel2);
+        StackPanel stackPanel3 = new StackPanel();
+        stackPanel3.Children.Add(func(sr.Ds()));
+        TextBox txtSecondPrefix = func2(sr.bv());
+        stackPanel3.Children.Add(txtSecondPrefix);
+        Grid.SetColumn(stackPanel3, 2);
+        prefixGrid.Children.Add(stackPanel3);
+        stackPanel.Children.Add(prefixGrid);
+        checkBox.Checked += delegate
+        {
+            prefixGrid.IsEnabled = true;
+        };
+        checkBox.Unchecked += delegate
+        {
+            prefixGrid.IsEnabled = false;
+        };
+        StackPanel stackPanel4 = new StackPanel
+        {
+            Orientation = Orientation.Horizontal,
+            HorizontalAlignment = HorizontalAlignment.Right
+        };
+        Button button = new Button();
+        button.Content = sr.DT();
+        button.Width = 100.0;
+        button.Margin = new Thickness(0.0, 0.0, 8.0, 0.0);
+        button.Background = new SolidColorBrush(Color.FromRgb(27, 94, 32));
+        button.Foreground = Brushes.White;
+        button.BorderThickness = new Thickness(0.0);
+        button.Padding = new Thickness(10.0, 7.0, 10.0, 7.0);
+        Button button2 = new Button();
+        button2.Content = sr.Dt();
+        button2.Width = 80.0;
+        button2.Background = (Brush)(object)Application.Current.Resources[sr.av()];
+        button2.Foreground = Brushes.White;
+        button2.BorderThickness = new Thickness(0.0);
+        button2.Padding = new Thickness(10.0, 7.0, 10.0, 7.0);
+        Button cancelButton = button2;
+        button.Click += delegate
+        {
+            window.DialogResult = true;
+        };
+        button2.Click += delegate
+        {
+            window.Close();
+        };
+        stackPanel4.Children.Add(button);
+        stackPanel4.Children.Add(cancelButton);
+        stackPanel.Children.Add(stackPanel4);
+        window.Content = stackPanel;
+        if (window.ShowDialog() != true)
+        {
+            return;
+        }
+        // A value that isn't a number parses to 0, and any value below 1 is raised to 1, so
+        // numbering never starts at zero or below.
+        int.TryParse(textBox.Text, out int startNumber);
+        if (startNumber < 1)
+        {
+            startNumber = 1;
+        }
+        bool isSpiralStart = comboBox.SelectedIndex == 0;
+        bool isTopBlockFirst = comboBox2.SelectedIndex == 0;
+        bool usePrefix = checkBox.IsChecked == true;
+        // A blank prefix box falls back to the same default text the box started with, rather than
+        // to an empty prefix.
+        string firstPrefix2 = (string.IsNullOrWhiteSpace(firstPrefix.Text) ? sr.bV() : firstPrefix.Text.Trim());
+        string secondPrefix = (string.IsNullOrWhiteSpace(txtSecondPrefix.Text) ? sr.bv() : txtSecondPrefix.Text.Trim());
+        List<ParkingSpot> allSpots = parkingFloor.Spots.ToList();
+        // Centroid and mean rotation of all spots on the floor. The split into two blocks and the
+        // ordering inside each block are both measured against these values.
+        double num = allSpots.Average((ParkingSpot s) => s.CanvasX);
+        double num2 = allSpots.Average((ParkingSpot s) => s.CanvasY);
+        double num3 = allSpots.Average((ParkingSpot s) => s.Rotation);
+
+        // Signed distance from the floor's centroid along the normal of the mean rotation.
+        // Negative values form one block and zero or more form the other, so a spot on the axis
+        // goes with the second. With a mean rotation of 0 this is just CanvasY minus the mean Y.
+        double SideOf(ParkingSpot ps)
+        {
+            double rad = num3 * Math.PI / 180.0;
+            return (ps.CanvasY - num2) * Math.Cos(rad) - (ps.CanvasX - num) * Math.Sin(rad);
+        }
+
+        // Sorts a block by its projection onto the mean rotation axis. The first direction option
+        // keeps ascending order and the other reverses it, so both blocks run the same way.
+        List<ParkingSpot> OrderAlongAxis(List<ParkingSpot> block)
+        {
+            double rad = num3 * Math.PI / 180.0;
+            IEnumerable<ParkingSpot> ordered = block.OrderBy(ps => (ps.CanvasX - num) * Math.Cos(rad) + (ps.CanvasY - num2) * Math.Sin(rad));
+            return isSpiralStart ? ordered.ToList() : ordered.Reverse().ToList();
+        }
+
+        List<ParkingSpot> list = allSpots.Where((ParkingSpot ps) => SideOf(ps) < 0.0).ToList();
+        List<ParkingSpot> list2 = allSpots.Where((ParkingSpot ps) => SideOf(ps) >= 0.0).ToList();
+        List<ParkingSpot> spots = OrderAlongAxis(list2);
+        List<ParkingSpot> spots2 = OrderAlongAxis(list);
+        // The two blocks get consecutive ranges. With start 1, 6 spots in the first block and 4 in
+        // the second, the first block is numbered 1–6 and the second 7–10, or 5–10 and 1–4 when
+        // the second block comes first.
+        int newOuterStart = (isTopBlockFirst ? startNumber : (startNumber + spots2.Count));
+        int newInnerStart = (isTopBlockFirst ? (startNumber + spots.Count) : startNumber);
+        // Every spot keeps its place in the list even when no prefix is used. The filter only
+        // drops IDs that end up blank, so the reported count can be lower than the spot count.
+        var list3 = spots.Select((ParkingSpot s, int i) => (Spot: s, Id: usePrefix ? firstPrefix2 + (newOuterStart + i) : (newOuterStart + i).ToString()))
+            .Concat(spots2.Select((ParkingSpot s, int i) => (Spot: s, Id: usePrefix ? secondPrefix + (newInnerStart + i) : (newInnerStart + i).ToString())))
+            .Where(t => !string.IsNullOrWhiteSpace(t.Id))
+            .ToList();
+        foreach (var item6 in list3)
+        {
+            item6.Spot.SpotId = item6.Id;
+            B(item6.Spot);
+        }
+        ayd.Text = $"{sr.DL()}{list3.Count}{sr.DU()}";
+        avk?.Invoke(E());
+    }
+
+    private void B(ParkingSpot y)
+    {
+        // Finds the element by reference to the spot object. If the spot has no element on the
+        // canvas, nothing is redrawn.
+        UIElement uIElement = awg.FirstOrDefault(kvp => kvp.Value == y).Key;
+        if (uIElement == null)
+        {
+            return;
+        }
+        A(uIElement, y);
+    }
+
+    private void l(object y, RoutedEventArgs z)
+    {
+        CircularLayoutDialog circularLayoutDialog = new CircularLayoutDialog();
+        circularLayoutDialog.Owner = this;
+        CircularLayoutDialog circularLayoutDialog2 = circularLayoutDialog;
+        if (circularLayoutDialog2.ShowDialog() != true)
+        {
+            return;
+        }
+        CircularLayoutParams @params = circularLayoutDialog2.Params;
+        ParkingFloor parkingFloor = awf.FirstOrDefault(d);
+        if (parkingFloor == null)
+        {
+            return;
+        }
+        int num = 0;
+        ayd.Text = sr.Du();
+        awy.Clear();
+        awz.Clear();
+        // The layout centre, ring radii and flip flag are stored as a marker shape. Any earlier
+        // marker of this type is removed first, so each floor keeps at most one.
+        awx = new ParkingEditorWindow.pa(@params.CenterX, @params.CenterY, @params.FlipTopSpots);
+        // Marker radii are ring centrelines. The outer ring is SpiralRadius + InnerDepth + RowGap
+        // + OuterDepth/2, and the inner ring is 0 when there are no inner spots.
+        double num2 = @params.SpiralRadius + @params.InnerDepth + @params.RowGap + @params.OuterDepth / 2.0;
+        double num3 = ((@params.InnerCount > 0) ? (@params.SpiralRadius + @params.InnerDepth / 2.0) : 0.0);
+        parkingFloor.Shapes.RemoveAll(gd => gd.ShapeType == sr.DV());
+        parkingFloor.Shapes.Add(new CanvasShape
+        {
+            ShapeType = sr.DV(),
+            X = @params.CenterX,
+            Y = @params.CenterY,
+            Content = $"{(@params.FlipTopSpots ? sr.cL() : sr.ck())}{sr.Dv()}{num2.ToString(sr.DW())}{sr.Dv()}{num3.ToString(sr.DW())}",
+            Floor = avr
+        });
+        int num4 = @params.StartNumber;
+        // The outer ring gets the first range when OuterFirst is set, and the inner ring gets it
+        // otherwise. With start 1, 12 outer and 8 inner spots, outer is 1–12 and inner 13–20, or
+        // inner 1–8 and outer 9–20.
+        int num5 = (@params.OuterFirst ? (@params.StartNumber + @params.OuterCount) : @params.StartNumber);
+        if (@params.OuterFirst)
+        {
+            num5 = @params.StartNumber + @params.OuterCount;
+        }
+        else
+        {
+            num5 = @params.StartNumber;
+            num4 = @params.StartNumber + @params.InnerCount;
+        }
+        double num6 = ((!@params.ClockWise) ? (-1.0) : 1.0);
+        if (@params.OuterCount > 0)
+        {
+            double num7 = @params.SpiralRadius + @params.InnerDepth + @params.RowGap + @params.OuterDepth / 2.0;
+            // Spot width is 85% of the arc length for each spot, which leaves gaps between them.
+            // With radius 100 and 20 spots: 2π·100/20·0.85 ≈ 26.7.
+            double num8 = 6.283185307179586 * num7 / (double)@params.OuterCount * 0.85;
+            double depth = @params.OuterDepth;
+            for (int i = 0; i < @params.OuterCount; i++)
+            {
+                double num9 = @params.OuterStartAngle + num6 * 360.0 * (double)i / (double)@params.OuterCount;
+                double num10 = num9 * 3.141592653589793 / 180.0;
+                double num11 = @params.CenterX + num7 * Math.Cos(num10);
+                double num12 = @params.CenterY + num7 * Math.Sin(num10);
+                // Outer spots are rotated 90° from the radial angle and inner spots are rotated
+                // the other way. When flipping is on, any spot whose rotation, as normalised by
+                // CircularLayoutDialog.A, is beyond ±90° is turned a further 180° so it doesn't
+                // read upside down.
+                double num13 = num9 - 90.0;
+                if (@params.FlipTopSpots && Math.Abs(CircularLayoutDialog.A(num13)) > 90.0)
+                {
+                    num13 += 180.0;
+                }
+                string text;
+                if (!@params.UsePrefix)
+                {
+                    int num14 = num4 + i;
+                    text = num14.ToString(sr.Dw());
+                }
+                else
+                {
+                    int num14 = num4 + i;
+                    text = @params.OuterPrefix + num14.ToString(sr.Dw());
+                }
+                string text2 = text;
+                SpotType spotType = @params.SpotType;
+                SpotType spotType2 = spotType;
+                ParkingSpot parkingSpot = new ParkingSpot
+                {
+                    SpotId = text2,
+                    CanvasX = num11 - num8 / 2.0,
+                    CanvasY = num12 - depth / 2.0,
+                    Width = num8,
+                    Height = depth,
+                    Rotation = num13,
+                    Floor = avr,
+                    Type = spotType2,
+                    IsEvCharging = (spotType2 == SpotType.EvCharging)
+                };
+                // If an ID repeats one already on the floor, the old spot is replaced and its data
+                // carried over. Regenerating a layout therefore keeps owners, status and sessions
+                // for IDs that are reused.
+                A(parkingSpot, parkingFloor);
+                awz.Add(parkingSpot);
+                num++;
+            }
+        }
+        if (@params.InnerCount > 0)
+        {
+            double num15 = @params.SpiralRadius + @params.InnerDepth / 2.0;
+            double num16 = 6.283185307179586 * num15 / (double)@params.InnerCount * 0.85;
+            double depth2 = @params.InnerDepth;
+            for (int i = 0; i < @params.InnerCount; i++)
+            {
+                double num17 = @params.InnerStartAngle + num6 * 360.0 * (double)i / (double)@params.InnerCount;
+                double num18 = num17 * 3.141592653589793 / 180.0;
+                double num19 = @params.CenterX + num15 * Math.Cos(num18);
+                double num20 = @params.CenterY + num15 * Math.Sin(num18);
+                double num21 = num17 + 90.0;
+                if (@params.FlipTopSpots && Math.Abs(CircularLayoutDialog.A(num21)) > 90.0)
+                {
+                    num21 += 180.0;
+                }
+                string text;
+                if (!@params.UsePrefix)
+                {
+                    int num14 = num5 + i;
+                    text = num14.ToString(sr.Dw());
+                }
+                else
+                {
+                    int num14 = num5 + i;
+                    text = @params.InnerPrefix + num14.ToString(sr.Dw());
+                }
+                string text3 = text;
+                SpotType spotType = @params.SpotType;
+                SpotType spotType3 = spotType;
+                ParkingSpot parkingSpot = new ParkingSpot
+                {
+                    SpotId = text3,
+                    CanvasX = num19 - num16 / 2.0,
+                    CanvasY = num20 - depth2 / 2.0,
+                    Width = num16,
+                    Height = depth2,
+                    Rotation = num21,
+                    Floor = avr,
+                    Type = spotType3,
+                    IsEvCharging = (spotType3 == SpotType.EvCharging)
+                };
+                A(parkingSpot, parkingFloor);
+                awy.Add(parkingSpot);
+                num++;
+            }
+        }
+        axv.Visibility = Visibility.Visible;
+        ayd.Text = $"{sr.DX()}{num}{sr.Dx()}";
+        avk?.Invoke(E());
+        AuditAction auditAction = AuditAction.Create;
+        string details = sr.w();
+        A(auditAction, details, $"{sr.DY()}{num}{sr.Dy()}{avr}");
+    }
+
+    /// <summary>
+    /// Adds y to floor z and to the canvas. Any existing spot with the same SpotId is removed from
+    /// the floor, the canvas, the element map and both ring lists, after its API, status, owner,
+    /// vehicle and session fields are copied to y.
+    /// </summary>
+    private void A(ParkingSpot y, ParkingFloor z)
+    {
+        ParkingSpot oldSpot;
+        if ((oldSpot = z.Spots.FirstOrDefault(s => s.SpotId == y.SpotId)) != null)
+        {
+            y.ApiId = oldSpot.ApiId;
+            y.Status = oldSpot.Status;
+            y.Notes = oldSpot.Notes;
+            y.OwnerName = oldSpot.OwnerName;
+            y.OwnerPhone = oldSpot.OwnerPhone;
+            y.OwnerEmail = oldSpot.OwnerEmail;
+            y.LicensePlate = oldSpot.LicensePlate;
+            y.CarModel = oldSpot.CarModel;
+            y.ActiveSessionApiId = oldSpot.ActiveSessionApiId;
+            UIElement uIElement = awg.FirstOrDefault(kvp => kvp.Value.SpotId == oldSpot.SpotId).Key;
+            if (uIElement != null)
+            {
+                ayg.Children.Remove(uIElement);
+                awg.Remove(uIElement);
+            }
+            z.Spots.Remove(oldSpot);
+            awy.Remove(oldSpot);
+            awz.Remove(oldSpot);
+        }
+        Grid spotElement = A(y);
+        Canvas.SetLeft(spotElement, y.CanvasX);
+        Canvas.SetTop(spotElement, y.CanvasY);
+        // Spots are drawn at z-index 10 so they sit above lower-layer canvas content.
+        Panel.SetZIndex(spotElement, 10);
+        ayg.Children.Add(spotElement);
+        awg[spotElement] = y;
+        z.Spots.Add(y);
+        // Pressing on a spot records it as the element being dragged. The add-mode toggle clears
+        // this state.
+        spotElement.MouseLeftButtonDown += delegate
+        {
+            avx = spotElement;
+            avy = true;
+        };
+    }
+
+    private void m(object y, RoutedEventArgs z)
+    {
+        // Toggling add mode also clears any spot that was being dragged, so a drag that started
+        // before the switch doesn't carry over.
+        awv = !awv;
+        f();
+        avx = null;
+        avy = false;
+        ayb.Content = (awv ? sr.Dz() : sr.DZ());
+        ayb.Foreground = (Brush)(awv ? new SolidColorBrush(Colors.OrangeRed) : Brushes.White);
+        ayd.Text = (awv ? sr.da() : sr.dA());
+    }
+
+    private void N(object y, RoutedEventArgs z)
+    {
+        aww = !aww;
+        aya.Content = (aww ? sr.db() : sr.dB());
+        ayg.Background = (Brush)(aww ? H() : g());
+    }
+
+    /// <summary>
+    /// Background grid with 25-unit tiles and a thin, faint line. The tile size is in absolute
+    /// units, so the grid doesn't stretch with the canvas size.
+    /// </summary>
+    private static DrawingBrush g()
+    {
+        GeometryDrawing val = new GeometryDrawing((Brush)new SolidColorBrush(Color.FromRgb(13, 13, 26)), new Pen((Brush)new SolidColorBrush(Color.FromRgb(26, 26, 46)), 0.5), (Geometry)new RectangleGeometry(new Rect(0.0, 0.0, 25.0, 25.0)));
+        DrawingBrush val2 = new DrawingBrush();
+        val2.TileMode = TileMode.Tile;
+        val2.Viewport = new Rect(0.0, 0.0, 25.0, 25.0);
+        val2.ViewportUnits = BrushMappingMode.Absolute;
+        val2.Drawing = (Drawing)(object)val;
+        return val2;
+    }
+
+    /// <summary>
+    /// Denser background grid with 10-unit tiles and a brighter 1-unit line, shown while the
+    /// alternate grid toggle is on.
+    /// </summary>
+    private static DrawingBrush H()
+    {
+        GeometryDrawing val = new GeometryDrawing((Brush)new SolidColorBrush(Color.FromRgb(13, 13, 26)), new Pen((Brush)new SolidColorBrush(Color.FromRgb(60, 60, 120)), 1.0), (Geometry)new RectangleGeometry(new Rect(0.0, 0.0, 10.0, 10.0)));
+        DrawingBrush val2 = new DrawingBrush();
+        val2.TileMode = TileMode.Tile;
+        val2.Viewport = new Rect(0.0, 0.0, 10.0, 10.0);
+        val2.ViewportUnits = BrushMappingMode.Absolute;
+        val2.Drawing = (Drawing)(object)val;
+        return val2;
+    }
+
+    /// <summary>
+    /// Zoom changes by 0.1 per click from the current level. Any limits are left to A(double).
+    /// </summary>
+    private void n(object y, RoutedEventArgs z)
+    {
+        A(awk + 0.1);
+    }
+
+    private void O(object y, RoutedEventArgs z)
+    {
+        A(awk - 0.1);
+    }
+
+    private void o(object y, RoutedEventArgs z)
+    {
+        A(1.0);
+    }
+}

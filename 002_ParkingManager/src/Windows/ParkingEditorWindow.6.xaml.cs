@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Shapes;
+using System.Windows.Media;
+using ParkingManager.Models;
+using ParkingManager.DataModel.Enums;
+using ParkingManager.Services;
+
+namespace ParkingManager.Windows;
+
+public partial class ParkingEditorWindow : Window
+{
+    private async void StartPrimaryTask()
+    {
+        await d();
+    }
+
+    private async Task HandleCanvasMouseDownAsync(MouseButtonEventArgs e)
+    {
+        Point p = e.GetPosition(ayg);
+        HitTestResult hitTestResult = VisualTreeHelper.HitTest(ayg, p);
+        // Clicks on rectangles held in awn are ignored before any selection changes.
+        if (hitTestResult?.VisualHit is Rectangle rectangle && awn.Contains(rectangle))
+        {
+            return;
+        }
+        var hit = hitTestResult?.VisualHit as UIElement;
+        if (hit != null && hit != ayg)
+        {
+            UIElement uIElement = A(hit);
+            // Hits are resolved with A(hit) first, so a child shape of an element listed in awn is
+            // ignored too.
+            if (Enumerable.Contains(awn, uIElement))
+            {
+                return;
+            }
+            avx = uIElement;
+            awb = Canvas.GetLeft(avx);
+            awc = Canvas.GetTop(avx);
+            // When awv is set no drag starts, but the double-click edit below still runs.
+            if (!awv)
+            {
+                avy = true;
+                // The grab point's offset from the element's top-left keeps the spot from jumping
+                // to the cursor during the drag.
+                awa = new Point(p.X - awb, p.Y - awc);
+                // Capturing on the canvas keeps mouse events coming when the pointer leaves it
+                // mid-drag.
+                ayg.CaptureMouse();
+                ayd.Text = lr.sr.JK();
+                if (awg.ContainsKey(avx) || awh.ContainsKey(avx))
+                {
+                    a(avx);
+                }
+            }
+            else
+            {
+                ayd.Text = lr.sr.Jk();
+            }
+            if (e.ClickCount == 2 && awg.TryGetValue(avx, out var value))
+            {
+                await EditSpotAsync(value, avx);
+            }
+        }
+        else
+        {
+            // A click on empty canvas clears the selection and any drag state.
+            avx = null;
+            avy = false;
+            f();
+        }
+    }
+
+    private async Task EditSpotAsync(ParkingSpot spot, UIElement element)
+    {
+        // Read before the dialog, which can change spot.Status.
+        SpotStatus prevStatus = spot.Status;
+        var dialog = new ParkingSpotDialog(spot, avs);
+        bool? result = dialog.ShowDialog();
+        if (result != true)
+        {
+            return;
+        }
+
+        A(element, spot);
+        // Occupied to Occupied is not a new session, and Free counts as ending one only when
+        // coming from Occupied.
+        var occupiedBookedManually = spot.Status == SpotStatus.Occupied && prevStatus != SpotStatus.Occupied;//to occupied
+        var freeBookedManually = spot.Status == SpotStatus.Free && prevStatus == SpotStatus.Occupied;//from occupied to free
+        // For these two transitions the update sends prevStatus, not the new status; only the
+        // session calls below carry the change to the server.
+        SpotStatus spotStatus = (occupiedBookedManually || freeBookedManually) ? prevStatus : spot.Status;
+        // A failed update only shows a message; session start or end still runs after it.
+        try
+        {
+            if (avt != null && spot.ApiId.HasValue)
+            {
+                await avt.UpdateSpotAsync(spot.ApiId.Value, new ParkingManagement.Shared.Requests.Spots.UpdateSpotRequest
+                {
+                    SpotLabel = spot.SpotId,
+                    Type = spot.Type,
+                    Status = spotStatus,
+                    CanvasX = spot.CanvasX,
+                    CanvasY = spot.CanvasY,
+                    Width = spot.Width,
+                    Height = spot.Height,
+                    Rotation = spot.Rotation,
+                    IsEvCharging = spot.IsEvCharging,
+                    Notes = spot.Notes,
+                    OwnerName = spot.OwnerName,
+                    OwnerPhone = spot.OwnerPhone,
+                    OwnerEmail = spot.OwnerEmail,
+                    LicensePlate = spot.LicensePlate,
+                    CarModel = spot.CarModel,
+                    ReservedFrom = spot.ReservedFrom,
+                    ReservedTo = spot.ReservedTo,
+                });
+            }
+        }
+        catch
+        {
+            ayd.Text = lr.sr.JL();
+        }
+        if (occupiedBookedManually)
+        {
+            var session = new ParkingSession
+            {
+                SpotId = spot.SpotId,
+                CarModel = spot.CarModel,
+                LicensePlate = spot.LicensePlate,
+                OwnerName = spot.OwnerName,
+                StartTime = spot.ReservedFrom ?? DateTime.Now,
+                EndTime = spot.ReservedTo,
+                IsMonthly = !spot.IsHourly,
+                Floor = spot.Floor,
+                AmountPaid = dialog.CalculatedAmount,
+                IsPaid = dialog.IsPaid,
+                Payment = dialog.SelectedPayment,
+                LoyaltyPointsEarned = dialog.LoyaltyPointsEarned
+            };
+            if (avt != null && spot.ApiId.HasValue)
+            {
+                // An amount is sent only for a paid monthly session; hourly or unpaid sessions
+                // send zero.
+                Guid? sessionId = await avt.StartSessionAsync(spot.ApiId.Value, spot.LicensePlate, spot.CarModel, spot.OwnerName, spot.OwnerPhone, !spot.IsHourly, dialog.SelectedPayment, dialog.IsPaid, ((dialog.IsPaid && !spot.IsHourly) ? dialog.CalculatedAmount : decimal.Zero));
+                if (sessionId.HasValue)
+                {
+                    session.Id = sessionId.Value;
+                    spot.ActiveSessionApiId = sessionId.Value;
+                    // Not awaited, so an audit failure does not stop the edit.
+                    avt.LogAuditAsync(AuditAction.SessionStarted, lr.sr.Jl(), sessionId.Value.ToString(), lr.sr.JM() + spot.SpotId + lr.sr.W() + spot.LicensePlate);
+                }
+            }
+            // Points and the local session are recorded even without a server or a session id, in
+            // which case session.Id stays unset.
+            spot.LoyaltyPoints += session.LoyaltyPointsEarned;
+            awi.Add(session);
+            avm?.Invoke(awi);
+        }
+        else if (freeBookedManually)
+        {
+            if (avt != null && spot.ActiveSessionApiId.HasValue)
+            {
+                Guid value = spot.ActiveSessionApiId.Value;
+                await avt.EndSessionAsync(value, dialog.SelectedPayment, dialog.IsPaid);
+                avt.LogAuditAsync(AuditAction.SessionEnded, lr.sr.Jl(), value.ToString(), lr.sr.hI() + spot.SpotId + lr.sr.W() + spot.LicensePlate + lr.sr.Jm() + dialog.CalculatedAmount.ToString(lr.sr.Bj()) + lr.sr.BK());
+                // Cleared only after the server call; with no server the id is left as it was.
+                spot.ActiveSessionApiId = null;
+            }
+            // Only the first open session for this spot label is closed locally.
+            ParkingSession parkingSession = Enumerable.FirstOrDefault(awi, (ParkingSession x) => x.SpotId == spot.SpotId && !x.EndTime.HasValue);
+            if (parkingSession != null)
+            {
+                parkingSession.EndTime = DateTime.Now;
+                parkingSession.AmountPaid = dialog.CalculatedAmount;
+                parkingSession.IsPaid = dialog.IsPaid;
+                parkingSession.Payment = dialog.SelectedPayment;
+            }
+            avm?.Invoke(awi);
+        }
+        A(AuditAction.SpotChanged, spot.SpotId, lr.sr.JN() + spot.StatusLabel);
+        avk?.Invoke(E());
+    }
+
+    private async Task RestoreMoveAsync()
+    {
+        if (awe.Count == 0)
+        {
+            ayd.Text = lr.sr.Jn();
+            return;
+        }
+        // The undone move goes onto awd, so it can be applied again.
+        var move = awe.Pop();
+        // Both the canvas position and the model coordinates are reset, keeping the two in step.
+        Canvas.SetLeft(move.B(), move.c());
+        Canvas.SetTop(move.B(), move.D());
+        move.a().CanvasX = move.c();
+        move.a().CanvasY = move.D();
+        awd.Push(move);
+        G();
+        await a(move.a());
+        ayd.Text = lr.sr.JO() + move.a().SpotId + lr.sr.Jo() + move.c().ToString(lr.sr.aS()) + lr.sr.@do() + move.D().ToString(lr.sr.aS()) + lr.sr.JP();
+    }
+
+    private async void StartSecondaryTask()
+    {
+        await D();
+    }
+
+    private async void RenameFloor_Click(object sender, RoutedEventArgs e)
+    {
+        ParkingFloor parkingFloor = Enumerable.FirstOrDefault(awf, (ParkingFloor f) => f.Id == avq);
+        if (parkingFloor == null)
+        {
+            return;
+        }
+        var window = new Window
+        {
+            Title = lr.sr.Jp(),
+            Width = 320.0,
+            SizeToContent = SizeToContent.Height,
+            WindowStartupLocation = WindowStartupLocation.CenterOwner,
+            Owner = this,
+            ResizeMode = ResizeMode.NoResize,
+            Background = (Brush)Application.Current.Resources[lr.sr.aV()]
+        };
+        var stackPanel = new StackPanel
+        {
+            Margin = new Thickness(16.0)
+        };
+        var textBlock = new TextBlock
+        {
+            Text = lr.sr.JQ(),
+            Foreground = Brushes.White,
+            Margin = new Thickness(0.0, 0.0, 0.0, 8.0)
+        };
+        var textBox = new TextBox
+        {
+            Text = parkingFloor.Name,
+            Foreground = Brushes.White,
+            Background = (Brush)Application.Current.Resources[lr.sr.au()],
+            Padding = new Thickness(6.0),
+            BorderThickness = new Thickness(1.0)
+        };
+        var stackPanel2 = new StackPanel
+        {
+            Orientation = System.Windows.Controls.Orientation.Horizontal,
+            HorizontalAlignment = System.Windows.HorizontalAlignment.Right,
+            Margin = new Thickness(0.0, 10.0, 0.0, 0.0)
+        };
+        var button = new Button
+        {
+            Content = lr.sr.Jq(),
+            Width = 90.0,
+            Margin = new Thickness(0.0, 0.0, 8.0, 0.0),
+            Style = (Style)Application.Current.Resources[lr.sr.JR()]
+        };
+        var button2 = new Button
+        {
+            Content = lr.sr.Dt(),
+            Width = 90.0,
+            Style = (Style)Application.Current.Resources[lr.sr.cm()]
+        };
+        button.Click += delegate
+        {
+            // Setting DialogResult also closes the dialog.
+            window.DialogResult = true;
+        };
+        button2.Click += delegate
+        {
+            window.Close();
+        };
+        textBox.KeyDown += delegate (object _, KeyEventArgs args)
+        {
+            if (args.Key == Key.Return)
+            {
+                window.DialogResult = true;
+            }
+            else if (args.Key == Key.Escape)
+            {
+                window.Close();
+            }
+        };
+        stackPanel2.Children.Add(button);
+        stackPanel2.Children.Add(button2);
+        stackPanel.Children.Add(textBlock);
+        stackPanel.Children.Add(textBox);
+        stackPanel.Children.Add(stackPanel2);
+        window.Content = stackPanel;
+        window.Loaded += delegate
+        {
+            textBox.Focus();
+            textBox.SelectAll();
+        };
+        var value = window.ShowDialog();
+        // Cancel, Escape, closing the window, or a blank name all leave the floor unchanged.
+        if (value != true || string.IsNullOrWhiteSpace(textBox.Text))
+        {
+            return;
+        }
+        string text = textBox.Text.Trim();
+        // The local name is set before the server call and kept even if that call fails.
+        parkingFloor.CustomName = text;
+        a();
+        aye.Text = lr.sr.cK() + parkingFloor.Name;
+        if (avt != null && parkingFloor.ApiId.HasValue)
+        {
+            bool flag = await avt.UpdateFloorNameAsync(parkingFloor.ApiId.Value, text);
+            ayd.Text = (flag ? (lr.sr.JS() + text + lr.sr.Js()) : lr.sr.Jr());
+        }
+        // A copy is passed, so handlers never hold the window's own list.
+        avl?.Invoke(new List<ParkingFloor>(awf));
+    }
+}

@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Text.Json;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Ink;
+using System.Windows.Media.Imaging;
+using Microsoft.Win32;
+using ParkingManager.Classes;
+using ParkingManager.Core;
+using ParkingManager.Models;
+using ParkingManager.Network;
+using ParkingManagement.Shared.Contracts;
+using ParkingManagement.Shared.Requests.Floors;
+using ParkingManagement.Shared.Requests.Spots;
+using ParkingManagement.Shared.Responses.Floors;
+using ParkingManager.Services;
+
+namespace ParkingManager.Windows
+{
+    public partial class ParkingEditorWindow : Window
+    {
+        private async Task SaveCurrentFloorShapesAsync()
+        {
+            if (_apiClient == null) return;
+
+            var floor = Floors.FirstOrDefault(f => f.FloorNumber == _currentFloorNumber);
+            // The shapes can only be saved once the floor has an ApiId, so a floor created in this
+            // session is skipped until SaveAllChangesAsync has created it.
+            if (floor?.ApiId is not Guid floorApiId) return;
+
+            var canvasShapes = _shapes.Values.Where(s => IsCanvasShape(s) && !ShapeBelongsToAnySpot(s)).ToList();
+            var dbShapes = floor.Shapes.Where(s => IsCanvasShape(s) && !ShapeBelongsToAnySpot(s)).ToList();
+            // Canvas shapes come before the floor's stored shapes, and duplicates are not removed.
+            // The merged list replaces floor.Shapes, so repeated saves keep whatever the stored
+            // list already holds.
+            var merged = canvasShapes.Concat(dbShapes).ToList();
+            floor.Shapes = merged;
+            var json = System.Text.Json.JsonSerializer.Serialize(merged);
+            try { await _apiClient.UpdateFloorShapesAsync(floorApiId, json); } catch { }
+        }
+
+        private async Task SaveSpotAsync(ParkingSpot spot)
+        {
+            if (_apiClient == null || !spot.ApiId.HasValue) return;
+
+            try
+            {
+                await _apiClient.UpdateSpotAsync(spot.ApiId.Value, new UpdateSpotRequest
+                {
+                    SpotLabel = spot.SpotId,
+                    Type = spot.Type,
+                    CanvasX = spot.CanvasX,
+                    CanvasY = spot.CanvasY,
+                    Width = spot.Width,
+                    Height = spot.Height,
+                    Rotation = spot.Rotation,
+                    IsEvCharging = spot.IsEvCharging,
+                    Notes = spot.Notes
+                });
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Steps run in a fixed order: deletions, new floors, new spots, relabelling, shapes. Spots
+        /// need their floor's ApiId, and relabelling needs every spot's ApiId. Returns how many
+        /// spots still have no ApiId, which is 0 when there is no client.
+        /// </summary>
+        private async Task<int> SaveAllChangesAsync()
+        {
+            if (_apiClient == null) return 0;
+
+            _failedSaveErrors.Clear();
+            TxtStatus.Text = lr.sr.jC();
+            // Spot deletions come before floor deletions. Each failure is swallowed, and the list
+            // is cleared anyway, so a delete that fails is not tried again.
+            foreach (var id in _deletedSpotApiIds.ToList())
+            {
+                try { await _apiClient.DeleteSpotAsync(id); } catch { }
+            }
+            _deletedSpotApiIds.Clear();
+
+            TxtStatus.Text = lr.sr.jc();
+            foreach (var id in _deletedFloorApiIds.ToList())
+            {
+                try { await _apiClient.DeleteFloorAsync(id); } catch { }
+            }
+            _deletedFloorApiIds.Clear();
+
+            TxtStatus.Text = lr.sr.jD();
+            // ToList takes a snapshot because ApiId is assigned while the loop runs.
+            foreach (var floor in Floors.Where(f => f.ApiId == null).ToList())
+            {
+                try
+                {
+                    var name = floor.CustomName ?? (floor.FloorNumber != 0 ? $"{lr.sr.ci()}{floor.FloorNumber}" : lr.sr.dD());
+                    var (id, err) = await _apiClient.CreateFloorAsync(floor.FloorNumber, name);
+                    if (id != null)
+                        floor.ApiId = id;
+                    else
+                    {
+                        // If the create call returns no id, the floor may already exist on the
+                        // server. Its id is taken from a floor with the same number, and an error
+                        // is recorded only when no such floor exists.
+                        var floors = await _apiClient.GetFloorsWithSpotsAsync();
+                        var match = floors?.FirstOrDefault(f => f.FloorNumber == floor.FloorNumber);
+                        if (match?.ApiId != null)
+                            floor.ApiId = match.ApiId;
+                        else
+                        {
+                            _failedSaveErrors.Add(lr.sr.cx() + name + lr.sr.jd() + err);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    _failedSaveErrors.Add($"{lr.sr.ci()}{floor.FloorNumber}{lr.sr.Q()}{ex.Message}");
+                }
+            }
+
+            TxtStatus.Text = lr.sr.jE();
+            // Floors that still have no ApiId after the step above are skipped, and their spots
+            // stay in the returned count.
+            foreach (var floor in Floors.Where(f => f.ApiId != null))
+            {
+                foreach (var spot in floor.Spots.Where(s => s.ApiId == null).ToList())
+                {
+                    try
+                    {
+                        var (apiId, err) = await _apiClient.CreateSpotAsync(
+                            floor.ApiId!.Value, spot.SpotId, spot.Type,
+                            spot.CanvasX, spot.CanvasY, spot.Width, spot.Height,
+                            spot.IsEvCharging, spot.Rotation);
+                        if (apiId != null)
+                        {
+                            spot.ApiId = apiId;
+                            _spotNamingConfirmed[spot.ApiId.Value] = spot.SpotId;
+                        }
+                        else
+                            _failedSaveErrors.Add($"{lr.sr.je()}{spot.SpotId}{lr.sr.jd()}{err}");
+                    }
+                    catch (Exception ex)
+                    {
+                        _failedSaveErrors.Add($"{lr.sr.je()}{spot.SpotId}{lr.sr.jd()}{ex.Message}");
+                    }
+                }
+            }
+
+            TxtStatus.Text = lr.sr.jF();
+            var allSpots = Floors.SelectMany(f => f.Spots).Where(s => s.ApiId != null).ToList();
+            if (allSpots.Count > 0)
+            {
+                foreach (var spot in allSpots)
+                {
+                    // Labels are moved in two passes so that two saved spots can swap or reuse
+                    // each other's labels. This first pass gives every saved spot a temporary
+                    // label built from its ApiId. The next pass then never asks for a label
+                    // another spot is still holding.
+                    string shortCode = $"{lr.sr.jf()}{spot.ApiId?.ToString(lr.sr.cQ())}".Substring(0, 16);
+                    try { await _apiClient.UpdateSpotAsync(spot.ApiId!.Value, BuildSpotUpdateRequest(spot, shortCode)); } catch { }
+                }
+                // Second pass: each spot gets its real label. _spotNamingConfirmed is updated even
+                // when the request throws, so it records the label the editor intends, not the one
+                // the server stored.
+                foreach (var spot in allSpots)
+                {
+                    try { await _apiClient.UpdateSpotAsync(spot.ApiId!.Value, BuildSpotUpdateRequest(spot, spot.SpotId)); } catch { }
+                    _spotNamingConfirmed[spot.ApiId!.Value] = spot.SpotId;
+                }
+            }
+
+            TxtStatus.Text = lr.sr.jG();
+            // Shapes are uploaded after the spots so that shapes belonging to spots are filtered
+            // out using the current spot set.
+            foreach (var floor in Floors.Where(f => f.ApiId != null))
+            {
+                var canvasShapes = _shapes.Values.Where(s => IsCanvasShape(s) && !ShapeBelongsToAnySpot(s)).ToList();
+                var dbShapes = floor.Shapes.Where(s => IsCanvasShape(s) && !ShapeBelongsToAnySpot(s)).ToList();
+                floor.Shapes = canvasShapes.Concat(dbShapes).ToList();
+                var json = System.Text.Json.JsonSerializer.Serialize(floor.Shapes);
+                try { await _apiClient.UpdateFloorShapesAsync(floor.ApiId.Value, json); } catch { }
+            }
+
+            // The subscribers get a copy of the floor list, not the live collection.
+            FloorsUpdated?.Invoke(new List<ParkingFloor>(Floors));
+            SaveCompleted?.Invoke(BuildSaveSummary());
+            return Floors.SelectMany(f => f.Spots).Count(s => s.ApiId == null);
+        }
+
+    }
+}

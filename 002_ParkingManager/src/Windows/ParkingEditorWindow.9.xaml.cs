@@ -1,0 +1,63 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ParkingManager.Windows;
+
+public partial class ParkingEditorWindow : Window
+{
+    private async Task UndoAsync()
+    {
+        if (_undoStack.Count == 0)
+        {
+            StatusText.Text = UiStrings.NothingToUndo();
+            return;
+        }
+
+        // The move goes onto the redo stack before the save is awaited, so a failed save still
+        // leaves it redoable while the spot keeps its old place on screen.
+        var move = _undoStack.Pop();
+        // Canvas position and the spot's stored coordinates are both reset, so the drawn map and
+        // the saved data agree.
+        Canvas.SetLeft(move.Element, move.OldX);
+        Canvas.SetTop(move.Element, move.OldY);
+        move.Spot.CanvasX = move.OldX;
+        move.Spot.CanvasY = move.OldY;
+        _redoStack.Push(move);
+        UpdateUndoRedoState();
+
+        await SaveSpotPositionAsync(move.Spot);
+
+        StatusText.Text = UiStrings.UndoPrefix()
+            + move.Spot.SpotId
+            + UiStrings.UndoPositionPrefix()
+            + move.OldX.ToString(UiStrings.CoordinateFormat())
+            + UiStrings.CoordinateSeparator()
+            + move.OldY.ToString(UiStrings.CoordinateFormat())
+            + UiStrings.UndoSuffix();
+    }
+
+    /// <summary>
+    /// async void because WPF click handlers must return void.
+    /// </summary>
+    private async void UndoButton_Click(object sender, RoutedEventArgs e)
+    {
+        await UndoAsync();
+    }
+}
+
+public class ColorStringToBrushConverter : System.Windows.Data.IValueConverter
+{
+	public object Convert(object value, Type t, object p, System.Globalization.CultureInfo c)
+	{
+		var s = value as string;
+		// Null, non-string or blank values show as gray.
+		if (string.IsNullOrWhiteSpace(s)) return System.Windows.Media.Brushes.Gray;
+		// Throws on an unrecognised colour name rather than falling back to gray.
+		var col = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(s);
+		return new System.Windows.Media.SolidColorBrush(col);
+	}
+	public object ConvertBack(object v, Type t, object p, System.Globalization.CultureInfo c) =>
+		throw new NotSupportedException();
+}
