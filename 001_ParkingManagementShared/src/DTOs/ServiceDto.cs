@@ -18,7 +18,7 @@ public record ServiceDto
     public decimal BaseAmount { get; init; }
     public DiscountType DiscountType { get; init; } = DiscountType.None;
     public decimal DiscountValue { get; init; }
-    public PricingSyncField SyncedPricingField { get; init; } = PricingSyncField.Price;
+    public PricingSyncField SyncedPricingField { get; init; } = PricingSyncField.None;
     public DateTime CreatedAt { get; init; }
 
     /// <summary>Cijena nakon popusta (ne ide ispod 0).</summary>

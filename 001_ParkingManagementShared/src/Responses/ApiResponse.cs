@@ -21,3 +21,14 @@ public class ApiResponse : ApiResponse<object>
         return new ApiResponse { Success = false, Errors = new List<string> { error } };
     }
 }
+
+/// <summary>
+/// API response envelope: Success, an optional Message, the Errors of a failure and the payload in Data.
+/// </summary>
+public class ApiResponse<T>
+{
+    public bool Success { get; set; }
+    public string? Message { get; set; }
+    public T? Data { get; set; }
+    public List<string> Errors { get; set; } = new();
+}

@@ -8,7 +8,7 @@ namespace ParkingManager.DataModel.Entities;
 /// </summary>
 public class Invoice : Common.BaseEntity
 {
-    public InvoiceDirection Direction { get; set; } = InvoiceDirection.Outgoing;
+    public InvoiceDirection Direction { get; set; } = InvoiceDirection.TenantToCustomer;
     public string InvoiceNumber { get; set; } = string.Empty;
     public Guid TenantId { get; set; }
     public Tenant Tenant { get; set; } = null!;
@@ -32,9 +32,9 @@ public class Invoice : Common.BaseEntity
     public DateTime IssuedAt { get; set; }
     public DateTime? DueDate { get; set; }
     /// <summary>
-    /// New invoices start as Draft.
+    /// New invoices start as Unpaid.
     /// </summary>
-    public InvoiceStatus Status { get; set; } = InvoiceStatus.Draft;
+    public InvoiceStatus Status { get; set; } = InvoiceStatus.Unpaid;
     public DateTime? PaidAt { get; set; }
     public string? Notes { get; set; }
     public string? FiscalNumber { get; set; }

@@ -13,7 +13,7 @@ public class ParkingSpot : Common.TenantEntity
     /// Spots start out Free.
     /// </summary>
     public SpotStatus Status { get; set; } = SpotStatus.Free;
-    public SpotType Type { get; set; } = SpotType.Regular;
+    public SpotType Type { get; set; } = SpotType.Standard;
     public Guid FloorId { get; set; }
 
     // Canvas position (for the 3D map)

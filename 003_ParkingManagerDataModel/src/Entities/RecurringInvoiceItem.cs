@@ -10,9 +10,9 @@ namespace ParkingManager.DataModel.Entities;
 public class RecurringInvoiceItem : Common.BaseEntity
 {
     /// <summary>
-    /// Defaults to outgoing, matching Invoice.
+    /// Defaults to tenant-to-customer, matching Invoice.
     /// </summary>
-    public InvoiceDirection Direction { get; set; } = InvoiceDirection.Outgoing;
+    public InvoiceDirection Direction { get; set; } = InvoiceDirection.TenantToCustomer;
     public Guid TenantId { get; set; }
     public Tenant Tenant { get; set; } = null!;
     /// <summary>

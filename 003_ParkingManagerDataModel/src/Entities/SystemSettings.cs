@@ -53,7 +53,7 @@ public class SystemSettings : Common.BaseEntity
     public string? PlatformBankName { get; set; }
     public string? PlatformBankAccountNumber { get; set; }
     public string? PlatformDirector { get; set; }
-    public InvoiceLetterheadMode LetterheadMode { get; set; } = InvoiceLetterheadMode.NameAddress;
+    public InvoiceLetterheadMode LetterheadMode { get; set; } = InvoiceLetterheadMode.Predefined;
     /// <summary>
     /// Raw image bytes with their content type; the two should be set or cleared together.
     /// </summary>

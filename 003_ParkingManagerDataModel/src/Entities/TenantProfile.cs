@@ -34,7 +34,7 @@ public class TenantProfile : Common.TenantEntity
     /// </summary>
     public decimal DefaultVatPercent { get; set; } = 17m;
     public bool ShowSellerBoxOnInvoice { get; set; } = true;
-    public InvoiceLetterheadMode LetterheadMode { get; set; } = InvoiceLetterheadMode.NameAddress;
+    public InvoiceLetterheadMode LetterheadMode { get; set; } = InvoiceLetterheadMode.Predefined;
     public byte[]? LetterheadImage { get; set; }
     public string? LetterheadImageContentType { get; set; }
     public byte[]? FooterImage { get; set; }
