@@ -23,7 +23,7 @@ public sealed partial class ApiService
         {
             EnsureAuth();
             var response = await _httpClient.PostAsJsonAsync(
-                _Urls.Blacklist,
+                ApiRoutes.Blacklist,
                 new AddBlacklistRequest { LicensePlate = licensePlate, Reason = reason });
 
             if (response.IsSuccessStatusCode)
@@ -58,7 +58,7 @@ public sealed partial class ApiService
 
             var response = await _httpClient
                 .GetFromJsonAsync<ApiResponse<BlacklistCheckResult>>(
-                    $"{_Urls.BlacklistCheck}{encoded}", _jsonOptions);
+                    ApiRoutes.BlacklistCheck(encoded), _jsonOptions);
 
             var result = response?.Data;
             if (result != null) return (result.IsInBlacklist, result.Message!);
@@ -84,7 +84,7 @@ public sealed partial class ApiService
         try
         {
             EnsureAuth();
-            var response = await _httpClient.GetAsync(_Urls.Authenticate);
+            var response = await _httpClient.GetAsync(ApiRoutes.Authenticate);
 
             if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized ||
                 response.StatusCode == System.Net.HttpStatusCode.Forbidden)
@@ -116,7 +116,7 @@ public sealed partial class ApiService
         EnsureAuth();
         try
         {
-            var response = await _httpClient.PostAsJsonAsync(_Urls.Floors,
+            var response = await _httpClient.PostAsJsonAsync(ApiRoutes.ParkingFloors,
                 new CreateFloorRequest { FloorNumber = floorNumber, Name = name },
                 _jsonOptions);
 
@@ -153,7 +153,7 @@ public sealed partial class ApiService
         EnsureAuth();
         try
         {
-            var response = await _httpClient.PostAsJsonAsync(_Urls.Spots,
+            var response = await _httpClient.PostAsJsonAsync(ApiRoutes.Spots,
                 new CreateSpotRequest
                 {
                     FloorId = floorId,
@@ -193,7 +193,7 @@ public sealed partial class ApiService
         EnsureAuth();
         try
         {
-            var response = await _httpClient.DeleteAsync($"{_Urls.Spots}/{spotId}");
+            var response = await _httpClient.DeleteAsync($"{ApiRoutes.Spots}/{spotId}");
             return response.IsSuccessStatusCode;
         }
         catch
@@ -209,7 +209,7 @@ public sealed partial class ApiService
         EnsureAuth();
         try
         {
-            var response = await _httpClient.DeleteAsync($"{_Urls.Floors}/{floorId}");
+            var response = await _httpClient.DeleteAsync($"{ApiRoutes.ParkingFloors}/{floorId}");
             return response.IsSuccessStatusCode;
         }
         catch
@@ -229,7 +229,7 @@ public sealed partial class ApiService
         EnsureAuth();
         try
         {
-            var url = $"{_Urls.Sessions}/{sessionId}/end";
+            var url = $"{ApiRoutes.ParkingSessions}/{sessionId}/end";
 
             var body = new ParkingManagement.Shared.Requests.Sessions.EndSessionRequest
             {

@@ -194,7 +194,7 @@ namespace ParkingManager.Services
             try
             {
                 EnsureInitializedAsync();
-                var response = await _httpClient.GetAsync($"{ApiRoutes.InvoicesBase}/{id}/pdf");
+                var response = await _httpClient.GetAsync($"{ApiRoutes.Invoices}/{id}/pdf");
                 // A non-success status gives null instead of throwing. Null therefore covers both
                 // a missing PDF and a transport failure.
                 return response.IsSuccessStatusCode ? await response.Content.ReadAsByteArrayAsync() : null;

@@ -24,7 +24,7 @@ public sealed partial class ApiService
         ApplyAuthHeader();
         try
         {
-            var response = await _http.GetFromJsonAsync<ApiResponse<TenantProfileDto>>(StringResources.TenantProfileUrl(), JsonOptions);
+            var response = await _http.GetFromJsonAsync<ApiResponse<TenantProfileDto>>(ApiRoutes.Profile, JsonOptions);
             return response?.Data;
         }
         catch
@@ -57,7 +57,7 @@ public sealed partial class ApiService
             // Unlike the other calls, the header is applied inside the try, so a failure in
             // ApplyAuthHeader also yields an empty list here instead of propagating.
             ApplyAuthHeader();
-            var response = await _http.GetFromJsonAsync<ApiResponse<IEnumerable<ServiceDto>>>(StringResources.ServicesUrl(), JsonOptions);
+            var response = await _http.GetFromJsonAsync<ApiResponse<IEnumerable<ServiceDto>>>(ApiRoutes.ServiceCatalog, JsonOptions);
             return response?.Data?.ToList() ?? new List<ServiceDto>();
         }
         catch

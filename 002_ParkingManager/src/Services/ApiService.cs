@@ -145,7 +145,7 @@ public sealed partial class ApiService
     /// <summary>Remove a blacklist entry by its GUID identifier.</summary>
     public async Task<bool> RemoveFromBlacklistAsync(Guid id)
     {
-        var resp = await _client.DeleteAsync(ApiRoutes.Blacklist());
+        var resp = await _client.DeleteAsync(ApiRoutes.Blacklist);
         resp.EnsureSuccessStatusCode();
         return true;
     }
@@ -173,7 +173,7 @@ public sealed partial class ApiService
         try
         {
             var resp = await _client.GetFromJsonAsync<ApiResponse<PagedResponse<InvoiceDto>>>(
-                ApiRoutes.MyInvoices());
+                ApiRoutes.Invoices);
             // Any failure, including a missing Data or Items, gives an empty list. Callers cannot
             // tell an error apart from having no invoices.
             return resp?.Data?.Items ?? [];
@@ -185,7 +185,7 @@ public sealed partial class ApiService
     {
         try
         {
-            var url = $"{ApiRoutes.MyInvoices()}/{invoiceId}/pdf";
+            var url = $"{ApiRoutes.Invoices}/{invoiceId}/pdf";
             // Null means the download failed. An empty array is still a successful response.
             return await _client.GetByteArrayAsync(url);
         }
@@ -207,7 +207,7 @@ public sealed partial class ApiService
             // The catalogue is read as a bare list. The other list calls read an ApiResponse
             // wrapper holding a page.
             return await _client.GetFromJsonAsync<List<ServiceDto>>(
-                       ApiRoutes.ServiceCatalog()) ?? [];
+                       ApiRoutes.ServiceCatalog) ?? [];
         }
         catch { return []; }
     }
@@ -219,7 +219,7 @@ public sealed partial class ApiService
         try
         {
             var resp = await _client.GetFromJsonAsync<ApiResponse<PagedResponse<CustomerDto>>>(
-                ApiRoutes.Customers());
+                ApiRoutes.Customers);
             return resp?.Data?.Items ?? [];
         }
         catch { return []; }
@@ -229,7 +229,7 @@ public sealed partial class ApiService
     public async Task SendHeartbeatAsync()
     {
         // The response status is never checked. Only exceptions are swallowed.
-        try { await _client.PostAsync(ApiRoutes.Heartbeat(), null); }
+        try { await _client.PostAsync(ApiRoutes.Heartbeat, null); }
         catch { /* non-critical */ }
     }
 

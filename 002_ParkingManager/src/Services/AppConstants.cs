@@ -32,6 +32,11 @@ public static class AppConstants
     public static string ForgotPasswordUrl => lr.sr.GM();
 
     /// <summary>
+    /// File name of the local SQLite database under <see cref="AppPaths.BaseDir"/>.
+    /// </summary>
+    public const string LocalUserCacheDbFileName = "parking_local.db";
+
+    /// <summary>
     /// Admin website root URL.
     /// </summary>
     public const string AdminBaseUrl = "https://admin.lotdesk.example";

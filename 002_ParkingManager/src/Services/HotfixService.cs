@@ -68,7 +68,7 @@ namespace ParkingManager.Services
             StateChanged?.Invoke();
             try
             {
-                var url = manifestUrlOverride ?? UiSettingsRepository.HotfixManifestUrl;
+                var url = manifestUrlOverride ?? AppConstants.HotfixManifestUrl;
                 HotfixManifest? manifest;
 
                 if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))

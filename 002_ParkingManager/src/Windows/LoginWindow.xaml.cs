@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using ParkingManager.Services;
-using lr=ParkingManager.Lang.Resources;
  
 namespace ParkingManager.Windows
 {

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using ParkingManager.Data;
 using ParkingManager.Models;
 using ParkingManager.Services;
-using lr = LocalizationResources;
 using V = ParkingManager.Views;
 using W = Microsoft.Win32;
 

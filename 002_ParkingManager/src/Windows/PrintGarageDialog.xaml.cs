@@ -97,8 +97,8 @@ namespace ParkingManager.Windows
 
             if (floor == null)
             {
-                previewInfo.Text = Properties.Strings.EM();
-                pageLabel.Text = Properties.Strings.w();
+                previewInfo.Text = lr.sr.EM();
+                pageLabel.Text = lr.sr.w();
                 return;
             }
 
@@ -144,7 +144,7 @@ namespace ParkingManager.Windows
 
                 content.Children.Add(new TextBlock
                 {
-                    Text = $"{Properties.Strings.EN()}{n}",
+                    Text = $"{lr.sr.EN()}{n}",
                     FontSize = 8,
                     FontWeight = FontWeights.Bold,
                     Foreground = Brushes.Black,
@@ -159,7 +159,7 @@ namespace ParkingManager.Windows
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.7, GridUnitType.Star) });  // №
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.6, GridUnitType.Star) }); // Name
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });  // License
-                    AddTableRow(grid, 0, Brushes.LightSteelBlue, Properties.Strings.En(), Properties.Strings.EO(), Properties.Strings.Eo());
+                    AddTableRow(grid, 0, Brushes.LightSteelBlue, lr.sr.En(), lr.sr.EO(), lr.sr.Eo());
                     for (int i = 0; i < spotsByOrder.Count; i++)
                     {
                         var p = spotsByOrder[i];
@@ -178,8 +178,8 @@ namespace ParkingManager.Windows
             // The page count comes from the option state alone, not from laying out pages, so
             // overflow of a long table onto extra pages is not counted.
             int pages = CountPages();
-            pageLabel.Text = $"{Properties.Strings.EP()}{pages}";
-            previewInfo.Text = pages <= 1 ? Properties.Strings.Ep() : Properties.Strings.EQ() + pages + Properties.Strings.Eq();
+            pageLabel.Text = $"{lr.sr.EP()}{pages}";
+            previewInfo.Text = pages <= 1 ? lr.sr.Ep() : lr.sr.EQ() + pages + lr.sr.Eq();
         }
 
         private ParkingFloor GetPreviewFloor()
@@ -215,16 +215,16 @@ namespace ParkingManager.Windows
             bool inclLayout = cbLayout.IsChecked == true;
             bool inclTable = cbTable.IsChecked == true;
             if (!inclLayout && !inclTable)
-            { MessageBox.Show(Properties.Strings.ER(), Properties.Strings.Er(), MessageBoxButton.OK, MessageBoxImage.Information); return; }
+            { MessageBox.Show(lr.sr.ER(), lr.sr.Er(), MessageBoxButton.OK, MessageBoxImage.Information); return; }
 
             FixedDocument doc;
             // 1122 × 793 device-independent units is A4 landscape at 96 units per inch.
             try { doc = BuildDocument(inclLayout, inclTable, 1122, 793); }
-            catch (Exception ex) { MessageBox.Show(Properties.Strings.ES() + ex.Message, Properties.Strings.Bq(), MessageBoxButton.OK, MessageBoxImage.Error); return; }
+            catch (Exception ex) { MessageBox.Show(lr.sr.ES() + ex.Message, lr.sr.Bq(), MessageBoxButton.OK, MessageBoxImage.Error); return; }
 
             // Shown modeless and owned by this dialog, so several previews can be open and they
             // close with it.
-            var win = new Window { Title = Properties.Strings.Es(), Width = 1050, Height = 780, Owner = this, WindowStartupLocation = WindowStartupLocation.CenterOwner };
+            var win = new Window { Title = lr.sr.Es(), Width = 1050, Height = 780, Owner = this, WindowStartupLocation = WindowStartupLocation.CenterOwner };
             var viewer = new DocumentViewer { Document = doc };
             win.Content = viewer;
             win.Show();
@@ -235,7 +235,7 @@ namespace ParkingManager.Windows
             bool inclLayout = cbLayout.IsChecked == true;
             bool inclTable = cbTable.IsChecked == true;
             if (!inclLayout && !inclTable)
-            { MessageBox.Show(Properties.Strings.ET(), Properties.Strings.Er(), MessageBoxButton.OK, MessageBoxImage.Warning); return; }
+            { MessageBox.Show(lr.sr.ET(), lr.sr.Er(), MessageBoxButton.OK, MessageBoxImage.Warning); return; }
 
             var pd = new PrintDialog();
             if (pd.ShowDialog() != true) return;
@@ -248,10 +248,10 @@ namespace ParkingManager.Windows
             try { doc = BuildDocument(inclLayout, inclTable, pw, ph); }
             catch (Exception ex) { 
 
-                MessageBox.Show(Properties.Strings.Et() + ex.Message, Properties.Strings.Bq(), MessageBoxButton.OK, MessageBoxImage.Error); return; 
+                MessageBox.Show(lr.sr.Et() + ex.Message, lr.sr.Bq(), MessageBoxButton.OK, MessageBoxImage.Error); return; 
             }
 
-            pd.PrintDocument(doc.DocumentPaginator, Properties.Strings.EU());
+            pd.PrintDocument(doc.DocumentPaginator, lr.sr.EU());
             // The dialog closes only after the job is handed to the print queue; a cancelled print
             // dialog or build error keeps it open.
             Close();
@@ -335,7 +335,7 @@ namespace ParkingManager.Windows
             // Floor name
             stack.Children.Add(new TextBlock
             {
-                Text = Properties.Strings.Eu() + floor.Name + Properties.Strings.EV() + DateTime.Now.ToString(Properties.Strings.Ev()),
+                Text = lr.sr.Eu() + floor.Name + lr.sr.EV() + DateTime.Now.ToString(lr.sr.Ev()),
                 FontSize = 12,
                 FontWeight = FontWeights.Bold,
                 Foreground = Brushes.Black,
@@ -375,7 +375,7 @@ namespace ParkingManager.Windows
 
                 stack.Children.Add(new TextBlock
                 {
-                    Text =Properties.Strings.EW() + floor.Name + Properties.Strings.Bn() + $"{spots.Count}" + Properties.Strings.Ew(),
+                    Text =lr.sr.EW() + floor.Name + lr.sr.Bn() + $"{spots.Count}" + lr.sr.Ew(),
                     FontSize = 10,
                     FontWeight = FontWeights.Bold,
                     Foreground = Brushes.Black,
@@ -386,7 +386,7 @@ namespace ParkingManager.Windows
                 {
                     stack.Children.Add(new TextBlock
                     {
-                        Text = Properties.Strings.EX(),
+                        Text = lr.sr.EX(),
                         Foreground = Brushes.Gray,
                         FontSize = 9,
                         Margin = new Thickness(8, 0, 8, 0)
@@ -404,7 +404,7 @@ namespace ParkingManager.Windows
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.2, GridUnitType.Star) });   // Car
 
                     AddTableRow(grid, 0, Brushes.LightSteelBlue,
-                        Properties.Strings.Ex(), Properties.Strings.EY(), Properties.Strings.Ey(), Properties.Strings.EZ(), Properties.Strings.Ez());
+                        lr.sr.Ex(), lr.sr.EY(), lr.sr.Ey(), lr.sr.EZ(), lr.sr.Ez());
 
                     for (int i = 0; i < spots.Count; i++)
                     {
@@ -435,7 +435,7 @@ namespace ParkingManager.Windows
                 if (elem == null) continue;
                 // Lines carry absolute endpoints in X1/Y1/X2/Y2, so setting Left/Top as well would
                 // offset them twice.
-                if (p.ShapeType != Properties.Strings.BI()) { Canvas.SetLeft(elem, p.X); Canvas.SetTop(elem, p.Y); }
+                if (p.ShapeType != lr.sr.BI()) { Canvas.SetLeft(elem, p.X); Canvas.SetTop(elem, p.Y); }
                 canvas.Children.Add(elem);
             }
             // Spots are added after shapes so they draw on top.
@@ -453,15 +453,15 @@ namespace ParkingManager.Windows
             var fill = ParseBrush(shape.FillColor, 0.6);
             var border = ParseBrush(shape.StrokeColor, 1.0);
             var type = shape.ShapeType;
-            if (type == Properties.Strings.BH())
+            if (type == lr.sr.BH())
                 return new Rectangle { Width = shape.Width, Height = shape.Height, Fill = fill, Stroke = border, StrokeThickness = shape.StrokeThickness };
-            if (type == Properties.Strings.Bh())
+            if (type == lr.sr.Bh())
                 return new Ellipse { Width = shape.Width, Height = shape.Height, Fill = fill, Stroke = border, StrokeThickness = shape.StrokeThickness };
-            if (type == Properties.Strings.BI())
+            if (type == lr.sr.BI())
                 return new Line { X1 = shape.X, Y1 = shape.Y, X2 = shape.X2, Y2 = shape.Y2, Stroke = border, StrokeThickness = shape.StrokeThickness };
-            if (type == Properties.Strings.Bi())
-                return new TextBlock { Text = shape.Content ?? Properties.Strings.w(), Foreground = Brushes.Black, FontSize = 12, FontWeight = FontWeights.Bold };
-            if (type == Properties.Strings.DF())
+            if (type == lr.sr.Bi())
+                return new TextBlock { Text = shape.Content ?? lr.sr.w(), Foreground = Brushes.Black, FontSize = 12, FontWeight = FontWeights.Bold };
+            if (type == lr.sr.DF())
             {
                 var box = new Border
                 {
@@ -473,7 +473,7 @@ namespace ParkingManager.Windows
                     CornerRadius = new CornerRadius(3),
                     Child = new TextBlock
                     {
-                        Text = Properties.Strings.Df() + shape.Content,
+                        Text = lr.sr.Df() + shape.Content,
                         Foreground = Brushes.White,
                         FontSize = 10,
                         FontWeight = FontWeights.Bold,

@@ -15,109 +15,109 @@ namespace ParkingManager.LocalDb.Migrations
     {
         private static void BuildMonthlyPayment(EntityTypeBuilder entity)
         {
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(Ignore.lr.sr.Lx()).ValueGeneratedOnAdd(), Ignore.lr.sr.Lr());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(lr.sr.Lx()).ValueGeneratedOnAdd(), lr.sr.Lr());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<decimal>(entity.Property<decimal>(Ignore.lr.sr.lK()), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<decimal>(entity.Property<decimal>(lr.sr.lK()), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(Ignore.lr.sr.Hm()), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(lr.sr.Hm()), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.Hi()).IsRequired(true).HasMaxLength(64), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.Hi()).IsRequired(true).HasMaxLength(64), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(Ignore.lr.sr.lk()), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(lr.sr.lk()), lr.sr.Lq());
 
-            _ = entity.HasKey(Ignore.lr.sr.Lx());
+            _ = entity.HasKey(lr.sr.Lx());
 
-            _ = entity.HasIndex(Ignore.lr.sr.Hi(), Ignore.lr.sr.Hm()).IsUnique(true);
+            _ = entity.HasIndex(lr.sr.Hi(), lr.sr.Hm()).IsUnique(true);
 
-            _ = Microsoft.EntityFrameworkCore.RelationalEntityTypeBuilderExtensions.ToTable(entity, Ignore.lr.sr.Hf());
+            _ = Microsoft.EntityFrameworkCore.RelationalEntityTypeBuilderExtensions.ToTable(entity, lr.sr.Hf());
         }
 
         private static void BuildSyncRecord(EntityTypeBuilder entity)
         {
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(Ignore.lr.sr.Lx()).ValueGeneratedOnAdd(), Ignore.lr.sr.Lr());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(lr.sr.Lx()).ValueGeneratedOnAdd(), lr.sr.Lr());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.lL()).IsRequired(true), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.lL()).IsRequired(true), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(Ignore.lr.sr.ll()), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(lr.sr.ll()), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.Hi()).IsRequired(true).HasMaxLength(64), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.Hi()).IsRequired(true).HasMaxLength(64), lr.sr.Lq());
 
-            _ = entity.HasKey(Ignore.lr.sr.Lx());
+            _ = entity.HasKey(lr.sr.Lx());
 
-            _ = entity.HasIndex(Ignore.lr.sr.Hi()).IsUnique(true);
+            _ = entity.HasIndex(lr.sr.Hi()).IsUnique(true);
 
-            _ = Microsoft.EntityFrameworkCore.RelationalEntityTypeBuilderExtensions.ToTable(entity, Ignore.lr.sr.HG());
+            _ = Microsoft.EntityFrameworkCore.RelationalEntityTypeBuilderExtensions.ToTable(entity, lr.sr.HG());
         }
 
         private static void BuildLinkedRecord(EntityTypeBuilder entity)
         {
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(Ignore.lr.sr.Lx()).ValueGeneratedOnAdd(), Ignore.lr.sr.Lr());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(lr.sr.Lx()).ValueGeneratedOnAdd(), lr.sr.Lr());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(Ignore.lr.sr.lM()), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(lr.sr.lM()), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.Hq()).IsRequired(true).HasMaxLength(64), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.Hq()).IsRequired(true).HasMaxLength(64), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.Hi()).IsRequired(true).HasMaxLength(64), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.Hi()).IsRequired(true).HasMaxLength(64), lr.sr.Lq());
 
-            _ = entity.HasKey(Ignore.lr.sr.Lx());
+            _ = entity.HasKey(lr.sr.Lx());
 
-            _ = entity.HasIndex(Ignore.lr.sr.Hi(), Ignore.lr.sr.Hq()).IsUnique(true);
+            _ = entity.HasIndex(lr.sr.Hi(), lr.sr.Hq()).IsUnique(true);
 
-            _ = Microsoft.EntityFrameworkCore.RelationalEntityTypeBuilderExtensions.ToTable(entity, Ignore.lr.sr.Hh());
+            _ = Microsoft.EntityFrameworkCore.RelationalEntityTypeBuilderExtensions.ToTable(entity, lr.sr.Hh());
         }
 
         private static void BuildUser(EntityTypeBuilder entity)
         {
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(Ignore.lr.sr.Lx()).ValueGeneratedOnAdd(), Ignore.lr.sr.Lr());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(lr.sr.Lx()).ValueGeneratedOnAdd(), lr.sr.Lr());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.lm()).IsRequired(true).HasMaxLength(128), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.lm()).IsRequired(true).HasMaxLength(128), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.CV()).IsRequired(true).HasMaxLength(256), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.CV()).IsRequired(true).HasMaxLength(256), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(Ignore.lr.sr.lN()), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(lr.sr.lN()), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.ln()).IsRequired(true).HasMaxLength(32), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.ln()).IsRequired(true).HasMaxLength(32), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.Hi()).IsRequired(true).HasMaxLength(64), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.Hi()).IsRequired(true).HasMaxLength(64), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.lO()).IsRequired(true).HasMaxLength(128), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.lO()).IsRequired(true).HasMaxLength(128), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.ld()).IsRequired(true).HasMaxLength(64), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.ld()).IsRequired(true).HasMaxLength(64), lr.sr.Lq());
 
-            _ = entity.HasKey(Ignore.lr.sr.Lx());
+            _ = entity.HasKey(lr.sr.Lx());
 
-            _ = entity.HasIndex(Ignore.lr.sr.CV(), Ignore.lr.sr.Hi()).IsUnique(true);
+            _ = entity.HasIndex(lr.sr.CV(), lr.sr.Hi()).IsUnique(true);
 
-            _ = Microsoft.EntityFrameworkCore.RelationalEntityTypeBuilderExtensions.ToTable(entity, Ignore.lr.sr.gh());
+            _ = Microsoft.EntityFrameworkCore.RelationalEntityTypeBuilderExtensions.ToTable(entity, lr.sr.gh());
         }
 
         private static void BuildActivityLog(EntityTypeBuilder entity)
         {
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(Ignore.lr.sr.Lx()).ValueGeneratedOnAdd(), Ignore.lr.sr.Lr());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(lr.sr.Lx()).ValueGeneratedOnAdd(), lr.sr.Lr());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(Ignore.lr.sr.lF()), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<DateTime>(entity.Property<DateTime>(lr.sr.lF()), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.lo()), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.lo()), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.lP()).IsRequired(true).HasMaxLength(32), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.lP()).IsRequired(true).HasMaxLength(32), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.lp()).IsRequired(true), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.lp()).IsRequired(true), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(Ignore.lr.sr.lQ()), Ignore.lr.sr.Lr());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<int>(entity.Property<int>(lr.sr.lQ()), lr.sr.Lr());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.Hq()).IsRequired(true).HasMaxLength(64), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.Hq()).IsRequired(true).HasMaxLength(64), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.HP()).IsRequired(true).HasMaxLength(16), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.HP()).IsRequired(true).HasMaxLength(16), lr.sr.Lq());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(Ignore.lr.sr.Hi()).IsRequired(true).HasMaxLength(64), Ignore.lr.sr.Lq());
+            _ = Microsoft.EntityFrameworkCore.RelationalPropertyBuilderExtensions.HasColumnType<string>(entity.Property<string>(lr.sr.Hi()).IsRequired(true).HasMaxLength(64), lr.sr.Lq());
 
-            _ = entity.HasKey(Ignore.lr.sr.Lx());
+            _ = entity.HasKey(lr.sr.Lx());
 
-            _ = entity.HasIndex(Ignore.lr.sr.HP());
+            _ = entity.HasIndex(lr.sr.HP());
 
-            _ = entity.HasIndex(Ignore.lr.sr.Hi());
+            _ = entity.HasIndex(lr.sr.Hi());
 
-            _ = Microsoft.EntityFrameworkCore.RelationalEntityTypeBuilderExtensions.ToTable(entity, Ignore.lr.sr.HH());
+            _ = Microsoft.EntityFrameworkCore.RelationalEntityTypeBuilderExtensions.ToTable(entity, lr.sr.HH());
         }
     }
 }
