@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using QuestPDF.Infrastructure;
 using ParkingManager.Services;
-using ParkingManager.Shared;
 using ParkingManager.Windows;
 
 namespace ParkingManager;

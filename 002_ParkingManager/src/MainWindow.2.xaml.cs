@@ -1,7 +1,5 @@
 using ParkingManager.LocalDb;
 using ParkingManager.Services;
-using ParkingManager.ViewModels;
-using ParkingManager.Views;
 using ParkingManagement.Shared;
 using ParkingManager.DataModel;
 using System;

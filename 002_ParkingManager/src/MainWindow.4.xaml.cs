@@ -1,12 +1,9 @@
 using System.IO;
 using System.Windows;
-using LogSystem;
-using ParkingManager.Components;
 using ParkingManager.DataModel.Enums;
 using ParkingManager.Models;
 using ParkingManager.Windows;
 using ParkingManagement.Shared.DTOs;
-using ParkingManagement.Shared.Auth;
 using DataModel = ParkingManager.DataModel;
 using System.Text.RegularExpressions;
 using System.Windows.Automation;
@@ -18,10 +15,8 @@ using ParkingManager.DataModel.Enums;
 using ParkingManager.LocalDb;
 using ParkingManager.LocalDb.Entities;
 using ParkingManager.Models;
-using ParkingManager.Reports;
 using ParkingManager.Services;
 using ParkingManager.Windows;
-using ParkingManagement.Shared.Auth;
 using QRCoder;
 using System.Security.Cryptography;
 using System.Windows.Input;
@@ -268,7 +263,7 @@ namespace ParkingManager
                 // Plate and model match by substring only on non-available spots, while SpotId
                 // must match exactly (case-insensitive) on any spot; at most 10 results are kept.
                 _lastSearchResults = hasQuery
-                    ? _floors.SelectMany(f => f.Spots).Where(s => (s.Status != SpotStatus.Available && s.LicensePlate?.ToLower().Contains(query.ToLower()) == true) || (s.Status != SpotStatus.Available && s.CarModel?.ToLower().Contains(query.ToLower()) == true) || s.SpotId.ToLower() == query.ToLower()).Take(10).ToList()
+                    ? _floors.SelectMany(f => f.Spots).Where(s => (s.Status != SpotStatus.Free && s.LicensePlate?.ToLower().Contains(query.ToLower()) == true) || (s.Status != SpotStatus.Free && s.CarModel?.ToLower().Contains(query.ToLower()) == true) || s.SpotId.ToLower() == query.ToLower()).Take(10).ToList()
                     : [];
                 _lastSearchMode = 0;
             }
@@ -788,7 +783,7 @@ namespace ParkingManager
                 // The monthly box is enabled only with no ramp warnings and at least one
                 // non-available spot.
                 cb_vmonthly.IsEnabled = _rampWarningLines.Count == 0
-                && spots.Any(s => s.Status != SpotStatus.Available) && _rampWarningLines.Count == 0;
+                && spots.Any(s => s.Status != SpotStatus.Free) && _rampWarningLines.Count == 0;
                 cb_vmonthly.IsChecked = spots.Any(s => s.IsMonthly || s.PlannedDepartureTime == null);
 
                 if (spots.Any(s => s.IsMonthly || s.PlannedDepartureTime == null))
@@ -900,7 +895,7 @@ namespace ParkingManager
                     // NAN and any status other than Occupied or Maintenance end up Available;
                     // occupied spots with a monthly session become Reserved.
                     if (spot.Status == SpotStatus.NAN)
-                        spot.Status = SpotStatus.Available;
+                        spot.Status = SpotStatus.Free;
 
                     switch (spot.Status)
                     {
@@ -911,7 +906,7 @@ namespace ParkingManager
                         case SpotStatus.Maintenance:
                             break;
                         default:
-                            spot.Status = SpotStatus.Available;
+                            spot.Status = SpotStatus.Free;
                             break;
                     }
                     if (spot.ContainsRamp == true)

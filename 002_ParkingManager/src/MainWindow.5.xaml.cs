@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.SignalR.Client;
 using ParkingManager.DataModel.Enums;
 using ParkingManager.Models;
 using ParkingManager.Services;
-using ParkingManager.Shared.DTOs.Garage;
 using ParkingManager.Windows;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;
@@ -111,7 +110,7 @@ namespace ParkingManager
 
                     // The audit entry is written only for spots that have an ApiId. It records the
                     // paid flag, the amount and the current user.
-                    LocalAuditService.Log(AuditAction.Departure, "Wymeldowanie",
+                    LocalAuditService.Log(AuditAction.SessionEnded, "Wymeldowanie",
                         garage.SpotId,
                         $"{garage.SpotId} - {licensePlate} - {(dialog.IsPaid ? "Opłacono" : "Nieopłacono")} - {dialog.FinalAmount:F2} PLN - wg: {SessionContext.Current.UserName}",
                         this.xw);
@@ -150,7 +149,7 @@ namespace ParkingManager
                     if (updated != null)
                         this.xl = updated;
 
-                    LocalAuditService.Log(AuditAction.PricingChange, "Aktualizacja cen", "", "Zmieniono ceny za godzinę i miesiąc - wg: " + SessionContext.Current.UserName, false);
+                    LocalAuditService.Log(AuditAction.PricingChanged, "Aktualizacja cen", "", "Zmieniono ceny za godzinę i miesiąc - wg: " + SessionContext.Current.UserName, false);
                     this.A("Ceny zostały zaktualizowane na serwerze.");
                 }
                 else

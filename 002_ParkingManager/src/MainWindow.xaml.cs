@@ -153,7 +153,7 @@ namespace ParkingManager
             if (_draggedShape != null) return;
             string action = spot.Status switch
             {
-                SpotStatus.Empty    => "Boş → Dolu yap",
+                SpotStatus.Free    => "Boş → Dolu yap",
                 SpotStatus.Occupied => "Dolu → Boş yap",
                 _                   => "Rezerve sıfırla"
             };
@@ -162,12 +162,12 @@ namespace ParkingManager
             var item = new System.Windows.Controls.MenuItem { Header = $"⚡ {spot.SpotId} — {action}" };
             item.Click += async (_, _) =>
             {
-                if (spot.Status == SpotStatus.Empty)
+                if (spot.Status == SpotStatus.Free)
                     await StartSessionAsync(spot, "AUTO", "", PaymentMethod.Cash);
                 else if (spot.Status == SpotStatus.Occupied)
                     await EndSessionAsync(spot);
                 else
-                { spot.LicensePlate = string.Empty; spot.Status = SpotStatus.Empty; RefreshLayoutAndRevenue(null); }
+                { spot.LicensePlate = string.Empty; spot.Status = SpotStatus.Free; RefreshLayoutAndRevenue(null); }
             };
             ctx.Items.Add(item);
             if (el is System.Windows.Controls.Grid g) g.ContextMenu = ctx; else if (el is System.Windows.FrameworkElement fe) fe.ContextMenu = ctx;
@@ -407,7 +407,7 @@ namespace ParkingManager
                 spot.OwnerEmail = string.Empty;
                 spot.ReservedFrom = null;
                 spot.ReservedTo = null;
-                spot.Status       = SpotStatus.Empty;
+                spot.Status       = SpotStatus.Free;
                 // The session's final fee is passed on as the revenue value, which RefreshStats
                 // treats as the day's total.
                 RefreshLayoutAndRevenue(session?.FinalFee);
@@ -501,9 +501,9 @@ namespace ParkingManager
             TxtEmptySpots.Text = occupied.ToString();
             TxtReservedSpots.Text = reserved.ToString();
             TxtCancelledSpots.Text = cancelled.ToString();
-            TxtStdEmpty.Text = _allSpots.Count(s => s.Type == SpotType.Standard && s.Status == SpotStatus.Empty).ToString();
-            TxtVipEmpty.Text = _allSpots.Count(s => s.Type == SpotType.Vip && s.Status == SpotStatus.Empty).ToString();
-            TxtDisabledEmpty.Text = _allSpots.Count(s => s.Type == SpotType.Disabled && s.Status == SpotStatus.Empty).ToString();
+            TxtStdEmpty.Text = _allSpots.Count(s => s.Type == SpotType.Standard && s.Status == SpotStatus.Free).ToString();
+            TxtVipEmpty.Text = _allSpots.Count(s => s.Type == SpotType.VIP && s.Status == SpotStatus.Free).ToString();
+            TxtDisabledEmpty.Text = _allSpots.Count(s => s.Type == SpotType.Disabled && s.Status == SpotStatus.Free).ToString();
 
             decimal displayRevenue;
             bool     isDataValid;

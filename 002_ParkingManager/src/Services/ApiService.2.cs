@@ -2,7 +2,6 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text.Json;
 using ParkingManagement.Shared;
-using ParkingManagement.Shared.Common;
 using ParkingManagement.Shared.Requests.Blacklist;
 using ParkingManagement.Shared.Requests.Floors;
 using ParkingManagement.Shared.Requests.Spots;
@@ -36,39 +35,6 @@ public sealed partial class ApiService
         {
             return (false, ex.Message);
         }
-    }
-
-    // ── Blacklist check ───────────────────────────────────────────────────
-
-    /// <summary>
-    /// True  = IN blacklist
-    /// False = OK
-    /// </summary>
-    public async Task<(bool InDanger, string Message)> CheckBlacklistAsync(string licensePlate)
-    {
-        try
-        {
-            EnsureAuth();
-
-            var normalized = licensePlate
-                .ToUpper()
-                .Replace(" ", "");
-
-            var encoded = Uri.EscapeDataString(normalized);
-
-            var response = await _httpClient
-                .GetFromJsonAsync<ApiResponse<BlacklistCheckResult>>(
-                    ApiRoutes.BlacklistCheck(encoded), _jsonOptions);
-
-            var result = response?.Data;
-            if (result != null) return (result.IsInBlacklist, result.Message!);
-        }
-        catch
-        {
-            // ignored
-        }
-
-        return (false, string.Empty);
     }
 
     // ----------------------------------------------------------------

@@ -2,28 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http.Headers;
-using ParkingManagement.Shared.Requests.Auth;
-using ParkingManagement.Shared.Requests.Blacklist;
-using ParkingManagement.Shared.Requests.Configuration;
-using ParkingManagement.Shared.Requests.Customers;
-using ParkingManagement.Shared.Requests.LostTickets;
-using ParkingManagement.Shared.Requests.Refunds;
 using ParkingManagement.Shared.Requests.Sessions;
-using ParkingManagement.Shared.Requests.Spaces;
-using ParkingManagement.Shared.Requests.Super.OfflineSync;
-using ParkingManagement.Shared.Requests.Tenants;
 using ParkingManagement.Shared.Requests.Tickets;
 using ParkingManagement.Shared.Requests.Users;
 using ParkingManagement.Shared.Responses;
 using ParkingManager.Models;
-using ParkingManager.Models.DTOs;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
 using ParkingManager.DataModel;
 using ParkingManager.DataModel.Enums;
 using ParkingManagement.Shared.DTOs;
-using ParkingManagement.Shared.DTOs.Super.OfflineSync;
 
 namespace ParkingManager.Services;
 

@@ -5,13 +5,11 @@ using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
 using ParkingManager.DataModel.Enums;
 using ParkingManager.Models;
-using ParkingManager.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using ParkingManager.Views;
 using ParkingManagement.Shared.Responses;
 using System.Net.Http.Json;
 
@@ -180,7 +178,7 @@ namespace ParkingManager.Services
                 // list is returned.
                 if (tenantId == null) return new();
                 var response = await _httpClient.GetFromJsonAsync<ApiResponse<IEnumerable<InvoiceDto>>>(
-                    $"{ApiRoutes.Invoices}?tenantId={tenantId}&direction={InvoiceDirection.Issued}", _jsonOptions);
+                    $"{ApiRoutes.Invoices}?tenantId={tenantId}&direction={InvoiceDirection.TenantToCustomer}", _jsonOptions);
                 return response?.Data?.ToList() ?? new();
             }
             catch { return new(); }

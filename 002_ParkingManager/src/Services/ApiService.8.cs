@@ -4,13 +4,10 @@ using System.Text.Json;
 using System.Security.Cryptography;
 using lr;
 using ParkingManagement.Shared.DTOs;
-using ParkingManagement.Shared.Requests.Account;
 using ParkingManagement.Shared.Requests.Profile;
 using ParkingManagement.Shared.Requests.Settings;
-using ParkingManagement.Shared.Requests.Slots;
 using ParkingManagement.Shared.Requests.Spots;
 using ParkingManagement.Shared.Responses;
-using ParkingManagement.Shared.Responses.Spots;
 using ParkingManager.Models;
 
 namespace ParkingManager.Services;

@@ -3,8 +3,6 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using ParkingManagement.Shared.DTOs;
-using ParkingManagement.Shared.Enums;
-using ParkingManagement.Shared.Requests.Payments;
 using ParkingManagement.Shared.Requests.Sessions;
 using ParkingManagement.Shared.Requests.Spots;
 using ParkingManagement.Shared.Responses;

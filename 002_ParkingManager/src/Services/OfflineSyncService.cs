@@ -3,7 +3,6 @@ using ParkingManager.LocalDb.Entities;
 using ParkingManager.Models;
 using ParkingManagement.Shared.Constants;
 using ParkingManagement.Shared.DTOs;
-using ParkingManagement.Shared.Enums;
 using ParkingManagement.Shared.Requests.Spots;
 using System.Text.Json;
 
@@ -405,7 +404,7 @@ namespace ParkingManager.Services
 
             return await ApiService.Instance.UpdateSpotSessionAsync(spotApiId, new UpdateSpotSessionRequest
             {
-                Status = ParkingManager.DataModel.Enums.SpotStatus.Available
+                Status = ParkingManager.DataModel.Enums.SpotStatus.Free
             });
         }
 

@@ -49,9 +49,9 @@ public static class ReservationPdfGenerator
             string? spotTag = spotType switch
             {
                 SpotType.Motorcycle => lr.sr.gS(),
-                SpotType.Electric   => lr.sr.gs(),
+                SpotType.EV   => lr.sr.gs(),
                 SpotType.Reserved   => lr.sr.gT(),
-                SpotType.Accessible => lr.sr.gt(),
+                SpotType.Disabled => lr.sr.gt(),
                 _ => null
             };
             // This must cover the same cases as spotTag. The badge reads tagColorHex with a
@@ -59,9 +59,9 @@ public static class ReservationPdfGenerator
             string? tagColorHex = spotType switch
             {
                 SpotType.Motorcycle => lr.sr.gU(),
-                SpotType.Electric   => lr.sr.gu(),
+                SpotType.EV   => lr.sr.gu(),
                 SpotType.Reserved   => lr.sr.cb(),
-                SpotType.Accessible => lr.sr.gV(),
+                SpotType.Disabled => lr.sr.gV(),
                 _ => null
             };
 

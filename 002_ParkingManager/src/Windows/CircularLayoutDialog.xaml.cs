@@ -94,8 +94,8 @@ namespace ParkingManager.Windows
                 OuterPrefix = string.IsNullOrWhiteSpace(_outerPrefixText.Text) ? sr.bv() : _outerPrefixText.Text.Trim(),
                 SpotType = _spotTypeCombo.SelectedIndex switch
                 {
-                    1 => SpotType.Regular,
-                    2 => SpotType.Handicap,
+                    1 => SpotType.Standard,
+                    2 => SpotType.Disabled,
                     3 => SpotType.Company,
                     4 => SpotType.Family,
                     5 => SpotType.EV,

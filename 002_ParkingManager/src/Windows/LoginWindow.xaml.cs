@@ -252,7 +252,7 @@ namespace ParkingManager.Windows
             );
                      }
 
-         ApiService.Instance.LogAuditAsync(ParkingManager.DataModel.Enums.AuditAction.LoginSuccess,lr.sr.hr(),SessionContext.Current.UserId??lr.sr.w(),$"{lr.sr.It()}{email}{lr.sr.IU()}{SessionContext.Current.TenantId}");
+         ApiService.Instance.LogAuditAsync(ParkingManager.DataModel.Enums.AuditAction.UserLogin,lr.sr.hr(),SessionContext.Current.UserId??lr.sr.w(),$"{lr.sr.It()}{email}{lr.sr.IU()}{SessionContext.Current.TenantId}");
                   AuthorizedTenantIds= tenants?.Select(t=>t.Id.ToString()).ToList() ?? new();
          if (AuthorizedTenantIds.Count ==0 &&SessionContext.Current.TenantId.HasValue)
          {

@@ -98,7 +98,7 @@ namespace ParkingManager.Windows
                     // The audit call is fire-and-forget. Its failure neither blocks the success
                     // message nor changes DialogResult.
                     _ = _api.LogAuditAsync(
-                        DataModel.Enums.AuditAction.TenantProfileUpdated,
+                        DataModel.Enums.AuditAction.ProfileChanged,
                         "TenantProfile",
                         SessionContext.Current.TenantId?.ToString() ?? string.Empty,
                         $"User: {SessionContext.Current.UserName}");

@@ -339,7 +339,7 @@ public partial class ParkingEditorWindow : Window
                     Rotation = num13,
                     Floor = avr,
                     Type = spotType2,
-                    IsEvCharging = (spotType2 == SpotType.EvCharging)
+                    IsEvCharging = (spotType2 == SpotType.EV)
                 };
                 // If an ID repeats one already on the floor, the old spot is replaced and its data
                 // carried over. Regenerating a layout therefore keeps owners, status and sessions
@@ -389,7 +389,7 @@ public partial class ParkingEditorWindow : Window
                     Rotation = num21,
                     Floor = avr,
                     Type = spotType3,
-                    IsEvCharging = (spotType3 == SpotType.EvCharging)
+                    IsEvCharging = (spotType3 == SpotType.EV)
                 };
                 A(parkingSpot, parkingFloor);
                 awy.Add(parkingSpot);
@@ -399,7 +399,7 @@ public partial class ParkingEditorWindow : Window
         axv.Visibility = Visibility.Visible;
         ayd.Text = $"{sr.DX()}{num}{sr.Dx()}";
         avk?.Invoke(E());
-        AuditAction auditAction = AuditAction.Create;
+        AuditAction auditAction = AuditAction.SpotAdded;
         string details = sr.w();
         A(auditAction, details, $"{sr.DY()}{num}{sr.Dy()}{avr}");
     }

@@ -2,13 +2,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using ParkingManager.Controls;
-using ParkingManager.Data;
 using ParkingManager.DataModel;
 using ParkingManager.DataModel.Enums;
 using ParkingManager.Models;
 using ParkingManager.Services;
-using Color = System.Windows.Media.Color;
 
 namespace ParkingManager.Windows;
 
@@ -158,7 +155,7 @@ public partial class ParkingEditorWindow : Window
             Height = isTurned ? baseWidth : baseHeight,
             Floor = SelectedFloor,
             Type = spotType,
-            IsEvCharging = spotType == SpotType.EvCharging,
+            IsEvCharging = spotType == SpotType.EV,
         };
 
         StatusText.Text = StringsResources.SpotAddedPrefix() + spot.SpotId + StringsResources.SpotAddedSuffix();
@@ -175,7 +172,7 @@ public partial class ParkingEditorWindow : Window
         // pair.
         element.MouseLeftButtonDown += (_, args) => OnSpotMouseDown(spot, element, args);
 
-        LogAudit(AuditAction.Create, spot.SpotId,
+        LogAudit(AuditAction.SpotAdded, spot.SpotId,
             $"{StringsResources.AuditSpotCreatedPrefix()}{spot.SpotId}{StringsResources.AuditSpotTypeSeparator()}{spotType}{StringsResources.AuditSpotSuffix()}");
         // Listeners receive a fresh summary after each added spot; this method itself does not
         // save the layout.

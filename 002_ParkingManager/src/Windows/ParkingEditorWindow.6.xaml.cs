@@ -183,7 +183,7 @@ public partial class ParkingEditorWindow : Window
             }
             avm?.Invoke(awi);
         }
-        A(AuditAction.SpotChanged, spot.SpotId, lr.sr.JN() + spot.StatusLabel);
+        A(AuditAction.StatusChanged, spot.SpotId, lr.sr.JN() + spot.StatusLabel);
         avk?.Invoke(E());
     }
 

@@ -7,10 +7,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using ParkingManager.Data;
 using ParkingManager.Models;
 using ParkingManager.Services;
-using V = ParkingManager.Views;
 using W = Microsoft.Win32;
 
 namespace ParkingManager.Windows;

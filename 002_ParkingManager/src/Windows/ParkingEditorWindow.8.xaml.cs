@@ -11,14 +11,8 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
-using ParkingManager.Classes;
-using ParkingManager.Core;
 using ParkingManager.Models;
-using ParkingManager.Network;
-using ParkingManagement.Shared.Contracts;
-using ParkingManagement.Shared.Requests.Floors;
 using ParkingManagement.Shared.Requests.Spots;
-using ParkingManagement.Shared.Responses.Floors;
 using ParkingManager.Services;
 
 namespace ParkingManager.Windows

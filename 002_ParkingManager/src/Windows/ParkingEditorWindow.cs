@@ -14,7 +14,7 @@ global using MouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
 global using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 global using Orientation = System.Windows.Controls.Orientation;
 global using Panel = System.Windows.Controls.Panel;
-global using Path = System.Windows.Shapes.Path;
+global using Path = System.IO.Path;
 global using Point = System.Windows.Point;
 global using Rectangle = System.Windows.Shapes.Rectangle;
 global using RenderOptions = System.Windows.Media.RenderOptions;
@@ -59,22 +59,22 @@ public partial class ParkingEditorWindow : Window
                 await HandleSelectMouseDownAsync(e);
                 break;
             case StrTypes.l:
-                await DeleteSpotAsync(_last, SpotType.Accessible);
+                await DeleteSpotAsync(_last, SpotType.Disabled);
                 break;
             case StrTypes.b:
-                await DeleteSpotAsync(_last, SpotType.Regular);
+                await DeleteSpotAsync(_last, SpotType.Standard);
                 break;
             case StrTypes.u:
-                await DeleteSpotAsync(_last, SpotType.VipDs);
+                await DeleteSpotAsync(_last, SpotType.VIP);
                 break;
             case StrTypes.c:
-                await DeleteSpotAsync(_last, SpotType.VipId);
+                await DeleteSpotAsync(_last, SpotType.VIP);
                 break;
             case StrTypes.d:
                 await DeleteSpotAsync(_last, SpotType.Disabled);
                 break;
             case StrTypes.f:
-                await DeleteSpotAsync(_last, SpotType.Ev);
+                await DeleteSpotAsync(_last, SpotType.EV);
                 break;
             case StrTypes.e:
                 DeleteEntrance(_last);
@@ -311,7 +311,7 @@ public partial class ParkingEditorWindow : Window
 
         // Listeners receive an empty list rather than null.
         SpotsChanged?.Invoke(new List<ParkingSpot>());
-        LogAudit(AuditAction.Delete, Solver.w(), Solver.u());
+        LogAudit(AuditAction.SpotRemoved, Solver.w(), Solver.u());
     }
 
     private async void SaveAndClose_Click(object sender, RoutedEventArgs e)
@@ -378,7 +378,7 @@ public partial class ParkingEditorWindow : Window
             _addedSpots.Remove(spot);
             _changedSpots.Remove(spot);
 
-            LogAudit(AuditAction.Delete, spot.SpotId, Solver.J() + spot.SpotId);
+            LogAudit(AuditAction.SpotRemoved, spot.SpotId, Solver.J() + spot.SpotId);
             StatusText.Text = Solver.K() + spot.SpotId + Solver.L();
         }
         else if (_shapes.TryGetValue(_selected, out CanvasShape? model))

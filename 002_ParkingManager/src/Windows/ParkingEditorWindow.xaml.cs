@@ -1,9 +1,7 @@
 using Microsoft.Win32;
 using ParkingManager.DataModel.Enums;
 using ParkingManager.Models;
-using ParkingManager.Resources;
 using ParkingManager.Services;
-using ParkingManager.Utils;
 using System.Collections.Concurrent;
 using System.Windows;
 using System.Windows.Controls;
@@ -48,8 +46,8 @@ namespace ParkingManager.Windows
         private double _dragStartTop;
 
         //Undo/Redo stacks
-        private readonly Stack<HistoryEntry> _undoStack = new();
-        private readonly Stack<HistoryEntry> _redoStack = new();
+        private readonly Stack<MoveSnapshot> _undoStack = new();
+        private readonly Stack<MoveSnapshot> _redoStack = new();
 
 
         // ── Floors ───────────────────────────────────────────────────────

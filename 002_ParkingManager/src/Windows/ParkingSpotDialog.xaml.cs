@@ -46,7 +46,6 @@ namespace ParkingManager.Windows
             {
                 SpotType.VIP => 1,
                 SpotType.EV => 2,
-                SpotType.Electric => 3,
                 SpotType.Camper => 4,
                 SpotType.Large => 5,
                 _ => 0
@@ -81,7 +80,7 @@ namespace ParkingManager.Windows
             NotesBox.Text = _spot.Notes;
 
             // Dates
-            if (_spot.IsHourly || _spot.Status == SpotStatus.Available)
+            if (_spot.IsHourly || _spot.Status == SpotStatus.Free)
             {
                 RbHourly.IsChecked = true;
                 DateFromPicker.SelectedDate = _spot.ReservedFrom?.Date ?? DateTime.Today;
@@ -296,7 +295,7 @@ namespace ParkingManager.Windows
             {
                 1 => SpotType.VIP,
                 2 => SpotType.EV,
-                3 => SpotType.Electric,
+                3 => SpotType.EV,
                 4 => SpotType.Camper,
                 5 => SpotType.Large,
                 _ => SpotType.Standard
@@ -399,7 +398,7 @@ namespace ParkingManager.Windows
 
         private void GenPdf_Click(object sender, RoutedEventArgs e)
         {
-            var t = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.Electric, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
+            var t = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.EV, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
             string name = (FirstNameBox.Text.Trim() + Strings.NameSeparator + LastNameBox.Text.Trim()).Trim();
             string path = ReservationPdfGenerator.Generate(_spot.SpotId, PlateBox.Text.Trim(), ModelBox.Text.Trim(),
                 string.IsNullOrWhiteSpace(name) ? null : name, DateFromSubPicker.SelectedDate, DateToSubPicker.SelectedDate, t);
@@ -414,14 +413,14 @@ namespace ParkingManager.Windows
 
         private void DoneBtn_Click(object sender, RoutedEventArgs e)
         {
-            _spot.Type = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.Electric, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
+            _spot.Type = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.EV, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
             // Only the EV type sets the charging flag; Electric does not.
             _spot.IsEvCharging = _spot.Type == SpotType.EV;
 
-            _spot.Status = StatusCombo.SelectedIndex switch { 1 => SpotStatus.Occupied, 2 => SpotStatus.Reserved, _ => SpotStatus.Available };
+            _spot.Status = StatusCombo.SelectedIndex switch { 1 => SpotStatus.Occupied, 2 => SpotStatus.Reserved, _ => SpotStatus.Free };
             _spot.Notes = NotesBox.Text;
 
-            if (_spot.Status != SpotStatus.Available)
+            if (_spot.Status != SpotStatus.Free)
             {
                 string fName = FirstNameBox.Text.Trim();
                 string lName = LastNameBox.Text.Trim();

@@ -14,7 +14,7 @@ namespace ParkingManager.Windows
     {
         private DateTime _entryTime;
         private decimal _originalAmount;
-        public PaymentMethod SelectedPayment { get; private set; } = PaymentMethod.Nakit;
+        public PaymentMethod SelectedPayment { get; private set; } = PaymentMethod.Cash;
         public bool IsPaid { get; private set; } = false;
         public decimal FinalAmount { get; private set; } = 0;
 
@@ -231,10 +231,10 @@ namespace ParkingManager.Windows
             // listed falls back to Nakit.
             SelectedPayment = PaymentTypecbx.SelectedIndex switch
             {
-                1 => PaymentMethod.Kart,
-                2 => PaymentMethod.KrediKarti,
+                1 => PaymentMethod.Card,
+                2 => PaymentMethod.Card,
                 3 => PaymentMethod.TekSeferlikPlaka,
-                _ => PaymentMethod.Nakit
+                _ => PaymentMethod.Cash
             };
 
             this.DialogResult = true;

@@ -55,7 +55,7 @@ public partial class QuickParkDialog : Window
             SpotType.EV        => 2,
             SpotType.Disabled  => 3,
             SpotType.Camper    => 4,
-            SpotType.Cargo     => 5,
+            SpotType.Large     => 5,
             _                  => 0,
         };
 
@@ -197,7 +197,7 @@ public partial class QuickParkDialog : Window
             spotTypeCombo.SelectedIndex == 2 ? SpotType.EV       :
             spotTypeCombo.SelectedIndex == 3 ? SpotType.Disabled :
             spotTypeCombo.SelectedIndex == 4 ? SpotType.Camper   :
-            spotTypeCombo.SelectedIndex == 5 ? SpotType.Cargo :
+            spotTypeCombo.SelectedIndex == 5 ? SpotType.Large :
             SpotType.Standard;
 
         if (_pricing != null)
@@ -206,7 +206,7 @@ public partial class QuickParkDialog : Window
             if (effectiveType == SpotType.VIP)      rate *= _pricing.VipMultiplier;
             if (effectiveType == SpotType.EV)       rate *= _pricing.EvMultiplier;
             if (effectiveType == SpotType.Camper)   rate *= _pricing.CamperMultiplier;
-            if (effectiveType == SpotType.Cargo)    rate *= _pricing.LargeMultiplier;
+            if (effectiveType == SpotType.Large)    rate *= _pricing.LargeMultiplier;
         }
 
         decimal amount = months * rate;
@@ -313,7 +313,7 @@ public partial class QuickParkDialog : Window
             2 => SpotType.EV,
             3 => SpotType.Disabled,
             4 => SpotType.Camper,
-            5 => SpotType.Cargo,
+            5 => SpotType.Large,
             _ => SpotType.Standard,
         };
 
@@ -356,7 +356,7 @@ public partial class QuickParkDialog : Window
             1 => PaymentMethod.Card,
             2 => PaymentMethod.Voucher,
             3 => PaymentMethod.Invoice,
-            _ => PaymentMethod.Hotovost,
+            _ => PaymentMethod.Cash,
         };
 
         SelectedType = spotTypeCombo.SelectedIndex switch
@@ -365,7 +365,7 @@ public partial class QuickParkDialog : Window
             2 => SpotType.EV,
             3 => SpotType.Disabled,
             4 => SpotType.Camper,
-            5 => SpotType.Cargo,
+            5 => SpotType.Large,
             _ => SpotType.Standard,
         };
 

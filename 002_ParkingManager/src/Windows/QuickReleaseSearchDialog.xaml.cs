@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
+using ParkingManager.DataModel.Enums;
 using ParkingManager.Models;
 
 namespace ParkingManager.Windows;

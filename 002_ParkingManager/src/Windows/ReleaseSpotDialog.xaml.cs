@@ -70,8 +70,8 @@ public partial class ReleaseSpotDialog : Window
 
         (string t, string c) = _spot.Type switch
         {
-            SpotType.Vip => (lr.sr.eO(), lr.sr.eo()),
-            SpotType.ElectricVehicle => (lr.sr.eP(), lr.sr.ep()),
+            SpotType.VIP => (lr.sr.eO(), lr.sr.eo()),
+            SpotType.EV => (lr.sr.eP(), lr.sr.ep()),
             SpotType.Large => (lr.sr.eQ(), lr.sr.eq()),
             SpotType.Disabled => (lr.sr.eR(), lr.sr.er()),
             _ => (lr.sr.w(), lr.sr.w())
@@ -142,8 +142,8 @@ public partial class ReleaseSpotDialog : Window
 
         // Only one type multiplier applies, after the peak multiplier. Disabled spots and other
         // types keep the base rate.
-        if (_spot.Type == SpotType.Vip) rate *= _pricing.VipMultiplier;
-        if (_spot.Type == SpotType.ElectricVehicle) rate *= _pricing.EvMultiplier;
+        if (_spot.Type == SpotType.VIP) rate *= _pricing.VipMultiplier;
+        if (_spot.Type == SpotType.EV) rate *= _pricing.EvMultiplier;
         if (_spot.Type == SpotType.Camper) rate *= _pricing.CamperMultiplier;
         if (_spot.Type == SpotType.Large) rate *= _pricing.LargeMultiplier;
 
@@ -211,8 +211,8 @@ public partial class ReleaseSpotDialog : Window
         else
         {
             decimal rate = _pricing.MonthlyRate;
-            if (_spot.Type == SpotType.Vip) rate *= _pricing.VipMultiplier;
-            if (_spot.Type == SpotType.ElectricVehicle) rate *= _pricing.EvMultiplier;
+            if (_spot.Type == SpotType.VIP) rate *= _pricing.VipMultiplier;
+            if (_spot.Type == SpotType.EV) rate *= _pricing.EvMultiplier;
             if (_spot.Type == SpotType.Camper) rate *= _pricing.CamperMultiplier;
             if (_spot.Type == SpotType.Large) rate *= _pricing.LargeMultiplier;
 

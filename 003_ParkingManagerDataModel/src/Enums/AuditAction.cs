@@ -63,6 +63,9 @@ namespace ParkingManager.DataModel.Enums
         InvoiceRestored,
         InvoicePermanentlyDeleted,
         CustomerRestored,
-        CustomerPermanentlyDeleted
+        CustomerPermanentlyDeleted,
+        FloorAdded,
+        ShiftOpened,
+        ShiftClosed
     }
 }

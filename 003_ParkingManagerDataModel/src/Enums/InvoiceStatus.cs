@@ -7,5 +7,6 @@ public enum InvoiceStatus
 {
     Unpaid = 0,
     Processing = 1,
-    Paid = 2
+    Paid = 2,
+    Cancelled = 3
 }

@@ -8,6 +8,14 @@ namespace ParkingManager.DataModel.Enums
         Cash,
         Card,
         QRCode,
-        Subscription
+        Subscription,
+        Voucher,
+        Invoice,
+        Transfer,
+        Loyalty,
+        Receipt,
+        TekSeferlikPlaka,
+        Free,
+        None
     }
 }

@@ -7,6 +7,9 @@ namespace ParkingManager.DataModel.Enums
     {
         Free,
         Occupied,
-        Reserved
+        Reserved,
+        Maintenance,
+        Cancelled,
+        NAN
     }
 }

@@ -10,6 +10,13 @@ namespace ParkingManager.DataModel.Enums
         EV,
         Disabled,
         Large,
-        Camper
+        Camper,
+        Motorcycle,
+        Compact,
+        Monthly,
+        Reserved,
+        Company,
+        Family,
+        Unknown
     }
 }

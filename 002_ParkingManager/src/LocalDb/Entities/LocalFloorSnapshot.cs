@@ -1,0 +1,5 @@
+namespace ParkingManager.LocalDb.Entities;
+
+public class LocalFloorSnapshot
+{
+}
