@@ -19,7 +19,7 @@ namespace ParkingManager
         /// </summary>
         private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            await LoadClassificationsCache();
+            await Refresh();
 
             StartHeartbeat();
 
@@ -30,6 +30,13 @@ namespace ParkingManager
             // Price lists load after the heartbeat starts, so heartbeats may fire before this
             // cache is ready.
             await LoadPriceListsCache();
+
+            // After the first load: the update check and its banner, the licence banner, the
+            // sessions the server ended while this station was away, and any queue left unsent.
+            _ = InitializeUpdatesAsync();
+            _ = RefreshLicenceBannerAsync();
+            await OfflineSyncService.RecoverFromServerAsync();
+            RecoverPendingSync();
         }
 
         private async void Heartbeat(object sender, EventArgs e)
@@ -70,14 +77,9 @@ namespace ParkingManager
             }
         }
 
-        private void MenuShortcut_Click(object? sender, EventArgs e)
-        {
-            OpenShortcut();
-        }
-
         private void Clock_Tick(object? sender, EventArgs e)
         {
-            zf.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
+            TxtClock.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
         }
 
         internal static SolidColorBrush BrushFromHex(string hex)
@@ -107,7 +109,7 @@ namespace ParkingManager
         private void RefreshOnUiThread()
         {
             // Invoke blocks the calling worker until Refresh finishes on the UI thread.
-            Dispatcher.Invoke(new Action(Refresh));
+            Dispatcher.Invoke(new Action(RefreshTick));
         }
     }
 }

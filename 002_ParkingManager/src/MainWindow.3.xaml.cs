@@ -63,7 +63,7 @@ namespace ParkingManager
             SetSyncIndicator(false);
 
             bool reloaded = false;
-            try { await LoadFromApiAsync(); reloaded = true; }
+            try { await LoadDataAsync(); reloaded = true; }
             catch { }
 
             // Sessions are marked synced only when the queue sent something and the reload
@@ -87,7 +87,7 @@ namespace ParkingManager
             if (synced > 0)
             {
                 bool historySynced = false;
-                try { await SyncHistoryToServerAsync(); historySynced = true; }
+                try { await LocalAuditService.SyncPendingAsync(); historySynced = true; }
                 catch { }
 
                 if (historySynced)
@@ -108,7 +108,7 @@ namespace ParkingManager
         // ── Odświeżanie ───────────────────────────────────────────────────────
         private async void ReloadFromApi()
         {
-            try { await LoadFromApiAsync(); }
+            try { await LoadDataAsync(); }
             catch { }
         }
 
@@ -130,7 +130,7 @@ namespace ParkingManager
             if (synced > 0)
             {
                 bool historySynced = false;
-                try { await SyncHistoryToServerAsync(); historySynced = true; }
+                try { await LocalAuditService.SyncPendingAsync(); historySynced = true; }
                 catch { }
 
                 if (historySynced)

@@ -31,7 +31,7 @@ namespace ParkingManager
     {
         private async void About_Click(object sender, RoutedEventArgs e)
         {
-            var version = UpdateService.Instance.CurrentVersion ?? "0.0.0.0";
+            var version = UpdateService.Instance.CurrentVersion?.ToString() ?? "0.0.0.0";
             var hasUpdate = UpdateService.Instance.HasUpdate;
             var latestVersion = UpdateService.Instance.LatestRelease?.Version;
 
@@ -54,17 +54,17 @@ namespace ParkingManager
         {
             var local = LocalAuditService.GetRecent(1000).Select(a => new AuditLog
             {
-                Action     = a.Action,
-                Operator   = a.Operator,
+                Action     = (AuditAction)a.Action,
+                User       = a.UserEmail,
                 Details    = a.Details,
-                Time       = a.Time,
-                SpotNumber = a.SpotNumber
+                Time       = a.OccurredAt,
+                SpotId     = a.EntityId
             }).ToList();
 
             List<AuditLog> auditLogs;
             try
             {
-                var logs = await ApiService.Instance.GetAuditLogsAsync(500);
+                var logs = await ApiService.Instance.GetRecentAuditLogsAsync(500);
 
                 // A local record counts as already on the server when some server record has
                 // identical Details and a timestamp within 5 seconds; only the unmatched local
@@ -81,7 +81,7 @@ namespace ParkingManager
             // The notice is raised only when the chain check fails and reports at least one bad
             // record; the window still opens either way.
             if (!chainOk && chainErrors > 0)
-                AddNotification($"⚠ Auditketen onderbroken: record(s) aangepast (eerste ID {firstBadId}).");
+                ShowToast($"⚠ Auditketen onderbroken: record(s) aangepast (eerste ID {firstBadId}).");
 
             new AuditLogWindow(auditLogs)
             {
@@ -117,7 +117,7 @@ namespace ParkingManager
                 await Dispatcher.InvokeAsync(() => { }, System.Windows.Threading.DispatcherPriority.ContextIdle);
                 Activate();
                 Focus();
-                CloseOverlays();
+                CloseSearch();
                 // Timers are stopped and the force-close flag set before the dialog, so no sync or
                 // clock tick runs while the process is about to exit.
                 _syncTimer.Stop();
@@ -338,7 +338,7 @@ namespace ParkingManager
             var spotCard = floor.Spots.IndexOf(spot);
             // The section grid is chosen by its Tag: 1 for "Boven", 2 for "Onder", 3 for any other
             // number; a Tag that is not an integer makes int.Parse throw.
-            var spotGrid = _floorGridContainers.FirstOrDefault(c => c.Children.OfType<Grid>().Any(g => g.Tag != null && (spot.Number == "Boven" ? 1 : spot.Number == "Onder" ? 2 : 3) == int.Parse(g.Tag.ToString() ?? "0")));
+            var spotGrid = _floorGridContainers.FirstOrDefault(c => c.Children.OfType<Grid>().Any(g => g.Tag != null && (spot.SpotId == "Boven" ? 1 : spot.SpotId == "Onder" ? 2 : 3) == int.Parse(g.Tag.ToString() ?? "0")));
             // The border is picked by the spot's index in floor.Spots, which assumes borders in
             // the grid are in the same order as the floor's spot list.
             spotGrid.Children.OfType<Border>().ElementAt(spotCard).BorderBrush = new SolidColorBrush(UiColors.HighlightBorder);
@@ -414,7 +414,7 @@ namespace ParkingManager
                     HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                     Background = System.Windows.Media.Brushes.Transparent,
                     IsEditable = true,
-                    Width = (spot.Number == "Boven" || spot.Number == "Onder") ? 150d : 200d
+                    Width = (spot.SpotId == "Boven" || spot.SpotId == "Onder") ? 150d : 200d
                 };
                 combo.Items.Add("Dubbele Deuren");
                 combo.Items.Add("Bovenaan Trap");
@@ -443,7 +443,7 @@ namespace ParkingManager
                         var idNameForce = spot.Name;
                         // The local save and partial sync are fire-and-forget; the sync is limited
                         // to the renamed spot's id.
-                        _ = LocalSyncService.SaveFloorsAsync(_tenantName!, _floors);
+                        _ = LocalSyncService.SaveFloorsAsync(SessionContext.Current.TenantId?.ToString() ?? string.Empty, _floors);
                         _ = ShowSyncStatusAsync(async () => await SyncFloorsPartialAsync(_tenantName!, _floors, onlyIfId: idNameForce));
                     }
                     texblockUi.Children.Remove(combo);
@@ -490,8 +490,8 @@ namespace ParkingManager
             // through the Dispatcher.
             LocalSyncService.Changed += () => _ = Dispatcher.InvokeAsync(() =>
             {
-                RefreshFloorsDisplay();
-                RefreshUnseenNotificationCount();
+                RenderLayout();
+                UpdateStatusBar();
                 _shellHostSyncVisualsAction?.Invoke();
             });
             LocalAppConfig.Load();
@@ -506,22 +506,22 @@ namespace ParkingManager
             // Callbacks the renderer asks for during construction are queued and run only after
             // the shell-host fields below are assigned, because they rely on them.
             List<Action?> uiSyncCallbacks = [];
-            var render = new RenderParkinggrid(cl_parkingGrid, _parkingGridBottomTrafficHost, _floors, () => _currentFloor, _floorGridContainers, _ramps,
+            var render = new RenderParkinggrid(ParkingCanvas, _parkingGridBottomTrafficHost, _floors, () => _currentFloor, _floorGridContainers, _ramps,
                 () => _isEditMode,
                 () => _isEditMode ? ArrowHeadDirection.Down : ArrowHeadDirection.Up,
                 DeleteSpot_Click,
                 MarkSpotAsCongested_Click,
                 MakeEntranceEditable,
-                (spot) => ImportLicensePlate_Click(spot, null!),
-                AssignSpotToForm_Click,
-                Spot_MouseDown,
+                (spot) => OpenSpotAsync(spot, null!),
+                SelectSpot,
+                SelectSpot,
                 () => LoadFloors(),
                 PrintSpotDetailsReport,
                 (s, col, row) => { _suppressViewboxClick = true; if (_viewbox != null) _ = MoveSpotToSection(s, col, row, _viewbox); OpenSectionEditor(); _ = Dispatcher.InvokeAsync(EnsureSpotVisibleInOverlay); },
                 spot => { _suppressViewboxClick = true; RemoveSpotFromSection(spot); OpenSectionEditor(); },
                 (spot, onSaved) => _ = LinkSpotFromDialogAsync(spot, onSaved),
                 _shellHostAppendConstructTile,
-                () => uiSyncCallbacks.Add(() => RefreshFloorsDisplay()),
+                () => uiSyncCallbacks.Add(() => RenderLayout()),
                 (spot) => uiSyncCallbacks.Add(() => EnsureSpotVisibleInOverlay(spot)),
                 () => uiSyncCallbacks.Add(() => CloseSectionEditor()),
                 () => uiSyncCallbacks.Add(() => UncheckAllSectionEditButtons())
@@ -614,8 +614,8 @@ namespace ParkingManager
             if (!ApplyingRecall) return;
             Dispatcher.InvokeAsync(() =>
             {
-                _mapScrollViewer?.ScrollToHorizontalOffset(ZoomPrefs.ApplyScrollX);
-                _mapScrollViewer?.ScrollToVerticalOffset(ZoomPrefs.ApplyScrollY);
+                _mapScrollViewer?.ScrollToHorizontalOffset(ZoomPrefs.Load().ScrollX);
+                _mapScrollViewer?.ScrollToVerticalOffset(ZoomPrefs.Load().ScrollY);
                 ApplyingRecall = false;
             }, System.Windows.Threading.DispatcherPriority.Loaded);
         }
@@ -677,7 +677,7 @@ namespace ParkingManager
                             await readStream.CopyToAsync(writeStream);
                         }
                     }
-                    catch (Exception ex) { Log("Delete tenant backup failed: " + ex.Message); }
+                    catch (Exception ex) { DebugWindow.Log("Delete tenant backup failed: " + ex.Message); }
                 }
                 File.Delete(companyFile);
             }
@@ -715,7 +715,7 @@ namespace ParkingManager
             // departure time.
             if (spot.MonthsNumber < 1) spot.MonthsNumber = 1;
 
-            spot.PlannedDepartureTime = null;
+            spot.ReservedTo = null;
 
             UpdateSpotListCollection();
         }
@@ -770,7 +770,7 @@ namespace ParkingManager
             {
                 ts.IsMonthly = true;
                 ts.MonthsNumber = 1;
-                ts.PlannedDepartureTime = null;
+                ts.ReservedTo = null;
             }
             UpdateSpotListCollection();
         }
@@ -784,12 +784,12 @@ namespace ParkingManager
                 // non-available spot.
                 cb_vmonthly.IsEnabled = _rampWarningLines.Count == 0
                 && spots.Any(s => s.Status != SpotStatus.Free) && _rampWarningLines.Count == 0;
-                cb_vmonthly.IsChecked = spots.Any(s => s.IsMonthly || s.PlannedDepartureTime == null);
+                cb_vmonthly.IsChecked = spots.Any(s => s.IsMonthly || s.ReservedTo == null);
 
-                if (spots.Any(s => s.IsMonthly || s.PlannedDepartureTime == null))
+                if (spots.Any(s => s.IsMonthly || s.ReservedTo == null))
                 {
                     cb_vunkMonths.IsEnabled = true && _rampWarningLines.Count == 0;
-                    cb_vunkMonths.IsChecked = !spots.Any(s => s.UnkownMonthDuration == false || s.PlannedDepartureTime != null);
+                    cb_vunkMonths.IsChecked = !spots.Any(s => s.UnkownMonthDuration == false || s.ReservedTo != null);
                 }
                 else
                 {
@@ -844,7 +844,7 @@ namespace ParkingManager
 
         private void LoadFloors(bool notify = true)
         {
-            var saved = LocalSyncService.LoadFloors(_tenantName!);
+            var saved = LocalSyncService.LoadFloors(SessionContext.Current.TenantId?.ToString() ?? string.Empty).floors;
             // The locally synced store is preferred; the per-tenant JSON file is only read when
             // that store is empty.
             if (saved != null && saved.Count > 0)
@@ -856,7 +856,7 @@ namespace ParkingManager
                 UpdateMainFormColors(_floors);
 
                 if (notify)
-                    AddNotification("Successfully loaded parking data.");
+                    ShowToast("Successfully loaded parking data.");
 
                 return;
             }
@@ -878,7 +878,7 @@ namespace ParkingManager
                 UpdateMainFormColors(_floors);
 
                 if (notify)
-                    AddNotification("Successfully loaded parking data.");
+                    ShowToast("Successfully loaded parking data.");
             }
         }
 
@@ -920,26 +920,26 @@ namespace ParkingManager
                         var commonSpots = new List<string>();
                         foreach (var multirampspot in floor.Spots)
                         {
-                            if (multirampspot.Number != spot.Number)
+                            if (multirampspot.SpotId != spot.SpotId)
                             {
                                 // Spots are grouped by the non-digit prefix before their first
                                 // digit; an empty prefix matches other empty prefixes.
-                                if (Regex.Match(multirampspot.Number, @"\D+(?=\d)").Value
-                                    == Regex.Match(spot.Number, @"\D+(?=\d)").Value)
+                                if (Regex.Match(multirampspot.SpotId, @"\D+(?=\d)").Value
+                                    == Regex.Match(spot.SpotId, @"\D+(?=\d)").Value)
                                 {
-                                    commonSpots.Add(multirampspot.Number);
+                                    commonSpots.Add(multirampspot.SpotId);
                                     // After stripping "Boven" and "Onder" the rest must parse as
                                     // an integer or int.Parse throws; e.g. spot "A3" next to "A2"
                                     // sets right-of.
-                                    _isRight = ((int.Parse(spot.Number.Replace("Boven", "").Replace("Onder", ""))) -
-                                        (int.Parse(multirampspot.Number.Replace("Boven", "").Replace("Onder", "")))) == 1;
-                                    _isLeft = ((int.Parse(multirampspot.Number.Replace("Boven", "").Replace("Onder", ""))) -
-                                        (int.Parse(spot.Number.Replace("Boven", "").Replace("Onder", "")))) == 1;
+                                    _isRight = ((int.Parse(spot.SpotId.Replace("Boven", "").Replace("Onder", ""))) -
+                                        (int.Parse(multirampspot.SpotId.Replace("Boven", "").Replace("Onder", "")))) == 1;
+                                    _isLeft = ((int.Parse(multirampspot.SpotId.Replace("Boven", "").Replace("Onder", ""))) -
+                                        (int.Parse(spot.SpotId.Replace("Boven", "").Replace("Onder", "")))) == 1;
 
-                                    if (spot.Number == "Boven" || spot.Number == "Onder")
-                                        _isDown = multirampspot.Number == "";
-                                    else if(multirampspot.Number == "Boven" || multirampspot.Number == "Onder")
-                                     _isUp = spot.Number == "";
+                                    if (spot.SpotId == "Boven" || spot.SpotId == "Onder")
+                                        _isDown = multirampspot.SpotId == "";
+                                    else if(multirampspot.SpotId == "Boven" || multirampspot.SpotId == "Onder")
+                                     _isUp = spot.SpotId == "";
 
                                 }
                             }
@@ -984,11 +984,11 @@ namespace ParkingManager
                         RampWarningStatus colorState;
                         if (_top == 1)
                         {
-                            (colorState, scale) = HighwayCheck.CalculateRoadConditions(true, spot.RampTypeConfigTop, floor.Spots.FirstOrDefault(x => x.Number == "Boven" || x.Number == "Onder")!.ContainsRamp == true, RampWarningStatus.BoxBlueStart);
+                            (colorState, scale) = HighwayCheck.CalculateRoadConditions(true, spot.RampTypeConfigTop, floor.Spots.FirstOrDefault(x => x.SpotId == "Boven" || x.SpotId == "Onder")!.ContainsRamp == true, RampWarningStatus.BoxBlueStart);
                         }
                         else if (_top == 2)
                         {
-                            (colorState, scale) = HighwayCheck.CalculateRoadConditions(true, spot.RampTypeConfigTop, floor.Spots.FirstOrDefault(x => x.Number == "Boven" || x.Number == "Onder")!.ContainsRamp == true, RampWarningStatus.BoxBlueEnd);
+                            (colorState, scale) = HighwayCheck.CalculateRoadConditions(true, spot.RampTypeConfigTop, floor.Spots.FirstOrDefault(x => x.SpotId == "Boven" || x.SpotId == "Onder")!.ContainsRamp == true, RampWarningStatus.BoxBlueEnd);
                         }
                         else if (_top == 0)
                         {
@@ -1019,13 +1019,13 @@ namespace ParkingManager
                         }
                         else
                         {
-                            if (spot.Number == "Boven" || spot.Number == "Onder")
+                            if (spot.SpotId == "Boven" || spot.SpotId == "Onder")
                             {
                                 arrow_hb = 0;
                             }
                             else
                             {
-                                arrow_hb = spot.Number == "" ? 1 : 2;
+                                arrow_hb = spot.SpotId == "" ? 1 : 2;
                             }
                         }
 
@@ -1035,7 +1035,7 @@ namespace ParkingManager
 
                         // Every ramp spec is attached to the first "Boven" or "Onder" spot of the
                         // floor, which must exist.
-                        floor.Spots.FirstOrDefault(x => x.Number == "Boven" || x.Number == "Onder")!.RampsSpec.Add(rs);
+                        floor.Spots.FirstOrDefault(x => x.SpotId == "Boven" || x.SpotId == "Onder")!.RampsSpec.Add(rs);
                     }
                 }
             }
@@ -1056,7 +1056,7 @@ namespace ParkingManager
             {
                 var floor = _floors.FirstOrDefault(f => f.FloorNumber == _spot.Floor)!;
                 var spot = floor.Spots.FirstOrDefault(s => s.SpotId == _spot.SpotId)!;
-                spot.Number = _spot.Number;
+                spot.SpotId = _spot.SpotId;
                 spot.Name = _spot.Name;
                 spot.NumberRight = _spot.NumberRight;
                 spot.NumberLeft = _spot.NumberLeft;
@@ -1091,15 +1091,15 @@ namespace ParkingManager
                 // notifications are raised at once.
                 spot.NotifyAllPropertyChanges();
 
-                render = new RenderParkinggrid(cl_parkingGrid, _parkingGridBottomTrafficHost, _floors, () => _currentFloor, _floorGridContainers, _ramps,
+                render = new RenderParkinggrid(ParkingCanvas, _parkingGridBottomTrafficHost, _floors, () => _currentFloor, _floorGridContainers, _ramps,
                 () => _isEditMode,
                 () => _isEditMode ? ArrowHeadDirection.Down : ArrowHeadDirection.Up,
                 DeleteSpot_Click,
                 MarkSpotAsCongested_Click,
                 MakeEntranceEditable,
-                (spot) => ImportLicensePlate_Click(spot, null!),
-                AssignSpotToForm_Click,
-                Spot_MouseDown,
+                (spot) => OpenSpotAsync(spot, null!),
+                SelectSpot,
+                SelectSpot,
                 () => LoadFloors());
 
                 // The loop runs one past the container count so the highest-numbered section grid
@@ -1109,12 +1109,12 @@ namespace ParkingManager
                     var _delgrids = _floorGridContainers.Where(x => x.Name == $"SectionGrid{i}").ToList();
                     foreach (var delgrid in _delgrids)
                     {
-                        cl_parkingGrid.Children.Remove(delgrid);
+                        ParkingCanvas.Children.Remove(delgrid);
                         _floorGridContainers.Remove(delgrid);
                     }
                 }
 
-                var keeps = GridViewUtils.RenderGridSections(cl_parkingGrid, spot, _floors, _floorGridContainers);
+                var keeps = GridViewUtils.RenderGridSections(ParkingCanvas, spot, _floors, _floorGridContainers);
                 _floorGridContainers = keeps;
 
                 render.RefreshGridVisuals();
@@ -1123,7 +1123,7 @@ namespace ParkingManager
             }
             catch (Exception ex)
             {
-                Log(ex.Message);
+                DebugWindow.Log(ex.Message);
                 System.Windows.MessageBox.Show($"{lr.sr.te()} {ex.Message}", lr.sr.tx(), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }

@@ -19,11 +19,11 @@ namespace ParkingManager
         /// Opens the release dialog for an occupied spot and the park dialog for a free one. Only
         /// the release path changes state directly in this method.
         /// </summary>
-        private async Task A(ParkingSpot garage, UIElement? sourceElement = null)
+        private async Task OpenSpotAsync(ParkingSpot garage, UIElement? sourceElement = null)
         {
-            if (garage.Status != SpotStatus.Free)
+            if (MainWindowRules.ShouldRelease(garage))
             {
-                ReleaseSpotDialog dialog = new(garage, this.xl)
+                ReleaseSpotDialog dialog = new(garage, this._pricingRule)
                 {
                     Owner = this
                 };
@@ -46,14 +46,14 @@ namespace ParkingManager
                 if (garage.ApiId is { } attId && dialog.IsPaid && dialog.FinalAmount > 0)
                 {
                     OfflineSyncService.SaveCompletedSession(
-                        attendanceId: attId,
+                        spotApiId: attId,
                         spotId: garage.SpotId,
                         licensePlate: licensePlate,
-                        parkedAt: reservedFrom,
-                        leftAt: DateTime.Now,
+                        startTime: reservedFrom,
+                        endTime: DateTime.Now,
                         isMonthly: !garage.IsHourly,
-                        paymentMade: dialog.IsPaid,
-                        totalPrice: dialog.FinalAmount);
+                        isPaid: dialog.IsPaid,
+                        amountPaid: dialog.FinalAmount);
                 }
 
                 // This resets the spot to an empty free state. IsHourly and ApiId are deliberately
@@ -73,27 +73,27 @@ namespace ParkingManager
                 {
                     // The released ApiId is kept both in memory and in the local store, so the
                     // release survives a restart.
-                    this.yb.Add(a_releaseBlock);
+                    this._releasedSpotIds.Add(a_releaseBlock);
                     LocalReleasedSpotsService.Add(a_releaseBlock);
                 }
 
-                // Only a paid release with a positive amount is recorded in yc. A free or unpaid
+                // Only a paid release with a positive amount is recorded in _cctvPendingPickup. A free or unpaid
                 // release leaves no entry, and releasing the same spot again overwrites its
                 // earlier amount.
                 if (garage.ApiId is { } id_release && dialog.IsPaid && dialog.FinalAmount > 0)
-                    this.yc[id_release] = dialog.FinalAmount;
+                    this._cctvPendingPickup[id_release] = dialog.FinalAmount;
 
-                this.A($"Kierowco, zwolniono miejsce {garage.SpotId} - {licensePlate} - {dialog.FinalAmount:F2} PLN");
+                this.ShowToast($"Kierowco, zwolniono miejsce {garage.SpotId} - {licensePlate} - {dialog.FinalAmount:F2} PLN");
                 // The selection is cleared before the views are refreshed, so nothing keeps
                 // pointing at the spot that was just released.
-                this.ye = null;
-                this.M();
-                // xg is rebuilt as the flat list of all spots on all floors. The searches and
-                // quick park below read xg, not xf.
-                this.xg = this.xf.SelectMany(floor => floor.Spots).ToList();
-                this.l();
-                this.A((decimal?)null!);
-                this.d();
+                this._selectedSpot = null;
+                this.RefreshFloorTabs();
+                // _allSpots is rebuilt as the flat list of all spots on all floors. The searches and
+                // quick park below read _allSpots, not _floors.
+                this._allSpots = this._floors.SelectMany(floor => floor.Spots).ToList();
+                this.RenderLayout();
+                this.RefreshStats((decimal?)null!);
+                this.UpdateStatusBar();
 
                 if (garage.ApiId is { } apiId)
                 {
@@ -113,44 +113,44 @@ namespace ParkingManager
                     LocalAuditService.Log(AuditAction.SessionEnded, "Wymeldowanie",
                         garage.SpotId,
                         $"{garage.SpotId} - {licensePlate} - {(dialog.IsPaid ? "Opłacono" : "Nieopłacono")} - {dialog.FinalAmount:F2} PLN - wg: {SessionContext.Current.UserName}",
-                        this.xw);
-                    this.a(false);
+                        this._isOfflineMode);
+                    this.SetSyncIndicator(false);
                 }
 
                 // This runs for every release, including spots without an ApiId. It receives the
                 // values captured before the reset.
-                this.A(garage.ApiId, sessionApiId, garage.SpotId, licensePlate, reservedFrom, !garage.IsHourly, dialog.SelectedPayment, dialog.IsPaid, dialog.FinalAmount);
+                this.ReleaseVehicleAsync(garage.ApiId, sessionApiId, garage.SpotId, licensePlate, reservedFrom, !garage.IsHourly, dialog.SelectedPayment, dialog.IsPaid, dialog.FinalAmount);
             }
             else
             {
                 // The floor name is null when no floor contains this spot instance.
-                var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this.xl, this.xf.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
+                var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this._pricingRule, this._floors.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
                 {
                     Owner = this
                 };
 
                 if (dialog.ShowDialog() is true)
-                    await this.A(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
+                    await this.ParkVehicleAsync(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
             }
         }
 
-        private async void C(object? sender, RoutedEventArgs routedEventArgs)
+        private async void MenuPricing_Click(object? sender, RoutedEventArgs routedEventArgs)
         {
-            var dialog = new PricingDialog(this.xl, this.xw);
+            var dialog = new PricingDialog(this._pricingRule, this._isOfflineMode);
             if (dialog.ShowDialog() == true)
             {
-                // The server update sends xl, which the pricing dialog has worked on.
-                var result = await ApiService.Instance.UpdatePricingAsync(this.xl);
+                // The server update sends _pricingRule, which the pricing dialog has worked on.
+                var result = await ApiService.Instance.UpdatePricingRuleAsync(this._pricingRule);
                 if (result.Success)
                 {
                     // After a successful update the prices are reloaded from the server. If the
-                    // reload returns null, the local xl is kept.
-                    var updated = await ApiService.Instance.GetPricingAsync();
+                    // reload returns null, the local _pricingRule is kept.
+                    var updated = await ApiService.Instance.GetPricingRulesAsync();
                     if (updated != null)
-                        this.xl = updated;
+                        this._pricingRule = updated;
 
                     LocalAuditService.Log(AuditAction.PricingChanged, "Aktualizacja cen", "", "Zmieniono ceny za godzinę i miesiąc - wg: " + SessionContext.Current.UserName, false);
-                    this.A("Ceny zostały zaktualizowane na serwerze.");
+                    this.ShowToast("Ceny zostały zaktualizowane na serwerze.");
                 }
                 else
                 {
@@ -163,7 +163,7 @@ namespace ParkingManager
                         MessageBoxImage.Warning);
                     // Only the text before the first colon of the error goes into the status line.
                     // The full message was already shown in the dialog above.
-                    this.A("Ceny zapisane lokalnie — serwer nie potwierdził zmiany: " + result.Error?.Split(':')[0]);
+                    this.ShowToast("Ceny zapisane lokalnie — serwer nie potwierdził zmiany: " + result.Error?.Split(':')[0]);
                 }
             }
         }
@@ -172,26 +172,26 @@ namespace ParkingManager
         {
             ParkingSpot? garage;
             // A free spot that is already selected wins over any automatic choice.
-            if (this.ye?.Status == SpotStatus.Free)
+            if (this._selectedSpot?.Status == SpotStatus.Free)
             {
-                garage = this.ye;
+                garage = this._selectedSpot;
             }
             else
             {
                 // Prefer free spot on currently selected floor
-                var currentFloor = this.xf.ElementAtOrDefault(this.yd)?.FloorNumber ?? 0;
+                var currentFloor = this._floors.ElementAtOrDefault(this._currentFloor)?.FloorNumber ?? 0;
                 // This picks the free spot with the lowest SpotId on the current floor, skipping
                 // spots with a future reservation. For example, free spots B3 and A7 on the floor
                 // give A7 if it sorts first by SpotId.
-                garage = this.xg
-                    .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !IsFutureReservation(g))
+                garage = this._allSpots
+                    .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !MainWindowRules.IsFutureReservation(g))
                     .OrderBy(g => g.SpotId)
                     .FirstOrDefault();
 
                 // Fallback: from whole garage
                 if (garage == null && LocalAppConfig.Instance.QuickParkFromGarage)
-                    garage = this.xg
-                        .Where(g => g.Status == SpotStatus.Free && !IsFutureReservation(g))
+                    garage = this._allSpots
+                        .Where(g => g.Status == SpotStatus.Free && !MainWindowRules.IsFutureReservation(g))
                         .OrderBy(g => g.Floor)
                         .ThenBy(g => g.SpotId)
                         .FirstOrDefault();
@@ -204,42 +204,42 @@ namespace ParkingManager
                 return;
             }
 
-            var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this.xl, this.xf.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
+            var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this._pricingRule, this._floors.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
             {
                 Owner = this
             };
 
             if (dialog.ShowDialog() is true)
-                await this.A(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
+                await this.ParkVehicleAsync(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
         }
 
-        private async void D(object? sender, RoutedEventArgs routedEventArgs)
+        private async void BtnPark_Click(object? sender, RoutedEventArgs routedEventArgs)
         {
             // An occupied selection sends this button to the release flow instead of parking.
-            if (this.ye != null && this.ye.Status != SpotStatus.Free)
+            if (this._selectedSpot != null && MainWindowRules.ShouldRelease(this._selectedSpot))
             {
-                await this.A(this.ye, null);
+                await this.OpenSpotAsync(this._selectedSpot, null);
                 return;
             }
 
             ParkingSpot? garage;
-            if (this.ye?.Status == SpotStatus.Free)
+            if (this._selectedSpot?.Status == SpotStatus.Free)
             {
-                garage = this.ye;
+                garage = this._selectedSpot;
             }
             else
             {
                 // Prefer free spot on currently selected floor
-                var currentFloor = this.xf.ElementAtOrDefault(this.yd)?.FloorNumber ?? 0;
-                garage = this.xg
-                    .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !IsFutureReservation(g))
+                var currentFloor = this._floors.ElementAtOrDefault(this._currentFloor)?.FloorNumber ?? 0;
+                garage = this._allSpots
+                    .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !MainWindowRules.IsFutureReservation(g))
                     .OrderBy(g => g.SpotId)
                     .FirstOrDefault();
 
                 // Fallback: from whole garage
                 if (garage == null && LocalAppConfig.Instance.QuickParkFromGarage)
-                    garage = this.xg
-                        .Where(g => g.Status == SpotStatus.Free && !IsFutureReservation(g))
+                    garage = this._allSpots
+                        .Where(g => g.Status == SpotStatus.Free && !MainWindowRules.IsFutureReservation(g))
                         .OrderBy(g => g.Floor)
                         .ThenBy(g => g.SpotId)
                         .FirstOrDefault();
@@ -252,74 +252,70 @@ namespace ParkingManager
                 return;
             }
 
-            var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this.xl, this.xf.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
+            var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this._pricingRule, this._floors.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
             {
                 Owner = this
             };
 
             if (dialog.ShowDialog() is true)
-                await this.A(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
+                await this.ParkVehicleAsync(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
         }
 
-        private async Task E()
+        private async Task QuickReleaseAsync()
         {
-            var dialog = new QuickReleaseSearchDialog(this.xg, this.xf) { Owner = this };
+            var dialog = new QuickReleaseSearchDialog(this._allSpots, this._floors) { Owner = this };
             // Nothing happens unless the dialog is confirmed with a spot actually chosen.
             if (dialog.ShowDialog() == true && dialog.SelectedSpot != null)
-                await this.A(dialog.SelectedSpot, null);
+                await this.OpenSpotAsync(dialog.SelectedSpot, null);
         }
 
         private async void Window_KeyDown(object sender, KeyEventArgs e)
         {
             // Only Enter triggers a search, and an empty or all-blank plate is ignored.
             if (e.Key != Key.Enter) return;
-            var licensePlate = this.zz.Text?.Trim();
+            var licensePlate = this.TxtSearch.Text?.Trim();
             if (string.IsNullOrEmpty(licensePlate)) return;
 
-            bool serverOnly = this.zv.IsChecked == true;
+            bool serverOnly = this.ToggleSearchMode.IsChecked == true;
             // Both sides are lowercased, so the match is a case-insensitive substring. For
             // example, "kr1" finds "KR12345". Free spots and spots without a plate never match.
             string escaped = licensePlate.ToLower();
             var results = serverOnly
-                ? this.xg.Where(s => s.Status != SpotStatus.Free
-                                     && !string.IsNullOrWhiteSpace(s.LicensePlate)
-                                     && s.LicensePlate.ToLower().Contains(escaped)).ToList()
-                : this.xg.Where(s => s.Status != SpotStatus.Free
-                                     && !string.IsNullOrWhiteSpace(s.LicensePlate)
-                                     && s.LicensePlate.ToLower().Contains(escaped)).ToList();
+                ? this._allSpots.Where(s => MainWindowRules.MatchesPlate(s, escaped)).ToList()
+                : this._allSpots.Where(s => MainWindowRules.MatchesPlate(s, escaped)).ToList();
 
             if (results.Count == 0)
             {
-                this.zx.Text = $"[!] Brak wyników: {licensePlate}";
-                this.zx.Foreground = new SolidColorBrush(Color.FromRgb(220, 80, 80));
+                this.TxtSearchStatus.Text = $"[!] Brak wyników: {licensePlate}";
+                this.TxtSearchStatus.Foreground = new SolidColorBrush(Color.FromRgb(220, 80, 80));
                 return;
             }
 
-            this.zx.Text = $"[+] Znaleziono wyników: {results.Count}";
-            this.zx.Foreground = new SolidColorBrush(Color.FromRgb(80, 200, 80));
+            this.TxtSearchStatus.Text = $"[+] Znaleziono wyników: {results.Count}";
+            this.TxtSearchStatus.Foreground = new SolidColorBrush(Color.FromRgb(80, 200, 80));
 
             // A single hit goes straight to the release or park flow. Several hits open the search
             // window instead.
             if (results.Count == 1)
             {
-                await this.A(results[0], null);
+                await this.OpenSpotAsync(results[0], null);
                 // The search box and result text are cleared only after the dialog closes, so the
                 // count stays visible while it is open.
-                this.O();
-                this.zz.Text = "";
-                this.zx.Text = "";
+                _ = this.LoadDataAsync();
+                this.TxtSearch.Text = "";
+                this.TxtSearchStatus.Text = "";
             }
             else
             {
-                var win = new SearchVehicleWindow(this.xg, this.xh, this.xl, licensePlate)
+                var win = new SearchVehicleWindow(this._allSpots, this._sessions, this._pricingRule, licensePlate)
                 {
                     Owner = this,
-                    OnNotification = msg => this.A(msg)
+                    OnNotification = msg => this.ShowToast(msg)
                 };
                 win.ShowDialog();
-                this.O();
-                this.zz.Text = "";
-                this.zx.Text = "";
+                _ = this.LoadDataAsync();
+                this.TxtSearch.Text = "";
+                this.TxtSearchStatus.Text = "";
             }
         }
     }

@@ -15,10 +15,10 @@ namespace ParkingManager
     {
         private async void SyncNowButton_Click(object sender, RoutedEventArgs e)
         {
-            // The button stays disabled for the whole sync; line 49 re-enables it only while xw is
+            // The button stays disabled for the whole sync; line 49 re-enables it only while _isOfflineMode is
             // false.
-            zt.IsEnabled = false;
-            a(true);
+            BtnSyncNow.IsEnabled = false;
+            SetSyncIndicator(true);
             int pendingCount = OfflineSyncService.GetPendingCount();
             int syncedCount = 0;
             if (pendingCount > 0)
@@ -28,13 +28,13 @@ namespace ParkingManager
                 var (synced, failed) = await OfflineSyncService.ProcessQueueAsync();
                 syncedCount = synced;
                 if (syncedCount > 0)
-                    A(lr.sr.ha() + syncedCount + lr.sr.hB());
+                    ShowToast(lr.sr.ha() + syncedCount + lr.sr.hB());
                 if (failed > 0)
                 {
-                    A(lr.sr.Bk() + failed + lr.sr.hb());
+                    ShowToast(lr.sr.Bk() + failed + lr.sr.hb());
                     string lastError = OfflineSyncService.GetLastSyncError();
                     if (lastError != null)
-                        A(lr.sr.hC() + lastError);
+                        ShowToast(lr.sr.hC() + lastError);
                 }
             }
             // Sessions are marked synced only if the reload also succeeded. After a failed refresh
@@ -42,15 +42,15 @@ namespace ParkingManager
             bool refreshed = false;
             try
             {
-                await C();
+                await LoadDataAsync();
                 refreshed = true;
             }
             catch { }
             // Nothing is marked when the queue was empty or every entry failed.
             if (syncedCount > 0 && refreshed)
                 OfflineSyncService.MarkSessionsSynced();
-            zt.IsEnabled = !xw;
-            a(false);
+            BtnSyncNow.IsEnabled = !_isOfflineMode;
+            SetSyncIndicator(false);
         }
 
         /// <summary>
@@ -59,39 +59,39 @@ namespace ParkingManager
         /// </summary>
         private async Task LoadDataAsync()
         {
-            var floorsTask = ApiService.Instance.GetFloorsWithSpotsAsync();
-            var pricingTask = ApiService.Instance.GetPricingAsync();
+            var floorsTask = ApiService.Instance.GetAllFloorsAsync();
+            var pricingTask = ApiService.Instance.GetPricingRulesAsync();
             var revenueTask = ApiService.Instance.GetTodayRevenueAsync();
             await Task.WhenAll(floorsTask, pricingTask, revenueTask);
 
             var floors = floorsTask.Result;
             if (floors != null)
             {
-                A(floors);
-                xf = floors;
+                ApplyLocalReleases(floors);
+                _floors = floors;
                 // The flat spot list is rebuilt from the new floors so it never refers to spots
                 // from the previous load.
-                xg = xf.SelectMany(floor => floor.Spots).ToList();
-                xy = DateTime.Now;
+                _allSpots = _floors.SelectMany(floor => floor.Spots).ToList();
+                _lastLoadTime = DateTime.Now;
                 string tenantId = SessionContext.Current.TenantId?.ToString();
                 if (tenantId != null)
                     Task.Run(() => StartRealtime(tenantId));
-                if (xw)
-                    A(false);
+                if (_isOfflineMode)
+                    SetOfflineMode(false);
             }
 
             var pricing = pricingTask.Result;
             if (pricing != null)
             {
-                // xx is false until the first pricing arrives, so the first load never raises the
+                // _pricingLoaded is false until the first pricing arrives, so the first load never raises the
                 // pricing-change message.
-                if (xx && A(xl, pricing))
-                    A(lr.sr.hn());
-                xl = pricing;
-                xx = true;
+                if (_pricingLoaded && HasPricingChanged(_pricingRule, pricing))
+                    ShowToast(lr.sr.hn());
+                _pricingRule = pricing;
+                _pricingLoaded = true;
             }
-            l();
-            A(revenueTask.Result);
+            RenderLayout();
+            RefreshStats(revenueTask.Result);
         }
 
         /// <summary>
@@ -121,25 +121,25 @@ namespace ParkingManager
             // The amount is sent only for paid monthly sessions; hourly and unpaid sessions queue
             // 0. The same rule is used for the server call below.
             OfflineSyncService.EnqueuePark(spot.ApiId.Value, licensePlate, carModel, ownerName, ownerPhone, ownerEmail, sessionNote, isMonthly, paymentMethod, isPaid, isPaid && isMonthly ? amount : 0m, spot.ReservedFrom, spot.ReservedTo, spotType, isSpecial);
-            a(false);
+            SetSyncIndicator(false);
 
             if (LocalAppConfig.Instance.PrintEntryTicket)
                 ThermalTicketService.PrintEntryTicket(spot.SpotId, licensePlate, DateTime.Now);
 
             // A spot not found on any floor leaves the selected floor index unchanged.
-            int floorIndex = xf.FindIndex(floor => floor.Spots.Contains(spot));
+            int floorIndex = _floors.FindIndex(floor => floor.Spots.Contains(spot));
             if (floorIndex >= 0)
-                yd = floorIndex;
-            ye = null;
-            M();
-            xg = xf.SelectMany(floor => floor.Spots).ToList();
-            l();
-            A(default(decimal?));
-            d();
-            A(lr.sr.hz() + spot.SpotId + lr.sr.W() + licensePlate + (string.IsNullOrEmpty(carModel) ? lr.sr.w() : lr.sr.an() + carModel + lr.sr.Cj()));
+                _currentFloor = floorIndex;
+            _selectedSpot = null;
+            RefreshFloorTabs();
+            _allSpots = _floors.SelectMany(floor => floor.Spots).ToList();
+            RenderLayout();
+            RefreshStats(default(decimal?));
+            UpdateStatusBar();
+            ShowToast(lr.sr.hz() + spot.SpotId + lr.sr.W() + licensePlate + (string.IsNullOrEmpty(carModel) ? lr.sr.w() : lr.sr.an() + carModel + lr.sr.Cj()));
 
             if (isMonthly && !LocalAppConfig.Instance.DisableMonthlyPrintPopup && MessageDialog.ShowQuestion(this, lr.sr.IA(), lr.sr.Ia()))
-                c(spot);
+                OpenReservationPdf(spot);
 
             // Not awaited. Server errors are absorbed inside the call, and the queued entry stays
             // for a later sync.
@@ -151,7 +151,7 @@ namespace ParkingManager
             // While offline or while the queue is replaying, this returns without calling the
             // server and leaves the queued entry for the sync to handle. This avoids starting the
             // same session twice.
-            if (!spot.ApiId.HasValue || xw || OfflineSyncService.IsSyncing) return;
+            if (!spot.ApiId.HasValue || _isOfflineMode || OfflineSyncService.IsSyncing) return;
 
             bool started = false;
             try
@@ -187,17 +187,17 @@ namespace ParkingManager
             }
             catch { }
 
-            a(false);
+            SetSyncIndicator(false);
             // Auto-refresh runs only after a confirmed start.
             if (started && (SessionContext.Current.Settings?.AutoRefresh ?? false))
-                await O();
+                await LoadDataAsync();
         }
 
         private async Task EndSessionOnServerAsync(Guid? spotApiId, Guid? sessionApiId, PaymentMethod paymentMethod, bool isPaid, decimal amount)
         {
             // Without both ids there is nothing to end on the server, so the local release stays
             // queued.
-            if (!spotApiId.HasValue || xw) return;
+            if (!spotApiId.HasValue || _isOfflineMode) return;
             if (!sessionApiId.HasValue) return;
 
             bool confirmed = false;
@@ -216,23 +216,23 @@ namespace ParkingManager
             if (!confirmed) return;
 
             if (spotApiId.HasValue)
-                yc.Remove(spotApiId.Value);
+                _cctvPendingPickup.Remove(spotApiId.Value);
 
             bool refreshed = false;
             try
             {
-                await O();
+                await LoadDataAsync();
                 refreshed = true;
             }
             catch { }
             if (refreshed)
                 OfflineSyncService.MarkSessionsSynced();
-            a(false);
+            SetSyncIndicator(false);
         }
 
         private async Task UpdateSpotSessionOnServerAsync(Guid spotApiId, UpdateSpotSessionRequest request)
         {
-            if (xw) return;
+            if (_isOfflineMode) return;
             try
             {
                 // The queued update is cleared only when the server accepts it.
@@ -240,19 +240,19 @@ namespace ParkingManager
                     OfflineSyncService.MarkUpdateSessionQueueEntrySynced(spotApiId);
             }
             catch { }
-            a(false);
+            SetSyncIndicator(false);
         }
 
         private async void UpdateButton_Click(object sender, RoutedEventArgs e)
         {
             new UpdateDialog(UpdateService.Instance) { Owner = this }.ShowDialog();
-            p();
+            RefreshUpdateIndicator();
             // A download starts only when an update exists, is not already ready and is not
             // already downloading.
             if (!UpdateService.Instance.HasUpdate || UpdateService.Instance.UpdateReady || UpdateService.Instance.IsDownloading)
                 return;
             await UpdateService.Instance.DownloadAsync(null, default(CancellationToken));
-            p();
+            RefreshUpdateIndicator();
         }
     }
 }

@@ -10,6 +10,7 @@ using System.Windows.Shapes;
 using System.Diagnostics;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
+using System.Windows.Media;
 using Microsoft.Win32;
 using ParkingManager.DataModel.Enums;
 using ParkingManager.Models;
@@ -81,7 +82,7 @@ namespace ParkingManager
                 else
                 {
                     body.Fill = new System.Windows.Media.SolidColorBrush(
-                        (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(GetAccentColor(spot)));
+                        (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(spot.StatusColor));
                 }
             }
             catch { body.Fill = System.Windows.Media.Brushes.Gray; }
@@ -130,10 +131,10 @@ namespace ParkingManager
         {
             System.Windows.UIElement? element = shape.ShapeType switch
             {
-                "rect"  => new System.Windows.Shapes.Rectangle { Width = shape.Width, Height = shape.Height, Fill = ParseColor(shape.FillColor), Stroke = ParseColor(shape.StrokeColor), StrokeThickness = shape.StrokeThickness, Opacity = 0.85 },
-                "ellipse" => new Ellipse { Width = shape.Width, Height = shape.Height, Fill = ParseColor(shape.FillColor), Stroke = ParseColor(shape.StrokeColor), StrokeThickness = shape.StrokeThickness, Opacity = 0.85 },
-                "line"  => new System.Windows.Shapes.Line { X1 = shape.X, Y1 = shape.Y, X2 = shape.X2, Y2 = shape.Y2, Stroke = ParseColor(shape.StrokeColor), StrokeThickness = shape.StrokeThickness },
-                "text"  => new System.Windows.Controls.TextBlock { Text = shape.Content ?? "Metin", Foreground = ParseColor(shape.StrokeColor), FontSize = 14, FontWeight = FontWeights.Bold },
+                "rect"  => new System.Windows.Shapes.Rectangle { Width = shape.Width, Height = shape.Height, Fill = BrushFromHex(shape.FillColor), Stroke = BrushFromHex(shape.StrokeColor), StrokeThickness = shape.StrokeThickness, Opacity = 0.85 },
+                "ellipse" => new Ellipse { Width = shape.Width, Height = shape.Height, Fill = BrushFromHex(shape.FillColor), Stroke = BrushFromHex(shape.StrokeColor), StrokeThickness = shape.StrokeThickness, Opacity = 0.85 },
+                "line"  => new System.Windows.Shapes.Line { X1 = shape.X, Y1 = shape.Y, X2 = shape.X2, Y2 = shape.Y2, Stroke = BrushFromHex(shape.StrokeColor), StrokeThickness = shape.StrokeThickness },
+                "text"  => new System.Windows.Controls.TextBlock { Text = shape.Content ?? "Metin", Foreground = BrushFromHex(shape.StrokeColor), FontSize = 14, FontWeight = FontWeights.Bold },
                 _ => null
             };
             if (element == null) return;
@@ -202,7 +203,7 @@ namespace ParkingManager
 
             try
             {
-                var response = await ApiClient.Current.CheckInAsync(
+                var response = await ApiService.Instance.CheckInAsync(
                     spot.ApiId ?? Guid.Empty, plate, method, spot.Type,
                     isSubscriber, ownerName, ownerTc, ownerPhone, ownerEmail, ownerAddress, brand,
                     checkInFrom: reservedFrom, checkInTo: reservedTo);
@@ -213,10 +214,10 @@ namespace ParkingManager
                 {
                     _sessions.Add(new ParkingSession
                     {
-                        SessionStart = spot.ReservedFrom.Value,
+                        StartTime    = spot.ReservedFrom.Value,
                         SpotId       = spot.SpotId,
                         LicensePlate = spot.LicensePlate,
-                        PaymentMethod = method,
+                        Payment      = method,
                         Status       = ParkingSessionStatus.Active
                     });
 
@@ -227,13 +228,13 @@ namespace ParkingManager
                     {
                         try
                         {
-                            await ApiClient.Current.ConfirmPaymentAsync(
+                            await ApiService.Instance.ConfirmPaymentAsync(
                                 spot.ApiId ?? Guid.Empty, method, amountPaid);
                         }
                         catch (Exception payEx)
                         {
                             string guidMsg = $"[Ödeme Yansıtma] ConfirmPayment tetikleme hatası: {payEx.Message}";
-                            L.W(guidMsg);
+                            DebugWindow.Log(guidMsg);
                             LocalLogService.Add($"{LocalLogService.Warning} {guidMsg}");
                         }
                     }
@@ -241,28 +242,18 @@ namespace ParkingManager
                 else
                 {
                     LocalLogService.Add($"{LocalLogService.Warning} [API] StartSession hatasi '{spot.SpotId}': {response.Message}");
-                    // The queued operation is started without awaiting it, and saveQueueAfter is
-                    // false, so the queue is not written here. The cache entry below lets the
-                    // local view reflect the check-in until the sync runs.
-                    _ = OfflineSyncService.SaveOperation(new OfflineOperation {
-                        Method = "PATCH", Path = $"/spots/{spot.ApiId}/check-in",
-                        Body   = OfflineSyncService.BuildCheckInJson(spot.ApiId ?? Guid.Empty, plate, method,
-                                     spot.Type, isSubscriber, 0m, 0m, null, null),
-                        SpotId = spot.SpotId, Description = $"Otopark girisi '{spot.SpotId}'"
-                    }, saveQueueAfter: false);
-                    OfflineSyncService.SaveCache(spot.SpotId, OfflineSyncService.BuildCheckInPatch(spot.ApiId ?? Guid.Empty, spot.Type, plate));
+                    // The check-in goes to the offline queue, which the sync replays later.
+                    if (spot.ApiId.HasValue)
+                        OfflineSyncService.EnqueuePark(spot.ApiId.Value, plate, brand, ownerName, ownerPhone, ownerEmail, ownerAddress, isSubscriber,
+                            method, isPreBooked && amountPaid > 0, amountPaid, spot.ReservedFrom, spot.ReservedTo, spot.Type);
                 }
             }
             catch (Exception apiEx)
             {
                 LocalLogService.Add($"{LocalLogService.Warning} [API] StartSession exception '{spot.SpotId}': {apiEx.Message}");
-                _ = OfflineSyncService.SaveOperation(new OfflineOperation {
-                    Method = "PATCH", Path = $"/spots/{spot.ApiId}/check-in",
-                    Body   = OfflineSyncService.BuildCheckInJson(spot.ApiId ?? Guid.Empty, plate, method,
-                                 spot.Type, isSubscriber, 0m, 0m, null, null),
-                    SpotId = spot.SpotId, Description = $"Otopark girisi '{spot.SpotId}'"
-                }, saveQueueAfter: false);
-                OfflineSyncService.SaveCache(spot.SpotId, OfflineSyncService.BuildCheckInPatch(spot.ApiId ?? Guid.Empty, spot.Type, plate));
+                if (spot.ApiId.HasValue)
+                    OfflineSyncService.EnqueuePark(spot.ApiId.Value, plate, brand, ownerName, ownerPhone, ownerEmail, ownerAddress, isSubscriber,
+                        method, isPreBooked && amountPaid > 0, amountPaid, spot.ReservedFrom, spot.ReservedTo, spot.Type);
             }
 
             AppendAuditLog($"[{spot.ReservedFrom.Value:HH:mm}] Giriş: {spot.LicensePlate} ({spot.SpotId})");
@@ -313,7 +304,7 @@ namespace ParkingManager
                     DebugWindow.Log($"  payMethod  = {method}");
                     DebugWindow.Log($"  amountPaid = {amountPaid}");
                 }
-                response = await ApiClient.Current.PlanCheckInAsync(
+                response = await ApiService.Instance.PlanCheckInAsync(
                     spot.ApiId ?? Guid.Empty,
                     plate, method, reserveType, isSubscriber,
                     ownerName, ownerTc, ownerPhone, ownerEmail, ownerAddress, brand,
@@ -329,13 +320,13 @@ namespace ParkingManager
                     {
                         try
                         {
-                            await ApiClient.Current.ConfirmPaymentAsync(
+                            await ApiService.Instance.ConfirmPaymentAsync(
                                 spot.ApiId.Value, method, amountPaid);
                         }
                         catch (Exception payEx)
                         {
                             string guidMsg2 = $"[Pre-Pay] ConfirmPayment hatası: {payEx.Message}";
-                            L.W(guidMsg2);
+                            DebugWindow.Log(guidMsg2);
                             LocalLogService.Add($"{LocalLogService.Warning} {guidMsg2}");
                         }
                     }
@@ -343,29 +334,17 @@ namespace ParkingManager
                 else
                 {
                     LocalLogService.Add($"{LocalLogService.Warning} [API] PlanCheckIn hatasi '{spot.SpotId}': {response.Message}");
-                    _ = OfflineSyncService.SaveOperation(new OfflineOperation {
-                        Method = "PATCH", Path = $"/spots/{spot.ApiId}/plan-check-in",
-                        Body   = OfflineSyncService.BuildPlanCheckInJson(
-                                     spot.ApiId ?? Guid.Empty, plate, method, reserveType, isSubscriber,
-                                     spot.ReservedFrom ?? DateTime.Now, spot.ReservedTo),
-                        SpotId = spot.SpotId, Description = $"Plan rezervasyon '{spot.SpotId}'"
-                    }, saveQueueAfter: false);
-                    OfflineSyncService.SaveCache(spot.SpotId,
-                        OfflineSyncService.BuildPlanCheckInPatch(spot.ApiId ?? Guid.Empty, reserveType, plate, spot.ReservedFrom));
+                    if (spot.ApiId.HasValue)
+                        OfflineSyncService.EnqueuePark(spot.ApiId.Value, plate, brand, ownerName, ownerPhone, ownerEmail, ownerAddress, false,
+                            method, amountPaid > 0, amountPaid, spot.ReservedFrom ?? DateTime.Now, spot.ReservedTo, reserveType);
                 }
             }
             catch (Exception apiEx)
             {
                 LocalLogService.Add($"{LocalLogService.Warning} [API] PlanCheckIn exception '{spot.SpotId}': {apiEx.Message}");
-                _ = OfflineSyncService.SaveOperation(new OfflineOperation {
-                    Method = "PATCH", Path = $"/spots/{spot.ApiId}/plan-check-in",
-                    Body   = OfflineSyncService.BuildPlanCheckInJson(
-                                 spot.ApiId ?? Guid.Empty, plate, method, reserveType, isSubscriber,
-                                 spot.ReservedFrom ?? DateTime.Now, spot.ReservedTo),
-                    SpotId = spot.SpotId, Description = $"Plan rezervasyon '{spot.SpotId}'"
-                }, saveQueueAfter: false);
-                OfflineSyncService.SaveCache(spot.SpotId,
-                    OfflineSyncService.BuildPlanCheckInPatch(spot.ApiId ?? Guid.Empty, reserveType, plate, spot.ReservedFrom));
+                if (spot.ApiId.HasValue)
+                    OfflineSyncService.EnqueuePark(spot.ApiId.Value, plate, brand, ownerName, ownerPhone, ownerEmail, ownerAddress, false,
+                        method, amountPaid > 0, amountPaid, spot.ReservedFrom ?? DateTime.Now, spot.ReservedTo, reserveType);
             }
 
             // The label follows the final status, so isDateOnly entries read as "Dolu Tarih" and
@@ -380,13 +359,13 @@ namespace ParkingManager
         /// </summary>
         private async Task EndSessionAsync(ParkingSpot spot)
         {
-            var session = _sessions.Where(s => s.SpotId == spot.SpotId && s.SessionEnd == null)
-                                   .OrderByDescending(s => s.SessionStart).FirstOrDefault();
+            var session = _sessions.Where(s => s.SpotId == spot.SpotId && s.EndTime == null)
+                                   .OrderByDescending(s => s.StartTime).FirstOrDefault();
             var end = DateTime.Now;
             if (session != null)
             {
                 session.CalculateFee(_pricingRule, end);
-                session.SessionEnd = end;
+                session.EndTime = end;
                 session.Status     = ParkingSessionStatus.Completed;
             }
 
@@ -492,18 +471,19 @@ namespace ParkingManager
 
         private void RefreshStats(System.Nullable<decimal> revenue = null)
         {
-            int total = _allSpots.Count;
-            int reserved = _allSpots.Count(s => IsReservedNotLate(s));
-            int cancelled = _allSpots.Count(s => s.Status == SpotStatus.Cancelled);
-            int occupied = total - reserved - cancelled;
-            UpdateStatusIndicators();
+            var stats = MainWindowRules.CountStats(_allSpots, LongParkingHours);
+            int total = stats.Total;
+            int reserved = stats.Reserved;
+            int cancelled = stats.Cancelled;
+            int occupied = stats.Occupied;
+            UpdateStatusBar();
             TxtTotalSpots.Text = total.ToString();
             TxtEmptySpots.Text = occupied.ToString();
             TxtReservedSpots.Text = reserved.ToString();
             TxtCancelledSpots.Text = cancelled.ToString();
-            TxtStdEmpty.Text = _allSpots.Count(s => s.Type == SpotType.Standard && s.Status == SpotStatus.Free).ToString();
-            TxtVipEmpty.Text = _allSpots.Count(s => s.Type == SpotType.VIP && s.Status == SpotStatus.Free).ToString();
-            TxtDisabledEmpty.Text = _allSpots.Count(s => s.Type == SpotType.Disabled && s.Status == SpotStatus.Free).ToString();
+            TxtStdEmpty.Text = stats.StdFree.ToString();
+            TxtVipEmpty.Text = stats.VipFree.ToString();
+            TxtDisabledEmpty.Text = stats.DisabledFree.ToString();
 
             decimal displayRevenue;
             bool     isDataValid;
@@ -670,7 +650,6 @@ namespace ParkingManager
             catch (Exception ex) { System.Windows.MessageBox.Show($"Yükleme hatası: {ex.Message}", "Hata", MessageBoxButton.OK, MessageBoxImage.Error); }
         }
         private void BtnExit_Click(object sender, RoutedEventArgs e) => System.Windows.Application.Current.Shutdown();
-        private void BtnAbout_Click(object sender, RoutedEventArgs e) => System.Windows.MessageBox.Show("Otopark Yönetim Sistemi\nv1.0 | .NET 10", "Hakkında");
 
         private async void BtnSettings_Click(object sender, RoutedEventArgs e)
         {
@@ -678,10 +657,457 @@ namespace ParkingManager
             // opens in API mode only if the server returns at least one spot, and uses local data
             // otherwise.
             await Task.Delay(150);
-            var allSpots = await ApiClient.Current.GetSpotsAsync();
+            var allSpots = await ApiService.Instance.GetSpotsAsync();
             var mode = allSpots is { Count: > 0 } ? SpotLayoutMode.FromApi : SpotLayoutMode.FromLocal;
-            var win  = new SpotLayoutEditorWindow(mode, fromMainWindow: true);
+            var win  = new ParkingEditorWindow(_pricingRule, _floors, mode == SpotLayoutMode.FromApi ? ApiService.Instance : null);
             win.ShowDialog();
+        }
+
+        // ── State of the map, the sessions and the background work ──────────────
+        private List<ParkingFloor> _floors = new();
+        private List<ParkingSpot> _allSpots = new();
+        private List<ParkingSession> _sessions = new();
+        private List<AuditLog> _auditLogs = new();
+        private readonly List<string> _activityLog = new();
+        private PricingRule _pricingRule = LocalAppConfig.Instance.PricingCache ?? new PricingRule();
+        private bool _pricingLoaded;
+        private DateTime? _lastLoadTime;
+        private int _currentFloor = LocalAppConfig.Instance.LastFloor;
+        private ParkingSpot? _selectedSpot;
+        private CanvasShape? _draggedShape;
+        private readonly Dictionary<Guid, (Grid grid, Rectangle body)> _apiIdToGrid = new();
+        private readonly HashSet<Guid> _releasedSpotIds = LocalReleasedSpotsService.LoadAll();
+        /// <summary>Paid releases whose end the server has not confirmed yet, by spot ApiId.</summary>
+        private readonly Dictionary<Guid, decimal> _cctvPendingPickup = new();
+        private decimal? _localDailyRevenue;
+        private DateTime _revenueDate;
+        private readonly HashSet<string> _notifiedLongParkingSpots = new();
+        private readonly HashSet<string> _notifiedUpcomingReservations = new();
+        private readonly bool _createSpotForUnknownPlate = false;
+        private readonly PdfPrintWorker _pdfPrintWorker = new();
+        private string? _tenantName = SessionContext.Current.Profile?.TenantName;
+
+        private bool _isOfflineMode;
+        private bool _isRefreshing;
+        private bool _heartbeatStopped;
+        private readonly DispatcherTimer _heartbeatTimer = new() { Interval = TimeSpan.FromMinutes(1) };
+        private readonly DispatcherTimer _wsHeartbeatTimer = new() { Interval = TimeSpan.FromSeconds(15) };
+        private readonly DispatcherTimer _reconnectTimer = new() { Interval = TimeSpan.FromSeconds(20) };
+        private readonly DispatcherTimer _syncTimer = new() { Interval = TimeSpan.FromSeconds(Math.Max(5, LocalAppConfig.Instance.AutoRefreshIntervalSeconds)) };
+        private readonly DispatcherTimer _clockTimer = new() { Interval = TimeSpan.FromSeconds(1) };
+        private readonly DispatcherTimer _updateTimer = new() { Interval = TimeSpan.FromHours(1) };
+        private readonly System.Threading.CancellationTokenSource _closingCts = new();
+
+        private bool _updateDeclinedOnClose;
+        private bool _mandatoryCountdownStarted;
+        private DateTime _mandatoryDeadline;
+        private DispatcherTimer? _mandatoryTimer;
+        private bool _updateForced;
+        private bool _updateAvailable;
+        private int _updateFoundCount;
+        /// <summary>After this many checks in a row that find the same pending update, it is forced.</summary>
+        private readonly int _updateFoundLimit = 3;
+        private bool _updateChecking;
+        private DateTime? _updateDeadline;
+        private bool _forceClose;
+        private LicenceStatusResponse? _licenceStatus;
+        private readonly LicenceStatusClient _licenceClient = new();
+
+        private bool _isLoggedInAsAdmin;
+        private bool _isEditMode;
+        private bool _isConstructEditMode;
+        private bool _suppressViewboxClick;
+        private readonly Viewbox? _viewbox = null;
+        private readonly Panel? _parkingGridBottomTrafficHost = null;
+        private List<Grid> _floorGridContainers = new();
+        private readonly List<RampSpec> _ramps = new();
+        private readonly List<string> _rampWarningLines = new();
+        private Action? _shellHostSyncVisualsAction;
+        private Action<ParkingSpot>? _shellHostAppendConstructTile;
+        private bool ApplyingRecall = true;
+        private const int MAX_RECENT_SEARCHES = 20;
+        private readonly object _searchLock = new();
+        private readonly List<string> _recentSearches = new();
+        private List<ParkingSpot> _lastSearchResults = new();
+        private int _lastSearchMode;
+
+        // ── Loading: the server first, the local snapshot when it cannot be reached ──
+        private async Task Refresh()
+        {
+            _isRefreshing = true;
+            try
+            {
+                await LoadDataAsync();
+                LocalSyncService.SaveFloors(SessionContext.Current.TenantId?.ToString() ?? string.Empty, _floors);
+            }
+            catch
+            {
+                LoadFloors(false);
+                _allSpots = _floors.SelectMany(f => f.Spots).ToList();
+                SetConnectionState(false);
+                RenderLayout();
+                RefreshStats();
+            }
+            finally { _isRefreshing = false; }
+            RefreshFloorTabs();
+            CheckAndTriggerNotifications();
+        }
+
+        /// <summary>Server pricing is kept for offline starts; without it the kept copy is used.</summary>
+        private Task LoadPriceListsCache()
+        {
+            var config = LocalAppConfig.Instance;
+            if (_pricingLoaded) { config.PricingCache = _pricingRule; config.Save(); }
+            else if (config.PricingCache is { } cached) _pricingRule = cached;
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// A release that the server has not taken yet keeps its spot free in freshly loaded
+        /// floors; once nothing is pending for the spot, its mark is dropped.
+        /// </summary>
+        private void ApplyLocalReleases(List<ParkingFloor> floors)
+        {
+            var pending = OfflineSyncService.GetPendingReleaseSpotIds();
+            foreach (var spot in floors.SelectMany(f => f.Spots).Where(s => s.ApiId is { } id && _releasedSpotIds.Contains(id)))
+            {
+                if (pending.Contains(spot.ApiId!.Value))
+                {
+                    spot.Status = SpotStatus.Free;
+                    spot.LicensePlate = spot.CarModel = string.Empty;
+                    spot.ReservedFrom = spot.ReservedTo = null;
+                }
+                else
+                {
+                    _releasedSpotIds.Remove(spot.ApiId!.Value);
+                    LocalReleasedSpotsService.Remove(spot.ApiId!.Value);
+                }
+            }
+        }
+
+        // ── Drawing ───────────────────────────────────────────────────────────────
+        private void RenderLayout()
+        {
+            ParkingCanvas.Children.Clear();
+            _apiIdToGrid.Clear();
+            if (_floors.ElementAtOrDefault(_currentFloor) is not { } floor) return;
+            foreach (var shape in floor.Shapes) RenderShape(shape);
+            foreach (var spot in floor.Spots) RenderSpot(spot);
+            _shellHostSyncVisualsAction?.Invoke();
+        }
+
+        private void RefreshFloorTabs()
+        {
+            FloorTabs.ItemsSource = null;
+            FloorTabs.ItemsSource = _floors;
+            FloorTabs.SelectedIndex = _currentFloor;
+        }
+
+        private void FloorTabs_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (FloorTabs.SelectedIndex >= 0 && FloorTabs.SelectedIndex != _currentFloor)
+                SelectFloor(FloorTabs.SelectedIndex);
+        }
+
+        private void SelectFloor(int index)
+        {
+            _currentFloor = Math.Max(0, index);
+            LocalAppConfig.Instance.LastFloor = _currentFloor;
+            FloorTabs.SelectedIndex = _currentFloor;
+            RenderLayout();
+        }
+
+        /// <summary>A click on a spot selects it and opens the park or release dialog.</summary>
+        private void SelectSpot(ParkingSpot spot)
+        {
+            _selectedSpot = spot;
+            RenderLayout();
+            _ = OpenSpotAsync(spot);
+        }
+
+        private int LongParkingHours => SessionContext.Current.Settings?.LongParkingWarningHours ?? 4;
+
+        private bool IsLatePickup(ParkingSpot spot) => MainWindowRules.IsLatePickup(spot, LongParkingHours);
+
+        private decimal GetCctvPendingRevenue() => _cctvPendingPickup.Values.Sum();
+
+        private string FindFloorLabel(int floorNumber) =>
+            _floors.FirstOrDefault(f => f.FloorNumber == floorNumber)?.Name ?? floorNumber.ToString();
+
+        private void ScrollSpotIntoView(ParkingSpot? spot)
+        {
+            if (spot == null) return;
+            _mapScrollViewer.ScrollToHorizontalOffset(spot.CanvasX - _mapScrollViewer.ViewportWidth / 2);
+            _mapScrollViewer.ScrollToVerticalOffset(spot.CanvasY - _mapScrollViewer.ViewportHeight / 2);
+        }
+
+        private void CenterMapView()
+        {
+            _mapScrollViewer.ScrollToHorizontalOffset((_mapScrollViewer.ExtentWidth - _mapScrollViewer.ViewportWidth) / 2);
+            _mapScrollViewer.ScrollToVerticalOffset((_mapScrollViewer.ExtentHeight - _mapScrollViewer.ViewportHeight) / 2);
+        }
+
+        private void RestoreZoomFromPrefs() => RecallZoom(this, new RoutedEventArgs());
+
+        // ── Park and release ──────────────────────────────────────────────────────
+        /// <summary>The quick park dialog's answers, handed to the park path in its own order.</summary>
+        private Task ParkVehicleAsync(ParkingSpot spot, string licensePlate, string carModel, PaymentMethod payment, SpotType spotType,
+            bool isMonthly, bool isPaid, string ownerName, string ownerPhone, string ownerEmail, string ownerAddress,
+            DateTime? reservedFrom, DateTime? reservedTo, string notes, decimal amount, bool isDaily) =>
+            ParkVehicleAsync(spot, licensePlate, carModel, notes, spotType, isMonthly, ownerName, ownerPhone, ownerEmail,
+                reservedFrom, reservedTo, ownerAddress, payment, isPaid, amount, isDaily);
+
+        /// <summary>
+        /// Closes the vehicle's session in the local list and the activity log, then on the server
+        /// (the queue entry was written by the caller and stays until the server confirms).
+        /// </summary>
+        private async Task ReleaseVehicleAsync(Guid? spotApiId, Guid? sessionApiId, string spotId, string licensePlate,
+            DateTime reservedFrom, bool isMonthly, PaymentMethod payment, bool isPaid, decimal amount)
+        {
+            foreach (var session in _sessions.Where(s => s.SpotId == spotId && s.IsActive))
+            {
+                session.EndTime = DateTime.Now;
+                session.Status = ParkingSessionStatus.Completed;
+                session.Payment = payment;
+                session.IsPaid = isPaid;
+                session.AmountPaid = amount;
+            }
+            AppendAuditLog($"[{DateTime.Now:HH:mm}] {spotId} {licensePlate} {reservedFrom:HH:mm} {amount:F2}");
+            await EndSessionOnServerAsync(spotApiId, sessionApiId, payment, isPaid, amount);
+        }
+
+        /// <summary>The map's quick release: queues the ended session and sends it like the release dialog does.</summary>
+        private async Task SaveSessionAsync(ParkingSession session, ParkingSpot spot)
+        {
+            decimal fee = session.FinalFee ?? 0m;
+            if (spot.ApiId is { } apiId)
+            {
+                if (!OfflineSyncService.TryConvertPendingParkToClose(apiId, session.Payment, fee > 0, fee, spot.SpotId, spot.LicensePlate, session.EndTime, session.IsMonthly))
+                    OfflineSyncService.EnqueueRelease(apiId, spot.ActiveSessionApiId, session.Payment, fee > 0, fee, spot.SpotId, spot.LicensePlate, session.StartTime, session.IsMonthly);
+                LocalAuditService.Log(AuditAction.SessionEnded, "Session", spot.SpotId, $"{spot.SpotId} - {spot.LicensePlate} - {fee:F2}", _isOfflineMode);
+            }
+            await ReleaseVehicleAsync(spot.ApiId, spot.ActiveSessionApiId, spot.SpotId, spot.LicensePlate, session.StartTime, session.IsMonthly, session.Payment, fee > 0, fee);
+        }
+
+        // ── Messages, status bar and connection ───────────────────────────────────
+        private void ShowToast(string message)
+        {
+            TxtStatus.Text = message;
+            if (LocalAppConfig.Instance.ToastNotificationsEnabled)
+                ToastService.Show("ℹ", UiInfo.AppDisplayName, message);
+        }
+
+        private void ShowSyncMessage(string text) => TxtSyncMessage.Text = text;
+
+        private void UpdateStatusBar()
+        {
+            TxtConnection.Text = _isOfflineMode ? "Offline" : "Online";
+            TxtConnection.Foreground = _isOfflineMode ? Brushes.OrangeRed : Brushes.LightGreen;
+            TxtPendingCount.Text = OfflineSyncService.GetPendingCount().ToString();
+            TxtLastSync.Text = _lastLoadTime?.ToString("HH:mm:ss") ?? "—";
+        }
+
+        private async Task RefreshSyncInfoAsync()
+        {
+            var pending = await Task.Run(OfflineSyncService.GetPendingCount);
+            TxtPendingCount.Text = pending.ToString();
+        }
+
+        private void SetSyncIndicator(bool syncing)
+        {
+            SyncProgress.Visibility = syncing ? Visibility.Visible : Visibility.Collapsed;
+            UpdateSyncButton(syncing, !_isOfflineMode);
+            UpdateStatusBar();
+        }
+
+        private void UpdateSyncButton(bool syncing, bool online) => BtnSyncNow.IsEnabled = !syncing && online;
+
+        /// <summary>
+        /// Offline: the queue collects the work and the reconnect timer looks for the server.
+        /// Online: the ping timer watches the connection again.
+        /// </summary>
+        private void SetConnectionState(bool online)
+        {
+            _isOfflineMode = !online;
+            OfflineSyncService.IsKnownOffline = !online;
+            if (online) { _reconnectTimer.Stop(); _wsHeartbeatTimer.Start(); }
+            else { _wsHeartbeatTimer.Stop(); _reconnectTimer.Start(); }
+            UpdateSyncButton(false, online);
+            UpdateStatusBar();
+        }
+
+        private void SetOfflineMode(bool offline) => SetConnectionState(!offline);
+
+        private void TogglePanel() =>
+            StatsPanel.Visibility = StatsPanel.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
+
+        private void SetupThemeToggle()
+        {
+            ToggleTheme.IsChecked = ThemeManager.IsDark;
+            ToggleTheme.Click += (_, _) => { ThemeManager.IsDark = ToggleTheme.IsChecked == true; ThemeManager.Apply(this); };
+        }
+
+        private void ApplySettings(ParkingManagement.Shared.DTOs.TenantSettingsDto settings)
+        {
+            ThemeManager.LoadSavedTheme();
+            ThemeManager.Apply(this);
+            ToggleTheme.IsChecked = ThemeManager.IsDark;
+            if (settings.AutoRefresh) _syncTimer.Start(); else _syncTimer.Stop();
+        }
+
+        private void SearchWindow_Closed(object? sender, EventArgs e) => RefreshLayoutAndRevenue(null);
+
+        private Task LogActionAsync(string action, string details, string? spotId)
+        {
+            LocalAuditService.Log(AuditAction.StatusChanged, action, spotId ?? string.Empty, details, _isOfflineMode);
+            return Task.CompletedTask;
+        }
+
+        private async Task ShowSyncStatusAsync(Func<Task> work)
+        {
+            SetSyncIndicator(true);
+            try { await work(); }
+            finally { SetSyncIndicator(false); }
+        }
+
+        /// <summary>Sends the spots' layout to the server; with onlyIfId, only the spot of that name or id.</summary>
+        private async Task SyncFloorsPartialAsync(string tenantName, List<ParkingFloor> floors, string? onlyIfId = null)
+        {
+            if (_isOfflineMode) return;
+            foreach (var spot in floors.SelectMany(f => f.Spots).Where(s => s.ApiId.HasValue && (onlyIfId == null || s.Name == onlyIfId || s.SpotId == onlyIfId)))
+                await ApiService.Instance.UpdateSpotAsync(spot.ApiId!.Value, new UpdateSpotRequest
+                {
+                    SpotLabel = spot.SpotId, Type = spot.Type, Status = spot.Status, CanvasX = spot.CanvasX, CanvasY = spot.CanvasY,
+                    Width = spot.Width, Height = spot.Height, Rotation = spot.Rotation, IsEvCharging = spot.IsEvCharging, Notes = spot.Name
+                });
+        }
+
+        // ── Admin and the section map's spot actions ──────────────────────────────
+        private void RequireAdminLogin(Action onSuccess)
+        {
+            if (!SessionContext.Current.HasMinRole(ParkingManagement.Shared.Constants.UserRoles.TenantAdmin))
+            {
+                MessageDialog.ShowWarning(this, UiInfo.AppDisplayName, "Admin rights are needed.");
+                return;
+            }
+            _isLoggedInAsAdmin = true;
+            btn_login.Visibility = Visibility.Collapsed;
+            btn_EditMode.Visibility = btn_editConstruct.Visibility = Visibility.Visible;
+            _idleTimer?.Start();
+            onSuccess();
+        }
+
+        private void BtnLogin_Click(object sender, RoutedEventArgs e) => RequireAdminLogin(() => { });
+
+        private void BtnEditMode_Click(object sender, RoutedEventArgs e) => _isEditMode = btn_EditMode.IsChecked == true;
+
+        private void DeleteSpot_Click(ParkingSpot spot)
+        {
+            _floors.FirstOrDefault(f => f.Spots.Contains(spot))?.Spots.Remove(spot);
+            RefreshLayoutAndRevenue(null);
+        }
+
+        private void MarkSpotAsCongested_Click(ParkingSpot spot)
+        {
+            spot.Status = spot.Status == SpotStatus.Maintenance ? SpotStatus.Free : SpotStatus.Maintenance;
+            RefreshLayoutAndRevenue(null);
+        }
+
+        private void PrintSpotDetailsReport(ParkingSpot spot, bool fullInfo) => OpenReservationPdf(spot);
+
+        private Task MoveSpotToSection(ParkingSpot spot, int column, int row, Viewbox viewbox)
+        {
+            spot.CanvasX = column * spot.Width;
+            spot.CanvasY = row * spot.Height;
+            RenderLayout();
+            return SyncFloorsPartialAsync(_tenantName!, _floors, spot.SpotId);
+        }
+
+        private void RemoveSpotFromSection(ParkingSpot spot)
+        {
+            spot.CanvasX = spot.CanvasY = 0;
+            RenderLayout();
+        }
+
+        private async Task LinkSpotFromDialogAsync(ParkingSpot spot, Action? onSaved)
+        {
+            await OpenSpotAsync(spot);
+            onSaved?.Invoke();
+        }
+
+        private void OpenSectionEditor() => _isConstructEditMode = true;
+
+        private void CloseSectionEditor() => _isConstructEditMode = false;
+
+        private void UncheckAllSectionEditButtons() => btn_editConstruct.IsChecked = false;
+
+        private void EnsureSpotVisibleInOverlay() => ScrollSpotIntoView(_selectedSpot);
+
+        private void EnsureSpotVisibleInOverlay(ParkingSpot spot) => ScrollSpotIntoView(spot);
+
+        // ── Background work of the running window ────────────────────────────────
+        /// <summary>
+        /// Starts the window's timers: the server heartbeat, the connection ping (or the reconnect
+        /// tick while offline), the auto refresh with its queue recovery, the clock and the hourly
+        /// update and licence check.
+        /// </summary>
+        private void StartHeartbeat()
+        {
+            _heartbeatTimer.Tick += Heartbeat;
+            _wsHeartbeatTimer.Tick += WsHeartbeat;
+            _reconnectTimer.Tick += ReconnectTimer_Tick;
+            _syncTimer.Tick += (_, _) => { RefreshTick(); RecoverPendingSync(); };
+            _clockTimer.Tick += Clock_Tick;
+            _updateTimer.Tick += async (_, _) => { await CheckForUpdatesAsync(); await RefreshLicenceBannerAsync(); };
+            _heartbeatTimer.Start();
+            _clockTimer.Start();
+            _updateTimer.Start();
+            if (LocalAppConfig.Instance.AutoRefreshTimerEnabled && (SessionContext.Current.Settings?.AutoRefresh ?? true))
+                _syncTimer.Start();
+            SetConnectionState(!_isOfflineMode);
+        }
+
+        private bool _realtimeSubscribed;
+
+        /// <summary>Connects the realtime hub once signed in; each spot update redraws that spot.</summary>
+        private async Task StartRealtime(string tenantId)
+        {
+            if (!_realtimeSubscribed)
+            {
+                _realtimeSubscribed = true;
+                SignalRService.Instance.SpotUpdated += (spotId, _, isOccupied) => Dispatcher.InvokeAsync(() => OnSpotUpdated(spotId, isOccupied));
+            }
+            await SignalRService.Instance.ConnectAsync(_closingCts.Token);
+        }
+
+        private void OnSpotUpdated(Guid spotId, bool isOccupied)
+        {
+            if (_allSpots.FirstOrDefault(s => s.ApiId == spotId) is not { } spot) return;
+            spot.Status = isOccupied ? SpotStatus.Occupied : SpotStatus.Free;
+            if (_apiIdToGrid.TryGetValue(spotId, out var tile))
+                tile.body.Fill = BrushFromHex(spot.StatusColor);
+            RefreshStats();
+        }
+
+        // ── Updates and shutdown ──────────────────────────────────────────────────
+        private bool IsLicenceStatusKnown() => _licenceStatus?.License != null;
+
+        private void ApplyForcedUpdate()
+        {
+            if (_updateForced) ShowMandatoryUpdateNotice(UpdateService.Instance.AvailableVersion);
+        }
+
+        private void OnUpdateStateChanged() => Dispatcher.InvokeAsync(RefreshUpdateIndicator);
+
+        /// <summary>Stops the timers, the realtime connection and every running check before the window goes.</summary>
+        private void StopBackgroundWork()
+        {
+            _heartbeatStopped = true;
+            foreach (var timer in new[] { _heartbeatTimer, _wsHeartbeatTimer, _reconnectTimer, _syncTimer, _clockTimer, _updateTimer })
+                timer.Stop();
+            _idleTimer?.Stop();
+            _closingCts.Cancel();
+            _ = SignalRService.Instance.DisconnectAsync();
         }
     }
 }

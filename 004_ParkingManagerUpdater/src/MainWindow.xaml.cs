@@ -99,49 +99,12 @@ public partial class MainWindow : Window
         // Timeout reached — proceed anyway; the copy step will surface any lock errors via exception
     }
 
-    // Files that are never overwritten during an update — they are skipped
-    private static readonly HashSet<string> _skipFiles = new(StringComparer.OrdinalIgnoreCase)
-    {
-        "appsettings.json",  // User settings — never overwrite
-        "Updater.exe"        // Cannot overwrite a running process
-    };
-
     private async Task CopyFilesAsync()
     {
         if (!Directory.Exists(_newFilesDir))
             throw new DirectoryNotFoundException($"Folder s novim fajlovima nije pronađen:\n{_newFilesDir}");
 
-        // The file list is taken once, so total stays fixed for the whole copy.
-        var allFiles = Directory.GetFiles(_newFilesDir, "*", SearchOption.AllDirectories);
-        var total    = allFiles.Length;
-        var done     = 0;
-
-        await Task.Run(() =>
-        {
-            foreach (var srcPath in allFiles)
-            {
-                var fileName = Path.GetFileName(srcPath);
-                // Files are matched by name only, so a skipped name is skipped in every subfolder.
-                // Skipped files still count toward done, so the bar reaches 100%.
-                if (_skipFiles.Contains(fileName))
-                {
-                    done++;
-                    UpdateProgress(done, total, $"Preskačem: {fileName}");
-                    continue;
-                }
-
-                var relativePath = Path.GetRelativePath(_newFilesDir, srcPath);
-                var destPath     = Path.Combine(_installDir, relativePath);
-                var destDir      = Path.GetDirectoryName(destPath);
-
-                if (destDir is not null)
-                    Directory.CreateDirectory(destDir);
-
-                File.Copy(srcPath, destPath, overwrite: true);
-                done++;
-                UpdateProgress(done, total, relativePath);
-            }
-        });
+        await Task.Run(() => FileCopier.CopyAll(_newFilesDir, _installDir, UpdateProgress));
 
         // Ensure full progress is shown
         Dispatcher.Invoke(() =>

@@ -30,6 +30,7 @@ public sealed class Document : IDocumentContainer
     /// <summary>Lays every page out, splitting overflowing content onto new pages, then saves the PDF.</summary>
     public void GeneratePdf(string filePath)
     {
+        if (Settings.License == null) throw new InvalidOperationException("Set QuestPDF.Settings.License before generating a document.");
         SystemFontResolver.Install();
         using var measure = XGraphics.CreateMeasureContext(new XSize(2000, 2000), XGraphicsUnit.Point, XPageDirection.Downwards);
         var planned = _pages.SelectMany(p => p.Slices(measure).Select(slice => (Page: p, Slice: slice))).ToList();

@@ -5,6 +5,6 @@ namespace QuestPDF;
 
 public static class Settings
 {
-    /// <summary>Kept only because the callers set it; the stand-in does not check it.</summary>
+    /// <summary>Must be set before a document is generated; the type itself is not checked.</summary>
     public static LicenseType? License { get; set; }
 }

@@ -13,7 +13,8 @@ internal static class TestHome
     [ModuleInitializer]
     internal static void Init()
     {
-        Directory.CreateDirectory(Dir);
+        // The documents folder must exist, or the user's documents path reads as empty here.
+        Directory.CreateDirectory(Path.Combine(Dir, "Documents"));
         Environment.SetEnvironmentVariable("HOME", Dir);
         Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", null);
     }

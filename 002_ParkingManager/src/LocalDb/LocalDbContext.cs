@@ -1,5 +1,7 @@
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
 using ParkingManager.LocalDb.Entities;
+using ParkingManager.Services;
 
 namespace ParkingManager.LocalDb;
 
@@ -15,4 +17,16 @@ public class LocalDbContext : DbContext
     public DbSet<LocalFloorSnapshot> FloorSnapshots => Set<LocalFloorSnapshot>();
     public DbSet<LocalReleasedSpot> ReleasedSpots => Set<LocalReleasedSpot>();
     public DbSet<OfflineQueueEntry> OfflineQueue => Set<OfflineQueueEntry>();
+
+    protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder) =>
+        optionsBuilder
+            // Unpooled, so no handle stays open on the file that EnsureCreated may delete and a
+            // restore may overwrite.
+            .UseSqlite($"Data Source={Path.Combine(AppPaths.BaseDir, AppConstants.LocalUserCacheDbFileName)};Pooling=False")
+            // The model snapshot names its entities by hidden strings, so it never matches this
+            // model; that difference must not stop Migrate from applying the migrations.
+            .ConfigureWarnings(w => w.Ignore(RelationalEventId.PendingModelChangesWarning));
+
+    protected override void OnModelCreating(ModelBuilder modelBuilder) =>
+        modelBuilder.Entity<OfflineQueueEntry>().Property(e => e.Status).HasConversion<string>();
 }

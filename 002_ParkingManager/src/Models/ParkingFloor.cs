@@ -16,5 +16,9 @@ namespace ParkingManager.Models
         public string Name => CustomName ?? (FloorNumber == 0 ? "Prizemlje" : $"Sprat {FloorNumber}");
         public ObservableCollection<ParkingSpot> Spots { get; set; } = new();
         public List<CanvasShape> Shapes { get; set; } = new();   
+
+        /// <summary>Told the new spot's code when a spot is added to this floor from the map.</summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        public Action<string>? OnLayoutChanged { get; set; }
     }
 }

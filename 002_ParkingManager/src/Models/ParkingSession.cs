@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace ParkingManager.Models
 {
@@ -36,6 +37,30 @@ namespace ParkingManager.Models
 
         public TimeSpan Duration => (EndTime.HasValue ? EndTime.Value : DateTime.Now) - StartTime;
 
+        /// <summary>A session runs while it has no end time.</summary>
+        public bool IsActive => EndTime == null;
+
+        /// <summary>Set when the session is closed from the map; the server keeps its own state.</summary>
+        public ParkingSessionStatus Status { get; set; } = ParkingSessionStatus.Active;
+
+        /// <summary>The fee fixed at check-out by <see cref="CalculateFee"/>; null while the session runs.</summary>
+        public decimal? FinalFee { get; set; }
+
+        /// <summary>
+        /// Hourly fee for every started hour up to <paramref name="end"/> (at least one hour); a
+        /// monthly session has paid in advance and owes nothing here.
+        /// </summary>
+        public decimal CalculateFee(PricingRule rule, DateTime end)
+        {
+            var hours = Math.Max(1, (int)Math.Ceiling((end - StartTime).TotalHours));
+            FinalFee = IsMonthly ? 0m : hours * rule.HourlyRate;
+            return FinalFee.Value;
+        }
+
+        /// <summary>Plate in comparable form: letters and digits only, upper case ("kr 12-34" gives "KR1234").</summary>
+        public static string NormalizeRegistration(string? plate) =>
+            new string((plate ?? string.Empty).Where(char.IsLetterOrDigit).ToArray()).ToUpperInvariant();
+
         public string RentalTypeLabel =>
             IsMonthly ? "Mjesečni" : IsDaily ? "Dnevni" : "Satni";
 
@@ -61,4 +86,6 @@ namespace ParkingManager.Models
             }
         }
     }
+
+    public enum ParkingSessionStatus { Active, Completed }
 }

@@ -8,7 +8,7 @@ namespace ParkingManager.Models;
 /// <summary>
 /// Observable ViewModel for a parking spot — placed on canvas and in list.
 /// </summary>
-public class ParkingSpot : INotifyPropertyChanged
+public partial class ParkingSpot : INotifyPropertyChanged
 {
     /// <summary>
     /// Text fields start empty rather than null, so bindings and string use see "" on a new spot.

@@ -15,6 +15,11 @@ public static class ApiRoutes
     public const string Profile = "tenant/profile";
     public const string ServiceCatalog = "services";
     public const string Heartbeat = "clients/heartbeat";
+    public const string ClientVersion = "clients/version";
+    public const string OfflineGrant = "clients/offline-grant";
+    public const string LicenceStatus = "license/status";
+    public const string SwitchParking = "auth/switch-parking";
+    public const string ActiveMonthlySessions = "sessions/monthly/active";
 }
 
 /// <summary>Routes with their query prefixes, and the date formats that the API takes.</summary>

@@ -190,7 +190,7 @@ public sealed partial class ApiService
         Guid sessionId,
         PaymentMethod paymentMethod,
         bool isPaid,
-        decimal? amountOverride)
+        decimal? amountOverride = null)
     {
         EnsureAuth();
         try

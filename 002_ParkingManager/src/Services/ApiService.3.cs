@@ -95,24 +95,7 @@ public sealed partial class ApiService
 
             var dtos = result?.Data?.ToList() ?? new List<ParkingSessionDto>();
 
-            // SessionType is mapped from the DTO's Type field; the other fields are copied by
-            // matching name.
-            return dtos.Select(dto => new ParkingSession
-            {
-                Id = dto.Id,
-                TenantId = TenantId,
-                PlateNumber = dto.PlateNumber,
-                EntryTime = dto.EntryTime,
-                ExitTime = dto.ExitTime,
-                CustomerId = dto.CustomerId,
-                ParkingSpaceId = dto.ParkingSpaceId,
-                TicketId = dto.TicketId,
-                SubscriptionPlanId = dto.SubscriptionPlanId,
-                TotalAmount = dto.TotalAmount,
-                AmountPaid = dto.AmountPaid,
-                SessionType = dto.Type,
-                ExitOfflineTicketId = dto.ExitOfflineTicketId
-            }).ToList();
+            return dtos.Select(ToParkingSession).ToList();
         }
         catch
         {
@@ -139,14 +122,14 @@ public sealed partial class ApiService
             {
                 Id = dto.Id,
                 TenantId = TenantId,
-                CreatedAt = dto.CreatedAt,
+                Time = dto.CreatedAt.FromApiUtc(),
                 UserId = dto.UserId,
-                UserName = dto.UserName,
+                User = dto.UserName,
                 Action = dto.Action,
                 EntityName = dto.EntityName,
-                EntityId = dto.EntityId,
+                SpotId = dto.EntityId,
                 PrimaryKey = dto.PrimaryKey,
-                Changes = dto.Changes,
+                Details = dto.Changes ?? string.Empty,
                 ChangesJson = dto.ChangesJson
             }).ToList();
         }
@@ -172,14 +155,14 @@ public sealed partial class ApiService
             {
                 Id = dto.Id,
                 TenantId = TenantId,
-                CreatedAt = dto.CreatedAt,
+                Time = dto.CreatedAt.FromApiUtc(),
                 UserId = dto.UserId,
-                UserName = dto.UserName,
+                User = dto.UserName,
                 Action = dto.Action,
                 EntityName = dto.EntityName,
-                EntityId = dto.EntityId,
+                SpotId = dto.EntityId,
                 PrimaryKey = dto.PrimaryKey,
-                Changes = dto.Changes,
+                Details = dto.Changes ?? string.Empty,
                 ChangesJson = dto.ChangesJson
             }).ToList();
         }

@@ -78,7 +78,23 @@ public sealed partial class ApiService
             // Newest entry first; the range query below keeps server order.
             return response?.Data?
                 .Select(dto => ToParkingSession(dto))
-                .OrderByDescending(session => session.EntryTime)
+                .OrderByDescending(session => session.StartTime)
+                .ToList() ?? new List<ParkingSession>();
+        }
+        catch
+        {
+            return new List<ParkingSession>();
+        }
+    }
+
+    public async Task<List<ParkingSession>> GetActiveMonthlySessionsAsync()
+    {
+        ApplyAuthHeader();
+        try
+        {
+            var response = await _http.GetFromJsonAsync<ApiResponse<IEnumerable<ParkingSessionDto>>>(ApiRoutes.ActiveMonthlySessions, JsonOptions);
+            return response?.Data?
+                .Select(dto => ToParkingSession(dto))
                 .ToList() ?? new List<ParkingSession>();
         }
         catch

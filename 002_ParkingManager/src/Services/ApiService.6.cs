@@ -43,8 +43,8 @@ namespace ParkingManager.Services
                     if (tenants.Count == 1)
                     {
                         var tenantId = tenants[0].Id;
-                        // Pending auth must be stored before SelectTenantAsync, which is handed
-                        // only the user id and tenant id.
+                        // Pending auth must be stored before SwitchParkingAsync, which is handed
+                        // only the tenant id and signs in with the pending token.
                         SessionContext.Current.SetPendingAuth(
                             login.Token,
                             login.User.Id.ToString(),
@@ -53,7 +53,7 @@ namespace ParkingManager.Services
                             login.RefreshToken,
                             login.User.Email);
 
-                        var (selected, value, error) = await SelectTenantAsync(login.User.Id.ToString(), tenantId);
+                        var (selected, value, error) = await SwitchParkingAsync(tenantId);
                         if (!selected)
                         {
                             // A failed automatic selection clears the pending auth so no

@@ -21,7 +21,7 @@ namespace ParkingManager.Services
             EnsureAuthHeader();
             try
             {
-                var res = await _http.PostAsync($"{id}", null);
+                var res = await _http.PostAsync($"{lr.sr.KZ()}{id}{lr.sr.kv()}", null);
                 if (res.IsSuccessStatusCode)
                     return (true, null);
                 var response = await res.Content.ReadFromJsonAsync<ApiResponse>(JsonOptions);
@@ -39,7 +39,7 @@ namespace ParkingManager.Services
             try
             {
                 EnsureAuthHeader();
-                var res = await _http.PostAsync($"{parkingId}", null);
+                var res = await _http.PostAsync($"{ApiRoutes.SwitchParking}/{parkingId}", null);
                 if (!res.IsSuccessStatusCode)
                 {
                     string? error = null;
@@ -67,7 +67,7 @@ namespace ParkingManager.Services
                         data.Token,
                         data.User.Id.ToString(),
                         parkingId,
-                        string.Concat(data.User.FirstName, "", data.User.LastName).Trim(),
+                        string.Concat(data.User.FirstName, lr.sr.Cg(), data.User.LastName).Trim(),
                         data.User.Role.ToString(),
                         data.LicenseDaysRemaining,
                         data.RefreshToken,
@@ -90,8 +90,8 @@ namespace ParkingManager.Services
             try
             {
                 EnsureAuthHeader();
-                using var request = new HttpRequestMessage(HttpMethod.Post, "");
-                request.Headers.TryAddWithoutValidation("", UpdateService.Instance.CurrentVersionString);
+                using var request = new HttpRequestMessage(HttpMethod.Post, ApiRoutes.ClientVersion);
+                request.Headers.TryAddWithoutValidation("X-Client-Version", UpdateService.Instance.CurrentVersionString);
                 await _http.SendAsync(request);
             }
             catch { }
@@ -105,7 +105,7 @@ namespace ParkingManager.Services
             EnsureAuthHeader();
             try
             {
-                var res = await _http.PutAsJsonAsync($"{id}", value, JsonOptions);
+                var res = await _http.PutAsJsonAsync($"{ApiRoutes.Spots}/{id}/flag", value, JsonOptions);
                 return res.IsSuccessStatusCode;
             }
             catch { return false; }
@@ -121,18 +121,18 @@ namespace ParkingManager.Services
             string? carModel,
             string? ownerName,
             string? ownerPhone,
-            string? ownerEmail,
-            string? ownerAddress,
             bool isMonthly,
-            bool isDaily,
+            PaymentMethod paymentMethod,
             bool isPaid,
             decimal amountPaid,
-            PaymentMethod paymentMethod)
+            string? ownerEmail = null,
+            bool isDaily = false,
+            string? ownerAddress = null)
         {
             EnsureAuthHeader();
             try
             {
-                var res = await _http.PostAsJsonAsync("", new StartSessionRequest
+                var res = await _http.PostAsJsonAsync(ApiRoutes.ParkingSessions, new StartSessionRequest
                 {
                     SpotId = spotId,
                     LicensePlate = licensePlate,
@@ -160,7 +160,7 @@ namespace ParkingManager.Services
             EnsureAuthHeader();
             try
             {
-                var res = await _http.PutAsJsonAsync($"{floorId}",
+                var res = await _http.PutAsJsonAsync($"{ApiRoutes.ParkingFloors}/{floorId}",
                     new UpdateFloorRequest { Name = name }, JsonOptions);
                 return res.IsSuccessStatusCode;
             }
@@ -175,7 +175,7 @@ namespace ParkingManager.Services
             EnsureAuthHeader();
             try
             {
-                var res = await _http.PutAsJsonAsync($"{floorId}",
+                var res = await _http.PutAsJsonAsync($"{ApiRoutes.ParkingFloors}/{floorId}",
                     new UpdateFloorRequest { ShapesJson = shapesJson }, JsonOptions);
                 return res.IsSuccessStatusCode;
             }

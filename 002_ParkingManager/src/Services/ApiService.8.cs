@@ -105,4 +105,39 @@ public sealed partial class ApiService
             return true; // network unreachable → fail-open
         }
     }
+
+    /// <summary>
+    /// Asks the server whether the tenant holds an active licence: <c>false</c> only when the
+    /// server answers 403, <c>true</c> on success, <c>null</c> when the answer is unknown.
+    /// </summary>
+    public async Task<bool?> CheckLicenceAsync()
+    {
+        try
+        {
+            ApplyAuthHeader();
+            var response = await _http.GetAsync(ApiRoutes.LicenceStatus);
+            if (response.StatusCode == System.Net.HttpStatusCode.Forbidden)
+                return false;
+            return response.IsSuccessStatusCode ? true : null;
+        }
+        catch
+        {
+            return null;
+        }
+    }
+
+    /// <summary>Fetches the server-signed offline grant; null when none could be had.</summary>
+    public async Task<string?> FetchOfflineGrantAsync()
+    {
+        ApplyAuthHeader();
+        try
+        {
+            var response = await _http.GetFromJsonAsync<ApiResponse<string>>(ApiRoutes.OfflineGrant, _jsonOpts);
+            return response?.Data;
+        }
+        catch
+        {
+            return null;
+        }
+    }
 }

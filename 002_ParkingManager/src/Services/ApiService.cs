@@ -134,6 +134,43 @@ public sealed partial class ApiService
 
     private readonly HttpClient _client = CreateClient();
 
+    // The parts of this class name the one client and the one set of JSON options differently.
+    private HttpClient _httpClient => _client;
+    private HttpClient _http => _client;
+    private static JsonSerializerOptions _jsonOptions => JsonOpts;
+    private static JsonSerializerOptions JsonOptions => JsonOpts;
+    private static JsonSerializerOptions _jsonOpts => JsonOpts;
+
+    /// <summary>Client for <see cref="AppConstants.ApiBaseUrl"/> behind <see cref="ContentTimeoutHandler"/>.
+    /// While no absolute address is stored, BaseAddress stays unset and each call fails into its
+    /// own failure answer.</summary>
+    private static HttpClient CreateClient() =>
+        new(new ContentTimeoutHandler { InnerHandler = new HttpClientHandler() })
+        {
+            BaseAddress = Uri.TryCreate(AppConstants.ApiBaseUrl, UriKind.Absolute, out var baseUri) ? baseUri : null
+        };
+
+    /// <summary>A client for the same address that carries no session token.</summary>
+    public HttpClient CreatePublicClient() => CreateClient();
+
+    /// <summary>Puts the session's bearer token on the client, rewriting it only when it changed.</summary>
+    private void ApplyAuthHeader()
+    {
+        var token = SessionContext.Current.Token;
+        if (_client.DefaultRequestHeaders.Authorization?.Parameter != token)
+            _client.DefaultRequestHeaders.Authorization =
+                token is null ? null : new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+    }
+
+    private void ApplyAuthorizationHeader() => ApplyAuthHeader();
+    private void EnsureAuth() => ApplyAuthHeader();
+    private void EnsureAuthHeader() => ApplyAuthHeader();
+    private void EnsureHttpClient() => ApplyAuthHeader();
+    private void EnsureInitializedAsync() => ApplyAuthHeader();
+
+    /// <summary>The signed-in tenant, stamped on records whose DTO does not carry it.</summary>
+    private static Guid? TenantId => SessionContext.Current.TenantId;
+
     public ApiService()
     {
     }
@@ -143,13 +180,15 @@ public sealed partial class ApiService
     /// <summary>Remove a blacklist entry by its GUID identifier.</summary>
     public async Task<bool> RemoveFromBlacklistAsync(Guid id)
     {
-        var resp = await _client.DeleteAsync(ApiRoutes.Blacklist);
+        ApplyAuthHeader();
+        var resp = await _client.DeleteAsync($"{ApiRoutes.Blacklist}/{id}");
         resp.EnsureSuccessStatusCode();
         return true;
     }
 
     public async Task<(bool IsBlocked, string Reason)> CheckBlacklistAsync(string licensePlate)
     {
+        ApplyAuthHeader();
         // The plate is trimmed and escaped because it becomes part of the URL path.
         var resp = await _client.GetAsync(
             $"{ApiRoutes.BlacklistCheck(System.Uri.EscapeDataString(licensePlate.Trim()))}");
@@ -168,10 +207,11 @@ public sealed partial class ApiService
 
     public async Task<List<InvoiceDto>> GetMyIssuedInvoicesAsync()
     {
+        ApplyAuthHeader();
         try
         {
             var resp = await _client.GetFromJsonAsync<ApiResponse<PagedResponse<InvoiceDto>>>(
-                ApiRoutes.Invoices);
+                ApiRoutes.Invoices, JsonOpts);
             // Any failure, including a missing Data or Items, gives an empty list. Callers cannot
             // tell an error apart from having no invoices.
             return resp?.Data?.Items ?? [];
@@ -181,6 +221,7 @@ public sealed partial class ApiService
 
     public async Task<byte[]?> GetInvoicePdfBytesAsync(Guid invoiceId)
     {
+        ApplyAuthHeader();
         try
         {
             var url = $"{ApiRoutes.Invoices}/{invoiceId}/pdf";
@@ -200,12 +241,13 @@ public sealed partial class ApiService
     // -- Service catalog ──────────────────────────────────────────────────────
     public async Task<List<ServiceDto>> GetServiceCatalogAsync()
     {
+        ApplyAuthHeader();
         try
         {
             // The catalogue is read as a bare list. The other list calls read an ApiResponse
             // wrapper holding a page.
             return await _client.GetFromJsonAsync<List<ServiceDto>>(
-                       ApiRoutes.ServiceCatalog) ?? [];
+                       ApiRoutes.ServiceCatalog, JsonOpts) ?? [];
         }
         catch { return []; }
     }
@@ -214,6 +256,7 @@ public sealed partial class ApiService
 
     public async Task<List<CustomerDto>> GetCustomersAsync()
     {
+        ApplyAuthHeader();
         try
         {
             var resp = await _client.GetFromJsonAsync<ApiResponse<PagedResponse<CustomerDto>>>(
@@ -227,6 +270,7 @@ public sealed partial class ApiService
     public async Task SendHeartbeatAsync()
     {
         // The response status is never checked. Only exceptions are swallowed.
+        ApplyAuthHeader();
         try { await _client.PostAsync(ApiRoutes.Heartbeat, null); }
         catch { /* non-critical */ }
     }
@@ -283,4 +327,37 @@ public sealed partial class ApiService
 
         return spot;
     }
+
+    private static ParkingFloor MapFloor(ParkingFloorDto dto) => new()
+    {
+        ApiId       = dto.Id,
+        FloorNumber = dto.FloorNumber,
+        CustomName  = dto.Name,
+        Spots       = new(dto.Spots.Select(ToModel)),
+        Shapes      = string.IsNullOrEmpty(dto.ShapesJson)
+            ? new()
+            : JsonSerializer.Deserialize<List<CanvasShape>>(dto.ShapesJson, JsonOpts) ?? new(),
+    };
+
+    /// <summary>The API sends UTC times; the session model holds local ones.</summary>
+    private static ParkingSession ToParkingSession(ParkingSessionDto dto) => new()
+    {
+        Id                  = dto.Id,
+        SpotId              = dto.SpotLabel,
+        CarModel            = dto.CarModel   ?? string.Empty,
+        LicensePlate        = dto.LicensePlate,
+        OwnerName           = dto.OwnerName  ?? string.Empty,
+        OwnerPhone          = dto.OwnerPhone ?? string.Empty,
+        CustomerEmail       = dto.CustomerEmail,
+        CustomerId          = dto.CustomerId,
+        StartTime           = dto.StartTime.FromApiUtc(),
+        EndTime             = dto.EndTime.FromApiUtc(),
+        MonthlyPaidUntil    = dto.MonthlyPaidUntil,
+        IsMonthly           = dto.IsMonthly,
+        IsDaily             = dto.IsDaily,
+        AmountPaid          = dto.AmountPaid,
+        Payment             = dto.PaymentMethod,
+        IsPaid              = dto.IsPaid,
+        LoyaltyPointsEarned = dto.LoyaltyPointsEarned,
+    };
 }

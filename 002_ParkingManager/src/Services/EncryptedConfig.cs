@@ -35,7 +35,7 @@ public static class EncryptedConfig
     // ─── Well-known keys ────────────────────────────────────────────
 
     /// <summary>API base URL, stored encrypted.</summary>
-    public static void SetApiUrl(string url) => Set(Obf.S("ap1R"), url);
+    public static void SetApiUrl(string url) => Set(lr.sr.GL(), url);
 
     // ─── Cert pinning ────────────────────────────────────────────────
     public static void SetCertThumbprint(string fp) => Set(Obf.S("ap1C0_fn"), fp);

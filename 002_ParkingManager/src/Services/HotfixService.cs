@@ -215,26 +215,33 @@ namespace ParkingManager.Services
             if (!HotfixReady || LatestManifest == null || _stagingDir == null || !Directory.Exists(_stagingDir))
                 return;
 
-            var install = AppContext.BaseDirectory.TrimEnd('\\', '/');
-            var updater = Path.Combine(install, "ParkingManagerUpdater.exe");
-            if (!File.Exists(updater)) return;
+            var psi = UpdaterStart(_stagingDir);
+            if (!File.Exists(psi.FileName)) return;
 
             BackupCurrent();
             RecordApplied();
 
             try
             {
-                var psi = new ProcessStartInfo
-                {
-                    FileName = updater,
-                    Arguments = $"\"{install}\" \"{_stagingDir}\"",
-                    UseShellExecute = true,
-                };
                 Process.Start(psi);
             }
             catch { return; }
 
             Environment.Exit(0);
+        }
+
+        /// <summary>
+        /// The hand-off of hotfixes and updates to the updater beside the app:
+        /// <c>Updater.exe &lt;install_dir&gt; &lt;new_files_dir&gt;</c>.
+        /// </summary>
+        internal static ProcessStartInfo UpdaterStart(string stagedFolder)
+        {
+            var install = AppContext.BaseDirectory.TrimEnd('\\', '/');
+            return new ProcessStartInfo(Path.Combine(install, "Updater.exe"))
+            {
+                ArgumentList = { install, stagedFolder },
+                UseShellExecute = true,
+            };
         }
 
         private void RecordApplied()

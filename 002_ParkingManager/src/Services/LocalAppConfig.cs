@@ -25,6 +25,8 @@ public class LocalAppConfig
     public bool QuickParkFromGarage { get; set; } = false;
     public bool AutoRefreshTimerEnabled { get; set; } = true;
     public int AutoRefreshIntervalSeconds { get; set; } = 60;
+    /// <summary>Minutes without mouse or keyboard input before the operator is logged out.</summary>
+    public int LockTimeoutMinutes { get; set; } = 15;
     public bool LockParkingZoom { get; set; } = false;
     public double ParkingZoom { get; set; } = 1.0;
     public double ParkingScrollX { get; set; } = 0.0;
@@ -52,6 +54,12 @@ public class LocalAppConfig
 
     public TenantSettingsDto? SettingsCache { get; set; }
     public Models.PricingRule? PricingCache { get; set; }
+    /// <summary>The operator's tenants, in the order they chose.</summary>
+    public List<LocalDb.Entities.LocalTenant> Tenants { get; set; } = new();
+
+    public void ReplaceTenants(List<LocalDb.Entities.LocalTenant> tenants) => Tenants = tenants;
+
+    public string? GetServerBaseUrl() => AppConstants.ApiBaseUrl;
 
     private static readonly string _configPath =
         System.IO.Path.Combine(AppPaths.BaseDir, "appconfig.json");
@@ -61,7 +69,7 @@ public class LocalAppConfig
     /// </summary>
     public static LocalAppConfig Instance { get; private set; } = Load();
 
-    private static LocalAppConfig Load()
+    public static LocalAppConfig Load()
     {
         var opts = new System.Text.Json.JsonSerializerOptions { WriteIndented = true };
         try

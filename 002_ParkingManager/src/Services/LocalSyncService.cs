@@ -23,7 +23,12 @@ namespace ParkingManager.Services
             ReferenceHandler = ReferenceHandler.IgnoreCycles
         };
 
+        /// <summary>Raised after a floor snapshot is saved, on the thread that saved it.</summary>
+        public static event Action? Changed;
+
         // ── Floor snapshot ────────────────────────────
+        public static Task SaveFloorsAsync(string tenantId, List<ParkingFloor> floors) => Task.Run(() => SaveFloors(tenantId, floors));
+
         public static void SaveFloors(string tenantId, List<ParkingFloor> floors)
         {
             try
@@ -48,6 +53,7 @@ namespace ParkingManager.Services
                     });
                 }
                 db.SaveChanges();
+                Changed?.Invoke();
             }
             catch { }
         }

@@ -462,7 +462,7 @@ namespace ParkingManager.Services
                 // The window starts at local midnight, so days = 10 covers the last ten full days
                 // plus today.
                 var from = DateTime.Today.AddDays(-days);
-                var serverSessions = await ApiService.Instance.GetCompletedSessionsAsync(from, DateTime.Now);
+                var serverSessions = await ApiService.Instance.GetActiveSessionsAsync(from, DateTime.Now);
                 if (serverSessions.Count == 0) return;
 
                 using var db = new LocalDbContext();

@@ -21,6 +21,11 @@ public sealed class SessionContext
     public static readonly SessionContext Current = new();
 
     /// <summary>
+    /// Tenant id of the demo data; local records stored under it are read with every tenant's own.
+    /// </summary>
+    public const string DemoTenantId = "00000000-0000-0000-0000-000000000000";
+
+    /// <summary>
     /// A new random 256-byte key is drawn each process start, so the stored bytes only make sense
     /// within this run. Tokens longer than 256 bytes reuse the key cyclically through i % length.
     /// </summary>

@@ -49,7 +49,7 @@ public sealed class SignalRService
             .WithAutomaticReconnect()
             .Build();
 
-        _connection.On<SpotUpdatedPayload>("SpotUpdated", HandleSpotUpdated);
+        _connection.On<SpotUpdatedPayload>(SignalREvents.SpotUpdated, HandleSpotUpdated);
 
         try { await _connection.StartAsync(ct); } catch { }
     }

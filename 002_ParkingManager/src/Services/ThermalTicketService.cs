@@ -4,6 +4,10 @@ using QRCoder;
 
 namespace ParkingManager.Services;
 
+// GDI+ names; the project-wide aliases point Color and Brushes at WPF.
+using Brushes = System.Drawing.Brushes;
+using Color = System.Drawing.Color;
+
 /// <summary>
 /// Emite el ticket de entrada en la impresora térmica del equipo local.
 /// El token con el QR lo genera el propio ParkingManager

@@ -13,7 +13,7 @@ namespace ParkingManager.Services;
 
 /// <summary>
 /// Background updater: polls /api/admin/version, downloads the ZIP asset,
-/// extracts it under the temp folder, and on user request launches the app
+/// extracts it under the temp folder, and on user request launches the updater
 /// with the staged folder so the update can be applied.
 /// </summary>
 public sealed class UpdateService
@@ -25,6 +25,7 @@ public sealed class UpdateService
     public bool IsDownloading { get; private set; }
     public double DownloadProgress { get; private set; }
     public AppReleaseDto? LatestRelease { get; private set; }
+    public string? AvailableVersion => LatestRelease?.Version;
     public string? LastError { get; private set; }
     public event Action? StateChanged;
 
@@ -157,21 +158,19 @@ public sealed class UpdateService
         }
     }
 
+    /// <summary>Downloads and stages the update unless it is staged already.</summary>
+    public Task DownloadAndOpenAsync(CancellationToken ct = default)
+        => UpdateReady ? Task.CompletedTask : DownloadAsync(null, ct);
+
     public void LaunchInstallerAndExit()
     {
         if (!UpdateReady || _stagedFolder is null || !Directory.Exists(_stagedFolder)) return;
 
-        var currentExe = Path.Combine(AppContext.BaseDirectory.TrimEnd('\\', '/'), "ParkingManager.exe");
-        if (!File.Exists(currentExe)) return;
+        var psi = HotfixService.UpdaterStart(_stagedFolder);
+        if (!File.Exists(psi.FileName)) return;
 
         try
         {
-            var psi = new ProcessStartInfo
-            {
-                FileName = currentExe,
-                Arguments = $"--apply-update \"{AppContext.BaseDirectory.TrimEnd('\\', '/')}\" \"{_stagedFolder}\"",
-                UseShellExecute = true,
-            };
             Process.Start(psi);
         }
         catch { /* ignore */ }

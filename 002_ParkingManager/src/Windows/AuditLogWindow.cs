@@ -19,6 +19,10 @@ public partial class AuditLogWindow : Window
     public AuditLogWindow(List<AuditLog> logs)
     {
         InitializeComponent();
+        // The action filter offers every AuditAction by name after its "all" entry, as ApplyFilter
+        // parses the selected item's text.
+        foreach (var name in Enum.GetNames<AuditAction>())
+            ActionFilter.Items.Add(new ComboBoxItem { Content = name });
         _allLogs = logs;
         ApplyFilter();
     }

@@ -92,7 +92,7 @@ namespace ParkingManager.Windows
             {
                 // Falls back to the session's last paid amount when no pricing rule is returned,
                 // so the dialog always opens with a suggested amount.
-                var currentRule = await ApiService.Instance.GetPricingAsync();
+                var currentRule = await ApiService.Instance.GetPricingRulesAsync();
                 var dialog = new ExtendMonthlyDialog(
                     session.OwnerName,
                     session.LicensePlate,
@@ -104,7 +104,7 @@ namespace ParkingManager.Windows
 
                 if (dialog.ShowDialog() == true)
                 {
-                    bool success = await ApiService.Instance.ExtendMonthlySessionAsync(
+                    bool success = await ApiService.Instance.PayMonthlySessionAsync(
                         session.Id, dialog.AmountPaid, dialog.SelectedPayment, dialog.IsPaid);
 
                     if (success)

@@ -18,10 +18,10 @@ public partial class ParkingEditorWindow : Window
     // ── Audit helper ──────────────────────────────────────────────────────────
     private void LogAudit(AuditAction action, string? spotId, string details)
     {
-        avn?.Invoke(new AuditLog { Action = action, SpotId = spotId, Details = details });
+        AuditLogged?.Invoke(new AuditLog { Action = action, SpotId = spotId, Details = details });
         // The logging task is discarded, so the UI never waits on it and its failures are not
         // observed here. The local callback runs first either way.
-        _ = avt?.LogAuditAsync(action, BackToBack.Dd(), spotId, details);
+        _ = _apiService?.LogAuditAsync(action, BackToBack.Dd(), spotId, details);
     }
 
     // ── Canvas ⟷ Model conversion ─────────────────────────────────────────────
@@ -30,7 +30,7 @@ public partial class ParkingEditorWindow : Window
     {
         var model = new CanvasShape
         {
-            Floor       = avr,
+            Floor       = _currentFloor,
             StrokeThickness = shape.StrokeThickness,
         };
 
@@ -189,6 +189,39 @@ public partial class ParkingEditorWindow : Window
         catch { return Brushes.White; }
     }
 
+    /// <summary>Builds a spot's canvas element: a tile in the spot's colour with its type icon and label.</summary>
+    private Grid RenderSpot(ParkingSpot spot)
+    {
+        var grid = new Grid { Cursor = Cursors.Hand };
+        UpdateSpotElement(grid, spot);
+        return grid;
+    }
+
+    /// <summary>Redraws a spot's element in place from the spot's size, rotation, colour, icon and label.</summary>
+    private void UpdateSpotElement(UIElement element, ParkingSpot spot)
+    {
+        if (element is not Grid grid) return;
+        grid.Width = spot.Width;
+        grid.Height = spot.Height;
+        grid.ToolTip = spot.SpotId;
+        grid.RenderTransformOrigin = new Point(0.5, 0.5);
+        grid.RenderTransform = new RotateTransform(spot.Rotation);
+        grid.Children.Clear();
+        grid.Children.Add(new Rectangle { RadiusX = 4, RadiusY = 4, Fill = ParseBrush(spot.StatusColor), Stroke = Brushes.White, StrokeThickness = 1.2 });
+        grid.Children.Add(new TextBlock
+        {
+            Text = spot.TypeIcon + "\n" + spot.SpotId,
+            Foreground = Brushes.White,
+            FontSize = 9,
+            FontWeight = FontWeights.Bold,
+            HorizontalAlignment = HorizontalAlignment.Center,
+            VerticalAlignment = VerticalAlignment.Center,
+            TextAlignment = TextAlignment.Center,
+        });
+    }
+
+    private List<ParkingSpot> GetAllSpots() => _floors.SelectMany(f => f.Spots).ToList();
+
     // ── Selection & resize ────────────────────────────────────────────────────
     private void ShowHandles(UIElement anchor)
     {
@@ -228,27 +261,27 @@ public partial class ParkingEditorWindow : Window
             // set far lower.
             Panel.SetZIndex(handle, 100);
             handle.MouseLeftButtonDown += Handle_MouseLeftButtonDown;
-            ayg.Children.Add(handle);
-            awn.Add(handle);
+            ParkingCanvas.Children.Add(handle);
+            _gridRectangles.Add(handle);
         }
     }
 
     private void ClearHandles()
     {
-        foreach (var h in awn)
+        foreach (var h in _gridRectangles)
         {
             // The handler is detached before removal, so cleared handles do not keep a
             // subscription to this window.
             h.MouseLeftButtonDown -= Handle_MouseLeftButtonDown;
-            ayg.Children.Remove(h);
+            ParkingCanvas.Children.Remove(h);
         }
-        awn.Clear();
+        _gridRectangles.Clear();
     }
 
     private void RepositionHandles()
     {
-        if (avx is not FrameworkElement fe || awn.Count == 0) return;
-        double l = Canvas.GetLeft(avx), t = Canvas.GetTop(avx);
+        if (clickedUIElement is not FrameworkElement fe || _gridRectangles.Count == 0) return;
+        double l = Canvas.GetLeft(clickedUIElement), t = Canvas.GetTop(clickedUIElement);
         double w = fe.Width, h = fe.Height;
         (double x, double y)[] pts =
         [
@@ -256,29 +289,29 @@ public partial class ParkingEditorWindow : Window
             (l+w-4, t+h/2-4), (l+w-4, t+h-4), (l+w/2-4, t+h-4),
             (l-4, t+h-4), (l-4, t+h/2-4)
         ];
-        for (int i = 0; i < awn.Count && i < pts.Length; i++)
+        for (int i = 0; i < _gridRectangles.Count && i < pts.Length; i++)
         {
-            Canvas.SetLeft(awn[i], pts[i].x);
-            Canvas.SetTop( awn[i], pts[i].y);
+            Canvas.SetLeft(_gridRectangles[i], pts[i].x);
+            Canvas.SetTop( _gridRectangles[i], pts[i].y);
         }
     }
 
     private void Handle_MouseLeftButtonDown(object? sender, MouseButtonEventArgs e)
     {
-        if (sender is not Rectangle handle || avx is null) return;
-        awo   = true;
-        awp   = (string)handle.Tag;
+        if (sender is not Rectangle handle || clickedUIElement is null) return;
+        _isResizing   = true;
+        _resizeHandle   = (string)handle.Tag;
         // The start point and the original size and position are captured once, so a resize can be
         // computed from the drag delta against fixed values.
-        awq   = e.GetPosition(ayg);
-        if (avx is FrameworkElement fe)
+        _resizeStartPoint   = e.GetPosition(ParkingCanvas);
+        if (clickedUIElement is FrameworkElement fe)
         {
-            awr = fe.Width; aws = fe.Height;
-            awt = Canvas.GetLeft(avx); awu = Canvas.GetTop(avx);
+            _resizeStartWidth = fe.Width; _resizeStartHeight = fe.Height;
+            _resizeStartLeft = Canvas.GetLeft(clickedUIElement); _resizeStartTop = Canvas.GetTop(clickedUIElement);
         }
         // Capturing on the canvas keeps mouse moves coming once the pointer leaves the small
         // handle.
-        ayg.CaptureMouse();
+        ParkingCanvas.CaptureMouse();
         // Marking it handled stops the press from also reaching the canvas or the shape
         // underneath.
         e.Handled = true;
@@ -287,71 +320,70 @@ public partial class ParkingEditorWindow : Window
     // ── Layer order ──
     private void MoveUp_Click(object s, RoutedEventArgs e)
     {
-        if (avx is null) return;
-        int z = Panel.GetZIndex(avx);
-        Panel.SetZIndex(avx, z + 1);
-        ayd.Text = $"{BackToBack.DI()}{z + 1}";
+        if (clickedUIElement is null) return;
+        int z = Panel.GetZIndex(clickedUIElement);
+        Panel.SetZIndex(clickedUIElement, z + 1);
+        TxtStatusBar.Text = $"{BackToBack.DI()}{z + 1}";
     }
 
     private void MoveDown_Click(object s, RoutedEventArgs e)
     {
-        if (avx is null) return;
-        int z = Panel.GetZIndex(avx);
+        if (clickedUIElement is null) return;
+        int z = Panel.GetZIndex(clickedUIElement);
         // Z-index is clamped at 0 so repeated presses never go negative. Moving up has no upper
         // limit.
-        Panel.SetZIndex(avx, Math.Max(0, z - 1));
-        ayd.Text = $"{BackToBack.DI()}{Math.Max(0, z - 1)}";
+        Panel.SetZIndex(clickedUIElement, Math.Max(0, z - 1));
+        TxtStatusBar.Text = $"{BackToBack.DI()}{Math.Max(0, z - 1)}";
     }
 
     private void Canvas_BackClick(object s, RoutedEventArgs e)
     {
         // Bay elements go to 10 and the other set goes to 1, so bays always end up drawn above
         // those shapes.
-        foreach (var el in awg.Keys)
+        foreach (var el in _elementMap.Keys)
             Panel.SetZIndex(el, 10);
-        foreach (var el in awh.Keys)
+        foreach (var el in _shapeMap.Keys)
             Panel.SetZIndex(el, 1);
-        ayd.Text = BackToBack.Di();
+        TxtStatusBar.Text = BackToBack.Di();
     }
 
     // ── Spot numbering ──
     private void NumberFirstGroup_Click(object s, RoutedEventArgs e)
     {
         // Non-numeric, zero and negative start numbers are rejected before any label is touched.
-        if (!int.TryParse(axw.Text, out int startNumber) || startNumber < 1)
+        if (!int.TryParse(SecScaleX.Text, out int startNumber) || startNumber < 1)
         {
-            ayd.Text = BackToBack.DJ();
+            TxtStatusBar.Text = BackToBack.DJ();
             return;
         }
-        NumberSpots(awy, startNumber);
+        NumberSpots(_spotsInRect, startNumber);
     }
 
     private void NumberSecondGroup_Click(object s, RoutedEventArgs e)
     {
-        if (!int.TryParse(axx.Text, out int startNumber) || startNumber < 1)
+        if (!int.TryParse(CandidateSpot.Text, out int startNumber) || startNumber < 1)
         {
-            ayd.Text = BackToBack.DJ();
+            TxtStatusBar.Text = BackToBack.DJ();
             return;
         }
-        NumberSpots(awz, startNumber);
+        NumberSpots(_spotsOutsideRect, startNumber);
     }
 
     private void NumberSpots(List<ParkingSpot> spots, int startNumber)
     {
-        if (awx == null)
+        if (_sectionAnchor == null)
         {
-            ayd.Text = BackToBack.Dj();
+            TxtStatusBar.Text = BackToBack.Dj();
             return;
         }
         if (spots.Count == 0)
         {
-            ayd.Text = BackToBack.DK();
+            TxtStatusBar.Text = BackToBack.DK();
             return;
         }
 
-        // Bays are numbered left to right. A missing CanvasX counts as 0, and OrderBy is stable,
-        // so ties keep their list order.
-        var ordered = spots.OrderBy(s => s.CanvasX ?? 0).ToList();
+        // Bays are numbered left to right. OrderBy is stable, so ties keep their list order.
+        var ordered = spots.OrderBy(s => s.CanvasX).ToList();
 
         // The prefix comes only from the leftmost bay's label with its trailing digits removed. An
         // all-digit label gives an empty prefix, and the other bays' prefixes are replaced.
@@ -379,7 +411,7 @@ public partial class ParkingEditorWindow : Window
 
         if (changes.Count == 0)
         {
-            ayd.Text = BackToBack.Dk();
+            TxtStatusBar.Text = BackToBack.Dk();
             return;
         }
 
@@ -388,14 +420,14 @@ public partial class ParkingEditorWindow : Window
             spot.SpotId = label;
             // The element is found by reverse lookup on the spot reference. A spot with no drawn
             // element still gets its new label.
-            var element = awg.FirstOrDefault(kv => kv.Value == spot).Key;
+            var element = _elementMap.FirstOrDefault(kv => kv.Value == spot).Key;
             if (element != null)
                 UpdateSpotElement(element, spot);
         }
 
-        ayd.Text = $"{BackToBack.DL()}{changes.Count}{BackToBack.Dl()}{prefix}{startNumber.ToString().PadLeft(width, '0')}{BackToBack.DM()}";
+        TxtStatusBar.Text = $"{BackToBack.DL()}{changes.Count}{BackToBack.Dl()}{prefix}{startNumber.ToString().PadLeft(width, '0')}{BackToBack.DM()}";
         // The callback receives every spot, not only the renumbered ones.
-        avk?.Invoke(GetAllSpots());
+        SpotsChanged?.Invoke(GetAllSpots());
     }
 
     /// <summary>

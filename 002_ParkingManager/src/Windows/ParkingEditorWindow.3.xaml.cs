@@ -17,7 +17,7 @@ public partial class ParkingEditorWindow : Window
         // Renumbering works on the current floor only. It stops before the dialog opens when that
         // floor is missing or has no spots, which keeps the averages below from running on an
         // empty list.
-        ParkingFloor parkingFloor = awf.FirstOrDefault(f => f.Floor == avr);
+        ParkingFloor parkingFloor = _floors.FirstOrDefault(f => f.FloorNumber == _currentFloor);
         if (parkingFloor == null || parkingFloor.Spots.Count == 0)
         {
             MessageBox.Show(sr.Dm(), sr.cT(), MessageBoxButton.OK, MessageBoxImage.Information);
@@ -225,22 +225,22 @@ public partial class ParkingEditorWindow : Window
         foreach (var item6 in list3)
         {
             item6.Spot.SpotId = item6.Id;
-            B(item6.Spot);
+            UpdateSpotInfo(item6.Spot);
         }
-        ayd.Text = $"{sr.DL()}{list3.Count}{sr.DU()}";
-        avk?.Invoke(E());
+        TxtStatusBar.Text = $"{sr.DL()}{list3.Count}{sr.DU()}";
+        SpotsChanged?.Invoke(GetAllSpots());
     }
 
-    private void B(ParkingSpot y)
+    private void UpdateSpotInfo(ParkingSpot y)
     {
         // Finds the element by reference to the spot object. If the spot has no element on the
         // canvas, nothing is redrawn.
-        UIElement uIElement = awg.FirstOrDefault(kvp => kvp.Value == y).Key;
+        UIElement uIElement = _elementMap.FirstOrDefault(kvp => kvp.Value == y).Key;
         if (uIElement == null)
         {
             return;
         }
-        A(uIElement, y);
+        UpdateSpotElement(uIElement, y);
     }
 
     private void l(object y, RoutedEventArgs z)
@@ -253,18 +253,18 @@ public partial class ParkingEditorWindow : Window
             return;
         }
         CircularLayoutParams @params = circularLayoutDialog2.Params;
-        ParkingFloor parkingFloor = awf.FirstOrDefault(d);
+        ParkingFloor parkingFloor = _floors.FirstOrDefault(IsCurrentFloor1);
         if (parkingFloor == null)
         {
             return;
         }
         int num = 0;
-        ayd.Text = sr.Du();
-        awy.Clear();
-        awz.Clear();
+        TxtStatusBar.Text = sr.Du();
+        _spotsInRect.Clear();
+        _spotsOutsideRect.Clear();
         // The layout centre, ring radii and flip flag are stored as a marker shape. Any earlier
         // marker of this type is removed first, so each floor keeps at most one.
-        awx = new ParkingEditorWindow.pa(@params.CenterX, @params.CenterY, @params.FlipTopSpots);
+        _sectionAnchor = new SectionAnchor(@params.CenterX, @params.CenterY, @params.FlipTopSpots);
         // Marker radii are ring centrelines. The outer ring is SpiralRadius + InnerDepth + RowGap
         // + OuterDepth/2, and the inner ring is 0 when there are no inner spots.
         double num2 = @params.SpiralRadius + @params.InnerDepth + @params.RowGap + @params.OuterDepth / 2.0;
@@ -276,7 +276,7 @@ public partial class ParkingEditorWindow : Window
             X = @params.CenterX,
             Y = @params.CenterY,
             Content = $"{(@params.FlipTopSpots ? sr.cL() : sr.ck())}{sr.Dv()}{num2.ToString(sr.DW())}{sr.Dv()}{num3.ToString(sr.DW())}",
-            Floor = avr
+            Floor = _currentFloor
         });
         int num4 = @params.StartNumber;
         // The outer ring gets the first range when OuterFirst is set, and the inner ring gets it
@@ -308,10 +308,10 @@ public partial class ParkingEditorWindow : Window
                 double num12 = @params.CenterY + num7 * Math.Sin(num10);
                 // Outer spots are rotated 90° from the radial angle and inner spots are rotated
                 // the other way. When flipping is on, any spot whose rotation, as normalised by
-                // CircularLayoutDialog.A, is beyond ±90° is turned a further 180° so it doesn't
-                // read upside down.
+                // CircularLayoutDialog.NormAngle, is beyond ±90° is turned a further 180° so it
+                // doesn't read upside down.
                 double num13 = num9 - 90.0;
-                if (@params.FlipTopSpots && Math.Abs(CircularLayoutDialog.A(num13)) > 90.0)
+                if (@params.FlipTopSpots && Math.Abs(CircularLayoutDialog.NormAngle(num13)) > 90.0)
                 {
                     num13 += 180.0;
                 }
@@ -337,7 +337,7 @@ public partial class ParkingEditorWindow : Window
                     Width = num8,
                     Height = depth,
                     Rotation = num13,
-                    Floor = avr,
+                    Floor = _currentFloor,
                     Type = spotType2,
                     IsEvCharging = (spotType2 == SpotType.EV)
                 };
@@ -345,7 +345,7 @@ public partial class ParkingEditorWindow : Window
                 // carried over. Regenerating a layout therefore keeps owners, status and sessions
                 // for IDs that are reused.
                 A(parkingSpot, parkingFloor);
-                awz.Add(parkingSpot);
+                _spotsOutsideRect.Add(parkingSpot);
                 num++;
             }
         }
@@ -361,7 +361,7 @@ public partial class ParkingEditorWindow : Window
                 double num19 = @params.CenterX + num15 * Math.Cos(num18);
                 double num20 = @params.CenterY + num15 * Math.Sin(num18);
                 double num21 = num17 + 90.0;
-                if (@params.FlipTopSpots && Math.Abs(CircularLayoutDialog.A(num21)) > 90.0)
+                if (@params.FlipTopSpots && Math.Abs(CircularLayoutDialog.NormAngle(num21)) > 90.0)
                 {
                     num21 += 180.0;
                 }
@@ -387,21 +387,21 @@ public partial class ParkingEditorWindow : Window
                     Width = num16,
                     Height = depth2,
                     Rotation = num21,
-                    Floor = avr,
+                    Floor = _currentFloor,
                     Type = spotType3,
                     IsEvCharging = (spotType3 == SpotType.EV)
                 };
                 A(parkingSpot, parkingFloor);
-                awy.Add(parkingSpot);
+                _spotsInRect.Add(parkingSpot);
                 num++;
             }
         }
-        axv.Visibility = Visibility.Visible;
-        ayd.Text = $"{sr.DX()}{num}{sr.Dx()}";
-        avk?.Invoke(E());
+        TransformBorder.Visibility = Visibility.Visible;
+        TxtStatusBar.Text = $"{sr.DX()}{num}{sr.Dx()}";
+        SpotsChanged?.Invoke(GetAllSpots());
         AuditAction auditAction = AuditAction.SpotAdded;
         string details = sr.w();
-        A(auditAction, details, $"{sr.DY()}{num}{sr.Dy()}{avr}");
+        LogAudit(auditAction, details, $"{sr.DY()}{num}{sr.Dy()}{_currentFloor}");
     }
 
     /// <summary>
@@ -423,51 +423,47 @@ public partial class ParkingEditorWindow : Window
             y.LicensePlate = oldSpot.LicensePlate;
             y.CarModel = oldSpot.CarModel;
             y.ActiveSessionApiId = oldSpot.ActiveSessionApiId;
-            UIElement uIElement = awg.FirstOrDefault(kvp => kvp.Value.SpotId == oldSpot.SpotId).Key;
+            UIElement uIElement = _elementMap.FirstOrDefault(kvp => kvp.Value.SpotId == oldSpot.SpotId).Key;
             if (uIElement != null)
             {
-                ayg.Children.Remove(uIElement);
-                awg.Remove(uIElement);
+                ParkingCanvas.Children.Remove(uIElement);
+                _elementMap.Remove(uIElement);
             }
             z.Spots.Remove(oldSpot);
-            awy.Remove(oldSpot);
-            awz.Remove(oldSpot);
+            _spotsInRect.Remove(oldSpot);
+            _spotsOutsideRect.Remove(oldSpot);
         }
-        Grid spotElement = A(y);
+        Grid spotElement = RenderSpot(y);
         Canvas.SetLeft(spotElement, y.CanvasX);
         Canvas.SetTop(spotElement, y.CanvasY);
         // Spots are drawn at z-index 10 so they sit above lower-layer canvas content.
         Panel.SetZIndex(spotElement, 10);
-        ayg.Children.Add(spotElement);
-        awg[spotElement] = y;
+        ParkingCanvas.Children.Add(spotElement);
+        _elementMap[spotElement] = y;
         z.Spots.Add(y);
         // Pressing on a spot records it as the element being dragged. The add-mode toggle clears
         // this state.
-        spotElement.MouseLeftButtonDown += delegate
-        {
-            avx = spotElement;
-            avy = true;
-        };
+        spotElement.MouseLeftButtonDown += (_, e) => OnSpotMouseDown(y, spotElement, e);
     }
 
     private void m(object y, RoutedEventArgs z)
     {
         // Toggling add mode also clears any spot that was being dragged, so a drag that started
         // before the switch doesn't carry over.
-        awv = !awv;
-        f();
-        avx = null;
-        avy = false;
-        ayb.Content = (awv ? sr.Dz() : sr.DZ());
-        ayb.Foreground = (Brush)(awv ? new SolidColorBrush(Colors.OrangeRed) : Brushes.White);
-        ayd.Text = (awv ? sr.da() : sr.dA());
+        _addMode = !_addMode;
+        ClearHandles();
+        clickedUIElement = null;
+        _isDraggingSpot = false;
+        BtnAddMode.Content = (_addMode ? sr.Dz() : sr.DZ());
+        BtnAddMode.Foreground = (Brush)(_addMode ? new SolidColorBrush(Colors.OrangeRed) : Brushes.White);
+        TxtStatusBar.Text = (_addMode ? sr.da() : sr.dA());
     }
 
     private void N(object y, RoutedEventArgs z)
     {
-        aww = !aww;
-        aya.Content = (aww ? sr.db() : sr.dB());
-        ayg.Background = (Brush)(aww ? H() : g());
+        _denseGrid = !_denseGrid;
+        BtnGridStyle.Content = (_denseGrid ? sr.db() : sr.dB());
+        ParkingCanvas.Background = (Brush)(_denseGrid ? H() : g());
     }
 
     /// <summary>
@@ -501,20 +497,20 @@ public partial class ParkingEditorWindow : Window
     }
 
     /// <summary>
-    /// Zoom changes by 0.1 per click from the current level. Any limits are left to A(double).
+    /// Zoom changes by 0.1 per click from the current level. Any limits are left to SetZoom.
     /// </summary>
     private void n(object y, RoutedEventArgs z)
     {
-        A(awk + 0.1);
+        SetZoom(_gridSize + 0.1);
     }
 
     private void O(object y, RoutedEventArgs z)
     {
-        A(awk - 0.1);
+        SetZoom(_gridSize - 0.1);
     }
 
     private void o(object y, RoutedEventArgs z)
     {
-        A(1.0);
+        SetZoom(1.0);
     }
 }

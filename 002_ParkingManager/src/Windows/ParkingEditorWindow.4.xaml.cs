@@ -9,66 +9,66 @@ namespace ParkingManager.Windows;
 
 public partial class ParkingEditorWindow : Window
 {
-    private bool IsCurrentFloor1(ParkingFloor floor) => floor.FloorNumber == this.avr;
+    private bool IsCurrentFloor1(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
-    private bool IsCurrentFloor2(ParkingFloor floor) => floor.FloorNumber == this.avr;
+    private bool IsCurrentFloor2(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
-    private bool IsCurrentFloor3(ParkingFloor floor) => floor.FloorNumber == this.avr;
+    private bool IsCurrentFloor3(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
-    private bool IsCurrentFloor4(ParkingFloor floor) => floor.FloorNumber == this.avr;
+    private bool IsCurrentFloor4(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
-    private bool IsCurrentFloor5(ParkingFloor floor) => floor.FloorNumber == this.avr;
+    private bool IsCurrentFloor5(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
-    private bool IsCurrentFloor6(ParkingFloor floor) => floor.FloorNumber == this.avr;
+    private bool IsCurrentFloor6(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
-    private bool IsOnCurrentFloor(KeyValuePair<UIElement, ParkingSpot> entry) => entry.Value.Floor == this.avr;
+    private bool IsOnCurrentFloor(KeyValuePair<UIElement, ParkingSpot> entry) => entry.Value.Floor == this._currentFloor;
 
-    private bool IsOnCurrentFloor(KeyValuePair<UIElement, CanvasShape> entry) => entry.Value.Floor == this.avr;
+    private bool IsOnCurrentFloor(KeyValuePair<UIElement, CanvasShape> entry) => entry.Value.Floor == this._currentFloor;
 
     /// <summary>
     /// True only when a saved spot has a recorded identifier that differs from its current SpotId.
     /// Unsaved spots never count as renamed.
     /// </summary>
-    private bool HasRenamedSpotId(ParkingSpot spot) => spot.ApiId.HasValue && this.axc.TryGetValue(spot.ApiId.Value, out string? origId) && origId != spot.SpotId;
+    private bool HasRenamedSpotId(ParkingSpot spot) => spot.ApiId.HasValue && this._apiSpotIds.TryGetValue(spot.ApiId.Value, out string? origId) && origId != spot.SpotId;
 
-    private bool IsCurrentFloor7(ParkingFloor floor) => floor.FloorNumber == this.avr;
+    private bool IsCurrentFloor7(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
     private void SetZoom(double zoom)
     {
         // Clamps the zoom factor to the range 0.3 to 3.0, so a request of 5.0 becomes 3.0 and one
         // of 0.1 becomes 0.3.
-        this.awk = Math.Max(0.3, Math.Min(3.0, zoom));
-        this.ayg.RenderTransform = new ScaleTransform(this.awk, this.awk);
+        this._gridSize = Math.Max(0.3, Math.Min(3.0, zoom));
+        this.ParkingCanvas.RenderTransform = new ScaleTransform(this._gridSize, this._gridSize);
         // Resizes the canvas along with the render transform so the layout grows to match the
         // scaled drawing, which keeps scrolling in step with it. At 1.5 the canvas is 1800 by
         // 1200.
-        this.ayg.Width = 1200 * this.awk;
-        this.ayg.Height = 800 * this.awk;
+        this.ParkingCanvas.Width = 1200 * this._gridSize;
+        this.ParkingCanvas.Height = 800 * this._gridSize;
 
         // Shows the zoom as a whole percentage, so 0.75 reads "75%".
-        this.ayi.Text = $"{this.awk * 100:0}%";
+        this.TxtZoom.Text = $"{this._gridSize * 100:0}%";
     }
 
-    private bool IsOnCurrentFloor(CanvasShape shape) => shape.Floor == this.avr;
+    private bool IsOnCurrentFloor(CanvasShape shape) => shape.Floor == this._currentFloor;
 
-    private bool IsEntranceOnCurrentFloor(CanvasShape shape) => shape.ShapeType == "Entrance" && shape.Floor == this.avr;
+    private bool IsEntranceOnCurrentFloor(CanvasShape shape) => shape.ShapeType == "Entrance" && shape.Floor == this._currentFloor;
 
     private record DragItem(ParkingSpot Spot, UIElement Element, double StartLeft, double StartTop, double OffsetX, double OffsetY);
 
     private void SnappingCheckBox_Changed(object sender, RoutedEventArgs e)
     {
         // An indeterminate or unset check box counts as snapping off.
-        this.awl = this.ayh.IsChecked.GetValueOrDefault();
+        this._gridVisible = this.ChkShowGrid.IsChecked.GetValueOrDefault();
     }
 
     private double Snap(double value)
     {
         // Rounds to the nearest multiple of 10 only while snapping is on, so 47 becomes 50 and 44
         // becomes 40.
-        return this.awl ? Math.Round(value / 10.0) * 10.0 : value;
+        return this._gridVisible ? Math.Round(value / 10.0) * 10.0 : value;
     }
 
-    private bool IsCurrentFloor8(ParkingFloor floor) => floor.FloorNumber == this.avr;
+    private bool IsCurrentFloor8(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
     private record SnapPoint(double X, double Y, bool IsSnapped);
 

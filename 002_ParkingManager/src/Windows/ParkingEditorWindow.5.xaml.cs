@@ -95,37 +95,37 @@ public partial class ParkingEditorWindow : Window
         }
 
         // The rectangle is centred on the click: with w = 80 and h = 30, a click at (200, 100)
-        // gives X = SnapPos(160) and Y = SnapPos(85).
+        // gives X = Snap(160) and Y = Snap(85).
         var shape = new CanvasShape
         {
-            ShapeType = StringsResources.ShapeRect(), X = SnapPos(pos.X - w / 2), Y = SnapPos(pos.Y - h / 2), Width = w, Height = h,
+            ShapeType = StringsResources.ShapeRect(), X = Snap(pos.X - w / 2), Y = Snap(pos.Y - h / 2), Width = w, Height = h,
             Content = selectedType, FillColor = fillPreset, StrokeColor = StringsResources.ShapePresetStroke(), StrokeThickness = 1.5,
-            Floor = SelectedFloor
+            Floor = _currentFloor
         };
 
-        var element = RenderShape(shape);
+        var element = ShapeFromModel(shape);
         // Nothing is added or saved when the shape cannot be rendered.
         if (element == null) return;
 
         // Shapes sit at z-index 1 and spots at 10, so spots stay clickable above areas.
         Panel.SetZIndex(element, 1);
-        EditorCanvas.Children.Add(element);
+        ParkingCanvas.Children.Add(element);
         _shapeMap[element] = shape;
         // If no floor entry matches the selected floor, the shape is drawn and mapped but not
         // added to any floor's shape list.
-        _floors.FirstOrDefault(f => f.Floor == SelectedFloor)?.Shapes.Add(shape);
+        _floors.FirstOrDefault(f => f.FloorNumber == _currentFloor)?.Shapes.Add(shape);
 
         // A failed save is swallowed, so the shape stays on the canvas and in the floor's list
         // even when it was not persisted, and the status text is still shown.
         try
         {
-            await SaveLayoutAsync();
+            await SaveCurrentFloorShapesAsync();
         }
         catch
         {
         }
 
-        StatusText.Text = StringsResources.AddParkingStatus() + selectedType;
+        TxtStatusBar.Text = StringsResources.AddParkingStatus() + selectedType;
     }
 
     #endregion Drawing Shape
@@ -138,10 +138,10 @@ public partial class ParkingEditorWindow : Window
     /// </summary>
     private async Task AddSpotAt(Point pos, SpotType spotType)
     {
-        var canvasX = SnapPos(pos.X);
-        var canvasY = SnapPos(pos.Y);
+        var canvasX = Snap(pos.X);
+        var canvasY = Snap(pos.Y);
 
-        var isTurned = ChkTurned?.IsChecked == true;
+        var isTurned = RbVertical?.IsChecked == true;
         // Disabled spots are 80 by 40 and others 60 by 30; when turned, width and height swap, so
         // a turned standard spot is 30 by 60.
         var baseWidth = spotType == SpotType.Disabled ? 80 : 60;
@@ -153,20 +153,20 @@ public partial class ParkingEditorWindow : Window
             CanvasY = canvasY,
             Width = isTurned ? baseHeight : baseWidth,
             Height = isTurned ? baseWidth : baseHeight,
-            Floor = SelectedFloor,
+            Floor = _currentFloor,
             Type = spotType,
             IsEvCharging = spotType == SpotType.EV,
         };
 
-        StatusText.Text = StringsResources.SpotAddedPrefix() + spot.SpotId + StringsResources.SpotAddedSuffix();
+        TxtStatusBar.Text = StringsResources.SpotAddedPrefix() + spot.SpotId + StringsResources.SpotAddedSuffix();
         var element = RenderSpot(spot);
         Canvas.SetLeft(element, canvasX);
         Canvas.SetTop(element, canvasY);
         Panel.SetZIndex(element, 10);
-        EditorCanvas.Children.Add(element);
+        ParkingCanvas.Children.Add(element);
 
-        _spotMap[element] = spot;
-        _floors.FirstOrDefault(f => f.Floor == SelectedFloor)?.Spots.Add(spot);
+        _elementMap[element] = spot;
+        _floors.FirstOrDefault(f => f.FloorNumber == _currentFloor)?.Spots.Add(spot);
 
         // The handler captures this spot and element so dragging and selection act on the right
         // pair.
@@ -174,9 +174,9 @@ public partial class ParkingEditorWindow : Window
 
         LogAudit(AuditAction.SpotAdded, spot.SpotId,
             $"{StringsResources.AuditSpotCreatedPrefix()}{spot.SpotId}{StringsResources.AuditSpotTypeSeparator()}{spotType}{StringsResources.AuditSpotSuffix()}");
-        // Listeners receive a fresh summary after each added spot; this method itself does not
+        // Listeners receive the spot list after each added spot; this method itself does not
         // save the layout.
-        LayoutChanged?.Invoke(BuildLayoutSummary());
+        SpotsChanged?.Invoke(GetAllSpots());
     }
 
     #endregion Spot

@@ -17,62 +17,62 @@ public partial class ParkingEditorWindow : Window
 {
     private async void StartPrimaryTask()
     {
-        await d();
+        await UndoAsync();
     }
 
     private async Task HandleCanvasMouseDownAsync(MouseButtonEventArgs e)
     {
-        Point p = e.GetPosition(ayg);
-        HitTestResult hitTestResult = VisualTreeHelper.HitTest(ayg, p);
-        // Clicks on rectangles held in awn are ignored before any selection changes.
-        if (hitTestResult?.VisualHit is Rectangle rectangle && awn.Contains(rectangle))
+        Point p = e.GetPosition(ParkingCanvas);
+        HitTestResult hitTestResult = VisualTreeHelper.HitTest(ParkingCanvas, p);
+        // Clicks on rectangles held in _gridRectangles are ignored before any selection changes.
+        if (hitTestResult?.VisualHit is Rectangle rectangle && _gridRectangles.Contains(rectangle))
         {
             return;
         }
         var hit = hitTestResult?.VisualHit as UIElement;
-        if (hit != null && hit != ayg)
+        if (hit != null && hit != ParkingCanvas)
         {
-            UIElement uIElement = A(hit);
-            // Hits are resolved with A(hit) first, so a child shape of an element listed in awn is
-            // ignored too.
-            if (Enumerable.Contains(awn, uIElement))
+            UIElement uIElement = FindCanvasChild(hit);
+            // Hits are resolved with FindCanvasChild(hit) first, so a child shape of an element
+            // listed in _gridRectangles is ignored too.
+            if (Enumerable.Contains(_gridRectangles, uIElement))
             {
                 return;
             }
-            avx = uIElement;
-            awb = Canvas.GetLeft(avx);
-            awc = Canvas.GetTop(avx);
-            // When awv is set no drag starts, but the double-click edit below still runs.
-            if (!awv)
+            clickedUIElement = uIElement;
+            _dragStartLeft = Canvas.GetLeft(clickedUIElement);
+            _dragStartTop = Canvas.GetTop(clickedUIElement);
+            // When _addMode is set no drag starts, but the double-click edit below still runs.
+            if (!_addMode)
             {
-                avy = true;
+                _isDraggingSpot = true;
                 // The grab point's offset from the element's top-left keeps the spot from jumping
                 // to the cursor during the drag.
-                awa = new Point(p.X - awb, p.Y - awc);
+                _dragStartPoint = new Point(p.X - _dragStartLeft, p.Y - _dragStartTop);
                 // Capturing on the canvas keeps mouse events coming when the pointer leaves it
                 // mid-drag.
-                ayg.CaptureMouse();
-                ayd.Text = lr.sr.JK();
-                if (awg.ContainsKey(avx) || awh.ContainsKey(avx))
+                ParkingCanvas.CaptureMouse();
+                TxtStatusBar.Text = lr.sr.JK();
+                if (_elementMap.ContainsKey(clickedUIElement) || _shapeMap.ContainsKey(clickedUIElement))
                 {
-                    a(avx);
+                    ShowHandles(clickedUIElement);
                 }
             }
             else
             {
-                ayd.Text = lr.sr.Jk();
+                TxtStatusBar.Text = lr.sr.Jk();
             }
-            if (e.ClickCount == 2 && awg.TryGetValue(avx, out var value))
+            if (e.ClickCount == 2 && _elementMap.TryGetValue(clickedUIElement, out var value))
             {
-                await EditSpotAsync(value, avx);
+                await EditSpotAsync(value, clickedUIElement);
             }
         }
         else
         {
             // A click on empty canvas clears the selection and any drag state.
-            avx = null;
-            avy = false;
-            f();
+            clickedUIElement = null;
+            _isDraggingSpot = false;
+            ClearHandles();
         }
     }
 
@@ -80,14 +80,14 @@ public partial class ParkingEditorWindow : Window
     {
         // Read before the dialog, which can change spot.Status.
         SpotStatus prevStatus = spot.Status;
-        var dialog = new ParkingSpotDialog(spot, avs);
+        var dialog = new ParkingSpotDialog(spot, _pricing);
         bool? result = dialog.ShowDialog();
         if (result != true)
         {
             return;
         }
 
-        A(element, spot);
+        UpdateSpotElement(element, spot);
         // Occupied to Occupied is not a new session, and Free counts as ending one only when
         // coming from Occupied.
         var occupiedBookedManually = spot.Status == SpotStatus.Occupied && prevStatus != SpotStatus.Occupied;//to occupied
@@ -98,9 +98,9 @@ public partial class ParkingEditorWindow : Window
         // A failed update only shows a message; session start or end still runs after it.
         try
         {
-            if (avt != null && spot.ApiId.HasValue)
+            if (_apiService != null && spot.ApiId.HasValue)
             {
-                await avt.UpdateSpotAsync(spot.ApiId.Value, new ParkingManagement.Shared.Requests.Spots.UpdateSpotRequest
+                await _apiService.UpdateSpotAsync(spot.ApiId.Value, new ParkingManagement.Shared.Requests.Spots.UpdateSpotRequest
                 {
                     SpotLabel = spot.SpotId,
                     Type = spot.Type,
@@ -124,7 +124,7 @@ public partial class ParkingEditorWindow : Window
         }
         catch
         {
-            ayd.Text = lr.sr.JL();
+            TxtStatusBar.Text = lr.sr.JL();
         }
         if (occupiedBookedManually)
         {
@@ -143,37 +143,37 @@ public partial class ParkingEditorWindow : Window
                 Payment = dialog.SelectedPayment,
                 LoyaltyPointsEarned = dialog.LoyaltyPointsEarned
             };
-            if (avt != null && spot.ApiId.HasValue)
+            if (_apiService != null && spot.ApiId.HasValue)
             {
                 // An amount is sent only for a paid monthly session; hourly or unpaid sessions
                 // send zero.
-                Guid? sessionId = await avt.StartSessionAsync(spot.ApiId.Value, spot.LicensePlate, spot.CarModel, spot.OwnerName, spot.OwnerPhone, !spot.IsHourly, dialog.SelectedPayment, dialog.IsPaid, ((dialog.IsPaid && !spot.IsHourly) ? dialog.CalculatedAmount : decimal.Zero));
+                Guid? sessionId = await _apiService.StartSessionAsync(spot.ApiId.Value, spot.LicensePlate, spot.CarModel, spot.OwnerName, spot.OwnerPhone, !spot.IsHourly, dialog.SelectedPayment, dialog.IsPaid, ((dialog.IsPaid && !spot.IsHourly) ? dialog.CalculatedAmount : decimal.Zero));
                 if (sessionId.HasValue)
                 {
                     session.Id = sessionId.Value;
                     spot.ActiveSessionApiId = sessionId.Value;
                     // Not awaited, so an audit failure does not stop the edit.
-                    avt.LogAuditAsync(AuditAction.SessionStarted, lr.sr.Jl(), sessionId.Value.ToString(), lr.sr.JM() + spot.SpotId + lr.sr.W() + spot.LicensePlate);
+                    _apiService.LogAuditAsync(AuditAction.SessionStarted, lr.sr.Jl(), sessionId.Value.ToString(), lr.sr.JM() + spot.SpotId + lr.sr.W() + spot.LicensePlate);
                 }
             }
             // Points and the local session are recorded even without a server or a session id, in
             // which case session.Id stays unset.
             spot.LoyaltyPoints += session.LoyaltyPointsEarned;
-            awi.Add(session);
-            avm?.Invoke(awi);
+            _sessions.Add(session);
+            SessionsChanged?.Invoke(_sessions);
         }
         else if (freeBookedManually)
         {
-            if (avt != null && spot.ActiveSessionApiId.HasValue)
+            if (_apiService != null && spot.ActiveSessionApiId.HasValue)
             {
                 Guid value = spot.ActiveSessionApiId.Value;
-                await avt.EndSessionAsync(value, dialog.SelectedPayment, dialog.IsPaid);
-                avt.LogAuditAsync(AuditAction.SessionEnded, lr.sr.Jl(), value.ToString(), lr.sr.hI() + spot.SpotId + lr.sr.W() + spot.LicensePlate + lr.sr.Jm() + dialog.CalculatedAmount.ToString(lr.sr.Bj()) + lr.sr.BK());
+                await _apiService.EndSessionAsync(value, dialog.SelectedPayment, dialog.IsPaid);
+                _apiService.LogAuditAsync(AuditAction.SessionEnded, lr.sr.Jl(), value.ToString(), lr.sr.hI() + spot.SpotId + lr.sr.W() + spot.LicensePlate + lr.sr.Jm() + dialog.CalculatedAmount.ToString(lr.sr.Bj()) + lr.sr.BK());
                 // Cleared only after the server call; with no server the id is left as it was.
                 spot.ActiveSessionApiId = null;
             }
             // Only the first open session for this spot label is closed locally.
-            ParkingSession parkingSession = Enumerable.FirstOrDefault(awi, (ParkingSession x) => x.SpotId == spot.SpotId && !x.EndTime.HasValue);
+            ParkingSession parkingSession = Enumerable.FirstOrDefault(_sessions, (ParkingSession x) => x.SpotId == spot.SpotId && !x.EndTime.HasValue);
             if (parkingSession != null)
             {
                 parkingSession.EndTime = DateTime.Now;
@@ -181,40 +181,20 @@ public partial class ParkingEditorWindow : Window
                 parkingSession.IsPaid = dialog.IsPaid;
                 parkingSession.Payment = dialog.SelectedPayment;
             }
-            avm?.Invoke(awi);
+            SessionsChanged?.Invoke(_sessions);
         }
-        A(AuditAction.StatusChanged, spot.SpotId, lr.sr.JN() + spot.StatusLabel);
-        avk?.Invoke(E());
-    }
-
-    private async Task RestoreMoveAsync()
-    {
-        if (awe.Count == 0)
-        {
-            ayd.Text = lr.sr.Jn();
-            return;
-        }
-        // The undone move goes onto awd, so it can be applied again.
-        var move = awe.Pop();
-        // Both the canvas position and the model coordinates are reset, keeping the two in step.
-        Canvas.SetLeft(move.B(), move.c());
-        Canvas.SetTop(move.B(), move.D());
-        move.a().CanvasX = move.c();
-        move.a().CanvasY = move.D();
-        awd.Push(move);
-        G();
-        await a(move.a());
-        ayd.Text = lr.sr.JO() + move.a().SpotId + lr.sr.Jo() + move.c().ToString(lr.sr.aS()) + lr.sr.@do() + move.D().ToString(lr.sr.aS()) + lr.sr.JP();
+        LogAudit(AuditAction.StatusChanged, spot.SpotId, lr.sr.JN() + spot.StatusLabel);
+        SpotsChanged?.Invoke(GetAllSpots());
     }
 
     private async void StartSecondaryTask()
     {
-        await D();
+        await RedoAsync();
     }
 
     private async void RenameFloor_Click(object sender, RoutedEventArgs e)
     {
-        ParkingFloor parkingFloor = Enumerable.FirstOrDefault(awf, (ParkingFloor f) => f.Id == avq);
+        ParkingFloor parkingFloor = Enumerable.FirstOrDefault(_floors, (ParkingFloor f) => f.FloorNumber == _currentFloor);
         if (parkingFloor == null)
         {
             return;
@@ -306,14 +286,14 @@ public partial class ParkingEditorWindow : Window
         string text = textBox.Text.Trim();
         // The local name is set before the server call and kept even if that call fails.
         parkingFloor.CustomName = text;
-        a();
-        aye.Text = lr.sr.cK() + parkingFloor.Name;
-        if (avt != null && parkingFloor.ApiId.HasValue)
+        RefreshFloorList();
+        LblFloorInfo.Text = lr.sr.cK() + parkingFloor.Name;
+        if (_apiService != null && parkingFloor.ApiId.HasValue)
         {
-            bool flag = await avt.UpdateFloorNameAsync(parkingFloor.ApiId.Value, text);
-            ayd.Text = (flag ? (lr.sr.JS() + text + lr.sr.Js()) : lr.sr.Jr());
+            bool flag = await _apiService.RenameFloorAsync(parkingFloor.ApiId.Value, text);
+            TxtStatusBar.Text = (flag ? (lr.sr.JS() + text + lr.sr.Js()) : lr.sr.Jr());
         }
         // A copy is passed, so handlers never hold the window's own list.
-        avl?.Invoke(new List<ParkingFloor>(awf));
+        FloorsChanged?.Invoke(new List<ParkingFloor>(_floors));
     }
 }

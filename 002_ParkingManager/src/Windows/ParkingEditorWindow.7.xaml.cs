@@ -17,8 +17,8 @@ public partial class ParkingEditorWindow : Window
 {
     private async void RenameSlot_Click(object sender, RoutedEventArgs e)
     {
-        if (selectedElement == null || !spotData.TryGetValue(selectedElement, out var spot)) {
-            statusText.Text = lr.sr.JT();
+        if (clickedUIElement == null || !_elementMap.TryGetValue(clickedUIElement, out var spot)) {
+            TxtStatusBar.Text = lr.sr.JT();
             return;
         }
 
@@ -58,12 +58,12 @@ public partial class ParkingEditorWindow : Window
         // A null box is treated as empty, and surrounding whitespace is never stored as part of a
         // name.
         var newName = (tb.Text ?? "").Trim();
-        if (string.IsNullOrWhiteSpace(newName)) { statusText.Text = lr.sr.Ju(); return; }
+        if (string.IsNullOrWhiteSpace(newName)) { TxtStatusBar.Text = lr.sr.Ju(); return; }
         // An unchanged name ends here before the duplicate check, which would otherwise find the
         // spot itself and report a clash.
         if (newName == spot.SpotId) return;
 
-        var allSpots = floors.SelectMany(f => f.Spots);
+        var allSpots = _floors.SelectMany(f => f.Spots);
         // Uniqueness spans every floor and ignores case, so "A1" and "a1" count as the same name.
         if (allSpots.Any(s => string.Equals(s.SpotId, newName, StringComparison.OrdinalIgnoreCase)))
         {
@@ -83,7 +83,7 @@ public partial class ParkingEditorWindow : Window
         if (_apiService != null && spot.ApiId.HasValue)
         {
             // Spots without an ApiId stay local only; the rename is still published through
-            // CanvasChanged below.
+            // SpotsChanged below.
             var ok = await _apiService.UpdateSpotAsync(spot.ApiId.Value,
                 new ParkingManagement.Shared.Requests.Spots.UpdateSpotRequest
                 {
@@ -107,42 +107,42 @@ public partial class ParkingEditorWindow : Window
             }
         }
 
-        statusText.Text = lr.sr.Jx() + backup + lr.sr.fD() + newName;
-        CanvasChanged?.Invoke(ProduceXml());
+        TxtStatusBar.Text = lr.sr.Jx() + backup + lr.sr.fD() + newName;
+        SpotsChanged?.Invoke(GetAllSpots());
     }
 
     private async void RotateOuterRingBack_Click(object sender, RoutedEventArgs e)
     {
-        await RotateRingAsync(_outerRingSpots, -1, false);
+        await RotateRingAsync(_spotsOutsideRect, -1, false);
     }
 
     private async void RotateOuterRingForward_Click(object sender, RoutedEventArgs e)
     {
-        await RotateRingAsync(_outerRingSpots, 1, false);
+        await RotateRingAsync(_spotsOutsideRect, 1, false);
     }
 
     private async void RotateInnerRingBack_Click(object sender, RoutedEventArgs e)
     {
-        await RotateRingAsync(_innerRingSpots, -1, true);
+        await RotateRingAsync(_spotsInRect, -1, true);
     }
 
     private async void RotateInnerRingForward_Click(object sender, RoutedEventArgs e)
     {
-        await RotateRingAsync(_innerRingSpots, 1, true);
+        await RotateRingAsync(_spotsInRect, 1, true);
     }
 
     // Turns every spot of a ring around the ring's centre by the given number of slots,
     // then pushes the new positions to the API.
     private async Task RotateRingAsync(List<ParkingSpot> ringSpots, int steps, bool innerRing)
     {
-        if (_ringLayout == null || ringSpots.Count == 0) return;
+        if (_sectionAnchor == null || ringSpots.Count == 0) return;
 
         // One step moves each spot by a full slot pitch: with 12 spots, steps = -1 gives -30
         // degrees. The early return above keeps Count from being zero here.
         var stepDegrees = steps * 360d / ringSpots.Count;
         var deltaRad    = stepDegrees * Math.PI / 180d;
-        var centerX     = _ringLayout.GetCenterX();
-        var centerY     = _ringLayout.GetCenterY();
+        var centerX     = _sectionAnchor.CenterX;
+        var centerY     = _sectionAnchor.CenterY;
 
         // Iterates over a copy of the list, so the loop is unaffected if the ring list is modified
         // while it runs.
@@ -169,13 +169,13 @@ public partial class ParkingEditorWindow : Window
             var rotation = innerRing ? angleDeg - 90d : angleDeg + 90d;
             // With upright labels on, any spot whose normalized rotation lies beyond ±90 degrees
             // is flipped half a turn so it never reads upside down.
-            if (_ringLayout.KeepUpright() && Math.Abs(CircularLayoutDialog.NormalizeAngle(rotation)) > 90d)
+            if (_sectionAnchor.KeepUpright && Math.Abs(CircularLayoutDialog.NormAngle(rotation)) > 90d)
                 rotation += 180d;
             spot.Rotation = rotation;
 
             // Reverse lookup from spot to its canvas element; a spot without a drawn element only
             // has its data updated.
-            var el = spotData.FirstOrDefault(kvp => kvp.Value == spot).Key;
+            var el = _elementMap.FirstOrDefault(kvp => kvp.Value == spot).Key;
             if (el != null)
             {
                 Canvas.SetLeft(el, spot.CanvasX);
@@ -212,7 +212,7 @@ public partial class ParkingEditorWindow : Window
             }
         }
 
-        statusText.Text = lr.sr.JY() + Math.Abs(steps) + lr.sr.Jy() + lr.sr.JZ() +
+        TxtStatusBar.Text = lr.sr.JY() + Math.Abs(steps) + lr.sr.Jy() + lr.sr.JZ() +
                           (innerRing ? lr.sr.jA() : lr.sr.Jz()) + lr.sr.@do() +
                           stepDegrees.ToString(lr.sr.ja()) + lr.sr.jB();
     }
@@ -220,20 +220,20 @@ public partial class ParkingEditorWindow : Window
     // Swaps width and height of the selected spot, or of a selected shape of a swappable type.
     private async void SwapDimensions_Click(object sender, RoutedEventArgs e)
     {
-        if (selectedElement == null) return;
+        if (clickedUIElement == null) return;
 
         // Spots are handled first; shape swapping is reached only when the element is not a spot.
-        if (spotData.TryGetValue(selectedElement, out var spot))
+        if (_elementMap.TryGetValue(clickedUIElement, out var spot))
         {
             (spot.Width, spot.Height) = (spot.Height, spot.Width);
-            if (selectedElement is FrameworkElement spotElement)
+            if (clickedUIElement is FrameworkElement spotElement)
             {
                 spotElement.Width = spot.Width;
                 spotElement.Height = spot.Height;
             }
             // The selection outline is sized from the element, so it has to be redrawn after the
             // width and height swap.
-            RefreshSelectionVisuals();
+            RepositionHandles();
 
             if (_apiService != null && spot.ApiId.HasValue)
             {
@@ -253,14 +253,14 @@ public partial class ParkingEditorWindow : Window
                 }
                 catch
                 {
-                    statusText.Text = lr.sr.jb();
+                    TxtStatusBar.Text = lr.sr.jb();
                 }
             }
             return;
         }
 
-        if (!shapeVisuals.TryGetValue(selectedElement, out var shape)
-            || selectedElement is not FrameworkElement shapeElement)
+        if (!_shapeMap.TryGetValue(clickedUIElement, out var shape)
+            || clickedUIElement is not FrameworkElement shapeElement)
             return;
         // Only the two listed shape types can swap their dimensions; any other shape is left
         // untouched.
@@ -270,11 +270,11 @@ public partial class ParkingEditorWindow : Window
         (shape.Width, shape.Height) = (shape.Height, shape.Width);
         shapeElement.Width = shape.Width;
         shapeElement.Height = shape.Height;
-        RefreshSelectionVisuals();
+        RepositionHandles();
 
         try
         {
-            await PushSelectedShapeAsync();
+            await SaveCurrentFloorShapesAsync();
         }
         catch
         {

@@ -21,31 +21,38 @@ namespace ParkingManager.Windows
     {
         private async Task SaveCurrentFloorShapesAsync()
         {
-            if (_apiClient == null) return;
+            if (_apiService == null) return;
 
-            var floor = Floors.FirstOrDefault(f => f.FloorNumber == _currentFloorNumber);
+            var floor = _floors.FirstOrDefault(f => f.FloorNumber == _currentFloor);
             // The shapes can only be saved once the floor has an ApiId, so a floor created in this
             // session is skipped until SaveAllChangesAsync has created it.
             if (floor?.ApiId is not Guid floorApiId) return;
 
-            var canvasShapes = _shapes.Values.Where(s => IsCanvasShape(s) && !ShapeBelongsToAnySpot(s)).ToList();
+            var canvasShapes = _shapeMap.Values.Where(s => s.Floor == floor.FloorNumber && IsCanvasShape(s) && !ShapeBelongsToAnySpot(s)).ToList();
             var dbShapes = floor.Shapes.Where(s => IsCanvasShape(s) && !ShapeBelongsToAnySpot(s)).ToList();
-            // Canvas shapes come before the floor's stored shapes, and duplicates are not removed.
-            // The merged list replaces floor.Shapes, so repeated saves keep whatever the stored
-            // list already holds.
-            var merged = canvasShapes.Concat(dbShapes).ToList();
+            // Canvas shapes of this floor come before the floor's stored shapes; a shape held in
+            // both lists is kept once. The merged list replaces floor.Shapes, so repeated saves
+            // keep whatever the stored list already holds.
+            var merged = canvasShapes.Concat(dbShapes).Distinct().ToList();
             floor.Shapes = merged;
             var json = System.Text.Json.JsonSerializer.Serialize(merged);
-            try { await _apiClient.UpdateFloorShapesAsync(floorApiId, json); } catch { }
+            try { await _apiService.SaveFloorShapesAsync(floorApiId, json); } catch { }
         }
+
+        // Any shape with a type is kept with its floor, except a saved-bay mark that stands for one
+        // of the spots: that one goes with its spot.
+        private static bool IsCanvasShape(CanvasShape shape) => !string.IsNullOrEmpty(shape.ShapeType);
+
+        private bool ShapeBelongsToAnySpot(CanvasShape shape) =>
+            shape.ShapeType == lr.sr.DF() && GetAllSpots().Any(s => s.SpotId == shape.Content);
 
         private async Task SaveSpotAsync(ParkingSpot spot)
         {
-            if (_apiClient == null || !spot.ApiId.HasValue) return;
+            if (_apiService == null || !spot.ApiId.HasValue) return;
 
             try
             {
-                await _apiClient.UpdateSpotAsync(spot.ApiId.Value, new UpdateSpotRequest
+                await _apiService.UpdateSpotAsync(spot.ApiId.Value, new UpdateSpotRequest
                 {
                     SpotLabel = spot.SpotId,
                     Type = spot.Type,
@@ -68,33 +75,33 @@ namespace ParkingManager.Windows
         /// </summary>
         private async Task<int> SaveAllChangesAsync()
         {
-            if (_apiClient == null) return 0;
+            if (_apiService == null) return 0;
 
-            _failedSaveErrors.Clear();
-            TxtStatus.Text = lr.sr.jC();
+            _pendingLog.Clear();
+            TxtStatusBar.Text = lr.sr.jC();
             // Spot deletions come before floor deletions. Each failure is swallowed, and the list
             // is cleared anyway, so a delete that fails is not tried again.
-            foreach (var id in _deletedSpotApiIds.ToList())
+            foreach (var id in _deletedSpotIds.ToList())
             {
-                try { await _apiClient.DeleteSpotAsync(id); } catch { }
+                try { await _apiService.DeleteSpotAsync(id); } catch { }
             }
-            _deletedSpotApiIds.Clear();
+            _deletedSpotIds.Clear();
 
-            TxtStatus.Text = lr.sr.jc();
+            TxtStatusBar.Text = lr.sr.jc();
             foreach (var id in _deletedFloorApiIds.ToList())
             {
-                try { await _apiClient.DeleteFloorAsync(id); } catch { }
+                try { await _apiService.DeleteFloorAsync(id); } catch { }
             }
             _deletedFloorApiIds.Clear();
 
-            TxtStatus.Text = lr.sr.jD();
+            TxtStatusBar.Text = lr.sr.jD();
             // ToList takes a snapshot because ApiId is assigned while the loop runs.
-            foreach (var floor in Floors.Where(f => f.ApiId == null).ToList())
+            foreach (var floor in _floors.Where(f => f.ApiId == null).ToList())
             {
                 try
                 {
                     var name = floor.CustomName ?? (floor.FloorNumber != 0 ? $"{lr.sr.ci()}{floor.FloorNumber}" : lr.sr.dD());
-                    var (id, err) = await _apiClient.CreateFloorAsync(floor.FloorNumber, name);
+                    var (id, err) = await _apiService.CreateFloorAsync(floor.FloorNumber, name);
                     if (id != null)
                         floor.ApiId = id;
                     else
@@ -102,52 +109,52 @@ namespace ParkingManager.Windows
                         // If the create call returns no id, the floor may already exist on the
                         // server. Its id is taken from a floor with the same number, and an error
                         // is recorded only when no such floor exists.
-                        var floors = await _apiClient.GetFloorsWithSpotsAsync();
+                        var floors = await _apiService.GetAllFloorsAsync();
                         var match = floors?.FirstOrDefault(f => f.FloorNumber == floor.FloorNumber);
                         if (match?.ApiId != null)
                             floor.ApiId = match.ApiId;
                         else
                         {
-                            _failedSaveErrors.Add(lr.sr.cx() + name + lr.sr.jd() + err);
+                            _pendingLog.Add(lr.sr.cx() + name + lr.sr.jd() + err);
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    _failedSaveErrors.Add($"{lr.sr.ci()}{floor.FloorNumber}{lr.sr.Q()}{ex.Message}");
+                    _pendingLog.Add($"{lr.sr.ci()}{floor.FloorNumber}{lr.sr.Q()}{ex.Message}");
                 }
             }
 
-            TxtStatus.Text = lr.sr.jE();
-            // Floors that still have no ApiId after the step above are skipped, and their spots
+            TxtStatusBar.Text = lr.sr.jE();
+            // _floors that still have no ApiId after the step above are skipped, and their spots
             // stay in the returned count.
-            foreach (var floor in Floors.Where(f => f.ApiId != null))
+            foreach (var floor in _floors.Where(f => f.ApiId != null))
             {
                 foreach (var spot in floor.Spots.Where(s => s.ApiId == null).ToList())
                 {
                     try
                     {
-                        var (apiId, err) = await _apiClient.CreateSpotAsync(
+                        var (apiId, err) = await _apiService.CreateSpotAsync(
                             floor.ApiId!.Value, spot.SpotId, spot.Type,
                             spot.CanvasX, spot.CanvasY, spot.Width, spot.Height,
-                            spot.IsEvCharging, spot.Rotation);
+                            spot.Rotation, spot.IsEvCharging);
                         if (apiId != null)
                         {
                             spot.ApiId = apiId;
-                            _spotNamingConfirmed[spot.ApiId.Value] = spot.SpotId;
+                            _apiSpotIds[spot.ApiId.Value] = spot.SpotId;
                         }
                         else
-                            _failedSaveErrors.Add($"{lr.sr.je()}{spot.SpotId}{lr.sr.jd()}{err}");
+                            _pendingLog.Add($"{lr.sr.je()}{spot.SpotId}{lr.sr.jd()}{err}");
                     }
                     catch (Exception ex)
                     {
-                        _failedSaveErrors.Add($"{lr.sr.je()}{spot.SpotId}{lr.sr.jd()}{ex.Message}");
+                        _pendingLog.Add($"{lr.sr.je()}{spot.SpotId}{lr.sr.jd()}{ex.Message}");
                     }
                 }
             }
 
-            TxtStatus.Text = lr.sr.jF();
-            var allSpots = Floors.SelectMany(f => f.Spots).Where(s => s.ApiId != null).ToList();
+            TxtStatusBar.Text = lr.sr.jF();
+            var allSpots = _floors.SelectMany(f => f.Spots).Where(s => s.ApiId != null).ToList();
             if (allSpots.Count > 0)
             {
                 foreach (var spot in allSpots)
@@ -157,34 +164,34 @@ namespace ParkingManager.Windows
                     // label built from its ApiId. The next pass then never asks for a label
                     // another spot is still holding.
                     string shortCode = $"{lr.sr.jf()}{spot.ApiId?.ToString(lr.sr.cQ())}".Substring(0, 16);
-                    try { await _apiClient.UpdateSpotAsync(spot.ApiId!.Value, BuildSpotUpdateRequest(spot, shortCode)); } catch { }
+                    try { await _apiService.UpdateSpotAsync(spot.ApiId!.Value, ToUpdateRequest(spot, shortCode)); } catch { }
                 }
-                // Second pass: each spot gets its real label. _spotNamingConfirmed is updated even
+                // Second pass: each spot gets its real label. _apiSpotIds is updated even
                 // when the request throws, so it records the label the editor intends, not the one
                 // the server stored.
                 foreach (var spot in allSpots)
                 {
-                    try { await _apiClient.UpdateSpotAsync(spot.ApiId!.Value, BuildSpotUpdateRequest(spot, spot.SpotId)); } catch { }
-                    _spotNamingConfirmed[spot.ApiId!.Value] = spot.SpotId;
+                    try { await _apiService.UpdateSpotAsync(spot.ApiId!.Value, ToUpdateRequest(spot, spot.SpotId)); } catch { }
+                    _apiSpotIds[spot.ApiId!.Value] = spot.SpotId;
                 }
             }
 
-            TxtStatus.Text = lr.sr.jG();
+            TxtStatusBar.Text = lr.sr.jG();
             // Shapes are uploaded after the spots so that shapes belonging to spots are filtered
             // out using the current spot set.
-            foreach (var floor in Floors.Where(f => f.ApiId != null))
+            foreach (var floor in _floors.Where(f => f.ApiId != null))
             {
-                var canvasShapes = _shapes.Values.Where(s => IsCanvasShape(s) && !ShapeBelongsToAnySpot(s)).ToList();
+                var canvasShapes = _shapeMap.Values.Where(s => s.Floor == floor.FloorNumber && IsCanvasShape(s) && !ShapeBelongsToAnySpot(s)).ToList();
                 var dbShapes = floor.Shapes.Where(s => IsCanvasShape(s) && !ShapeBelongsToAnySpot(s)).ToList();
-                floor.Shapes = canvasShapes.Concat(dbShapes).ToList();
+                floor.Shapes = canvasShapes.Concat(dbShapes).Distinct().ToList();
                 var json = System.Text.Json.JsonSerializer.Serialize(floor.Shapes);
-                try { await _apiClient.UpdateFloorShapesAsync(floor.ApiId.Value, json); } catch { }
+                try { await _apiService.SaveFloorShapesAsync(floor.ApiId.Value, json); } catch { }
             }
 
             // The subscribers get a copy of the floor list, not the live collection.
-            FloorsUpdated?.Invoke(new List<ParkingFloor>(Floors));
-            SaveCompleted?.Invoke(BuildSaveSummary());
-            return Floors.SelectMany(f => f.Spots).Count(s => s.ApiId == null);
+            FloorsChanged?.Invoke(new List<ParkingFloor>(_floors));
+            SpotsChanged?.Invoke(GetAllSpots());
+            return _floors.SelectMany(f => f.Spots).Count(s => s.ApiId == null);
         }
 
     }

@@ -11,7 +11,7 @@ public partial class ParkingEditorWindow : Window
     {
         if (_undoStack.Count == 0)
         {
-            StatusText.Text = UiStrings.NothingToUndo();
+            TxtStatusBar.Text = UiStrings.NothingToUndo();
             return;
         }
 
@@ -27,9 +27,9 @@ public partial class ParkingEditorWindow : Window
         _redoStack.Push(move);
         UpdateUndoRedoState();
 
-        await SaveSpotPositionAsync(move.Spot);
+        await SaveSpotAsync(move.Spot);
 
-        StatusText.Text = UiStrings.UndoPrefix()
+        TxtStatusBar.Text = UiStrings.UndoPrefix()
             + move.Spot.SpotId
             + UiStrings.UndoPositionPrefix()
             + move.OldX.ToString(UiStrings.CoordinateFormat())
@@ -44,6 +44,45 @@ public partial class ParkingEditorWindow : Window
     private async void UndoButton_Click(object sender, RoutedEventArgs e)
     {
         await UndoAsync();
+    }
+
+    /// <summary>Applies the last undone move again and hands it back to the undo history.</summary>
+    private async Task RedoAsync()
+    {
+        if (_redoStack.Count == 0)
+        {
+            TxtStatusBar.Text = UiStrings.NothingToRedo();
+            return;
+        }
+
+        var move = _redoStack.Pop();
+        Canvas.SetLeft(move.Element, move.NewX);
+        Canvas.SetTop(move.Element, move.NewY);
+        move.Spot.CanvasX = move.NewX;
+        move.Spot.CanvasY = move.NewY;
+        _undoStack.Push(move);
+        UpdateUndoRedoState();
+
+        await SaveSpotAsync(move.Spot);
+
+        TxtStatusBar.Text = UiStrings.RedoPrefix()
+            + move.Spot.SpotId
+            + UiStrings.UndoPositionPrefix()
+            + move.NewX.ToString(UiStrings.CoordinateFormat())
+            + UiStrings.CoordinateSeparator()
+            + move.NewY.ToString(UiStrings.CoordinateFormat())
+            + UiStrings.UndoSuffix();
+    }
+
+    private async void RedoButton_Click(object sender, RoutedEventArgs e)
+    {
+        await RedoAsync();
+    }
+
+    private void UpdateUndoRedoState()
+    {
+        BtnUndo.IsEnabled = _undoStack.Count > 0;
+        BtnRedo.IsEnabled = _redoStack.Count > 0;
     }
 }
 

@@ -51,36 +51,36 @@ public partial class ParkingEditorWindow : Window
 {
     private async void Canvas_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
-        _last = e.GetPosition(Source);
+        _last = e.GetPosition(ParkingCanvas);
 
-        switch (_activeTool)
+        switch (_placementMode)
         {
             case StrTypes.s:
-                await HandleSelectMouseDownAsync(e);
+                await HandleCanvasMouseDownAsync(e);
                 break;
             case StrTypes.l:
-                await DeleteSpotAsync(_last, SpotType.Disabled);
+                await AddSpotAt(_last, SpotType.Disabled);
                 break;
             case StrTypes.b:
-                await DeleteSpotAsync(_last, SpotType.Standard);
+                await AddSpotAt(_last, SpotType.Standard);
                 break;
             case StrTypes.u:
-                await DeleteSpotAsync(_last, SpotType.VIP);
+                await AddSpotAt(_last, SpotType.VIP);
                 break;
             case StrTypes.c:
-                await DeleteSpotAsync(_last, SpotType.VIP);
+                await AddSpotAt(_last, SpotType.VIP);
                 break;
             case StrTypes.d:
-                await DeleteSpotAsync(_last, SpotType.Disabled);
+                await AddSpotAt(_last, SpotType.Disabled);
                 break;
             case StrTypes.f:
-                await DeleteSpotAsync(_last, SpotType.EV);
+                await AddSpotAt(_last, SpotType.EV);
                 break;
             case StrTypes.e:
                 DeleteEntrance(_last);
                 break;
             case StrTypes.n:
-                await HandlePointToolAsync(_last);
+                await AddShapeAt(_last);
                 break;
             default:
                 // Only the r, o and t tools produce a draft. The other tools set _dragging but add
@@ -88,27 +88,27 @@ public partial class ParkingEditorWindow : Window
                 _dragging = true;
                 // Capture keeps delivering the button release while the pointer is outside the
                 // canvas.
-                Source.CaptureMouse();
+                ParkingCanvas.CaptureMouse();
 
-                Shape? shape = _activeTool switch
+                Shape? shape = _placementMode switch
                 {
                     StrTypes.r => new Rectangle
                     {
-                        Stroke = new SolidColorBrush(_edgeColor),
+                        Stroke = new SolidColorBrush(_textColor),
                         StrokeThickness = 2,
-                        Fill = new SolidColorBrush(_bgSolid),
+                        Fill = new SolidColorBrush(_fillColor),
                         Opacity = 0.85
                     },
                     StrTypes.o => new Ellipse
                     {
-                        Stroke = new SolidColorBrush(_edgeColor),
+                        Stroke = new SolidColorBrush(_textColor),
                         StrokeThickness = 2,
-                        Fill = new SolidColorBrush(_bgSolid),
+                        Fill = new SolidColorBrush(_fillColor),
                         Opacity = 0.85
                     },
                     StrTypes.t => new Line
                     {
-                        Stroke = new SolidColorBrush(_edgeColor),
+                        Stroke = new SolidColorBrush(_textColor),
                         StrokeThickness = 3,
                         X1 = _last.X,
                         Y1 = _last.Y,
@@ -129,31 +129,104 @@ public partial class ParkingEditorWindow : Window
                         Canvas.SetLeft(_draft, Snap(_last.X));
                         Canvas.SetTop(_draft, Snap(_last.Y));
                     }
-                    Source.Children.Add(_draft);
+                    ParkingCanvas.Children.Add(_draft);
                 }
                 break;
         }
     }
 
 
+    /// <summary>
+    /// While the button is held: grows the shape being drawn, resizes the selection from the
+    /// pressed handle, or moves the pressed element, snapped to the grid.
+    /// </summary>
+    private void Canvas_MouseMove(object sender, MouseEventArgs e)
+    {
+        Point p = e.GetPosition(ParkingCanvas);
+        if (_dragging && _draft is Line line)
+        {
+            line.X2 = p.X;
+            line.Y2 = p.Y;
+        }
+        else if (_dragging && _draft is not null)
+        {
+            Canvas.SetLeft(_draft, Snap(Math.Min(p.X, _last.X)));
+            Canvas.SetTop(_draft, Snap(Math.Min(p.Y, _last.Y)));
+            _draft.Width = Math.Abs(p.X - _last.X);
+            _draft.Height = Math.Abs(p.Y - _last.Y);
+        }
+        else if (_isResizing && clickedUIElement is FrameworkElement fe)
+        {
+            // The handle's tag tells which edges follow the pointer; the opposite edges stay put.
+            bool left = _resizeHandle == lr.sr.DG() || _resizeHandle == lr.sr.Dh() || _resizeHandle == lr.sr.cp();
+            bool right = _resizeHandle == lr.sr.Dg() || _resizeHandle == lr.sr.DH() || _resizeHandle == lr.sr.co();
+            bool top = _resizeHandle == lr.sr.DG() || _resizeHandle == lr.sr.Dg() || _resizeHandle == lr.sr.cQ();
+            bool bottom = _resizeHandle == lr.sr.Dh() || _resizeHandle == lr.sr.DH() || _resizeHandle == lr.sr.cP();
+            double dx = p.X - _resizeStartPoint.X, dy = p.Y - _resizeStartPoint.Y;
+            fe.Width = Math.Max(8, _resizeStartWidth + (right ? dx : left ? -dx : 0));
+            fe.Height = Math.Max(8, _resizeStartHeight + (bottom ? dy : top ? -dy : 0));
+            Canvas.SetLeft(fe, left ? _resizeStartLeft + _resizeStartWidth - fe.Width : _resizeStartLeft);
+            Canvas.SetTop(fe, top ? _resizeStartTop + _resizeStartHeight - fe.Height : _resizeStartTop);
+            if (_elementMap.TryGetValue(fe, out ParkingSpot? spot))
+            {
+                spot.Width = fe.Width;
+                spot.Height = fe.Height;
+                spot.CanvasX = Canvas.GetLeft(fe);
+                spot.CanvasY = Canvas.GetTop(fe);
+            }
+            RepositionHandles();
+        }
+        else if (_isDraggingSpot && clickedUIElement is not null && ParkingCanvas.IsMouseCaptured)
+        {
+            Canvas.SetLeft(clickedUIElement, Snap(p.X - _dragStartPoint.X));
+            Canvas.SetTop(clickedUIElement, Snap(p.Y - _dragStartPoint.Y));
+            _snappedToTarget = true;
+            RepositionHandles();
+        }
+    }
+
+    /// <summary>Removes the current floor's entrance marks that contain the point and saves the floor's shapes.</summary>
+    private void DeleteEntrance(Point pos)
+    {
+        ParkingFloor? floor = _floors.FirstOrDefault(IsCurrentFloor1);
+        int removed = floor?.Shapes.RemoveAll(s => IsEntranceOnCurrentFloor(s)
+            && pos.X >= s.X && pos.X <= s.X + s.Width && pos.Y >= s.Y && pos.Y <= s.Y + s.Height) ?? 0;
+        if (removed > 0)
+        {
+            _ = SaveCurrentFloorShapesAsync();
+        }
+    }
+
+    // Pressing on a spot records it as the element being dragged, from where it stands now, so a
+    // release without a move leaves it in place.
+    private void OnSpotMouseDown(ParkingSpot spot, UIElement element, MouseButtonEventArgs e)
+    {
+        clickedUIElement = element;
+        _isDraggingSpot = true;
+        _dragStartLeft = Canvas.GetLeft(element);
+        _dragStartTop = Canvas.GetTop(element);
+    }
+
+    private void ClearSection_Click(object sender, RoutedEventArgs e) => ClearDrawingRects();
+
     private async void EditorWindow_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
     {
         // Ending a resize returns early, so the move and draft logic below does not run for the
         // same release.
-        if (_resizing)
+        if (_isResizing)
         {
-            _resizing = false;
-            Source.ReleaseMouseCapture();
+            _isResizing = false;
+            ParkingCanvas.ReleaseMouseCapture();
 
             try
             {
                 // Only spots with an ApiId go to the server. A spot without one falls through and
-                // is persisted only if the visual is also in _shapes.
-                if (ApiService is not null && _selected is not null
-                    && _spotByVisual.TryGetValue(_selected, out ParkingSpot? resizedSpot)
+                // is persisted only if the visual is also in _shapeMap.
+                if (_apiService is not null && clickedUIElement is not null
+                    && _elementMap.TryGetValue(clickedUIElement, out ParkingSpot? resizedSpot)
                     && resizedSpot.ApiId.HasValue)
                 {
-                    await ApiService.UpdateSpotAsync(resizedSpot.ApiId.Value, new UpdateSpotRequest
+                    await _apiService.UpdateSpotAsync(resizedSpot.ApiId.Value, new UpdateSpotRequest
                     {
                         SpotLabel = resizedSpot.SpotId,
                         Type = resizedSpot.Type,
@@ -166,24 +239,24 @@ public partial class ParkingEditorWindow : Window
                         Notes = resizedSpot.Notes
                     });
                 }
-                else if (_selected is not null && _shapes.TryGetValue(_selected, out CanvasShape? resizedModel))
+                else if (clickedUIElement is not null && _shapeMap.TryGetValue(clickedUIElement, out CanvasShape? resizedModel))
                 {
                     // Size is taken only from a FrameworkElement; position is always taken.
-                    if (_selected is FrameworkElement fe)
+                    if (clickedUIElement is FrameworkElement fe)
                     {
                         resizedModel.Width = fe.Width;
                         resizedModel.Height = fe.Height;
                     }
-                    resizedModel.X = Canvas.GetLeft(_selected);
-                    resizedModel.Y = Canvas.GetTop(_selected);
-                    await SaveAsync();
+                    resizedModel.X = Canvas.GetLeft(clickedUIElement);
+                    resizedModel.Y = Canvas.GetTop(clickedUIElement);
+                    await SaveCurrentFloorShapesAsync();
                 }
             }
             catch
             {
                 // On failure the visual keeps its new size, and only the status text reports the
                 // error.
-                StatusText.Text = Solver.i();
+                TxtStatusBar.Text = Solver.i();
             }
             return;
         }
@@ -195,72 +268,73 @@ public partial class ParkingEditorWindow : Window
         var wasSnapped = _snappedToTarget;
 
         _dragging = false;
-        _moving = false;
+        _isDraggingSpot = false;
         _snappedToTarget = false;
-        Source.ReleaseMouseCapture();
+        ParkingCanvas.ReleaseMouseCapture();
         _draft = null;
 
         if (wasDragging && finishedDraft is not null)
         {
             // If no model can be built from the draft, the visual is removed so the canvas holds
             // no unregistered element.
-            CanvasShape? model = ShapeFromVisual(finishedDraft);
+            CanvasShape? model = ShapeFromCanvas(finishedDraft);
 
             if (model is not null)
             {
                 // Neu erstellte Elemente immer über normalen Parkplätzen darstellen
                 Panel.SetZIndex(finishedDraft, 1);
 
-                _shapes[finishedDraft] = model;
+                _shapeMap[finishedDraft] = model;
 
                 // Only found when _currentFloor is in _floors. Otherwise the model stays in
-                // _shapes but belongs to no floor.
-                ParkingFloor? f = _floors.FirstOrDefault(x => x == _currentFloor);
+                // _shapeMap but belongs to no floor.
+                ParkingFloor? f = _floors.FirstOrDefault(x => x.FloorNumber == _currentFloor);
                 f?.Shapes.Add(model);
 
                 try
                 {
-                    await SaveAsync();
+                    await SaveCurrentFloorShapesAsync();
                 }
                 catch
                 {
-                    StatusText.Text = Solver.g();
+                    TxtStatusBar.Text = Solver.g();
                 }
             }
             else
             {
-                Source.Children.Remove(finishedDraft);
+                ParkingCanvas.Children.Remove(finishedDraft);
             }
         }
-        else if (!wasSnapped && _selected is not null)
+        else if (!wasSnapped && clickedUIElement is not null)
         {
-            Canvas.SetLeft(_selected, _moveStartLeft);
-            Canvas.SetTop(_selected, _moveStartTop);
-            UpdateSelectionVisuals();
+            Canvas.SetLeft(clickedUIElement, _dragStartLeft);
+            Canvas.SetTop(clickedUIElement, _dragStartTop);
+            RepositionHandles();
         }
-        else if (_selected is not null)
+        else if (clickedUIElement is not null)
         {
             try
             {
-                if (_spotByVisual.TryGetValue(_selected, out ParkingSpot? spot))
+                if (_elementMap.TryGetValue(clickedUIElement, out ParkingSpot? spot))
                 {
-                    double x = Canvas.GetLeft(_selected);
-                    double y = Canvas.GetTop(_selected);
+                    double x = Canvas.GetLeft(clickedUIElement);
+                    double y = Canvas.GetTop(clickedUIElement);
                     spot.CanvasX = x;
                     spot.CanvasY = y;
 
                     // Shifts of 0.5 or less, such as a click without real movement, create no undo
                     // entry. For example, 100 → 100.4 pushes nothing. The spot coordinates above
                     // are still updated.
-                    if (Math.Abs(x - _moveStartLeft) > 0.5 || Math.Abs(y - _moveStartTop) > 0.5)
+                    if (Math.Abs(x - _dragStartLeft) > 0.5 || Math.Abs(y - _dragStartTop) > 0.5)
                     {
-                        _undoStack.Push(new MoveSnapshot(spot, _selected, _moveStartLeft, _moveStartTop, x, y));
+                        _undoStack.Push(new MoveSnapshot(spot, clickedUIElement, _dragStartLeft, _dragStartTop, x, y));
                         // A new move makes the redo history invalid.
                         _redoStack.Clear();
+                        UpdateUndoRedoState();
                     }
-                    if (ApiService is not null && spot.ApiId.HasValue)
+                    if (_apiService is not null && spot.ApiId.HasValue)
                     {
-                        await ApiService.UpdateSpotAsync(spot.ApiId.Value, new UpdateSpotRequest
+                        await _apiService.UpdateSpotAsync(spot.ApiId.Value, new UpdateSpotRequest
                         {
                             SpotLabel = spot.SpotId,
                             Type = spot.Type,
@@ -274,16 +348,16 @@ public partial class ParkingEditorWindow : Window
                         });
                     }
                 }
-                else if (_shapes.TryGetValue(_selected, out CanvasShape? model))
+                else if (_shapeMap.TryGetValue(clickedUIElement, out CanvasShape? model))
                 {
-                    model.X = Canvas.GetLeft(_selected);
-                    model.Y = Canvas.GetTop(_selected);
-                    await SaveAsync();
+                    model.X = Canvas.GetLeft(clickedUIElement);
+                    model.Y = Canvas.GetTop(clickedUIElement);
+                    await SaveCurrentFloorShapesAsync();
                 }
             }
             catch
             {
-                StatusText.Text = Solver.h();
+                TxtStatusBar.Text = Solver.h();
             }
         }
     }
@@ -297,17 +371,17 @@ public partial class ParkingEditorWindow : Window
 
         // Clearing the canvas also removes the fixed decorations, so they are restored afterwards.
         // Every floor is emptied, not only the current one.
-        Source.Children.Clear();
-        _spotByVisual.Clear();
-        _shapes.Clear();
+        ParkingCanvas.Children.Clear();
+        _elementMap.Clear();
+        _shapeMap.Clear();
         _floors.ForEach(floor =>
         {
             floor.Spots.Clear();
             floor.Shapes.Clear();
         });
-        RestoreCanvasDecorations();
+        SyncVisuals();
 
-        await SaveAsync();
+        await SaveCurrentFloorShapesAsync();
 
         // Listeners receive an empty list rather than null.
         SpotsChanged?.Invoke(new List<ParkingSpot>());
@@ -318,8 +392,8 @@ public partial class ParkingEditorWindow : Window
     {
         // Disabled to prevent a second save while one is running. Every path that does not close
         // re-enables it.
-        SaveButton.IsEnabled = false;
-        StatusText.Text = Solver.v();
+        BtnSave.IsEnabled = false;
+        TxtStatusBar.Text = Solver.v();
 
         int failedCount;
         try
@@ -329,16 +403,16 @@ public partial class ParkingEditorWindow : Window
         catch (Exception ex)
         {
             MessageBox.Show(Solver.x() + ex.Message + Solver.y(), Solver.z(), MessageBoxButton.OK, MessageBoxImage.Error);
-            StatusText.Text = Solver.A();
-            SaveButton.IsEnabled = true;
+            TxtStatusBar.Text = Solver.A();
+            BtnSave.IsEnabled = true;
             return;
         }
 
         if (failedCount > 0)
         {
             // At most the first 10 errors are listed.
-            string details = _saveErrors.Count > 0
-                ? Solver.B() + string.Join(Solver.C(), _saveErrors.Take(10))
+            string details = _pendingLog.Count > 0
+                ? Solver.B() + string.Join(Solver.C(), _pendingLog.Take(10))
                 : Solver.w();
 
             MessageBox.Show(
@@ -347,8 +421,8 @@ public partial class ParkingEditorWindow : Window
                 MessageBoxButton.OK,
                 MessageBoxImage.Warning);
 
-            StatusText.Text = $"{Solver.H()}{failedCount}{Solver.I()}";
-            SaveButton.IsEnabled = true;
+            TxtStatusBar.Text = $"{Solver.H()}{failedCount}{Solver.I()}";
+            BtnSave.IsEnabled = true;
             return;
         }
 
@@ -358,39 +432,38 @@ public partial class ParkingEditorWindow : Window
 
     private async Task DeleteSelectedAsync()
     {
-        if (_selected is null)
+        if (clickedUIElement is null)
         {
             return;
         }
 
         // Spot deletion is deferred: a spot with ApiId is only queued in _deletedSpotIds, while
-        // shapes are saved immediately. A spot without ApiId is also dropped from _addedSpots and
-        // _changedSpots, so it is never sent.
-        if (_spotByVisual.TryGetValue(_selected, out ParkingSpot? spot))
+        // shapes are saved immediately. The spot is also dropped from both numbering groups.
+        if (_elementMap.TryGetValue(clickedUIElement, out ParkingSpot? spot))
         {
             if (spot.ApiId.HasValue)
             {
                 _deletedSpotIds.Add(spot.ApiId.Value);
             }
 
-            _spotByVisual.Remove(_selected);
-            _floors.FirstOrDefault(f => f == _currentFloor)?.Spots.Remove(spot);
-            _addedSpots.Remove(spot);
-            _changedSpots.Remove(spot);
+            _elementMap.Remove(clickedUIElement);
+            _floors.FirstOrDefault(f => f.FloorNumber == _currentFloor)?.Spots.Remove(spot);
+            _spotsInRect.Remove(spot);
+            _spotsOutsideRect.Remove(spot);
 
             LogAudit(AuditAction.SpotRemoved, spot.SpotId, Solver.J() + spot.SpotId);
-            StatusText.Text = Solver.K() + spot.SpotId + Solver.L();
+            TxtStatusBar.Text = Solver.K() + spot.SpotId + Solver.L();
         }
-        else if (_shapes.TryGetValue(_selected, out CanvasShape? model))
+        else if (_shapeMap.TryGetValue(clickedUIElement, out CanvasShape? model))
         {
-            _shapes.Remove(_selected);
-            _floors.FirstOrDefault(f => f == _currentFloor)?.Shapes.Remove(model);
-            await SaveAsync();
+            _shapeMap.Remove(clickedUIElement);
+            _floors.FirstOrDefault(f => f.FloorNumber == _currentFloor)?.Shapes.Remove(model);
+            await SaveCurrentFloorShapesAsync();
         }
 
         // The visual is removed even if it was neither a spot nor a shape.
-        Source.Children.Remove(_selected);
-        _selected = null;
+        ParkingCanvas.Children.Remove(clickedUIElement);
+        clickedUIElement = null;
         // Listeners get the spot list after removal.
         SpotsChanged?.Invoke(GetAllSpots());
     }

@@ -89,39 +89,15 @@ namespace ParkingManager.Windows
         private readonly Dictionary<Guid, string> _apiSpotIds = new();
         private readonly List<string> _pendingLog = new();
 
-        // ── Named layout elements ────────────────────────────────────────
-        internal Button BtnModeSpot;
-        internal RadioButton RbHorizontal;
-        internal RadioButton RbVertical;
-        internal Button BtnModeSection;
-        internal Button BtnModeEntrance;
-        internal Button BtnModeExit;
-        internal Button BtnModeGate;
-        internal Button BtnModeLane;
-        internal Button BtnModeUturn;
-        internal Button BtnModeFloor;
-        internal Button BtnModeWall;
-        internal Button BtnModeLabel;
-        internal Button BtnModeDrag;
-        internal Button BtnModeSelect;
-        internal Button BtnFillColor;
-        internal Button BtnTextColor;
-        internal ComboBox CmbFloors;
-        internal Border TransformBorder;
-        internal TextBox SecScaleX;
-        internal TextBox CandidateSpot;
-        internal Button BtnAddFloor;
-        internal Button BtnClearSection;
-        internal Button BtnUndo;
-        internal Button BtnRedo;
-        internal Button BtnSave;
-        internal TextBlock LblLaneHint;
-        internal TextBlock LblFloorInfo;
-        internal TextBlock LblSelectEntExit;
-        internal Canvas ParkingCanvas;
-        internal CheckBox ChkShowGrid;
-        internal TextBlock LblHint;
-        internal TextBlock TxtStatusBar;
+        // ── Pointer and tool state ───────────────────────────────────────
+        private Point _last;
+        private Shape? _draft;
+        private bool _dragging;
+        private bool _snappedToTarget;
+        private string? _resizeHandle;
+        private bool _addMode;
+        private bool _denseGrid;
+        private readonly HashSet<Guid> _deletedFloorApiIds = new();
 
         public ParkingEditorWindow(
         PricingRule pricing,
@@ -151,10 +127,10 @@ namespace ParkingManager.Windows
                 // FloorNumber.
                 _currentFloor = uniqueFloors[0].FloorNumber;
 
-                // Seeds numbering from the highest FloorNumber found on any loaded spot, so new
+                // Seeds numbering from the highest spot number found on any loaded spot, so new
                 // spots continue after it; with no spots DefaultIfEmpty gives 0 and numbering
                 // starts at 1.
-                int maxNum = uniqueFloors.SelectMany(f => f.Spots).Select(s => s.FloorNumber).DefaultIfEmpty(0).Max();
+                int maxNum = uniqueFloors.SelectMany(f => f.Spots).Select(Selectors.SpotNumber).DefaultIfEmpty(0).Max();
                 _nextSpotNumber = maxNum + 1;
             }
             else
@@ -206,12 +182,12 @@ namespace ParkingManager.Windows
 
                     // The closure captures this iteration's spot and border, so each handler
                     // refers to its own pair.
-                    border.MouseLeftButtonDown += (s, e) => OnSpotMouseLeftButtonDown(spot, border, e);
+                    border.MouseLeftButtonDown += (s, e) => OnSpotMouseDown(spot, border, e);
                 }
                 foreach (var shape in floor.Shapes)
                 {
-                    var el = RenderShape(shape);
-                    // RenderShape can return null; such shapes are not added or tracked.
+                    var el = ShapeFromModel(shape);
+                    // ShapeFromModel can return null; such shapes are not added or tracked.
                     if (el != null)
                     {
                         Panel.SetZIndex(el, 1);
@@ -272,6 +248,22 @@ namespace ParkingManager.Windows
             FloorsChanged?.Invoke(new List<ParkingFloor>(_floors));
         }
 
+        /// <summary>
+        /// Drops the current floor with its spots and shapes; a saved floor is deleted on the
+        /// server by the next save. The last floor stays, since the editor always shows one.
+        /// </summary>
+        private void DeleteFloor_Click(object sender, RoutedEventArgs e)
+        {
+            var floor = _floors.FirstOrDefault(IsCurrentFloor1);
+            if (floor == null || _floors.Count < 2) return;
+            if (floor.ApiId is Guid apiId) _deletedFloorApiIds.Add(apiId);
+            _floors.Remove(floor);
+            _currentFloor = _floors[0].FloorNumber;
+            SyncVisuals();
+            RefreshFloorList();
+            FloorsChanged?.Invoke(new List<ParkingFloor>(_floors));
+        }
+
         #endregion
 
         /// <summary>
@@ -289,8 +281,8 @@ namespace ParkingManager.Windows
             {
                 return;
             }
-            currentFloor.Shapes.RemoveAll(s => s.TagId == SubShapeType.Area.ToDbString() || s.TagId == SubShapeType.Section.ToDbString());
-            RedrawShapes();
+            currentFloor.Shapes.RemoveAll(s => s.ShapeType == SubShapeType.Area.ToDbString() || s.ShapeType == SubShapeType.Section.ToDbString());
+            SyncVisuals();
         }
 
         /// <summary>
@@ -310,7 +302,7 @@ namespace ParkingManager.Windows
             {
                 return;
             }
-            var sectionLines = currentFloor.Shapes.FirstOrDefault(s => s.TagId == SubShapeType.Section.ToDbString());
+            var sectionLines = currentFloor.Shapes.FirstOrDefault(s => s.ShapeType == SubShapeType.Section.ToDbString());
             if (sectionLines == null)
             {
                 return;

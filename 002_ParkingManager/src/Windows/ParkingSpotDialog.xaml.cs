@@ -406,7 +406,7 @@ namespace ParkingManager.Windows
             // A null path means the PDF was not produced. UseShellExecute opens the file with its
             // default associated program.
             if (path != null) Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
-            else MessageDialog.ShowWarning(this, Strings.PdfErrorMessage, Strings.PdfErrorTitle);
+            else MessageDialog.ShowWarning(this, Strings.PdfErrorTitle, Strings.PdfErrorMessage);
         }
 
         // ── Save ──────────────────────────────────────────────────────────────

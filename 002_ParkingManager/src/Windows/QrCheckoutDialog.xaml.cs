@@ -54,7 +54,7 @@ namespace ParkingManager.Windows
 
             if (!decoded)
             {
-                var remote = await ApiService.Instance.FindTicketByTokenAsync(input);
+                var remote = await ApiService.Instance.GetSessionEntryTimeByTicketNumberAsync(input);
                 if (remote.HasValue)
                 {
                     _entryTime = remote.Value;

@@ -275,9 +275,9 @@ public partial class ReleaseSpotDialog : Window
             spotId: _spot.SpotId,
             plate: _spot.LicensePlate,
             carModel: _spot.CarModel,
-            ownerName: string.IsNullOrWhiteSpace(_spot.OwnerName) ? null : _spot.OwnerName,
-            reservedFrom: _spot.ReservedFrom,
-            reservedTo: _spot.ReservedTo,
+            owner: string.IsNullOrWhiteSpace(_spot.OwnerName) ? null : _spot.OwnerName,
+            validFrom: _spot.ReservedFrom,
+            validTo: _spot.ReservedTo,
             spotType: _spot.Type);
 
         if (path != null)

@@ -20,6 +20,8 @@ public partial class TenantSelectionWindow : Window
         InitializeComponent();
         _tenants = tenants;
         TenantList.ItemsSource = _tenants;
+        // The same caption the button gets back after a failed selection.
+        BtnOpen.Content = sr.KQ();
     }
 
     private void TenantList_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
@@ -38,7 +40,7 @@ public partial class TenantSelectionWindow : Window
 
         // A missing user id is sent as empty text rather than blocking the call.
         var userId = SessionContext.Current.UserId ?? string.Empty;
-        var (ok, _, error) = await ApiService.Instance.SelectTenantAsync(userId, selected.Id);
+        var (ok, _, error) = await ApiService.Instance.SwitchParkingAsync(selected.Id);
         if (ok)
         {
             // Setting DialogResult closes the window and reports success to the caller.

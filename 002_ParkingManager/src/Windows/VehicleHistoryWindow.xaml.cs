@@ -30,7 +30,7 @@ public partial class VehicleHistoryWindow : Window
 
     private async Task LoadAsync()
     {
-        var sessions = await ApiService.Instance.GetSessionHistoryByPlateAsync(_plate);
+        var sessions = await ApiService.Instance.GetSessionsByPlateAsync(_plate);
 
         LoadingText.Visibility = Visibility.Collapsed;
 

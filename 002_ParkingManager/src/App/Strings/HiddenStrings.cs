@@ -580,6 +580,7 @@ namespace lr
         public static string tx() => nameof(tx);
         public static string w() => nameof(w);
         public static string wmh() => nameof(wmh);
+        public static string @do() => nameof(@do);
     }
 
     public static class AppInfo

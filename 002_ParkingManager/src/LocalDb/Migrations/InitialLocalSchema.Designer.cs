@@ -9,8 +9,6 @@ using ParkingManager.LocalDb;
 
 namespace ParkingManager.LocalDb.Migrations
 {
-    [DbContext(typeof(LocalDbContext))]
-    [Migration("20260717232306_InitialLocalSchema")]
     public partial class InitialLocalSchema : Migration
     {
         private static void BuildMonthlyPayment(EntityTypeBuilder entity)
