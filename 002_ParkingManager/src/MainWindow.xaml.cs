@@ -586,10 +586,10 @@ namespace ParkingManager
                 if (!_notifiedUpcomingReservations.Contains(spot.SpotId))
                 {
                     _notifiedUpcomingReservations.Add(spot.SpotId);
-                    string notifTitle = spot.ReservedTo.Value.Date < DateTime.Today
+                    string notifTitle = spot.ReservedTo?.Date < DateTime.Today
                         ? "[UYARI] Yarin cikis!"
                         : "Rezervasyon Uyarisi";
-                    string notifKind = spot.ReservedTo.Value.Date < DateTime.Today
+                    string notifKind = spot.ReservedTo?.Date < DateTime.Today
                         ? "Yaklasan Birakis"
                         : "Plan Rezervasyonu";
                     ToastService.Show(notifTitle, notifKind, $"{spot.SpotId} – {spot.LicensePlate}");
@@ -742,7 +742,9 @@ namespace ParkingManager
             }
             catch
             {
-                LoadFloors(false);
+                // Only the first load falls back to the snapshot; later failures keep the floors
+                // in memory, which hold the work done offline.
+                if (_floors.Count == 0) LoadFloors(false);
                 _allSpots = _floors.SelectMany(f => f.Spots).ToList();
                 SetConnectionState(false);
                 RenderLayout();
@@ -798,6 +800,7 @@ namespace ParkingManager
 
         private void RefreshFloorTabs()
         {
+            if (_currentFloor >= _floors.Count) _currentFloor = 0;
             FloorTabs.ItemsSource = null;
             FloorTabs.ItemsSource = _floors;
             FloorTabs.SelectedIndex = _currentFloor;
@@ -1058,7 +1061,7 @@ namespace ParkingManager
             _reconnectTimer.Tick += ReconnectTimer_Tick;
             _syncTimer.Tick += (_, _) => { RefreshTick(); RecoverPendingSync(); };
             _clockTimer.Tick += Clock_Tick;
-            _updateTimer.Tick += async (_, _) => { await CheckForUpdatesAsync(); await RefreshLicenceBannerAsync(); };
+            _updateTimer.Tick += async (_, _) => { await CheckForUpdatesAsync(); await CheckForMandatoryUpdateAsync(); await RefreshLicenceBannerAsync(); };
             _heartbeatTimer.Start();
             _clockTimer.Start();
             _updateTimer.Start();

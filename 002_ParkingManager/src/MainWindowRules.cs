@@ -43,6 +43,12 @@ internal static class MainWindowRules
             spots.Count(s => s.Type == SpotType.Disabled && s.Status == SpotStatus.Free));
     }
 
+    /// <summary>
+    /// Leaving offline mode needs the server to answer; then only a licence the server refuses
+    /// (false) keeps the station from going online, an unknown answer (null) does not.
+    /// </summary>
+    public static bool CanGoOnline(bool reachable, bool? licenced) => reachable && licenced != false;
+
     /// <summary>True once the moment has gone by.</summary>
     public static bool IsPast(this DateTime moment) => moment < DateTime.Now;
 }

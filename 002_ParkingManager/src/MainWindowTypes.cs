@@ -251,7 +251,7 @@ namespace ParkingManager.Services
     /// <summary>The window colours of the tenant's theme setting ("Dark" or "Light").</summary>
     internal static class ThemeManager
     {
-        public static bool IsDark { get; private set; } = true;
+        public static bool IsDark { get; set; } = true;
 
         public static void LoadSavedTheme() => IsDark = SessionContext.Current.Settings?.Theme != "Light";
 
@@ -269,7 +269,7 @@ namespace ParkingManager.DataModel.Enums
 namespace ParkingManager.DataModel.Dtos
 {
     /// <summary>The floors as one payload: each floor's name and spots.</summary>
-    internal sealed class FloorPayloadDto
+    public sealed class FloorPayloadDto
     {
         public FloorPayloadDto(List<ParkingFloor> floors) =>
             FloorPayload = floors.Select(f => new FloorItem { FloorNumber = f.FloorNumber, Name = f.Name, Spots = f.Spots.ToList() }).ToList();

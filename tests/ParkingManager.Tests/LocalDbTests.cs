@@ -155,4 +155,19 @@ public class LocalDbTests
         Assert.Equal((1, 1), (db.AuditLogs.Count(a => a.TenantId == kept), db.CompletedSessions.Count(s => s.TenantId == kept)));
         Assert.Equal((0, 0), (db.AuditLogs.Count(a => a.TenantId == removed), db.CompletedSessions.Count(s => s.TenantId == removed)));
     }
+
+    [Fact]
+    public void Daily_Revenue_Keeps_One_Amount_A_Day_And_Adds_Unsynced_Offline_Takings()
+    {
+        LocalDailyRevenueService.Save(DateTime.Today.AddHours(9), 100m);
+        LocalDailyRevenueService.Save(DateTime.Today.AddHours(17), 150m);
+        OfflineSyncService.SaveCompletedSession(Guid.NewGuid(), "A1", "WX 12345", DateTime.Now.AddHours(-2), DateTime.Now, false, true, 20m);
+        // Confirmed by the server: already in the server's total, so not added again.
+        OfflineSyncService.SaveCompletedSession(Guid.NewGuid(), "A2", "WX 54321", DateTime.Now.AddHours(-1), DateTime.Now, false, true, 7m, Guid.NewGuid().ToString());
+
+        Assert.True(LocalDailyRevenueService.HasRecordForToday());
+        Assert.Equal(150m, LocalDailyRevenueService.Get(DateTime.Today));
+        Assert.Equal(170m, LocalDailyRevenueService.GetTodayTotal());
+        Assert.Equal(0m, LocalDailyRevenueService.Get(DateTime.Today.AddDays(-1)));
+    }
 }

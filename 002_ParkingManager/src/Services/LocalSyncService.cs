@@ -74,5 +74,24 @@ namespace ParkingManager.Services
             }
             catch { return (null, null); }
         }
+
+        /// <summary>
+        /// Merges a floor payload into the live floors: each payload floor names the live floor of
+        /// the same number (added when missing), and its spots replace the live spots of the same id.
+        /// </summary>
+        public static void PullAndMergeFloors(List<ParkingFloor> floors, ParkingManager.DataModel.Dtos.FloorPayloadDto payload)
+        {
+            foreach (var item in payload.FloorPayload)
+            {
+                var floor = floors.FirstOrDefault(f => f.FloorNumber == item.FloorNumber);
+                if (floor == null) floors.Add(floor = new ParkingFloor { FloorNumber = item.FloorNumber });
+                floor.CustomName = item.Name;
+                foreach (var spot in item.Spots)
+                {
+                    var live = floor.Spots.FirstOrDefault(s => s.SpotId == spot.SpotId);
+                    if (live != null) floor.Spots[floor.Spots.IndexOf(live)] = spot; else floor.Spots.Add(spot);
+                }
+            }
+        }
     }
 }

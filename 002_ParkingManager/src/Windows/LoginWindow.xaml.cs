@@ -187,6 +187,14 @@ namespace ParkingManager.Windows
             return;
          }
 
+         // With no usable server address (none stored, built-in one not absolute) the operator
+         // enters it first; ApiService reads the address when it is first used.
+         if (!System.Uri.TryCreate(AppConstants.ApiBaseUrl,System.UriKind.Absolute,out _))
+         {
+            if (new ApiSetupDialog{Owner=this}.ShowDialog()!=true) return;
+            AppConstants.ResetApiBaseUrl();
+         }
+
          SetLoading(loading: true);
          HideError();
 
@@ -306,7 +314,7 @@ namespace ParkingManager.Windows
             return;
          }
 
-         var cachedUser=LocalUserCacheService.GetUser(email,savedTenantId);
+         var cachedUser=LocalUserCacheService.GetUser(savedEmail,savedTenantId);
          if (cachedUser==null)
          {
             ShowError(lr.sr.IZ());

@@ -27,7 +27,7 @@ namespace ParkingManager.Windows
 
         private async Task UcitajAsync()
         {
-            var profil = await _api.GetProfileAsync();
+            var profil = await _api.GetTenantProfileAsync();
             // A null result leaves the cached values in place instead of blanking the form.
             if (profil is not null)
             {
@@ -91,7 +91,7 @@ namespace ParkingManager.Windows
                 var ok = await _api.UpdateProfileAsync(req);
                 if (ok)
                 {
-                    var profile = await _api.GetProfileAsync();
+                    var profile = await _api.GetTenantProfileAsync();
                     // If the re-fetch returns null, the previous session profile is kept rather
                     // than cleared. The save itself already succeeded.
                     SessionContext.Current.Profile = profile ?? SessionContext.Current.Profile;

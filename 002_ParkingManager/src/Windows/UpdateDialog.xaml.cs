@@ -127,6 +127,7 @@ public partial class UpdateDialog : Window
             QuickParkFromGarage         = cfg.QuickParkFromGarage,
             AutoRefreshTimerEnabled     = cfg.AutoRefreshTimerEnabled,
             AutoRefreshIntervalSeconds  = cfg.AutoRefreshIntervalSeconds,
+            LockTimeoutMinutes          = cfg.LockTimeoutMinutes,
             LockParkingZoom             = cfg.LockParkingZoom,
             ParkingZoom                 = cfg.ParkingZoom,
             ParkingScrollX              = cfg.ParkingScrollX,
@@ -139,6 +140,7 @@ public partial class UpdateDialog : Window
             BackupRetentionDays         = cfg.BackupRetentionDays,
             SettingsCache               = cfg.SettingsCache,
             PricingCache                = cfg.PricingCache,
+            Tenants                     = cfg.Tenants,
             LastAppliedHotfixVersion    = cfg.LastAppliedHotfixVersion
         }.Save();
 
@@ -172,6 +174,7 @@ public partial class UpdateDialog : Window
                 QuickParkFromGarage         = cfg.QuickParkFromGarage,
                 AutoRefreshTimerEnabled     = cfg.AutoRefreshTimerEnabled,
                 AutoRefreshIntervalSeconds  = cfg.AutoRefreshIntervalSeconds,
+                LockTimeoutMinutes          = cfg.LockTimeoutMinutes,
                 LockParkingZoom             = cfg.LockParkingZoom,
                 ParkingZoom                 = cfg.ParkingZoom,
                 ParkingScrollX              = cfg.ParkingScrollX,
@@ -184,6 +187,7 @@ public partial class UpdateDialog : Window
                 BackupRetentionDays         = cfg.BackupRetentionDays,
                 SettingsCache               = cfg.SettingsCache,
                 PricingCache                = cfg.PricingCache,
+                Tenants                     = cfg.Tenants,
                 LastAppliedHotfixVersion    = cfg.LastAppliedHotfixVersion
             }.Save();
         }

@@ -13,16 +13,38 @@ namespace ParkingManager.LocalDb.Migrations
     public partial class InitialLocalSchema : Migration
     {
         /// <summary>
-        /// Creates every table LocalDbContext maps. The three tables whose columns InitialSchemaTables
-        /// builds take their column names from the properties of its column sets.
+        /// Creates every table LocalDbContext maps, each from plain columns. InitialSchemaTables'
+        /// column sets take their SQL types from hidden strings, and SQLite does not number a key
+        /// column of such a type, so they don't fit these tables.
         /// </summary>
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            var tables = new InitialSchemaTables();
-            migrationBuilder.CreateTable("DailyRevenues", tables.BuildInitialColumns, constraints: tables.ConfigurePrimaryKey);
-            migrationBuilder.CreateTable("FloorSnapshots", tables.BuildSecondColumnSet, constraints: tables.ConfigurePrimaryKey);
-            migrationBuilder.CreateTable("IssuedTickets", tables.BuildThirdColumnSet,
-                constraints: table => table.PrimaryKey("PK_IssuedTickets", x => x.ID));
+            migrationBuilder.CreateTable("DailyRevenues", table => new
+            {
+                Id = table.Column<int>(),
+                TenantId = table.Column<string>(maxLength: 64),
+                Date = table.Column<DateTime>(),
+                Amount = table.Column<decimal>(),
+                UpdatedAt = table.Column<DateTime>()
+            }, constraints: table => table.PrimaryKey("PK_DailyRevenues", x => x.Id));
+
+            migrationBuilder.CreateTable("FloorSnapshots", table => new
+            {
+                Id = table.Column<int>(),
+                TenantId = table.Column<string>(maxLength: 64),
+                FloorsJson = table.Column<string>(),
+                SavedAt = table.Column<DateTime>()
+            }, constraints: table => table.PrimaryKey("PK_FloorSnapshots", x => x.Id));
+
+            migrationBuilder.CreateTable("IssuedTickets", table => new
+            {
+                Id = table.Column<int>(),
+                Token = table.Column<string>(maxLength: 64),
+                SpotId = table.Column<string>(maxLength: 32),
+                EntryTime = table.Column<string>(maxLength: 30),
+                IssuedAt = table.Column<string>(maxLength: 30),
+                Synced = table.Column<bool>()
+            }, constraints: table => table.PrimaryKey("PK_IssuedTickets", x => x.Id));
 
             migrationBuilder.CreateTable("Users", table => new
             {
