@@ -70,6 +70,7 @@ public class MainWindowTests
         LocalUserCacheService.EnsureCreated();
         SessionContext.Current.SetAuth("token", "user-1", Guid.NewGuid(), "Operator", "Admin", email: "op@example.com");
         var spot = Guid.NewGuid();
+        var pendingBefore = OfflineSyncService.GetPendingCount();
         OfflineSyncService.EnqueuePark(spot, "WX 12345", "Golf", "Jan", "", "", "", false, PaymentMethod.Cash, false, 0m, null, null, SpotType.Standard);
 
         // A failure with retries left is counted as neither done nor failed.
@@ -79,7 +80,7 @@ public class MainWindowTests
         using var db = new LocalDbContext();
         var entry = Assert.Single(db.OfflineQueue.Where(e => e.SpotApiId == spot.ToString()));
         Assert.Equal((OfflineQueueStatus.Pending, 2), (entry.Status, entry.RetryCount));
-        Assert.Equal(1, OfflineSyncService.GetPendingCount());
+        Assert.Equal(pendingBefore + 1, OfflineSyncService.GetPendingCount());
         SessionContext.Current.Clear();
     }
 }
