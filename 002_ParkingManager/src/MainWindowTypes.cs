@@ -260,12 +260,6 @@ namespace ParkingManager.Services
     }
 }
 
-namespace ParkingManager.DataModel.Enums
-{
-    /// <summary>Parts of a ramp tile on the section map.</summary>
-    public enum TilePartType { ArrowStep }
-}
-
 namespace ParkingManager.DataModel.Dtos
 {
     /// <summary>The floors as one payload: each floor's name and spots.</summary>

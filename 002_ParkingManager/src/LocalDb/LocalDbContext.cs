@@ -27,6 +27,13 @@ public class LocalDbContext : DbContext
             // model; that difference must not stop Migrate from applying the migrations.
             .ConfigureWarnings(w => w.Ignore(RelationalEventId.PendingModelChangesWarning));
 
-    protected override void OnModelCreating(ModelBuilder modelBuilder) =>
+    protected override void OnModelCreating(ModelBuilder modelBuilder)
+    {
         modelBuilder.Entity<OfflineQueueEntry>().Property(e => e.Status).HasConversion<string>();
+        // An insert that returns its key commits only when its reader closes, where a busy file
+        // (another connection still reading, such as the audit log's background send) is not
+        // retried and the row is lost; without RETURNING the insert is retried until the file is free.
+        foreach (var entity in modelBuilder.Model.GetEntityTypes())
+            entity.UseSqlReturningClause(false);
+    }
 }
