@@ -1,5 +1,3 @@
-using System.Net.Http;
-using System.Net.Http.Json;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -197,13 +195,7 @@ namespace ParkingManager
     /// <summary>Reads the licence state with the signed-in user's token.</summary>
     internal sealed class LicenceStatusClient
     {
-        public async Task<LicenceStatusResponse?> Get(string path)
-        {
-            using var http = ApiService.Instance.CreatePublicClient();
-            if (SessionContext.Current.Token is { } token)
-                http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
-            return await http.GetFromJsonAsync<LicenceStatusResponse>(path);
-        }
+        public Task<LicenceStatusResponse?> Get(string path) => ApiService.Instance.GetLicenceStatusAsync(path);
     }
 }
 

@@ -126,6 +126,13 @@ public sealed partial class ApiService
         }
     }
 
+    /// <summary>The licence's plan and status as the server reports them at the given path.</summary>
+    internal async Task<LicenceStatusResponse?> GetLicenceStatusAsync(string path)
+    {
+        ApplyAuthHeader();
+        return await _http.GetFromJsonAsync<LicenceStatusResponse>(path, _jsonOpts);
+    }
+
     /// <summary>Fetches the server-signed offline grant; null when none could be had.</summary>
     public async Task<string?> FetchOfflineGrantAsync()
     {
