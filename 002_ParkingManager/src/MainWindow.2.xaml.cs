@@ -32,10 +32,12 @@ namespace ParkingManager
             await LoadPriceListsCache();
 
             // After the first load: the update check and its banner, the licence banner, the
-            // sessions the server ended while this station was away, and any queue left unsent.
+            // sessions the server ended while this station was away, the blacklist copy for the
+            // offline plate check, and any queue left unsent.
             _ = InitializeUpdatesAsync();
             _ = RefreshLicenceBannerAsync();
             await OfflineSyncService.RecoverFromServerAsync();
+            await LocalBlacklistService.SyncFromServerAsync();
             RecoverPendingSync();
         }
 

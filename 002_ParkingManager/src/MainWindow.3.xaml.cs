@@ -34,7 +34,7 @@ namespace ParkingManager
             bool? licenced = await ApiService.Instance.CheckLicenceAsync();
             // Only an explicit false shuts the station down. A null result is not treated as
             // unlicensed, and syncing continues.
-            if (!MainWindowRules.CanGoOnline(reachable, licenced))
+            if (licenced == false)
             {
                 // The session is cleared before the dialog and shutdown, so no logged-in context
                 // remains.

@@ -503,6 +503,9 @@ namespace ParkingManager
 
             StartIdleLockTimer();
 
+            // The renderer takes this field's value, so it is assigned first.
+            _shellHostAppendConstructTile = ref_RenderParkinggridSingleSpot;
+
             // Callbacks the renderer asks for during construction are queued and run only after
             // the shell-host fields below are assigned, because they rely on them.
             List<Action?> uiSyncCallbacks = [];
@@ -524,14 +527,12 @@ namespace ParkingManager
                 () => uiSyncCallbacks.Add(() => RenderLayout()),
                 (spot) => uiSyncCallbacks.Add(() => EnsureSpotVisibleInOverlay(spot)),
                 () => uiSyncCallbacks.Add(() => CloseSectionEditor()),
-                () => uiSyncCallbacks.Add(() => UncheckAllSectionEditButtons())
+                () => uiSyncCallbacks.Add(() => UncheckAllSectionEditButtons()),
+                () => _isConstructEditMode
             );
 
 
             _shellHostSyncVisualsAction = render.RefreshGridVisuals;
-            // The renderer above received this field before it was set, so it must be assigned
-            // before any queued callback runs.
-            _shellHostAppendConstructTile = ref_RenderParkinggridSingleSpot;
 
             foreach (var callback in uiSyncCallbacks)
                 callback?.Invoke();

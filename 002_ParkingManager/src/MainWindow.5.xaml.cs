@@ -21,7 +21,7 @@ namespace ParkingManager
         /// </summary>
         private async Task OpenSpotAsync(ParkingSpot garage, UIElement? sourceElement = null)
         {
-            if (MainWindowRules.ShouldRelease(garage))
+            if (garage.Status != SpotStatus.Free)
             {
                 ReleaseSpotDialog dialog = new(garage, this._pricingRule)
                 {
@@ -184,14 +184,14 @@ namespace ParkingManager
                 // spots with a future reservation. For example, free spots B3 and A7 on the floor
                 // give A7 if it sorts first by SpotId.
                 garage = this._allSpots
-                    .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !MainWindowRules.IsFutureReservation(g))
+                    .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !IsFutureReservation(g))
                     .OrderBy(g => g.SpotId)
                     .FirstOrDefault();
 
                 // Fallback: from whole garage
                 if (garage == null && LocalAppConfig.Instance.QuickParkFromGarage)
                     garage = this._allSpots
-                        .Where(g => g.Status == SpotStatus.Free && !MainWindowRules.IsFutureReservation(g))
+                        .Where(g => g.Status == SpotStatus.Free && !IsFutureReservation(g))
                         .OrderBy(g => g.Floor)
                         .ThenBy(g => g.SpotId)
                         .FirstOrDefault();
@@ -216,7 +216,7 @@ namespace ParkingManager
         private async void BtnPark_Click(object? sender, RoutedEventArgs routedEventArgs)
         {
             // An occupied selection sends this button to the release flow instead of parking.
-            if (this._selectedSpot != null && MainWindowRules.ShouldRelease(this._selectedSpot))
+            if (this._selectedSpot != null && this._selectedSpot.Status != SpotStatus.Free)
             {
                 await this.OpenSpotAsync(this._selectedSpot, null);
                 return;
@@ -232,14 +232,14 @@ namespace ParkingManager
                 // Prefer free spot on currently selected floor
                 var currentFloor = this._floors.ElementAtOrDefault(this._currentFloor)?.FloorNumber ?? 0;
                 garage = this._allSpots
-                    .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !MainWindowRules.IsFutureReservation(g))
+                    .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !IsFutureReservation(g))
                     .OrderBy(g => g.SpotId)
                     .FirstOrDefault();
 
                 // Fallback: from whole garage
                 if (garage == null && LocalAppConfig.Instance.QuickParkFromGarage)
                     garage = this._allSpots
-                        .Where(g => g.Status == SpotStatus.Free && !MainWindowRules.IsFutureReservation(g))
+                        .Where(g => g.Status == SpotStatus.Free && !IsFutureReservation(g))
                         .OrderBy(g => g.Floor)
                         .ThenBy(g => g.SpotId)
                         .FirstOrDefault();
@@ -281,8 +281,12 @@ namespace ParkingManager
             // example, "kr1" finds "KR12345". Free spots and spots without a plate never match.
             string escaped = licensePlate.ToLower();
             var results = serverOnly
-                ? this._allSpots.Where(s => MainWindowRules.MatchesPlate(s, escaped)).ToList()
-                : this._allSpots.Where(s => MainWindowRules.MatchesPlate(s, escaped)).ToList();
+                ? this._allSpots.Where(s => s.Status != SpotStatus.Free
+                                     && !string.IsNullOrWhiteSpace(s.LicensePlate)
+                                     && s.LicensePlate.ToLower().Contains(escaped)).ToList()
+                : this._allSpots.Where(s => s.Status != SpotStatus.Free
+                                     && !string.IsNullOrWhiteSpace(s.LicensePlate)
+                                     && s.LicensePlate.ToLower().Contains(escaped)).ToList();
 
             if (results.Count == 0)
             {

@@ -54,21 +54,27 @@ namespace ParkingManager
         }
 
         /// <summary>
-        /// Floors, pricing and revenue are requested together. If any request throws, Task.WhenAll
-        /// rethrows, so none of the results below are applied.
+        /// Floors, sessions, pricing and revenue are requested together. If any request throws,
+        /// Task.WhenAll rethrows, so none of the results below are applied.
         /// </summary>
         private async Task LoadDataAsync()
         {
             var floorsTask = ApiService.Instance.GetAllFloorsAsync();
+            var sessionsTask = ApiService.Instance.GetRecentSessionsAsync();
             var pricingTask = ApiService.Instance.GetPricingRulesAsync();
             var revenueTask = ApiService.Instance.GetTodayRevenueAsync();
-            await Task.WhenAll(floorsTask, pricingTask, revenueTask);
+            await Task.WhenAll(floorsTask, sessionsTask, pricingTask, revenueTask);
 
             var floors = floorsTask.Result;
             if (floors != null)
             {
                 ApplyLocalReleases(floors);
-                _floors = floors;
+                // The list is refilled in place: the section map's renderer holds it.
+                _floors.Clear();
+                _floors.AddRange(floors);
+                // The sessions call answers an empty list when it fails, so they are taken only
+                // with floors from the server.
+                _sessions = sessionsTask.Result;
                 // The flat spot list is rebuilt from the new floors so it never refers to spots
                 // from the previous load.
                 _allSpots = _floors.SelectMany(floor => floor.Spots).ToList();

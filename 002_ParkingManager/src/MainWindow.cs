@@ -48,6 +48,7 @@ public partial class MainWindow : Window
         window.Closed += SearchWindow_Closed;
         window.Show();
     }
+    private async void MenuQuickRelease_Click(object sender, RoutedEventArgs e) => await QuickReleaseAsync();
     private void MenuReservations_Click(object sender, RoutedEventArgs e)
     {
         new ReservationsWindow(_sessions, _allSpots, _pricingRule) { Owner = this }.Show();
@@ -254,7 +255,7 @@ public partial class MainWindow : Window
             // can switch before the print dialog opens.
             foreach (ParkingFloor shiftFloor in shiftWindow.ShiftFloors)
             {
-                _currentFloor = _floors.FindIndex((ParkingFloor floor) => floor.FloorNumber == shiftFloor.FloorNumber);
+                SelectFloor(_floors.FindIndex((ParkingFloor floor) => floor.FloorNumber == shiftFloor.FloorNumber));
                 await Task.Delay(120);
             }
             // The shift dialog returned true, and the created shift is assumed to be set in that
@@ -280,7 +281,7 @@ public partial class MainWindow : Window
             // The session's floor label is preferred, and the floor lookup is used only when there
             // is no session.
             string floorLabel = FindFloorLabel(activeSession?.Floor ?? spot.Floor);
-            _currentFloor = _floors.FindIndex((ParkingFloor floor) => floor.FloorNumber == spot.Floor);
+            SelectFloor(_floors.FindIndex((ParkingFloor floor) => floor.FloorNumber == spot.Floor));
             // Gives the selected floor time to render before the message is shown.
             await Task.Delay(250);
             ShowToast(lr.sr.bJ(input, spot.SpotId, floorLabel));
@@ -303,7 +304,7 @@ public partial class MainWindow : Window
             // Every floor is notified, not only the one that changed.
             foreach (ParkingFloor floor in _floors)
                 floor.OnLayoutChanged?.Invoke(lr.sr.bK());
-            _currentFloor = 0;
+            SelectFloor(0);
             await Task.Delay(250);
             ShowToast(lr.sr.bL(input));
         }
@@ -558,15 +559,14 @@ public partial class MainWindow : Window
 
         if (!ParkingManager.Services.LocalAppConfig.Instance.AutoUpdateOnClose)
         {
-            // The close is cancelled while the dialog is open. If the user declines, the flag is
-            // set before calling Close() again, so the second pass returns early instead of asking
-            // again.
+            // The close is held while the dialog is open. If the user declines, the flag is set
+            // and the close goes ahead.
             e.Cancel = true;
             bool? result = new UpdateReadyDialog(s) { Owner = this }.ShowDialog();
             if (result != true)
             {
                 _updateDeclinedOnClose = true;
-                Close();
+                e.Cancel = false;
                 return;
             }
         }

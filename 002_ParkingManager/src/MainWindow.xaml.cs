@@ -212,6 +212,11 @@ namespace ParkingManager
                 // queued offline check-in adds no entry to _sessions.
                 if (response.Success)
                 {
+                    // The server's session id goes on the spot, as the park path does, so a
+                    // release can end that session.
+                    spot.ActiveSessionApiId = response.SessionId;
+                    if (spot.ApiId.HasValue && response.SessionId.HasValue)
+                        OfflineSyncService.MarkParkSynced(spot.ApiId.Value, response.SessionId.Value);
                     _sessions.Add(new ParkingSession
                     {
                         StartTime    = spot.ReservedFrom.Value,
@@ -471,19 +476,18 @@ namespace ParkingManager
 
         private void RefreshStats(System.Nullable<decimal> revenue = null)
         {
-            var stats = MainWindowRules.CountStats(_allSpots, LongParkingHours);
-            int total = stats.Total;
-            int reserved = stats.Reserved;
-            int cancelled = stats.Cancelled;
-            int occupied = stats.Occupied;
+            int total = _allSpots.Count;
+            int reserved = _allSpots.Count(s => IsReservedNotLate(s));
+            int cancelled = _allSpots.Count(s => s.Status == SpotStatus.Cancelled);
+            int occupied = total - reserved - cancelled;
             UpdateStatusBar();
             TxtTotalSpots.Text = total.ToString();
             TxtEmptySpots.Text = occupied.ToString();
             TxtReservedSpots.Text = reserved.ToString();
             TxtCancelledSpots.Text = cancelled.ToString();
-            TxtStdEmpty.Text = stats.StdFree.ToString();
-            TxtVipEmpty.Text = stats.VipFree.ToString();
-            TxtDisabledEmpty.Text = stats.DisabledFree.ToString();
+            TxtStdEmpty.Text = _allSpots.Count(s => s.Type == SpotType.Standard && s.Status == SpotStatus.Free).ToString();
+            TxtVipEmpty.Text = _allSpots.Count(s => s.Type == SpotType.VIP && s.Status == SpotStatus.Free).ToString();
+            TxtDisabledEmpty.Text = _allSpots.Count(s => s.Type == SpotType.Disabled && s.Status == SpotStatus.Free).ToString();
 
             decimal displayRevenue;
             bool     isDataValid;
@@ -717,8 +721,6 @@ namespace ParkingManager
         private bool _isEditMode;
         private bool _isConstructEditMode;
         private bool _suppressViewboxClick;
-        private readonly Viewbox? _viewbox = null;
-        private readonly Panel? _parkingGridBottomTrafficHost = null;
         private List<Grid> _floorGridContainers = new();
         private readonly List<RampSpec> _ramps = new();
         private readonly List<string> _rampWarningLines = new();
@@ -735,20 +737,24 @@ namespace ParkingManager
         private async Task Refresh()
         {
             _isRefreshing = true;
+            var loadedBefore = _lastLoadTime;
             try
             {
-                await LoadDataAsync();
-                LocalSyncService.SaveFloors(SessionContext.Current.TenantId?.ToString() ?? string.Empty, _floors);
-            }
-            catch
-            {
-                // Only the first load falls back to the snapshot; later failures keep the floors
-                // in memory, which hold the work done offline.
-                if (_floors.Count == 0) LoadFloors(false);
-                _allSpots = _floors.SelectMany(f => f.Spots).ToList();
-                SetConnectionState(false);
-                RenderLayout();
-                RefreshStats();
+                // The server's calls answer null rather than throw; only a load that brought
+                // floors moves _lastLoadTime, and only such floors are saved as the snapshot.
+                try { await LoadDataAsync(); } catch { }
+                if (_lastLoadTime != loadedBefore)
+                    LocalSyncService.SaveFloors(SessionContext.Current.TenantId?.ToString() ?? string.Empty, _floors);
+                else
+                {
+                    // Only the first load falls back to the snapshot; later failures keep the
+                    // floors in memory, which hold the work done offline.
+                    if (_floors.Count == 0) LoadFloors(false);
+                    _allSpots = _floors.SelectMany(f => f.Spots).ToList();
+                    SetConnectionState(false);
+                    RenderLayout();
+                    RefreshStats();
+                }
             }
             finally { _isRefreshing = false; }
             RefreshFloorTabs();
@@ -830,7 +836,15 @@ namespace ParkingManager
 
         private int LongParkingHours => SessionContext.Current.Settings?.LongParkingWarningHours ?? 4;
 
-        private bool IsLatePickup(ParkingSpot spot) => MainWindowRules.IsLatePickup(spot, LongParkingHours);
+        /// <summary>An occupied or reserved spot whose vehicle has stood there for the long-parking hours or more.</summary>
+        private bool IsLatePickup(ParkingSpot spot) =>
+            spot.Status is SpotStatus.Occupied or SpotStatus.Reserved
+            && spot.ReservedFrom is { } from && DateTime.Now - from >= TimeSpan.FromHours(LongParkingHours);
+
+        private bool IsReservedNotLate(ParkingSpot spot) => spot.Status == SpotStatus.Reserved && !IsLatePickup(spot);
+
+        /// <summary>A reservation that starts later than now.</summary>
+        private static bool IsFutureReservation(ParkingSpot spot) => spot.ReservedFrom > DateTime.Now;
 
         private decimal GetCctvPendingRevenue() => _cctvPendingPickup.Values.Sum();
 
@@ -1002,7 +1016,17 @@ namespace ParkingManager
 
         private void BtnLogin_Click(object sender, RoutedEventArgs e) => RequireAdminLogin(() => { });
 
-        private void BtnEditMode_Click(object sender, RoutedEventArgs e) => _isEditMode = btn_EditMode.IsChecked == true;
+        private void BtnEditMode_Click(object sender, RoutedEventArgs e)
+        {
+            _isEditMode = btn_EditMode.IsChecked == true;
+            RenderLayout();
+        }
+
+        private void BtnEditConstruct_Click(object sender, RoutedEventArgs e)
+        {
+            if (btn_editConstruct.IsChecked == true) OpenSectionEditor(); else CloseSectionEditor();
+            RenderLayout();
+        }
 
         private void DeleteSpot_Click(ParkingSpot spot)
         {

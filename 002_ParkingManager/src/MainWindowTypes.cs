@@ -84,6 +84,12 @@ namespace ParkingManager
         public bool IsVertical { get; } = orientation == Orientation.Vertical;
     }
 
+    internal static class DateTimeExtensions
+    {
+        /// <summary>True once the moment has gone by.</summary>
+        public static bool IsPast(this DateTime moment) => moment < DateTime.Now;
+    }
+
     /// <summary>The colour state and scale of a ramp tile.</summary>
     internal static class HighwayCheck
     {
@@ -93,9 +99,10 @@ namespace ParkingManager
     }
 
     /// <summary>
-    /// The section outlines over the map: for a floor, one grid named after the floor with a marker
-    /// grid per section (Tag 1 upper entrance "Boven", 2 lower "Onder", 3 the rest) and one border per
-    /// spot, in the floor's spot order, which the search flashes to show a spot.
+    /// The section cards over the map: for a floor, one grid named after the floor with a marker
+    /// grid per section (Tag 1 upper entrance "Boven", 2 lower "Onder", 3 the rest) and one card
+    /// (a border holding an empty panel) per spot, in the floor's spot order, which the search
+    /// flashes to show a spot. The grid is added to the containers in place.
     /// </summary>
     internal static class GridViewUtils
     {
@@ -113,16 +120,22 @@ namespace ParkingManager
                 {
                     Width = s.Width, Height = s.Height, Margin = new Thickness(s.CanvasX, s.CanvasY, 0, 0),
                     HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Top,
-                    BorderBrush = new SolidColorBrush(UiColors.SpotBorderAvailable), BorderThickness = new Thickness(1)
+                    BorderBrush = new SolidColorBrush(UiColors.SpotBorderAvailable), BorderThickness = new Thickness(1),
+                    Background = Brushes.Transparent, Child = new StackPanel()
                 });
             host.Children.Add(section);
-            return [.. containers, section];
+            containers.Add(section);
+            return containers;
         }
     }
 
     /// <summary>
-    /// Keeps the section outlines of the shown floor in step with the map. The spot tiles under the
-    /// outlines take the clicks, so the spot actions are handed in for the tiles' use only.
+    /// Draws the section cards of the shown floor over the map and hands the spot actions to them.
+    /// Outside the edit modes the cards let clicks through to the spot tiles beneath. In the edit
+    /// and section edit modes a click on an entrance card goes to the entrance's own handler
+    /// (menu, double-click rename); a click on any other card opens its menu: open and select,
+    /// the spot PDF, delete and congested in the edit mode, remove and link in the section edit
+    /// mode. In the section edit mode a card dragged to another cell is moved to that section cell.
     /// </summary>
     internal sealed class RenderParkinggrid(Panel host, Panel? bottomHost, List<ParkingFloor> floors, Func<int> currentFloor,
         List<Grid> containers, List<RampSpec> ramps, Func<bool> isEditMode, Func<ArrowHeadDirection> arrowHead,
@@ -131,20 +144,87 @@ namespace ParkingManager
         Action<ParkingSpot, bool>? printSpot = null, Action<ParkingSpot, int, int>? moveToSection = null,
         Action<ParkingSpot>? removeFromSection = null, Action<ParkingSpot, Action?>? linkSpot = null,
         Action<ParkingSpot>? appendTile = null, Action? requestRefresh = null, Action<ParkingSpot>? requestVisible = null,
-        Action? requestCloseEditor = null, Action? requestUncheck = null)
+        Action? requestCloseEditor = null, Action? requestUncheck = null, Func<bool>? isSectionEditMode = null)
     {
+        /// <summary>A new renderer asks for a redraw, the shown floor's first spot in view and the
+        /// section editor closed with its buttons unchecked.</summary>
+        private readonly bool _startRequested = RequestStart(requestRefresh, requestVisible, requestCloseEditor, requestUncheck,
+            floors.ElementAtOrDefault(currentFloor())?.Spots.FirstOrDefault());
+
+        private static bool RequestStart(Action? refresh, Action<ParkingSpot>? visible, Action? closeEditor, Action? uncheck, ParkingSpot? shown)
+        {
+            refresh?.Invoke();
+            if (shown != null) visible?.Invoke(shown);
+            closeEditor?.Invoke();
+            uncheck?.Invoke();
+            return true;
+        }
+
+        private bool InSectionEdit => isSectionEditMode?.Invoke() == true;
+
         public void RefreshGridVisuals()
         {
             foreach (var old in containers) host.Children.Remove(old);
-            var floor = floors.ElementAtOrDefault(currentFloor());
-            var fresh = floor?.Spots.Count > 0 ? GridViewUtils.RenderGridSections(host, floor.Spots[0], floors, []) : [];
             containers.Clear();
-            containers.AddRange(fresh);
+            var floor = floors.ElementAtOrDefault(currentFloor());
+            if (floor?.Spots.Count > 0) GridViewUtils.RenderGridSections(host, floor.Spots[0], floors, containers);
+            if (containers.FirstOrDefault() is not { } section) return;
+            section.IsHitTestVisible = isEditMode() || InSectionEdit;
+            foreach (var (card, spot) in section.Children.OfType<Border>().Zip(floor!.Spots))
+            {
+                if (GridViewUtils.SectionOf(spot) != 3) makeEntranceEditable(card, spot);
+                else HandOnActions(card, spot);
+            }
+        }
+
+        private void HandOnActions(Border card, ParkingSpot spot)
+        {
+            Point? pressedAt = null;
+            card.MouseLeftButtonDown += (_, e) => { e.Handled = true; pressedAt = e.GetPosition(host); card.CaptureMouse(); };
+            card.MouseLeftButtonUp += (_, e) =>
+            {
+                if (pressedAt is not { } from) return;
+                pressedAt = null;
+                card.ReleaseMouseCapture();
+                e.Handled = true;
+                var to = e.GetPosition(host);
+                if (InSectionEdit && moveToSection != null && (to - from).Length > 4)
+                    moveToSection(spot, (int)(to.X / spot.Width), (int)(to.Y / spot.Height));
+                else
+                    OpenMenu(card, spot);
+            };
+        }
+
+        private void OpenMenu(Border card, ParkingSpot spot)
+        {
+            var menu = new ContextMenu();
+            void Add(string header, Action action)
+            {
+                var item = new MenuItem { Header = header };
+                item.Click += (_, _) => action();
+                menu.Items.Add(item);
+            }
+            Add("Open", () => openSpot(spot));
+            Add("Select", () => assignSpot(spot));
+            if (printSpot != null) Add("Spot PDF", () => printSpot(spot, !string.IsNullOrWhiteSpace(spot.LicensePlate)));
+            if (isEditMode())
+            {
+                Add("Delete", () => deleteSpot(spot));
+                Add("Mark congested", () => markCongested(spot));
+            }
+            if (InSectionEdit)
+            {
+                if (removeFromSection != null) Add("Remove from section", () => removeFromSection(spot));
+                // A linked spot's tile is drawn anew once the dialog has saved it.
+                if (linkSpot != null) Add("Link…", () => linkSpot(spot, appendTile == null ? null : () => appendTile(spot)));
+            }
+            card.ContextMenu = menu;
+            menu.IsOpen = true;
         }
     }
 
     /// <summary>The result of a check-in on the server, as the map's quick actions read it.</summary>
-    internal sealed record CheckInResponse(bool Success, string? Message);
+    internal sealed record CheckInResponse(bool Success, string? Message, Guid? SessionId = null);
 
     /// <summary>The map's quick check-in, reservation and payment, sent through the session calls of <see cref="ApiService"/>.</summary>
     internal static class ApiServiceCheckInExtensions
@@ -154,7 +234,7 @@ namespace ParkingManager
             string ownerAddress, string brand, DateTime? checkInFrom = null, DateTime? checkInTo = null)
         {
             var sessionId = await api.StartSessionAsync(spotId, plate, brand, ownerName, ownerPhone, isSubscriber, method, false, 0m, ownerEmail, false, ownerAddress);
-            return new CheckInResponse(sessionId.HasValue, sessionId.HasValue ? null : "no session");
+            return new CheckInResponse(sessionId.HasValue, sessionId.HasValue ? null : "no session", sessionId);
         }
 
         public static async Task<CheckInResponse> PlanCheckInAsync(this ApiService api, Guid spotId, string plate, PaymentMethod method,

@@ -100,7 +100,7 @@ public sealed class ApiServiceTests : IDisposable
     [InlineData("spots", "PUT /spots/11111111-2222-3333-4444-555555555555/flag")]
     [InlineData("auth", "POST /auth/switch-parking/11111111-2222-3333-4444-555555555555")]
     [InlineData("clients", "POST /clients/version")]
-    [InlineData("licence", "GET /license/status")]
+    [InlineData("licence", "GET /api/license/status")]
     [InlineData("monthly", "GET /sessions/monthly/active")]
     [InlineData("audit", "GET /audit-logs/recent?count=500")]
     [InlineData("reports", "GET /reports?from=2025-03-01&to=2025-03-31")]
@@ -143,6 +143,29 @@ public sealed class ApiServiceTests : IDisposable
         Assert.Equal(40m, body.GetProperty("AmountPaid").GetDecimal());
         Assert.Equal("ana@example.com", body.GetProperty("OwnerEmail").GetString());
         Assert.Equal("Main St 1", body.GetProperty("OwnerAddress").GetString());
+    }
+
+    [Fact]
+    public async Task Quick_Check_In_Hands_On_The_Servers_Session_Id()
+    {
+        _answer = _ => (200, $"{{\"success\":true,\"data\":{{\"id\":\"{Id}\"}}}}");
+
+        var response = await _api.CheckInAsync(Id, "AB123", PaymentMethod.Cash, SpotType.Standard, false, "", "", "", "", "", "");
+
+        Assert.Equal((true, (Guid?)Id), (response.Success, response.SessionId));
+    }
+
+    [Fact]
+    public async Task Each_Floors_Spots_Carry_That_Floors_Number()
+    {
+        _answer = _ => (200, "{\"success\":true,\"data\":[{\"floorNumber\":0,\"spots\":[{\"spotLabel\":\"A1\"}]}," +
+                             "{\"floorNumber\":2,\"spots\":[{\"spotLabel\":\"B1\"},{\"spotLabel\":\"B2\"}]}]}");
+
+#pragma warning disable CS0618 // the main window loads its floors through this call
+        var floors = await _api.GetAllFloorsAsync();
+#pragma warning restore CS0618
+
+        Assert.Equal(new[] { 0, 2, 2 }, floors!.SelectMany(f => f.Spots).Select(s => s.Floor));
     }
 
     [Fact]

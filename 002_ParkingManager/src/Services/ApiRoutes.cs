@@ -17,7 +17,7 @@ public static class ApiRoutes
     public const string Heartbeat = "clients/heartbeat";
     public const string ClientVersion = "clients/version";
     public const string OfflineGrant = "clients/offline-grant";
-    public const string LicenceStatus = "license/status";
+    public const string LicenceStatus = "/api/license/status";
     public const string SwitchParking = "auth/switch-parking";
     public const string ActiveMonthlySessions = "sessions/monthly/active";
 }

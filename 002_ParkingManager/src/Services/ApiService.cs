@@ -333,7 +333,7 @@ public sealed partial class ApiService
         ApiId       = dto.Id,
         FloorNumber = dto.FloorNumber,
         CustomName  = dto.Name,
-        Spots       = new(dto.Spots.Select(ToModel)),
+        Spots       = new(dto.Spots.Select(ToModel).Select(spot => { spot.Floor = dto.FloorNumber; return spot; })),
         Shapes      = string.IsNullOrEmpty(dto.ShapesJson)
             ? new()
             : JsonSerializer.Deserialize<List<CanvasShape>>(dto.ShapesJson, JsonOpts) ?? new(),

@@ -11,8 +11,6 @@ using ParkingManager.DataModel.Enums;
 using ParkingManager.Models;
 using ParkingManager.Services;
 using ParkingManagement.Shared.DTOs;
-using QuestPDF.Fluent;
-using QuestPDF.Helpers;
 
 namespace ParkingManager.Windows
 {

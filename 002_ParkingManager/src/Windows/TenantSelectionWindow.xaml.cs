@@ -9,7 +9,7 @@ namespace ParkingManager.Windows;
 /// <summary>
 /// Okno, ve kterém uživatel vybírá firmu/pobočku (tenant), ve které chce pracovat.
 ///
-/// Po úspěšném výběru (SelectTenantAsync) se zavře s DialogResult = true.
+/// Po úspěšném výběru (SwitchParkingAsync) se zavře s DialogResult = true.
 /// </summary>
 public partial class TenantSelectionWindow : Window
 {
@@ -38,8 +38,6 @@ public partial class TenantSelectionWindow : Window
         BtnOpen.IsEnabled = false;
         BtnOpen.Content = sr.jO();
 
-        // A missing user id is sent as empty text rather than blocking the call.
-        var userId = SessionContext.Current.UserId ?? string.Empty;
         var (ok, _, error) = await ApiService.Instance.SwitchParkingAsync(selected.Id);
         if (ok)
         {
