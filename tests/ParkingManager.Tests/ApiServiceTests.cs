@@ -189,7 +189,7 @@ public sealed class ApiServiceTests : IDisposable
 
         var invoice = Assert.Single(await _api.GetMyIssuedInvoicesAsync());
 
-        Assert.Equal("GET /invoices", Assert.Single(_hits).Request);
+        Assert.Equal("GET /invoices/my", Assert.Single(_hits).Request);
         Assert.Equal(("F-1", InvoiceDirection.TenantToCustomer, InvoiceStatus.Paid),
             (invoice.InvoiceNumber, invoice.Direction, invoice.Status));
     }

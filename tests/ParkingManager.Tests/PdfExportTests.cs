@@ -13,7 +13,7 @@ public class PdfExportTests
     private static PdfDocument Open(string path) => PdfReader.Open(path, PdfDocumentOpenMode.Import);
 
     [Theory]
-    [InlineData("1234ABC", SpotType.EV)]        // plate box and spot-type badge
+    [InlineData("1234ABC", SpotType.Electric)]  // plate box and spot-type badge
     [InlineData("", SpotType.Standard)]         // no plate: car model shown, no badge
     public void ReservationLabel_IsOneLandscapePage(string plate, SpotType type)
     {

@@ -12,6 +12,7 @@ public static class ApiRoutes
     public const string ParkingSessions = "sessions";
     public const string CurrentPricingRule = "pricing/current";
     public const string Invoices = "invoices";
+    public static string MyInvoices() => $"{Invoices}/my";
     public const string Profile = "tenant/profile";
     public const string ServiceCatalog = "services";
     public const string Heartbeat = "clients/heartbeat";

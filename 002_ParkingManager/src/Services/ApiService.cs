@@ -211,7 +211,7 @@ public sealed partial class ApiService
         try
         {
             var resp = await _client.GetFromJsonAsync<ApiResponse<PagedResponse<InvoiceDto>>>(
-                ApiRoutes.Invoices, JsonOpts);
+                ApiRoutes.MyInvoices(), JsonOpts);
             // Any failure, including a missing Data or Items, gives an empty list. Callers cannot
             // tell an error apart from having no invoices.
             return resp?.Data?.Items ?? [];
@@ -224,7 +224,7 @@ public sealed partial class ApiService
         ApplyAuthHeader();
         try
         {
-            var url = $"{ApiRoutes.Invoices}/{invoiceId}/pdf";
+            var url = $"{ApiRoutes.MyInvoices()}/{invoiceId}/pdf";
             // Null means the download failed. An empty array is still a successful response.
             return await _client.GetByteArrayAsync(url);
         }

@@ -29,7 +29,7 @@ internal static class ReservationPdfDocument
         string? spotTag = spotType switch
         {
             SpotType.Motorcycle => lr.sr.gS(),
-            SpotType.EV   => lr.sr.gs(),
+            SpotType.Electric   => lr.sr.gs(),
             SpotType.Reserved   => lr.sr.gT(),
             SpotType.Disabled => lr.sr.gt(),
             _ => null
@@ -39,7 +39,7 @@ internal static class ReservationPdfDocument
         string? tagColorHex = spotType switch
         {
             SpotType.Motorcycle => lr.sr.gU(),
-            SpotType.EV   => lr.sr.gu(),
+            SpotType.Electric   => lr.sr.gu(),
             SpotType.Reserved   => lr.sr.cb(),
             SpotType.Disabled => lr.sr.gV(),
             _ => null

@@ -46,6 +46,7 @@ namespace ParkingManager.Windows
             {
                 SpotType.VIP => 1,
                 SpotType.EV => 2,
+                SpotType.Electric => 3,
                 SpotType.Camper => 4,
                 SpotType.Large => 5,
                 _ => 0
@@ -295,7 +296,7 @@ namespace ParkingManager.Windows
             {
                 1 => SpotType.VIP,
                 2 => SpotType.EV,
-                3 => SpotType.EV,
+                3 => SpotType.Electric,
                 4 => SpotType.Camper,
                 5 => SpotType.Large,
                 _ => SpotType.Standard
@@ -398,7 +399,7 @@ namespace ParkingManager.Windows
 
         private void GenPdf_Click(object sender, RoutedEventArgs e)
         {
-            var t = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.EV, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
+            var t = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.Electric, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
             string name = (FirstNameBox.Text.Trim() + Strings.NameSeparator + LastNameBox.Text.Trim()).Trim();
             string path = ReservationPdfGenerator.Generate(_spot.SpotId, PlateBox.Text.Trim(), ModelBox.Text.Trim(),
                 string.IsNullOrWhiteSpace(name) ? null : name, DateFromSubPicker.SelectedDate, DateToSubPicker.SelectedDate, t);
@@ -413,7 +414,7 @@ namespace ParkingManager.Windows
 
         private void DoneBtn_Click(object sender, RoutedEventArgs e)
         {
-            _spot.Type = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.EV, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
+            _spot.Type = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.Electric, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
             // Only the EV type sets the charging flag; Electric does not.
             _spot.IsEvCharging = _spot.Type == SpotType.EV;
 

@@ -506,7 +506,7 @@ namespace ParkingManager.Windows
                         case DataModel.Enums.SpotType.VIP: bg = Color.FromRgb(156, 39, 176); break;
                         case DataModel.Enums.SpotType.Motorcycle: bg = Color.FromRgb(96, 125, 139); break;
                         case DataModel.Enums.SpotType.Disabled: bg = Color.FromRgb(93, 64, 55); break;
-                        case DataModel.Enums.SpotType.EV: bg = Color.FromRgb(255, 143, 0); break;
+                        case DataModel.Enums.SpotType.Electric: bg = Color.FromRgb(255, 143, 0); break;
                         default: bg = Color.FromRgb(76, 175, 80); break;
                     }
                     break;

@@ -407,7 +407,7 @@ namespace ParkingManager.Windows
                 AddRow(lr.sr.Fs(), group.Count(s => s.Status == SpotStatus.Occupied).ToString());
                 AddRow(lr.sr.FT(), group.Count(s => s.Status == SpotStatus.Reserved).ToString());
                 AddRow(lr.sr.Ft(), group.Count(s => s.Type == SpotType.Standard).ToString());
-                AddRow(lr.sr.FU(), group.Count(s => s.Type == SpotType.Large).ToString());
+                AddRow(lr.sr.FU(), group.Count(s => s.Type == SpotType.Wide).ToString());
             }
         }
 
@@ -625,9 +625,9 @@ namespace ParkingManager.Windows
             AddRow(lr.sr.fJ(), _spots.Count(s => s.Status == SpotStatus.Occupied).ToString());
             AddRow(lr.sr.fj(), _spots.Count(s => s.Status == SpotStatus.Reserved).ToString());
             AddRow(lr.sr.Ft(), _spots.Count(s => s.Type == SpotType.Standard).ToString());
-            AddRow(lr.sr.fK(), _spots.Count(s => s.Type == SpotType.Large).ToString());
+            AddRow(lr.sr.fK(), _spots.Count(s => s.Type == SpotType.Wide).ToString());
             AddRow(lr.sr.fk(), _spots.Count(s => s.Type == SpotType.Monthly).ToString());
-            AddRow(lr.sr.fL(), _spots.Count(s => s.Type == SpotType.Large).ToString());
+            AddRow(lr.sr.fL(), _spots.Count(s => s.Type == SpotType.Oversized).ToString());
             AddRow(lr.sr.fl(), _spots.Count(s => s.Type == SpotType.Compact).ToString());
             AddRow(lr.sr.fM(), _spots.Select(s => s.Floor).Distinct().Count().ToString());
             AddHorizontalLine();

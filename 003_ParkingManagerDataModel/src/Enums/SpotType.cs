@@ -17,6 +17,9 @@ namespace ParkingManager.DataModel.Enums
         Reserved,
         Company,
         Family,
-        Unknown
+        Unknown,
+        Wide,
+        Oversized,
+        Electric
     }
 }
