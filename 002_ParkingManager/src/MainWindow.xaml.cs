@@ -654,13 +654,14 @@ namespace ParkingManager
         private async void BtnSettings_Click(object sender, RoutedEventArgs e)
         {
             // The short delay lets the click finish before the spot request starts. The editor
-            // opens in API mode only if the server returns at least one spot, and uses local data
-            // otherwise.
+            // saves to the server whenever the station is online, also when it has no spots yet,
+            // and the map is reloaded once the editor closes.
             await Task.Delay(150);
             var allSpots = await ApiService.Instance.GetSpotsAsync();
             var mode = allSpots is { Count: > 0 } ? SpotLayoutMode.FromApi : SpotLayoutMode.FromLocal;
-            var win  = new ParkingEditorWindow(_pricingRule, _floors, mode == SpotLayoutMode.FromApi ? ApiService.Instance : null);
+            var win  = new ParkingEditorWindow(_pricingRule, _floors, _isOfflineMode ? null : ApiService.Instance);
             win.ShowDialog();
+            await Refresh();
         }
 
         // ── State of the map, the sessions and the background work ──────────────

@@ -40,13 +40,11 @@ internal static class DesignTokens
     public const string BorderLight = "#1E3C72";
 }
 
-/// <summary>Status texts of the editor's undo and redo.</summary>
+/// <summary>Status texts of the editor's undo.</summary>
 internal static class UiStrings
 {
     public static string NothingToUndo() => "Nema ništa za poništiti.";
-    public static string NothingToRedo() => "Nema ništa za ponoviti.";
     public static string UndoPrefix() => "Poništeno pomjeranje mjesta ";
-    public static string RedoPrefix() => "Ponovljeno pomjeranje mjesta ";
     public static string UndoPositionPrefix() => " na (";
     public static string CoordinateFormat() => "0";
     public static string CoordinateSeparator() => ", ";

@@ -65,7 +65,7 @@ public static class StringsResources
     public static string AddParkingCancel() => "Odustani";
     public static string AddParkingStatus() => "Dodana površina: ";
 
-    public static string ShapeRect() => "Rectangle";
+    public static string ShapeRect() => lr.sr.BH();
     public static string ShapePresetCar() => "#2A3A5E";
     public static string ShapePresetSideways() => "#2A5E3A";
     public static string ShapePresetForecourt() => "#5E4A2A";

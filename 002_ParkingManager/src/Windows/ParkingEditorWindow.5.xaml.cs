@@ -201,7 +201,7 @@ public partial class ParkingEditorWindow : Window
 
         else if (e.Key == Key.Y && (Keyboard.Modifiers & ModifierKeys.Control) != 0)
         {
-            await RedoAsync();
+            await RestoreMoveAsync();
         }
     }
 

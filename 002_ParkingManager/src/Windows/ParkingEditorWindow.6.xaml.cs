@@ -187,9 +187,29 @@ public partial class ParkingEditorWindow : Window
         SpotsChanged?.Invoke(GetAllSpots());
     }
 
+    private async Task RestoreMoveAsync()
+    {
+        if (_redoStack.Count == 0)
+        {
+            TxtStatusBar.Text = lr.sr.Jn();
+            return;
+        }
+        // The undone move goes onto _undoStack, so it can be applied again.
+        var move = _redoStack.Pop();
+        // Both the canvas position and the model coordinates are reset, keeping the two in step.
+        Canvas.SetLeft(move.Element, move.NewX);
+        Canvas.SetTop(move.Element, move.NewY);
+        move.Spot.CanvasX = move.NewX;
+        move.Spot.CanvasY = move.NewY;
+        _undoStack.Push(move);
+        UpdateUndoRedoState();
+        await SaveSpotAsync(move.Spot);
+        TxtStatusBar.Text = lr.sr.JO() + move.Spot.SpotId + lr.sr.Jo() + move.NewX.ToString(lr.sr.aS()) + lr.sr.@do() + move.NewY.ToString(lr.sr.aS()) + lr.sr.JP();
+    }
+
     private async void StartSecondaryTask()
     {
-        await RedoAsync();
+        await RestoreMoveAsync();
     }
 
     private async void RenameFloor_Click(object sender, RoutedEventArgs e)

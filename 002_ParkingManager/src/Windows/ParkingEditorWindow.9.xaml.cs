@@ -46,37 +46,9 @@ public partial class ParkingEditorWindow : Window
         await UndoAsync();
     }
 
-    /// <summary>Applies the last undone move again and hands it back to the undo history.</summary>
-    private async Task RedoAsync()
-    {
-        if (_redoStack.Count == 0)
-        {
-            TxtStatusBar.Text = UiStrings.NothingToRedo();
-            return;
-        }
-
-        var move = _redoStack.Pop();
-        Canvas.SetLeft(move.Element, move.NewX);
-        Canvas.SetTop(move.Element, move.NewY);
-        move.Spot.CanvasX = move.NewX;
-        move.Spot.CanvasY = move.NewY;
-        _undoStack.Push(move);
-        UpdateUndoRedoState();
-
-        await SaveSpotAsync(move.Spot);
-
-        TxtStatusBar.Text = UiStrings.RedoPrefix()
-            + move.Spot.SpotId
-            + UiStrings.UndoPositionPrefix()
-            + move.NewX.ToString(UiStrings.CoordinateFormat())
-            + UiStrings.CoordinateSeparator()
-            + move.NewY.ToString(UiStrings.CoordinateFormat())
-            + UiStrings.UndoSuffix();
-    }
-
     private async void RedoButton_Click(object sender, RoutedEventArgs e)
     {
-        await RedoAsync();
+        await RestoreMoveAsync();
     }
 
     private void UpdateUndoRedoState()
