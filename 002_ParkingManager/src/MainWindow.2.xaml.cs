@@ -37,7 +37,7 @@ namespace ParkingManager
             _ = InitializeUpdatesAsync();
             _ = RefreshLicenceBannerAsync();
             await OfflineSyncService.RecoverFromServerAsync();
-            await LocalBlacklistService.SyncFromServerAsync();
+            _ = LocalBlacklistService.SyncFromServerAsync();
             RecoverPendingSync();
         }
 

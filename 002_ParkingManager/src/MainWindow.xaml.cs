@@ -657,12 +657,8 @@ namespace ParkingManager
 
         private async void BtnSettings_Click(object sender, RoutedEventArgs e)
         {
-            // The short delay lets the click finish before the spot request starts. The editor
-            // saves to the server whenever the station is online, also when it has no spots yet,
-            // and the map is reloaded once the editor closes.
-            await Task.Delay(150);
-            var allSpots = await ApiService.Instance.GetSpotsAsync();
-            var mode = allSpots is { Count: > 0 } ? SpotLayoutMode.FromApi : SpotLayoutMode.FromLocal;
+            // The editor saves to the server whenever the station is online, also when it has no
+            // spots yet, and the map is reloaded once the editor closes.
             var win  = new ParkingEditorWindow(_pricingRule, _floors, _isOfflineMode ? null : ApiService.Instance);
             win.ShowDialog();
             await Refresh();

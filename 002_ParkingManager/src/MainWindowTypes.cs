@@ -24,9 +24,6 @@ namespace ParkingManager
         public static readonly Color Ink900 = Color.FromRgb(0x21, 0x21, 0x21);
     }
 
-    /// <summary>Where the parking editor takes its spots from.</summary>
-    internal enum SpotLayoutMode { FromApi, FromLocal }
-
     /// <summary>The main window's log lines: this run's log (<see cref="DebugWindow.Log"/>) and the error log.</summary>
     internal static class LocalLogService
     {
