@@ -124,7 +124,7 @@ public partial class App : Application
             LogError(ex);
             MessageBox.Show(
                 R.MsgStartFailed,
-                R.MsgBtnCancel, MessageBoxButton.OK, MessageBoxImage.Error);
+                R.MsgErrorTitle, MessageBoxButton.OK, MessageBoxImage.Error);
             Shutdown();
         }
     }

@@ -759,7 +759,7 @@ namespace ParkingManager
                 if (selectedSpot?.CurrentSession != null)
                 {
                     selectedSpot.IsMonthly = true;
-                    selectedSpot.MonthsNumber = 0;
+                    selectedSpot.MonthsNumber = amount;
                 }
                 return;
             }
@@ -814,9 +814,9 @@ namespace ParkingManager
 
                 foreach (var _floor in floorPayload.FloorPayload)
                 {
-                    // Each floor name in the payload is prefixed before merging into the live
-                    // floors.
-                    _floor.Name = "Unknown name...;" + _floor.Name;
+                    // A floor without a name gets a placeholder before merging into the live
+                    // floors; named floors keep their names.
+                    if (string.IsNullOrEmpty(_floor.Name)) _floor.Name = "Unknown name...";
                 }
 
                 ParkingManager.Services.LocalSyncService.PullAndMergeFloors(_floors, floorPayload);
@@ -825,12 +825,12 @@ namespace ParkingManager
 
                 if (_floors.Any())
                 {
-                    _floors[_currentFloor].Spots.FirstOrDefault()!.LicensePlate =
+                    DebugWindow.Log(
                         $"Floorpayload JSON:- '{System.Text.Json.JsonSerializer.Serialize(
                           new DataModel.Dtos.FloorPayloadDto(
                                 _floors),
                             new System.Text.Json.JsonSerializerOptions { WriteIndented = true })
-                            }'.";
+                            }'.");
                 }
             }
             catch (Exception ex)
@@ -893,8 +893,8 @@ namespace ParkingManager
             {
                 foreach (var spot in floor.Spots)
                 {
-                    // NAN and any status other than Occupied or Maintenance end up Available;
-                    // occupied spots with a monthly session become Reserved.
+                    // NAN and any status other than Occupied, Reserved or Maintenance end up
+                    // Available; occupied spots with a monthly session become Reserved.
                     if (spot.Status == SpotStatus.NAN)
                         spot.Status = SpotStatus.Free;
 
@@ -904,6 +904,7 @@ namespace ParkingManager
                             if (spot.CurrentSession != null && spot.CurrentSession.IsMonthly)
                                 spot.Status = SpotStatus.Reserved;
                             break;
+                        case SpotStatus.Reserved:
                         case SpotStatus.Maintenance:
                             break;
                         default:
@@ -929,13 +930,16 @@ namespace ParkingManager
                                     == Regex.Match(spot.SpotId, @"\D+(?=\d)").Value)
                                 {
                                     commonSpots.Add(multirampspot.SpotId);
-                                    // After stripping "Boven" and "Onder" the rest must parse as
-                                    // an integer or int.Parse throws; e.g. spot "A3" next to "A2"
-                                    // sets right-of.
-                                    _isRight = ((int.Parse(spot.SpotId.Replace("Boven", "").Replace("Onder", ""))) -
-                                        (int.Parse(multirampspot.SpotId.Replace("Boven", "").Replace("Onder", "")))) == 1;
-                                    _isLeft = ((int.Parse(multirampspot.SpotId.Replace("Boven", "").Replace("Onder", ""))) -
-                                        (int.Parse(spot.SpotId.Replace("Boven", "").Replace("Onder", "")))) == 1;
+                                    // The numbers after the prefix decide the side; e.g. spot "A3"
+                                    // next to "A2" sets right-of. An id without a number, such as
+                                    // "Boven" or "Onder", sets neither.
+                                    var spotNumber = Regex.Match(spot.SpotId, @"\d+").Value;
+                                    var otherNumber = Regex.Match(multirampspot.SpotId, @"\d+").Value;
+                                    if (spotNumber.Length > 0 && otherNumber.Length > 0)
+                                    {
+                                        _isRight = int.Parse(spotNumber) - int.Parse(otherNumber) == 1;
+                                        _isLeft = int.Parse(otherNumber) - int.Parse(spotNumber) == 1;
+                                    }
 
                                     if (spot.SpotId == "Boven" || spot.SpotId == "Onder")
                                         _isDown = multirampspot.SpotId == "";
@@ -1103,9 +1107,9 @@ namespace ParkingManager
                 SelectSpot,
                 () => LoadFloors());
 
-                // The loop runs one past the container count so the highest-numbered section grid
-                // is also removed.
-                for (int i = 0; i < _floorGridContainers.Count() + 1; i++)
+                // The loop runs one past the container count taken before any grid is removed, so
+                // the highest-numbered section grid is also removed.
+                for (int i = 0, gridCount = _floorGridContainers.Count(); i < gridCount + 1; i++)
                 {
                     var _delgrids = _floorGridContainers.Where(x => x.Name == $"SectionGrid{i}").ToList();
                     foreach (var delgrid in _delgrids)

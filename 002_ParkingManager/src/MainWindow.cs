@@ -288,8 +288,8 @@ public partial class MainWindow : Window
             return;
         }
         // When that flag is set and the vehicle is not found, a spot holding it is added to the
-        // first floor. The first floor must exist here, or this throws.
-        if (_createSpotForUnknownPlate)
+        // first floor; with no floors the vehicle is reported as not found.
+        if (_createSpotForUnknownPlate && _floors.Count > 0)
         {
             _floors[0].Spots.Add(new ParkingSpot
             {

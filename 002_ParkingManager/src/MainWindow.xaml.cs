@@ -376,11 +376,14 @@ namespace ParkingManager
 
             try
             {
-                // The session is saved before the spot is cleared. If saving throws, the catch
-                // blocks run and the spot keeps its plate and owner data, so the operator can
-                // retry.
+                // The session is saved before the spot is cleared. If saving throws, the session
+                // is open again, the catch blocks run and the spot keeps its plate and owner
+                // data, so the operator can retry.
                 if (session != null)
-                    await SaveSessionAsync(session, spot);
+                {
+                    try { await SaveSessionAsync(session, spot); }
+                    catch { session.EndTime = null; session.Status = ParkingSessionStatus.Active; throw; }
+                }
 
                 spot.LicensePlate = string.Empty;
                 spot.CarModel = string.Empty;
@@ -392,9 +395,11 @@ namespace ParkingManager
                 spot.ReservedFrom = null;
                 spot.ReservedTo = null;
                 spot.Status       = SpotStatus.Free;
-                // The session's final fee is passed on as the revenue value, which RefreshStats
-                // treats as the day's total.
-                RefreshLayoutAndRevenue(session?.FinalFee);
+                // The session's final fee is added to the day's takings so far, since RefreshStats
+                // treats the revenue value as the day's total.
+                RefreshLayoutAndRevenue(session == null ? null
+                    : (_revenueDate == DateTime.Today ? _localDailyRevenue.GetValueOrDefault() : LocalDailyRevenueService.Get(DateTime.Today))
+                      + session.FinalFee.GetValueOrDefault());
             }
             catch (OutOfMemoryException oomEx)
             {
@@ -482,7 +487,7 @@ namespace ParkingManager
             int occupied = total - reserved - cancelled;
             UpdateStatusBar();
             TxtTotalSpots.Text = total.ToString();
-            TxtEmptySpots.Text = occupied.ToString();
+            TxtEmptySpots.Text = _allSpots.Count(s => s.Status == SpotStatus.Free).ToString();
             TxtReservedSpots.Text = reserved.ToString();
             TxtCancelledSpots.Text = cancelled.ToString();
             TxtStdEmpty.Text = _allSpots.Count(s => s.Type == SpotType.Standard && s.Status == SpotStatus.Free).ToString();
@@ -538,9 +543,10 @@ namespace ParkingManager
                 TxtDailyRevenue.ToolTip    = null;
             }
 
-            int occupiedNow = _allSpots.Sum(s => s.StatusLabel == "Dolu" ? 1 : 0);
-            TxtOccupancy.Text = $"{occupiedNow}%";
-            OilLevel.Value    = Math.Min(occupiedNow, 1000);
+            int occupiedNow = _allSpots.Sum(s => s.Status == SpotStatus.Occupied ? 1 : 0);
+            int occupancyPercent = total == 0 ? 0 : occupiedNow * 100 / total;
+            TxtOccupancy.Text = $"{occupancyPercent}%";
+            OilLevel.Value    = Math.Min(occupancyPercent, 100);
         }
 
         private static bool HasPricingChanged(PricingRule current, PricingRule updated)
@@ -590,10 +596,10 @@ namespace ParkingManager
                 if (!_notifiedUpcomingReservations.Contains(spot.SpotId))
                 {
                     _notifiedUpcomingReservations.Add(spot.SpotId);
-                    string notifTitle = spot.ReservedTo?.Date < DateTime.Today
+                    string notifTitle = spot.ReservedTo?.Date == DateTime.Today.AddDays(1)
                         ? "[UYARI] Yarin cikis!"
                         : "Rezervasyon Uyarisi";
-                    string notifKind = spot.ReservedTo?.Date < DateTime.Today
+                    string notifKind = spot.ReservedTo?.Date == DateTime.Today.AddDays(1)
                         ? "Yaklasan Birakis"
                         : "Plan Rezervasyonu";
                     ToastService.Show(notifTitle, notifKind, $"{spot.SpotId} – {spot.LicensePlate}");

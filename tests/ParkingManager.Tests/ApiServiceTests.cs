@@ -3,13 +3,16 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using ParkingManager.DataModel.Enums;
+using ParkingManager.LocalDb;
+using ParkingManager.LocalDb.Entities;
 using ParkingManager.Services;
 
 namespace ParkingManager.Tests;
 
 /// <summary>
 /// ApiService against a loopback listener that each test starts; the client finds it through its
-/// own setting (EncryptedConfig.SetApiUrl).
+/// own setting (EncryptedConfig.SetApiUrl). Services that call ApiService.Instance are answered on
+/// TestHome.ApiUrl, the address the instance was made with.
 /// </summary>
 [Collection(AppStateCollection.Name)]
 public sealed class ApiServiceTests : IDisposable
@@ -78,15 +81,15 @@ public sealed class ApiServiceTests : IDisposable
 
         if (refreshSucceeds)
         {
-            Assert.Equal("AB123", Assert.Single(entries).LicensePlate);
+            Assert.Equal("AB123", Assert.Single(entries!).LicensePlate);
             Assert.Equal(new[] { "GET /blacklist", "POST /auth/refresh", "GET /blacklist" }, _hits.Select(h => h.Request));
             Assert.Equal(new[] { "Bearer old", "Bearer new" }, _hits.Where(h => h.Request == "GET /blacklist").Select(h => h.Auth));
             Assert.Equal(("new", "refresh-2"), (SessionContext.Current.Token, SessionContext.Current.RefreshToken));
         }
         else
         {
-            // The original 401 reaches the caller, and the session keeps its tokens.
-            Assert.Empty(entries);
+            // The original 401 reaches the caller as a failure, and the session keeps its tokens.
+            Assert.Null(entries);
             Assert.Equal(new[] { "GET /blacklist", "POST /auth/refresh" }, _hits.Select(h => h.Request));
             Assert.Equal(("old", "refresh-1"), (SessionContext.Current.Token, SessionContext.Current.RefreshToken));
         }
@@ -174,7 +177,7 @@ public sealed class ApiServiceTests : IDisposable
         EncryptedConfig.Delete(lr.sr.GL());
         AppConstants.ResetApiBaseUrl();
 
-        Assert.Empty(await new ApiService().GetBlacklistAsync());
+        Assert.Null(await new ApiService().GetBlacklistAsync());
         Assert.Empty(_hits);
     }
 
@@ -215,5 +218,72 @@ public sealed class ApiServiceTests : IDisposable
         Assert.Equal("GET /invoices/my", Assert.Single(_hits).Request);
         Assert.Equal(("F-1", InvoiceDirection.TenantToCustomer, InvoiceStatus.Paid),
             (invoice.InvoiceNumber, invoice.Direction, invoice.Status));
+    }
+
+    [Theory]
+    [InlineData(200, false)] // the server's blacklist is empty: the local copy is cleared
+    [InlineData(500, true)]  // the server can't be read: the local copy stays
+    public async Task Blacklist_Sync_Follows_The_Servers_List(int status, bool stillBlacklisted)
+    {
+        _listener.Prefixes.Add(TestHome.ApiUrl);
+        LocalUserCacheService.EnsureCreated();
+        var tenant = Guid.NewGuid();
+        SessionContext.Current.SetAuth("tok", "u1", tenant, "Operator", "Admin");
+        using (var db = new LocalDbContext())
+        {
+            db.Blacklist.Add(new LocalBlacklistEntry { TenantId = tenant.ToString(), ServerId = Id.ToString(), LicensePlate = "WX 12345", Reason = "unpaid" });
+            db.SaveChanges();
+        }
+        _answer = _ => (status, "{\"success\":true,\"data\":[]}");
+
+        await LocalBlacklistService.SyncFromServerAsync();
+
+        Assert.Equal(stillBlacklisted, LocalBlacklistService.Check("wx 12345").blacklisted);
+    }
+
+    private static OfflineQueueEntry QueuedEntry(Guid spot)
+    {
+        using var db = new LocalDbContext();
+        return Assert.Single(db.OfflineQueue.Where(e => e.SpotApiId == spot.ToString()));
+    }
+
+    [Fact]
+    public async Task Queue_Replay_Keeps_A_Release_Whose_Session_The_Server_Did_Not_End()
+    {
+        _listener.Prefixes.Add(TestHome.ApiUrl);
+        LocalUserCacheService.EnsureCreated();
+        SessionContext.Current.SetAuth("tok", "u1", Guid.NewGuid(), "Operator", "Admin");
+        var spot = Guid.NewGuid();
+        OfflineSyncService.EnqueueRelease(spot, Id, PaymentMethod.Cash, true, 5m);
+        _answer = req => (req.Url!.AbsolutePath.EndsWith("/end") ? 500 : 200, "{\"success\":true}");
+
+        await OfflineSyncService.ProcessQueueAsync();
+
+        var entry = QueuedEntry(spot);
+        Assert.Equal((OfflineQueueStatus.Pending, 1), (entry.Status, entry.RetryCount));
+    }
+
+    [Fact]
+    public async Task Queue_Replay_Keeps_A_Pickup_Made_While_Its_Park_Was_Sent_As_A_Release_Of_The_New_Session()
+    {
+        _listener.Prefixes.Add(TestHome.ApiUrl);
+        LocalUserCacheService.EnsureCreated();
+        SessionContext.Current.SetAuth("tok", "u1", Guid.NewGuid(), "Operator", "Admin");
+        var spot = Guid.NewGuid();
+        OfflineSyncService.EnqueuePark(spot, "WX 12345", "Golf", "Jan", "", "", "", false, PaymentMethod.Cash, false, 0m, null, null, SpotType.Standard);
+        _answer = req =>
+        {
+            // The car leaves while the server is taking its park.
+            if (req.HttpMethod == "POST" && req.Url!.AbsolutePath == "/sessions")
+                OfflineSyncService.TryConvertPendingParkToClose(spot, PaymentMethod.Card, true, 12.5m);
+            return (200, $"{{\"success\":true,\"data\":{{\"id\":\"{Id}\"}}}}");
+        };
+
+        await OfflineSyncService.ProcessQueueAsync();
+
+        var entry = QueuedEntry(spot);
+        Assert.Equal((OfflineQueueOps.Release, OfflineQueueStatus.Pending), (entry.OperationType, entry.Status));
+        Assert.Contains(Id.ToString(), entry.Payload);
+        Assert.Contains("12.5", entry.Payload);
     }
 }

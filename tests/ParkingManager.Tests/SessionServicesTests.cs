@@ -17,6 +17,20 @@ public class SessionServicesTests
         Assert.Equal(entry, decoded);
     }
 
+    [Fact]
+    public void TicketCode_WithNoSecretAnywhere_IsSignedWithANewSecretKeptInTheConfig()
+    {
+        SessionContext.Current.Clear();
+        LocalAppConfig.Instance.TicketSecret = "";
+        LocalAppConfig.Instance.SettingsCache = null;
+
+        var code = TicketTokenService.Generate(new DateTime(2024, 5, 17, 8, 30, 15));
+
+        Assert.Matches("^[0-9A-F]{32}$", LocalAppConfig.Instance.TicketSecret);
+        Assert.Equal(LocalAppConfig.Instance.TicketSecret, LocalAppConfig.Load().TicketSecret);
+        Assert.True(TicketTokenService.TryDecode(code, out _));
+    }
+
     [Theory]
     [InlineData("|20240517083015|", "|20240517103015|")] // entry time moved
     [InlineData("PM|", "XX|")]                            // other prefix

@@ -1,4 +1,7 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using ParkingManager.Services;
 
 namespace ParkingManager.Tests;
 
@@ -10,6 +13,9 @@ internal static class TestHome
 {
     public static readonly string Dir = Path.Combine(Path.GetTempPath(), "pm-tests-" + Guid.NewGuid().ToString("N"));
 
+    /// <summary>The loopback address ApiService.Instance keeps from its start; tests answer on it.</summary>
+    public static string ApiUrl { get; private set; } = "";
+
     [ModuleInitializer]
     internal static void Init()
     {
@@ -17,6 +23,14 @@ internal static class TestHome
         Directory.CreateDirectory(Path.Combine(Dir, "Documents"));
         Environment.SetEnvironmentVariable("HOME", Dir);
         Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", null);
+
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        ApiUrl = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+        probe.Stop();
+        EncryptedConfig.SetApiUrl(ApiUrl);
+        AppConstants.ResetApiBaseUrl();
+        _ = ApiService.Instance;
     }
 }
 

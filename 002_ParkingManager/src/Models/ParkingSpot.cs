@@ -48,10 +48,10 @@ public partial class ParkingSpot : INotifyPropertyChanged
     /// </summary>
     public SpotStatus     Status { get => _status;       set { _status = value; OnPropertyChanged(); OnPropertyChanged(nameof(StatusColor)); OnPropertyChanged(nameof(StatusLabel)); } }
     /// <summary>
-    /// TypeIcon depends on Type and needs its own notice. StatusColor also reads Type when the spot
-    /// is Free, yet no StatusColor notice is raised here.
+    /// TypeIcon depends on Type and needs its own notice, and so does StatusColor, which reads Type
+    /// when the spot is Free.
     /// </summary>
-    public SpotType       Type   { get => _type;         set { _type = value;   OnPropertyChanged(); OnPropertyChanged(nameof(TypeIcon)); } }
+    public SpotType       Type   { get => _type;         set { _type = value;   OnPropertyChanged(); OnPropertyChanged(nameof(TypeIcon)); OnPropertyChanged(nameof(StatusColor)); } }
     public string         CarModel     { get => _carModel;      set { _carModel = value;     OnPropertyChanged(); } }
     public string         LicensePlate { get => _licensePlate;  set { _licensePlate = value; OnPropertyChanged(); } }
     public string         OwnerName    { get => _ownerName;     set { _ownerName = value;    OnPropertyChanged(); } }

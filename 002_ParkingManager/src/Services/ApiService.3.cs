@@ -67,7 +67,7 @@ public sealed partial class ApiService
         }
     }
 
-    public async Task<List<BlacklistEntryDto>> GetBlacklistAsync()
+    public async Task<List<BlacklistEntryDto>?> GetBlacklistAsync()
     {
         try
         {
@@ -75,13 +75,13 @@ public sealed partial class ApiService
             var result = await _httpClient.GetFromJsonAsync<ApiResponse<IEnumerable<BlacklistEntryDto>>>(
                 "blacklist", _jsonOptions);
 
-            // A missing envelope or null Data gives an empty list, the same as a failed request,
-            // so an empty result does not prove the blacklist is empty.
-            return result?.Data?.ToList() ?? new List<BlacklistEntryDto>();
+            // A missing envelope or null Data gives null, the same as a failed request, so an
+            // empty list means the server's blacklist is empty.
+            return result?.Data?.ToList();
         }
         catch
         {
-            return new List<BlacklistEntryDto>();
+            return null;
         }
     }
 
@@ -91,7 +91,7 @@ public sealed partial class ApiService
         try
         {
             var result = await _httpClient.GetFromJsonAsync<ApiResponse<IEnumerable<ParkingSessionDto>>>(
-                "sessions/recent", _jsonOptions);
+                $"sessions/recent?count={count}", _jsonOptions);
 
             var dtos = result?.Data?.ToList() ?? new List<ParkingSessionDto>();
 

@@ -18,10 +18,12 @@ public static class AppEncryption
     {
         if (_cachedKey != null) return _cachedKey;
 
+        bool keyFileFound = false;
         try
         {
             if (File.Exists(KeyFilePath))
             {
+                keyFileFound = true;
                 var enc = File.ReadAllBytes(KeyFilePath);
                 var raw = ProtectedData.Unprotect(enc, null, DataProtectionScope.CurrentUser);
                 _cachedKey = Encoding.UTF8.GetString(raw);
@@ -30,11 +32,14 @@ public static class AppEncryption
         }
         catch
         {
-            // Key file corrupted or DPAPI failed — regenerate
+            // Key file unreadable or DPAPI failed — a key for this session only
         }
 
         // Generate a new 256-bit key
         _cachedKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
+        // A stored key that could not be read now is not overwritten, so a later start can
+        // still read it and the data kept under it.
+        if (keyFileFound) return _cachedKey;
 
         try
         {

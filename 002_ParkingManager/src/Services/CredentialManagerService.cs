@@ -84,6 +84,25 @@ public static class CredentialManagerService
         DeleteCredential(PasswordFilePath(email));
     }
 
+    /// <summary>Keeps a salted PBKDF2 hash of the password of an online login, for offline login.</summary>
+    public static void SavePasswordHash(string email, string password)
+    {
+        byte[] salt = RandomNumberGenerator.GetBytes(16);
+        WriteCredential(PasswordHashFilePath(email),
+            Convert.ToBase64String(salt) + Obf.S(":") + Convert.ToBase64String(HashPassword(password, salt)));
+    }
+
+    public static bool VerifyPasswordHash(string email, string password)
+    {
+        string[]? parts = ReadCredential(PasswordHashFilePath(email))?.Split(':');
+        if (parts is not { Length: 2 }) return false;
+        return CryptographicOperations.FixedTimeEquals(
+            HashPassword(password, Convert.FromBase64String(parts[0])), Convert.FromBase64String(parts[1]));
+    }
+
+    private static byte[] HashPassword(string password, byte[] salt) =>
+        Rfc2898DeriveBytes.Pbkdf2(password, salt, 100_000, HashAlgorithmName.SHA256, 32);
+
     // ─── Last-used key tracker ─────────────────────────────────────────
 
     public static void SaveLastKey(string email, string tenantId)
@@ -267,6 +286,9 @@ public static class CredentialManagerService
 
     private static string PasswordFilePath(string email) =>
         Path.Combine(_secureDir, EmailHash(email) + Obf.S("-password.enc"));
+
+    private static string PasswordHashFilePath(string email) =>
+        Path.Combine(_secureDir, EmailHash(email) + Obf.S("-password-hash.enc"));
 
     private static string OfflineGrantFilePath()
     {

@@ -219,14 +219,19 @@ namespace ParkingManager.Services
             if (!File.Exists(psi.FileName)) return;
 
             BackupCurrent();
-            RecordApplied();
 
             try
             {
                 Process.Start(psi);
             }
-            catch { return; }
+            catch (Exception ex)
+            {
+                // Nothing was installed: the hotfix is not recorded as applied and stays on offer.
+                LastError = ex.Message;
+                return;
+            }
 
+            RecordApplied();
             Environment.Exit(0);
         }
 

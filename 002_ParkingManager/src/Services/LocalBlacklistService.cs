@@ -17,8 +17,9 @@ public static class LocalBlacklistService
     {
         try
         {
+            // Only a failed request keeps the local entries; an empty server list clears them.
             var entries = await ApiService.Instance.GetBlacklistAsync();
-            if (entries == null || entries.Count == 0) 
+            if (entries == null)
                 return;
 
             var tenantId = SessionContext.Current.TenantId?.ToString() ?? string.Empty;

@@ -15,13 +15,19 @@ public static class LocalUserCacheService
         {
             EnsureCreatedCore();
         }
+        catch (SqliteException ex) when (ex.SqliteErrorCode is 5 or 6 or 10 or 13 or 14)
+        {
+            // A busy, locked, unreadable or full file (SQLITE_BUSY, LOCKED, IOERR, FULL, CANTOPEN)
+            // is not a broken database: it is kept with its users and tickets for the next start.
+        }
         catch
         {
             // DB bozuk/eksik schema kalmışsa LocalUserCache DB'sini silip yeniden oluştur.
             try
             {
-                // The fallback loses all cached users and unsynced tickets. Any second failure is
-                // swallowed, so the store may stay unusable without any signal.
+                // The fallback loses all cached users and unsynced tickets, so it is kept for a
+                // file that is corrupt or lacks its schema. Any second failure is swallowed, so
+                // the store may stay unusable without any signal.
                 var dbPath = Path.Combine(AppPaths.BaseDir, AppConstants.LocalUserCacheDbFileName);
                 if (File.Exists(dbPath)) File.Delete(dbPath);
                 EnsureCreatedCore();

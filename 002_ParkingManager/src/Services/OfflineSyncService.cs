@@ -272,7 +272,17 @@ namespace ParkingManager.Services
                     // cleanup ran or the row was removed elsewhere. In that case it is skipped and
                     // counted as neither done nor failed.
                     if (dbEntry == null) continue;
-                    if (success)
+                    // A pickup during this replay turned the Park row into Park+Close. The park is
+                    // on the server now, so the row keeps its close as a Release of the new
+                    // session for the next pass instead of being marked Done.
+                    if (success && entry.OperationType == OfflineQueueOps.Park &&
+                        dbEntry.OperationType == OfflineQueueOps.ParkAndClose && resultGuid.HasValue)
+                    {
+                        var close = JsonSerializer.Deserialize<ParkAndClosePayload>(dbEntry.Payload, jsonOpt)!;
+                        dbEntry.OperationType = OfflineQueueOps.Release;
+                        dbEntry.Payload = JsonSerializer.Serialize(new ReleasePayload { SessionId = resultGuid, Payment = close.Payment, IsPaid = close.IsPaid, FinalAmount = close.FinalAmount }, jsonOpt);
+                    }
+                    else if (success)
                     {
                         dbEntry.Status = OfflineQueueStatus.Done;
                         done++;
@@ -392,14 +402,16 @@ namespace ParkingManager.Services
             var p = JsonSerializer.Deserialize<ReleasePayload>(payloadJson, jsonOpt);
             if (p == null) return false;
 
-            // End the server session if its id is known; the spot is freed in any case
+            // End the server session if its id is known; a session the server did not end keeps
+            // the entry for the next pass, before the spot is freed
             if (p.SessionId.HasValue)
             {
                 try
                 {
-                    await ApiService.Instance.EndSessionAsync(p.SessionId.Value, (ParkingManager.DataModel.Enums.PaymentMethod)p.Payment, p.IsPaid, p.FinalAmount);
+                    if (!await ApiService.Instance.EndSessionAsync(p.SessionId.Value, (ParkingManager.DataModel.Enums.PaymentMethod)p.Payment, p.IsPaid, p.FinalAmount))
+                        return false;
                 }
-                catch { }
+                catch { return false; }
             }
 
             return await ApiService.Instance.UpdateSpotSessionAsync(spotApiId, new UpdateSpotSessionRequest

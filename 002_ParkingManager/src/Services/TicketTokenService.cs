@@ -46,7 +46,13 @@ public static class TicketTokenService
         var secret = SessionContext.Current.Settings?.TicketSecret;
         if (string.IsNullOrWhiteSpace(secret)) secret = LocalAppConfig.Instance.TicketSecret;
         if (string.IsNullOrWhiteSpace(secret)) secret = LocalAppConfig.Instance.SettingsCache?.TicketSecret;
-        if (string.IsNullOrWhiteSpace(secret)) secret = ParkingManagement.Shared.Constants.AppConstants.DefaultTicketSecret;
+        if (string.IsNullOrWhiteSpace(secret))
+        {
+            // With no secret anywhere a random one is made and kept in the local config, as
+            // LocalAppConfig.Load does, so no ticket is signed with a key known outside this install.
+            LocalAppConfig.Instance.TicketSecret = secret = Guid.NewGuid().ToString("N").ToUpperInvariant();
+            LocalAppConfig.Instance.Save();
+        }
         var keyBytes = Encoding.UTF8.GetBytes(secret);
         var fechaBytes = Encoding.UTF8.GetBytes(fecha);
         using var hmac = new HMACSHA256(keyBytes);

@@ -125,7 +125,12 @@ public partial class AuditLogWindow : Window
             ]));
         }
 
-        System.IO.File.WriteAllText(dialog.FileName, sb.ToString(), Encoding.UTF8);
+        try { System.IO.File.WriteAllText(dialog.FileName, sb.ToString(), Encoding.UTF8); }
+        catch (Exception ex) when (ex is System.IO.IOException or UnauthorizedAccessException)
+        {
+            MessageBox.Show(ex.Message, "Hata", MessageBoxButton.OK, MessageBoxImage.Error);
+            return;
+        }
 
         MessageBox.Show($"İşlemler {visible.Count}{lr.sr.bs()}{dialog.FileName}",
             "Dışa Aktarıldı", MessageBoxButton.OK, MessageBoxImage.Information);

@@ -19,7 +19,7 @@ public partial class BlacklistWindow : Window
 
     private async Task LoadAsync()
     {
-        var entries = await ApiService.Instance.GetBlacklistAsync();
+        var entries = await ApiService.Instance.GetBlacklistAsync() ?? new();
         BlacklistGrid.ItemsSource = entries.OrderBy(entry => entry.LicensePlate).ToList();
         TxtCount.Text = $"Ukupno: {entries.Count}";
         await LocalBlacklistService.SyncFromServerAsync();

@@ -145,6 +145,8 @@ namespace ParkingManager.Windows
 
             TryParseInt(_innerCountText.Text, out int innerCount);
             TryParseInt(_outerCountText.Text, out int outerCount);
+            // Rows over OnGenerate's cap of 100 spots are not drawn either.
+            if (innerCount > 100 || outerCount > 100) return;
             TryParse(_innerAngleText.Text, out double innerAngle);
             TryParse(_outerAngleText.Text, out double outerAngle);
             bool flipTop = _flipTopSpots?.IsChecked == true;

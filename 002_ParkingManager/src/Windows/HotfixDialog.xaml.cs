@@ -14,6 +14,7 @@ namespace ParkingManager.Windows
             InitializeComponent();
             _svc = svc;
             _svc.StateChanged += OnStateChanged;
+            Closed += (_, _) => _svc.StateChanged -= OnStateChanged;
             Loaded += (_, _) => Reflect();
         }
 

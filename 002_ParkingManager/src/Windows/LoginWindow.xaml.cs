@@ -111,7 +111,8 @@ namespace ParkingManager.Windows
 
       private void Window_PreviewKeyDown(object sender,System.Windows.Input.KeyEventArgs e)
       {
-         if (e.Key==System.Windows.Input.Key.Enter)
+         // While a login runs the button is disabled, and Enter waits for it like a click would.
+         if (e.Key==System.Windows.Input.Key.Enter&&LoginButton.IsEnabled)
          { 
             _=DoLoginAsync();
          }
@@ -205,7 +206,7 @@ namespace ParkingManager.Windows
          {
             if (ShouldOfferOfflineLogin(error))
             {
-               await TryOfflineLoginAsync(email);
+               await TryOfflineLoginAsync(email,password);
                return;
             }
 
@@ -247,6 +248,7 @@ namespace ParkingManager.Windows
             {
                CredentialManagerService.SaveRefreshToken(email,tenantId,SessionContext.Current.RefreshToken);
             }
+            CredentialManagerService.SavePasswordHash(email,password);
             CredentialManagerService.RecordOnlineContact();
             ClientOfflineGrantService.RefreshAsync();
          }
@@ -271,7 +273,7 @@ namespace ParkingManager.Windows
          DialogResult = true;
       }
 
-      private async System.Threading.Tasks.Task TryOfflineLoginAsync(string email)
+      private async System.Threading.Tasks.Task TryOfflineLoginAsync(string email,string password)
       {
          var lastKey=CredentialManagerService.LoadLastKey();
          if (lastKey==null)
@@ -284,6 +286,13 @@ namespace ParkingManager.Windows
          if (!savedEmail.Equals(email,System.StringComparison.OrdinalIgnoreCase))
          {
             ShowError(lr.sr.IV()+savedEmail);
+            return;
+         }
+
+         // The typed password must match the one of the last online login with this email.
+         if (!CredentialManagerService.VerifyPasswordHash(email,password))
+         {
+            ShowError(lr.sr.IS());
             return;
          }
 

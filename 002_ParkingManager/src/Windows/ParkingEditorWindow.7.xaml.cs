@@ -64,8 +64,9 @@ public partial class ParkingEditorWindow : Window
         if (newName == spot.SpotId) return;
 
         var allSpots = _floors.SelectMany(f => f.Spots);
-        // Uniqueness spans every floor and ignores case, so "A1" and "a1" count as the same name.
-        if (allSpots.Any(s => string.Equals(s.SpotId, newName, StringComparison.OrdinalIgnoreCase)))
+        // Uniqueness spans every other spot on every floor and ignores case, so "A1" and "a1"
+        // count as the same name, while the spot itself may change the case of its own name.
+        if (allSpots.Any(s => s != spot && string.Equals(s.SpotId, newName, StringComparison.OrdinalIgnoreCase)))
         {
             MessageBox.Show(lr.sr.JV() + newName + lr.sr.Jv(),
                 lr.sr.JW(), MessageBoxButton.OK, MessageBoxImage.Warning);

@@ -71,7 +71,8 @@ namespace ParkingManager.Windows
         /// <summary>
         /// Steps run in a fixed order: deletions, new floors, new spots, relabelling, shapes. Spots
         /// need their floor's ApiId, and relabelling needs every spot's ApiId. Returns how many
-        /// spots still have no ApiId, which is 0 when there is no client.
+        /// spots still have no ApiId or a label the server did not take, which is 0 when there is
+        /// no client.
         /// </summary>
         private async Task<int> SaveAllChangesAsync()
         {
@@ -79,20 +80,18 @@ namespace ParkingManager.Windows
 
             _pendingLog.Clear();
             TxtStatusBar.Text = lr.sr.jC();
-            // Spot deletions come before floor deletions. Each failure is swallowed, and the list
-            // is cleared anyway, so a delete that fails is not tried again.
+            // Spot deletions come before floor deletions. Only a delete the server took leaves
+            // the list, so one that fails is tried again on the next save.
             foreach (var id in _deletedSpotIds.ToList())
             {
-                try { await _apiService.DeleteSpotAsync(id); } catch { }
+                try { if (await _apiService.DeleteSpotAsync(id)) _deletedSpotIds.Remove(id); } catch { }
             }
-            _deletedSpotIds.Clear();
 
             TxtStatusBar.Text = lr.sr.jc();
             foreach (var id in _deletedFloorApiIds.ToList())
             {
-                try { await _apiService.DeleteFloorAsync(id); } catch { }
+                try { if (await _apiService.DeleteFloorAsync(id)) _deletedFloorApiIds.Remove(id); } catch { }
             }
-            _deletedFloorApiIds.Clear();
 
             TxtStatusBar.Text = lr.sr.jD();
             // ToList takes a snapshot because ApiId is assigned while the loop runs.
@@ -164,15 +163,13 @@ namespace ParkingManager.Windows
                     // label built from its ApiId. The next pass then never asks for a label
                     // another spot is still holding.
                     string shortCode = $"{lr.sr.jf()}{spot.ApiId?.ToString(lr.sr.cQ())}".Substring(0, 16);
-                    try { await _apiService.UpdateSpotAsync(spot.ApiId!.Value, ToUpdateRequest(spot, shortCode)); } catch { }
+                    try { if (await _apiService.UpdateSpotAsync(spot.ApiId!.Value, ToUpdateRequest(spot, shortCode))) _apiSpotIds[spot.ApiId.Value] = shortCode; } catch { }
                 }
-                // Second pass: each spot gets its real label. _apiSpotIds is updated even
-                // when the request throws, so it records the label the editor intends, not the one
-                // the server stored.
+                // Second pass: each spot gets its real label. _apiSpotIds records the label the
+                // server took, so a spot left with its temporary label counts as not saved.
                 foreach (var spot in allSpots)
                 {
-                    try { await _apiService.UpdateSpotAsync(spot.ApiId!.Value, ToUpdateRequest(spot, spot.SpotId)); } catch { }
-                    _apiSpotIds[spot.ApiId!.Value] = spot.SpotId;
+                    try { if (await _apiService.UpdateSpotAsync(spot.ApiId!.Value, ToUpdateRequest(spot, spot.SpotId))) _apiSpotIds[spot.ApiId.Value] = spot.SpotId; } catch { }
                 }
             }
 
@@ -191,7 +188,7 @@ namespace ParkingManager.Windows
             // The subscribers get a copy of the floor list, not the live collection.
             FloorsChanged?.Invoke(new List<ParkingFloor>(_floors));
             SpotsChanged?.Invoke(GetAllSpots());
-            return _floors.SelectMany(f => f.Spots).Count(s => s.ApiId == null);
+            return _floors.SelectMany(f => f.Spots).Count(s => s.ApiId == null || HasRenamedSpotId(s));
         }
 
     }

@@ -370,12 +370,17 @@ public partial class ParkingEditorWindow : Window
         }
 
         // Clearing the canvas also removes the fixed decorations, so they are restored afterwards.
-        // Every floor is emptied, not only the current one.
+        // Every floor is emptied, not only the current one; saved spots are queued for deletion
+        // as DeleteSelectedAsync does, and leave both numbering groups.
         ParkingCanvas.Children.Clear();
         _elementMap.Clear();
         _shapeMap.Clear();
+        _spotsInRect.Clear();
+        _spotsOutsideRect.Clear();
         _floors.ForEach(floor =>
         {
+            foreach (var spot in floor.Spots.Where(s => s.ApiId.HasValue))
+                _deletedSpotIds.Add(spot.ApiId!.Value);
             floor.Spots.Clear();
             floor.Shapes.Clear();
         });

@@ -414,6 +414,11 @@ namespace ParkingManager.Windows
 
         private void DoneBtn_Click(object sender, RoutedEventArgs e)
         {
+            // Recalculating here, before the spot takes the new values, reflects the final field
+            // values in CalculatedAmount, DiscountAmount and LoyaltyPointsEarned before the caller
+            // reads them; a spot only now made occupied is priced from its typed times, not as a
+            // stay that started this moment.
+            RecalculateAmount();
             _spot.Type = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.Electric, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
             // Only the EV type sets the charging flag; Electric does not.
             _spot.IsEvCharging = _spot.Type == SpotType.EV;
@@ -462,9 +467,6 @@ namespace ParkingManager.Windows
                 _spot.IsPaid = false;
             }
 
-            // Recalculating here reflects the final field values in CalculatedAmount,
-            // DiscountAmount and LoyaltyPointsEarned before the caller reads them.
-            RecalculateAmount();
             // IsPaid is taken from the checkbox even for an Available spot, where the spot's own
             // IsPaid was just set to false.
             IsPaid = ShortPaidCheck.IsChecked == true;

@@ -163,6 +163,8 @@ namespace ParkingManager.Windows
             // Taking payment is ticked by default every time a fee is computed, so the cashier has
             // to untick it to record the ticket as unpaid.
             TakePayment.IsChecked = true;
+            // A discount still in the box applies to the new ticket's amount too.
+            DiscountAmount_TextChanged(DiscountAmount, null!);
         }
 
         private void DiscountAmount_TextChanged(object sender, TextChangedEventArgs e)

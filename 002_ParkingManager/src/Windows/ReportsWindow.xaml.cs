@@ -18,6 +18,8 @@ namespace ParkingManager.Windows
     {
         // Runtime-switchable data sources
         private List<ParkingSession> _sessions;
+        // The sessions the window was opened with, shown when the server has none for a range.
+        private readonly List<ParkingSession> _localSessions;
         private readonly List<ParkingSpot> _spots;
         private readonly ReportType _type;
 
@@ -35,7 +37,7 @@ namespace ParkingManager.Windows
         public ReportsWindow(List<ParkingSession> sessions, List<ParkingSpot> spots, ReportType type)
         {
             InitializeComponent();
-            _sessions = sessions;
+            _sessions = _localSessions = sessions;
             _spots = spots;
             _type = type;
             Title = type switch
@@ -118,9 +120,13 @@ namespace ParkingManager.Windows
             TitleBlock.Text = Title;
         }
 
+        // Counts the loads started, so a load overtaken by a later one leaves the later one's data.
+        private int _loadCount;
+
         private async Task LoadDataAsync()
         {
             var now = DateTime.Now;
+            int load = ++_loadCount;
 
             DateTime from, to;
             switch (_type)
@@ -165,8 +171,9 @@ namespace ParkingManager.Windows
                     break;
             }
 
-            // Skip network work entirely when we already know the server is down.
-            if (ParkingManager.Services.OfflineSyncService.IsKnownOffline) return;
+            // Skip network work entirely when we already know the server is down; the reports then
+            // use the local sessions, not those of the range shown before.
+            if (ParkingManager.Services.OfflineSyncService.IsKnownOffline) { _sessions = _localSessions; return; }
 
             // All three requests are started before any await so they run at the same time.
             var sessionsTask = ApiService.Instance.GetSessionsAsync(from, to);
@@ -178,12 +185,15 @@ namespace ParkingManager.Windows
             // If any task faults, WhenAll rethrows here, before the guarded blocks below run, and
             // the exception leaves this method.
             await Task.WhenAll(sessionsTask, reportTask, auditTask);
+            if (load != _loadCount) return;
 
             try
             {
-                // Keep the local sessions when the server returns none.
-                if (sessionsTask.Result != null && sessionsTask.Result.Count > 0)
-                    _sessions = sessionsTask.Result;
+                // Use the local sessions when the server returns none, not those of the range
+                // shown before.
+                _sessions = sessionsTask.Result != null && sessionsTask.Result.Count > 0
+                    ? sessionsTask.Result
+                    : _localSessions;
             }
             catch { }
 
@@ -350,8 +360,8 @@ namespace ParkingManager.Windows
                 AddStat(day.ToString(lr.sr.Fk()), $"{daySessions.Count}{lr.sr.FL()}{dayRevenue.ToString(lr.sr.Bj())}{lr.sr.BK()}");
             }
             AddHorizontalLine();
-            // This total sums every loaded session, not only the seven days listed above.
-            AddRow(lr.sr.Fl(), $"{_sessions.Where(s => s.IsPaid).Sum(s => s.AmountPaid).ToString(lr.sr.Bj())}{lr.sr.BK()}");
+            // The total sums the seven days listed above.
+            AddRow(lr.sr.Fl(), $"{_sessions.Where(s => s.IsPaid && s.StartTime.Date >= weekStart && s.StartTime.Date <= weekEnd).Sum(s => s.AmountPaid).ToString(lr.sr.Bj())}{lr.sr.BK()}");
         }
 
         // ==================== MONTHLY ====================
@@ -578,13 +588,15 @@ namespace ParkingManager.Windows
         {
             // Inclusive day count, e.g. 1st to 3rd gives 3.
             var days = (int)(_rangeTo.Date - _rangeFrom.Date).TotalDays + 1;
-            var total = _serverRangeReport?.TotalRevenue ?? _sessions.Where(s => s.IsPaid).Sum(s => s.AmountPaid);
+            // Only sessions that started within the range count, whatever else is loaded.
+            var sessions = _sessions.Where(s => s.StartTime.Date >= _rangeFrom.Date && s.StartTime.Date <= _rangeTo.Date).ToList();
+            var total = _serverRangeReport?.TotalRevenue ?? sessions.Where(s => s.IsPaid).Sum(s => s.AmountPaid);
             AddSectionHeader($"{lr.sr.ff()}{_rangeFrom.ToString(lr.sr.ao())}{lr.sr.W()}{_rangeTo.ToString(lr.sr.ao())}{lr.sr.an()}{days}{lr.sr.fG()}");
-            AddRow(lr.sr.FG(), (_serverRangeReport?.TotalSessions ?? _sessions.Count).ToString());
+            AddRow(lr.sr.FG(), (_serverRangeReport?.TotalSessions ?? sessions.Count).ToString());
             AddRow(lr.sr.Fg(), $"{total.ToString(lr.sr.Bj())}{lr.sr.BK()}");
-            AddRow(lr.sr.FH(), _sessions.Count(s => !s.IsMonthly).ToString());
-            AddRow(lr.sr.FN(), _sessions.Count(s => s.IsMonthly).ToString());
-            AddRow(lr.sr.FP(), (_serverRangeReport?.TotalLoyaltyPointsEarned ?? _sessions.Sum(s => s.LoyaltyPointsEarned)).ToString());
+            AddRow(lr.sr.FH(), sessions.Count(s => !s.IsMonthly).ToString());
+            AddRow(lr.sr.FN(), sessions.Count(s => s.IsMonthly).ToString());
+            AddRow(lr.sr.FP(), (_serverRangeReport?.TotalLoyaltyPointsEarned ?? sessions.Sum(s => s.LoyaltyPointsEarned)).ToString());
 
             AddHorizontalLine();
 
@@ -595,7 +607,7 @@ namespace ParkingManager.Windows
                 for (int i = 0; i < days; i++)
                 {
                     var day = _rangeFrom.Date.AddDays(i);
-                    var daySess = _sessions.Where(s => s.StartTime.Date == day).ToList();
+                    var daySess = sessions.Where(s => s.StartTime.Date == day).ToList();
                     var dayRev = daySess.Where(s => s.IsPaid).Sum(s => s.AmountPaid);
                     AddStat(day.ToString(lr.sr.fH()), $"{daySess.Count}{lr.sr.FL()}{dayRev.ToString(lr.sr.Bj())}{lr.sr.BK()}");
                 }
@@ -605,7 +617,7 @@ namespace ParkingManager.Windows
                 // For ranges > 31 days, show month-by-month
                 AddSubHeader(lr.sr.fh());
                 // Months without sessions do not appear in this list.
-                foreach (var group in _sessions.GroupBy(s => new { s.StartTime.Year, s.StartTime.Month }).OrderBy(g => g.Key.Year).ThenBy(g => g.Key.Month))
+                foreach (var group in sessions.GroupBy(s => new { s.StartTime.Year, s.StartTime.Month }).OrderBy(g => g.Key.Year).ThenBy(g => g.Key.Month))
                 {
                     var monthName = new DateTime(group.Key.Year, group.Key.Month, 1).ToString(lr.sr.FM());
                     var monthRev = group.Where(s => s.IsPaid).Sum(s => s.AmountPaid);
@@ -700,7 +712,12 @@ namespace ParkingManager.Windows
                 }
             }
 
-            File.WriteAllText(dlg.FileName, sb.ToString(), Encoding.UTF8);
+            try { File.WriteAllText(dlg.FileName, sb.ToString(), Encoding.UTF8); }
+            catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+            {
+                System.Windows.MessageBox.Show(ex.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             System.Windows.MessageBox.Show($"{lr.sr.fp()}{dlg.FileName}",
                 lr.sr.bT(), MessageBoxButton.OK, MessageBoxImage.Information);
         }

@@ -85,20 +85,23 @@ public partial class SearchVehicleWindow : Window
         {
             try
             {
-                await ApiService.Instance.EndSessionAsync(
-                    spot.ActiveSessionApiId.Value, dlg.SelectedPayment, dlg.IsPaid, dlg.FinalAmount);
                 // Cleared only after the server accepted the end, so a failed call leaves the
                 // session id in place.
-                spot.ActiveSessionApiId = null;
-                _ = ApiService.Instance.LogAuditAsync(
-                    AuditAction.SessionEnded,
-                    sr.hH(), spot.SpotId,
-                    $"{sr.hI()}{spot.SpotId}{sr.cq()}{plateForLog}{sr.cq()}{sr.hi()}{(dlg.IsPaid ? sr.fu() : sr.fU())}{sr.cq()}{dlg.FinalAmount.ToString(sr.Bj())}{sr.BX()}{SessionContext.Current.UserName}");
+                if (await ApiService.Instance.EndSessionAsync(
+                    spot.ActiveSessionApiId.Value, dlg.SelectedPayment, dlg.IsPaid, dlg.FinalAmount))
+                {
+                    spot.ActiveSessionApiId = null;
+                    _ = ApiService.Instance.LogAuditAsync(
+                        AuditAction.SessionEnded,
+                        sr.hH(), spot.SpotId,
+                        $"{sr.hI()}{spot.SpotId}{sr.cq()}{plateForLog}{sr.cq()}{sr.hi()}{(dlg.IsPaid ? sr.fu() : sr.fU())}{sr.cq()}{dlg.FinalAmount.ToString(sr.Bj())}{sr.BX()}{SessionContext.Current.UserName}");
+                }
             }
             catch { }
         }
-        // The local reset runs even when the server calls failed, so the grid and the server may
-        // disagree.
+        // The local reset runs even when the server calls failed; the release then waits in the
+        // offline queue, which ends the session and frees the spot on the server later.
+        var unendedSessionId = spot.ActiveSessionApiId;
         spot.Status         = SpotStatus.Free;
         spot.LicensePlate   = spot.CarModel = spot.OwnerName = spot.OwnerLastName =
                               spot.OwnerEmail = spot.OwnerPhone = string.Empty;
@@ -106,15 +109,22 @@ public partial class SearchVehicleWindow : Window
         spot.IsPaid         = false;
         if (spot.ApiId != null)
         {
+            bool freedOnServer = false;
             try
             {
-                await ApiService.Instance.UpdateSpotSessionAsync(spot.ApiId.Value,
+                freedOnServer = await ApiService.Instance.UpdateSpotSessionAsync(spot.ApiId.Value,
                     new ParkingManagement.Shared.Requests.Spots.UpdateSpotSessionRequest
                     {
                         Status = SpotStatus.Free
                     });
             }
             catch { }
+            if (!freedOnServer || unendedSessionId != null)
+            {
+                OfflineSyncService.EnqueueRelease(spot.ApiId.Value, unendedSessionId, dlg.SelectedPayment, dlg.IsPaid,
+                    dlg.FinalAmount, spot.SpotId, plateForLog);
+                spot.ActiveSessionApiId = null;
+            }
         }
         OnNotification?.Invoke(
             $"{sr.hs()}{spot.SpotId}{sr.cq()}{plateForLog}{sr.cq()}{dlg.FinalAmount.ToString(sr.Bj())}{sr.BK()}");

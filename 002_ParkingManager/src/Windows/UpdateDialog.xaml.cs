@@ -13,7 +13,7 @@ public partial class UpdateDialog : Window
 {
     /// <summary>
     /// Shared service instance; this dialog only reads its state and starts downloads, and
-    /// subscribes to StateChanged without ever unsubscribing.
+    /// listens to StateChanged until it is closed.
     /// </summary>
     private readonly UpdateService _svc;
 
@@ -25,6 +25,7 @@ public partial class UpdateDialog : Window
         // StateChanged may fire from a non-UI thread, so the handler marshals through
         // Dispatcher.Invoke before touching controls.
         _svc.StateChanged += OnStateChanged;
+        Closed += (_, _) => _svc.StateChanged -= OnStateChanged;
         Loaded += OnLoaded;
     }
 

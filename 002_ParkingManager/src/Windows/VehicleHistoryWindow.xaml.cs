@@ -23,8 +23,8 @@ public partial class VehicleHistoryWindow : Window
 
     private async void OnLoaded(object sender, RoutedEventArgs e)
     {
-        // async void handler; a failed history request is not caught, and the loading text stays
-        // visible.
+        // async void handler; a failed history request comes back from ApiService as an empty list,
+        // which shows the empty message.
         await LoadAsync();
     }
 
