@@ -397,9 +397,7 @@ namespace ParkingManager
                 spot.Status       = SpotStatus.Free;
                 // The session's final fee is added to the day's takings so far, since RefreshStats
                 // treats the revenue value as the day's total.
-                RefreshLayoutAndRevenue(session == null ? null
-                    : (_revenueDate == DateTime.Today ? _localDailyRevenue.GetValueOrDefault() : LocalDailyRevenueService.Get(DateTime.Today))
-                      + session.FinalFee.GetValueOrDefault());
+                RefreshLayoutAndRevenue(session == null ? null : StoredRevenueToday() + session.FinalFee.GetValueOrDefault());
             }
             catch (OutOfMemoryException oomEx)
             {
@@ -484,7 +482,6 @@ namespace ParkingManager
             int total = _allSpots.Count;
             int reserved = _allSpots.Count(s => IsReservedNotLate(s));
             int cancelled = _allSpots.Count(s => s.Status == SpotStatus.Cancelled);
-            int occupied = total - reserved - cancelled;
             UpdateStatusBar();
             TxtTotalSpots.Text = total.ToString();
             TxtEmptySpots.Text = _allSpots.Count(s => s.Status == SpotStatus.Free).ToString();
@@ -511,11 +508,7 @@ namespace ParkingManager
             }
             else
             {
-                // The in-memory figure is used only if it was set today. After midnight the stored
-                // record for the new day is read, so yesterday's total never carries over.
-                decimal storedRevenue = _revenueDate == DateTime.Today
-                    ? _localDailyRevenue.GetValueOrDefault()
-                    : LocalDailyRevenueService.Get(DateTime.Today);
+                decimal storedRevenue = StoredRevenueToday();
                 // Pending CCTV revenue takes precedence. The offline queue's local total is used
                 // only when there is no CCTV amount, so the two are never added together.
                 decimal pendingRevenue = GetCctvPendingRevenue() > 0
@@ -548,6 +541,14 @@ namespace ParkingManager
             TxtOccupancy.Text = $"{occupancyPercent}%";
             OilLevel.Value    = Math.Min(occupancyPercent, 100);
         }
+
+        /// <summary>
+        /// The in-memory figure is used only if it was set today. After midnight the stored record
+        /// for the new day is read, so yesterday's total never carries over.
+        /// </summary>
+        private decimal StoredRevenueToday() => _revenueDate == DateTime.Today
+            ? _localDailyRevenue.GetValueOrDefault()
+            : LocalDailyRevenueService.Get(DateTime.Today);
 
         private static bool HasPricingChanged(PricingRule current, PricingRule updated)
         {

@@ -220,15 +220,22 @@ public sealed class ApiServiceTests : IDisposable
             (invoice.InvoiceNumber, invoice.Direction, invoice.Status));
     }
 
-    [Theory]
-    [InlineData(200, false)] // the server's blacklist is empty: the local copy is cleared
-    [InlineData(500, true)]  // the server can't be read: the local copy stays
-    public async Task Blacklist_Sync_Follows_The_Servers_List(int status, bool stillBlacklisted)
+    /// <summary>Answers ApiService.Instance too, with the local database ready and a tenant of its own signed in.</summary>
+    private Guid ServeInstanceSignedIn()
     {
         _listener.Prefixes.Add(TestHome.ApiUrl);
         LocalUserCacheService.EnsureCreated();
         var tenant = Guid.NewGuid();
         SessionContext.Current.SetAuth("tok", "u1", tenant, "Operator", "Admin");
+        return tenant;
+    }
+
+    [Theory]
+    [InlineData(200, false)] // the server's blacklist is empty: the local copy is cleared
+    [InlineData(500, true)]  // the server can't be read: the local copy stays
+    public async Task Blacklist_Sync_Follows_The_Servers_List(int status, bool stillBlacklisted)
+    {
+        var tenant = ServeInstanceSignedIn();
         using (var db = new LocalDbContext())
         {
             db.Blacklist.Add(new LocalBlacklistEntry { TenantId = tenant.ToString(), ServerId = Id.ToString(), LicensePlate = "WX 12345", Reason = "unpaid" });
@@ -250,9 +257,7 @@ public sealed class ApiServiceTests : IDisposable
     [Fact]
     public async Task Queue_Replay_Keeps_A_Release_Whose_Session_The_Server_Did_Not_End()
     {
-        _listener.Prefixes.Add(TestHome.ApiUrl);
-        LocalUserCacheService.EnsureCreated();
-        SessionContext.Current.SetAuth("tok", "u1", Guid.NewGuid(), "Operator", "Admin");
+        ServeInstanceSignedIn();
         var spot = Guid.NewGuid();
         OfflineSyncService.EnqueueRelease(spot, Id, PaymentMethod.Cash, true, 5m);
         _answer = req => (req.Url!.AbsolutePath.EndsWith("/end") ? 500 : 200, "{\"success\":true}");
@@ -266,9 +271,7 @@ public sealed class ApiServiceTests : IDisposable
     [Fact]
     public async Task Queue_Replay_Keeps_A_Pickup_Made_While_Its_Park_Was_Sent_As_A_Release_Of_The_New_Session()
     {
-        _listener.Prefixes.Add(TestHome.ApiUrl);
-        LocalUserCacheService.EnsureCreated();
-        SessionContext.Current.SetAuth("tok", "u1", Guid.NewGuid(), "Operator", "Admin");
+        ServeInstanceSignedIn();
         var spot = Guid.NewGuid();
         OfflineSyncService.EnqueuePark(spot, "WX 12345", "Golf", "Jan", "", "", "", false, PaymentMethod.Cash, false, 0m, null, null, SpotType.Standard);
         _answer = req =>
