@@ -6,7 +6,7 @@ namespace ParkingManager.DataModel.Entities;
 public class IssuedTicket : Common.TenantEntity
 {
     /// <summary>
-    /// Verifying it is likely tied to TenantSettings.TicketSecret.
+    /// Signed with the tenant's TenantSettings.TicketSecret.
     /// </summary>
     public string Token { get; set; } = string.Empty;
     /// <summary>

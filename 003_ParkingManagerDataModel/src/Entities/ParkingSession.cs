@@ -52,12 +52,12 @@ public class ParkingSession : Common.TenantEntity
     public Customer? Customer { get; set; }
 
     // Computed
+    /// <summary>
+    /// Null while the session is open, because EndTime is null.
+    /// </summary>
     public TimeSpan? Duration => EndTime - StartTime;
 
     // Navigation
     public ParkingSpot Spot { get; set; } = null!;
-    /// <summary>
-    /// Null while the session is open, because EndTime is null.
-    /// </summary>
     public Tenant Tenant { get; set; } = null!;
 }
