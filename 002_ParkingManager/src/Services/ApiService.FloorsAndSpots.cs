@@ -20,7 +20,7 @@ public sealed partial class ApiService
     {
         try
         {
-            EnsureAuth();
+            ApplyAuthHeader();
             var response = await _httpClient.PostAsJsonAsync(
                 ApiRoutes.Blacklist,
                 new AddBlacklistRequest { LicensePlate = licensePlate, Reason = reason });
@@ -49,7 +49,7 @@ public sealed partial class ApiService
     {
         try
         {
-            EnsureAuth();
+            ApplyAuthHeader();
             var response = await _httpClient.GetAsync(ApiRoutes.Authenticate);
 
             if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized ||
@@ -79,7 +79,7 @@ public sealed partial class ApiService
     public async Task<(Guid? FloorId, string? ErrorMessage)> CreateFloorAsync(
         int floorNumber, string name)
     {
-        EnsureAuth();
+        ApplyAuthHeader();
         try
         {
             var response = await _httpClient.PostAsJsonAsync(ApiRoutes.ParkingFloors,
@@ -116,7 +116,7 @@ public sealed partial class ApiService
         Guid floorId, string spotLabel, SpotType type,
         double x, double y, double width, double height, double rotation, bool isEvCharging)
     {
-        EnsureAuth();
+        ApplyAuthHeader();
         try
         {
             var response = await _httpClient.PostAsJsonAsync(ApiRoutes.Spots,
@@ -156,7 +156,7 @@ public sealed partial class ApiService
 
     public async Task<bool> DeleteSpotAsync(Guid spotId)
     {
-        EnsureAuth();
+        ApplyAuthHeader();
         try
         {
             var response = await _httpClient.DeleteAsync($"{ApiRoutes.Spots}/{spotId}");
@@ -172,7 +172,7 @@ public sealed partial class ApiService
 
     public async Task<bool> DeleteFloorAsync(Guid floorId)
     {
-        EnsureAuth();
+        ApplyAuthHeader();
         try
         {
             var response = await _httpClient.DeleteAsync($"{ApiRoutes.ParkingFloors}/{floorId}");
@@ -192,7 +192,7 @@ public sealed partial class ApiService
         bool isPaid,
         decimal? amountOverride = null)
     {
-        EnsureAuth();
+        ApplyAuthHeader();
         try
         {
             var url = $"{ApiRoutes.ParkingSessions}/{sessionId}/end";

@@ -22,7 +22,7 @@ public sealed partial class ApiService
     {
         try
         {
-            EnsureHttpClient();
+            ApplyAuthHeader();
             // The POST has no body; the server decides the plate. Any non-success status gives
             // null, the same as an exception does.
             var response = await _httpClient.PostAsync("parking/generate-exit", null);
@@ -41,10 +41,10 @@ public sealed partial class ApiService
 
     public async Task<bool> PayMonthlySessionAsync(Guid id, decimal amountPaid, PaymentMethod paymentMethod, bool makeOwnerPayment)
     {
-        // This runs before the try, so anything EnsureHttpClient throws reaches the caller instead
+        // This runs before the try, so anything ApplyAuthHeader throws reaches the caller instead
         // of becoming false. GetExitPlateAsync and GetBlacklistAsync call it inside the try, where
         // such a failure becomes null or an empty list.
-        EnsureHttpClient();
+        ApplyAuthHeader();
         try
         {
             // makeOwnerPayment is sent as IsPaid; the amount and method are sent whichever way it
@@ -71,7 +71,7 @@ public sealed partial class ApiService
     {
         try
         {
-            EnsureHttpClient();
+            ApplyAuthHeader();
             var result = await _httpClient.GetFromJsonAsync<ApiResponse<IEnumerable<BlacklistEntryDto>>>(
                 "blacklist", _jsonOptions);
 
@@ -87,7 +87,7 @@ public sealed partial class ApiService
 
     public async Task<List<ParkingSession>> GetRecentSessionsAsync(int count = 50)
     {
-        EnsureHttpClient();
+        ApplyAuthHeader();
         try
         {
             var result = await _httpClient.GetFromJsonAsync<ApiResponse<IEnumerable<ParkingSessionDto>>>(
@@ -105,7 +105,7 @@ public sealed partial class ApiService
 
     public async Task<List<AuditLog>> GetAuditLogsByDateRangeAsync(DateTime startDate, DateTime endDate)
     {
-        EnsureHttpClient();
+        ApplyAuthHeader();
         try
         {
             // The round-trip "o" format contains ':' and, for local or unspecified kinds, may
@@ -141,7 +141,7 @@ public sealed partial class ApiService
 
     public async Task<List<AuditLog>> GetRecentAuditLogsAsync(int count = 500)
     {
-        EnsureHttpClient();
+        ApplyAuthHeader();
         try
         {
             // count goes to the server as a query value without any local limit, so the server
@@ -178,7 +178,7 @@ public sealed partial class ApiService
     /// </summary>
     public async Task<DateTime?> GetSessionEntryTimeByTicketNumberAsync(string ticketNumber)
     {
-        EnsureHttpClient();
+        ApplyAuthHeader();
         try
         {
             // Escaping keeps a ticket number that contains '/' or '?' inside a single route
@@ -195,7 +195,7 @@ public sealed partial class ApiService
 
     public async Task<List<RecycleBinTenantDto>> GetRecycleBinAsync()
     {
-        EnsureHttpClient();
+        ApplyAuthHeader();
         try
         {
             var result = await _httpClient.GetFromJsonAsync<ApiResponse<List<RecycleBinTenantDto>>>(

@@ -120,7 +120,7 @@ namespace ParkingManager.Services
 
         public async Task<(bool, string?)> DeleteEntryAsync(Guid id)
         {
-            ApplyAuthorizationHeader();
+            ApplyAuthHeader();
             try
             {
                 var response = await _httpClient.DeleteAsync($"{lr.sr.KZ()}{id}{lr.sr.kS()}");
@@ -146,7 +146,7 @@ namespace ParkingManager.Services
 
         public async Task<(bool, string?)> DeleteRecordAsync(Guid id)
         {
-            ApplyAuthorizationHeader();
+            ApplyAuthHeader();
             try
             {
                 var response = await _httpClient.DeleteAsync($"{lr.sr.Kz()}{id}{lr.sr.kS()}");
@@ -170,7 +170,7 @@ namespace ParkingManager.Services
 
         public async Task PingAsync(CancellationToken cancellationToken = default)
         {
-            ApplyAuthorizationHeader();
+            ApplyAuthHeader();
             using var request = new HttpRequestMessage(HttpMethod.Get, lr.sr.kU());
             // Only the headers are read, so the body is never downloaded. A non-success status
             // does not throw; only transport failures and cancellation reach the caller.
@@ -186,7 +186,7 @@ namespace ParkingManager.Services
         {
             try
             {
-                ApplyAuthorizationHeader();
+                ApplyAuthHeader();
                 var response = await _httpClient.DeleteAsync($"{lr.sr.ku()}{id}");
                 return response.IsSuccessStatusCode;
             }
@@ -207,7 +207,7 @@ namespace ParkingManager.Services
                     return;
                 }
 
-                ApplyAuthorizationHeader();
+                ApplyAuthHeader();
                 await _httpClient.PutAsJsonAsync(lr.sr.kV(), new ReportDetectedTimeZoneRequest { TimeZoneId = ianaId }, JsonOptions);
             }
             catch
@@ -217,7 +217,7 @@ namespace ParkingManager.Services
 
         public async Task<(bool, string?)> RestoreEntryAsync(Guid id)
         {
-            ApplyAuthorizationHeader();
+            ApplyAuthHeader();
             try
             {
                 // The restore POST carries no body.

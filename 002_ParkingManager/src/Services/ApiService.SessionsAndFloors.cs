@@ -18,7 +18,7 @@ namespace ParkingManager.Services
         /// </summary>
         public async Task<(bool ok, string? error)> PostEntityActionAsync(Guid id)
         {
-            EnsureAuthHeader();
+            ApplyAuthHeader();
             try
             {
                 var res = await _http.PostAsync($"{lr.sr.KZ()}{id}{lr.sr.kv()}", null);
@@ -38,7 +38,7 @@ namespace ParkingManager.Services
         {
             try
             {
-                EnsureAuthHeader();
+                ApplyAuthHeader();
                 var res = await _http.PostAsync($"{ApiRoutes.SwitchParking}/{parkingId}", null);
                 if (!res.IsSuccessStatusCode)
                 {
@@ -89,7 +89,7 @@ namespace ParkingManager.Services
         {
             try
             {
-                EnsureAuthHeader();
+                ApplyAuthHeader();
                 using var request = new HttpRequestMessage(HttpMethod.Post, ApiRoutes.ClientVersion);
                 request.Headers.TryAddWithoutValidation("X-Client-Version", UpdateService.Instance.CurrentVersionString);
                 await _http.SendAsync(request);
@@ -102,7 +102,7 @@ namespace ParkingManager.Services
         /// </summary>
         public async Task<bool> SetFlagAsync(Guid id, bool value)
         {
-            EnsureAuthHeader();
+            ApplyAuthHeader();
             try
             {
                 var res = await _http.PutAsJsonAsync($"{ApiRoutes.Spots}/{id}/flag", value, JsonOptions);
@@ -129,7 +129,7 @@ namespace ParkingManager.Services
             bool isDaily = false,
             string? ownerAddress = null)
         {
-            EnsureAuthHeader();
+            ApplyAuthHeader();
             try
             {
                 var res = await _http.PostAsJsonAsync(ApiRoutes.ParkingSessions, new StartSessionRequest
@@ -157,7 +157,7 @@ namespace ParkingManager.Services
 
         public async Task<bool> RenameFloorAsync(Guid floorId, string name)
         {
-            EnsureAuthHeader();
+            ApplyAuthHeader();
             try
             {
                 var res = await _http.PutAsJsonAsync($"{ApiRoutes.ParkingFloors}/{floorId}",
@@ -172,7 +172,7 @@ namespace ParkingManager.Services
         /// </summary>
         public async Task<bool> SaveFloorShapesAsync(Guid floorId, string shapesJson)
         {
-            EnsureAuthHeader();
+            ApplyAuthHeader();
             try
             {
                 var res = await _http.PutAsJsonAsync($"{ApiRoutes.ParkingFloors}/{floorId}",

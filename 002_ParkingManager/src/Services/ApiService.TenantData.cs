@@ -24,7 +24,7 @@ namespace ParkingManager.Services
         {
             // This call sits outside the try, so anything it throws reaches the caller instead of
             // turning into an empty list.
-            EnsureInitializedAsync();
+            ApplyAuthHeader();
             try
             {
                 // Converting to UTC before formatting with "o" sends an offset-bearing timestamp,
@@ -55,7 +55,7 @@ namespace ParkingManager.Services
             try
             {
                 // Here the call is inside the try, so its failures also become an empty list.
-                EnsureInitializedAsync();
+                ApplyAuthHeader();
                 var response = await _httpClient.GetFromJsonAsync<ApiResponse<IEnumerable<CustomerDto>>>(ApiRoutes.Customers, _jsonOptions);
                 return response?.Data?.ToList() ?? new();
             }
@@ -67,7 +67,7 @@ namespace ParkingManager.Services
         /// </summary>
         public async Task<List<ParkingFloorDto>?> GetFloorsAsync()
         {
-            EnsureInitializedAsync();
+            ApplyAuthHeader();
             try
             {
                 var response = await _httpClient.GetFromJsonAsync<ApiResponse<List<ParkingFloorDto>>>(ApiRoutes.ParkingFloors, _jsonOptions);
@@ -84,7 +84,7 @@ namespace ParkingManager.Services
         [Obsolete("Use GetFloorsAsync() instead.")]
         public async Task<List<ParkingFloor>?> GetAllFloorsAsync()
         {
-            EnsureInitializedAsync();
+            ApplyAuthHeader();
             try
             {
                 var response = await _httpClient.GetFromJsonAsync<ApiResponse<List<ParkingFloorDto>>>(ApiRoutes.ParkingFloors, _jsonOptions);
@@ -106,7 +106,7 @@ namespace ParkingManager.Services
         /// </summary>
         public async Task<List<ParkingSpotDto>> GetSpotsAsync()
         {
-            EnsureInitializedAsync();
+            ApplyAuthHeader();
             try
             {
                 var response = await _httpClient.GetFromJsonAsync<ApiResponse<List<ParkingSpotDto>>>(ApiRoutes.Spots, _jsonOptions);
@@ -124,7 +124,7 @@ namespace ParkingManager.Services
         /// </summary>
         public async Task<PricingRule?> GetPricingRulesAsync()
         {
-            EnsureInitializedAsync();
+            ApplyAuthHeader();
             try
             {
                 var response = await _httpClient.GetFromJsonAsync<ApiResponse<PricingRuleDto>>(ApiRoutes.CurrentPricingRule, _jsonOptions);
@@ -172,7 +172,7 @@ namespace ParkingManager.Services
         {
             try
             {
-                EnsureInitializedAsync();
+                ApplyAuthHeader();
                 var tenantId = SessionContext.Current.TenantId;
                 // With no tenant in the session, the server is not contacted at all and an empty
                 // list is returned.
@@ -191,7 +191,7 @@ namespace ParkingManager.Services
         {
             try
             {
-                EnsureInitializedAsync();
+                ApplyAuthHeader();
                 var response = await _httpClient.GetAsync($"{ApiRoutes.Invoices}/{id}/pdf");
                 // A non-success status gives null instead of throwing. Null therefore covers both
                 // a missing PDF and a transport failure.
@@ -207,7 +207,7 @@ namespace ParkingManager.Services
         {
             try
             {
-                EnsureInitializedAsync();
+                ApplyAuthHeader();
                 // This is the only call here made without _jsonOptions, so it uses the library's
                 // default web JSON settings.
                 var response = await _httpClient.GetFromJsonAsync<ApiResponse<TenantProfileDto>>(ApiRoutes.Profile);

@@ -162,12 +162,6 @@ public sealed partial class ApiService
                 token is null ? null : new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
     }
 
-    private void ApplyAuthorizationHeader() => ApplyAuthHeader();
-    private void EnsureAuth() => ApplyAuthHeader();
-    private void EnsureAuthHeader() => ApplyAuthHeader();
-    private void EnsureHttpClient() => ApplyAuthHeader();
-    private void EnsureInitializedAsync() => ApplyAuthHeader();
-
     /// <summary>The signed-in tenant, stamped on records whose DTO does not carry it.</summary>
     private static Guid? TenantId => SessionContext.Current.TenantId;
 
