@@ -152,7 +152,7 @@ namespace ParkingManager.LocalDb.Migrations
     /// Column sets of InitialSchemaTables. CreateTable names each column after the property that
     /// holds it, so the properties carry the column names, in constructor order.
     /// </summary>
-    internal sealed class OperationBuilderQuintet<T1, T2, T3, T4, T5>(T1 id, T2 tenantId, T3 date, T4 amount, T5 updatedAt)
+    internal sealed class DailyRevenueColumns<T1, T2, T3, T4, T5>(T1 id, T2 tenantId, T3 date, T4 amount, T5 updatedAt)
     {
         public T1 ID { get; } = id;
         public T2 TenantId { get; } = tenantId;
@@ -161,7 +161,7 @@ namespace ParkingManager.LocalDb.Migrations
         public T5 UpdatedAt { get; } = updatedAt;
     }
 
-    internal sealed class OperationBuilderQuartet<T1, T2, T3, T4>(T1 id, T2 tenantId, T3 floorsJson, T4 savedAt)
+    internal sealed class FloorSnapshotColumns<T1, T2, T3, T4>(T1 id, T2 tenantId, T3 floorsJson, T4 savedAt)
     {
         public T1 ID { get; } = id;
         public T2 TenantId { get; } = tenantId;
@@ -169,7 +169,7 @@ namespace ParkingManager.LocalDb.Migrations
         public T4 SavedAt { get; } = savedAt;
     }
 
-    internal sealed class ColumnSet6<T1, T2, T3, T4, T5, T6>(T1 id, T2 token, T3 spotId, T4 entryTime, T5 issuedAt, T6 synced)
+    internal sealed class IssuedTicketColumns<T1, T2, T3, T4, T5, T6>(T1 id, T2 token, T3 spotId, T4 entryTime, T5 issuedAt, T6 synced)
     {
         public T1 ID { get; } = id;
         public T2 Token { get; } = token;

@@ -16,11 +16,11 @@ namespace ParkingManager.LocalDb.Migrations
             /// Builds the first table's five columns. All are non-null, so every insert must supply
             /// each value. Only the int column carries the annotation set to true.
             /// </summary>
-            internal OperationBuilderQuintet<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation> BuildInitialColumns(ColumnsBuilder table)
+            internal DailyRevenueColumns<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation> BuildDailyRevenueColumns(ColumnsBuilder table)
             {
                 // Arguments are positional, so reordering them changes which column each property
-                // of the quintet refers to.
-                return new OperationBuilderQuintet<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation>(
+                // of the set refers to.
+                return new DailyRevenueColumns<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation>(
                     table.Column<int>(type: StringTable.GetCachedString1179(), nullable: false)
                         .Annotation(StringTable.GetCachedString1180(), true),
                     table.Column<string>(type: StringTable.GetCachedString1177(), maxLength: 64, nullable: false),
@@ -31,9 +31,9 @@ namespace ParkingManager.LocalDb.Migrations
 
             /// <summary>
             /// Overload resolution picks this method by column-set type. It matches the five-column
-            /// set from BuildInitialColumns.
+            /// set from BuildDailyRevenueColumns.
             /// </summary>
-            internal void ConfigurePrimaryKey(CreateTableBuilder<OperationBuilderQuintet<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation>> table)
+            internal void ConfigurePrimaryKey(CreateTableBuilder<DailyRevenueColumns<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation>> table)
             {
                 table.PrimaryKey(StringTable.GetCachedString1185(), x => x.ID);
             }
@@ -42,9 +42,9 @@ namespace ParkingManager.LocalDb.Migrations
             /// Second table has four non-null columns. Only the first string is capped, at 64
             /// characters.
             /// </summary>
-            internal OperationBuilderQuartet<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation> BuildSecondColumnSet(ColumnsBuilder table)
+            internal FloorSnapshotColumns<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation> BuildFloorSnapshotColumns(ColumnsBuilder table)
             {
-                return new OperationBuilderQuartet<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation>(
+                return new FloorSnapshotColumns<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation>(
                     table.Column<int>(type: StringTable.GetCachedString1179(), nullable: false)
                         .Annotation(StringTable.GetCachedString1180(), true),
                     table.Column<string>(type: StringTable.GetCachedString1177(), maxLength: 64, nullable: false),
@@ -53,10 +53,10 @@ namespace ParkingManager.LocalDb.Migrations
             }
 
             /// <summary>
-            /// Matches the four-column set from BuildSecondColumnSet. No overload takes ColumnSet6,
-            /// so these methods never key the third table.
+            /// Matches the four-column set from BuildFloorSnapshotColumns. No overload takes
+            /// IssuedTicketColumns, so these methods never key the third table.
             /// </summary>
-            internal void ConfigurePrimaryKey(CreateTableBuilder<OperationBuilderQuartet<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation>> table)
+            internal void ConfigurePrimaryKey(CreateTableBuilder<FloorSnapshotColumns<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation>> table)
             {
                 table.PrimaryKey(StringTable.GetCachedString1186(), x => x.ID);
             }
@@ -65,9 +65,9 @@ namespace ParkingManager.LocalDb.Migrations
             /// Third table has six non-null columns, with text caps of 64, 32, 30 and 30. The bool
             /// column shares the int key's type string.
             /// </summary>
-            internal ColumnSet6<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation> BuildThirdColumnSet(ColumnsBuilder table)
+            internal IssuedTicketColumns<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation> BuildIssuedTicketColumns(ColumnsBuilder table)
             {
-                return new ColumnSet6<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation>(
+                return new IssuedTicketColumns<ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation, ColumnOperation>(
                     table.Column<int>(type: StringTable.GetCachedString1179(), nullable: false)
                         .Annotation(StringTable.GetCachedString1180(), true),
                     table.Column<string>(type: StringTable.GetCachedString1177(), maxLength: 64, nullable: false),
