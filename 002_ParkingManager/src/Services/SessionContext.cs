@@ -10,9 +10,6 @@ using ParkingManagement.Shared.DTOs;
 
 namespace ParkingManager.Services;
 
-// ==========================================
-// F28: SessionContext — singleton
-// ==========================================
 public sealed class SessionContext
 {
     /// <summary>
