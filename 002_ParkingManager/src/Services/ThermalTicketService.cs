@@ -67,8 +67,7 @@ public static class ThermalTicketService
         doc.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
         doc.PrintPage += (_, e) =>
         {
-            var now = DateTime.Now;
-            DrawCourierSample(e, "PRUEBA", "TEST", now, null);
+            DrawCourierTicket(e, "PRUEBA", "TEST", DateTime.Now, null);
         };
         doc.Print();
     }
@@ -101,14 +100,14 @@ public static class ThermalTicketService
         Bitmap? qrBitmap)
     {
         if (e.Graphics is null) return;
-        DrawCourierSample(e, ticketCode, plate, entryTime, qrBitmap);
+        DrawCourierTicket(e, ticketCode, plate, entryTime, qrBitmap);
     }
 
     /// <summary>
     /// Dibuja el ticket en Courier New: cabecera con el nombre del tenant, plaza,
     /// matrícula (si la hay), fecha y hora de entrada, el QR (si lo hay) y el pie.
     /// </summary>
-    private static void DrawCourierSample(
+    private static void DrawCourierTicket(
         PrintPageEventArgs e,
         string ticketCode,
         string? plate,
@@ -175,9 +174,9 @@ public static class ThermalTicketService
 
     private static void DrawCenteredText(Graphics g, string text, Font font, ref float y, float margin, float contentW, float pageW)
     {
-        var szThis = g.MeasureString(text, font);
-        g.DrawString(text, font, Brushes.Black, (pageW - szThis.Width) / 2f, y);
-        y += szThis.Height + 1f;
+        var textSize = g.MeasureString(text, font);
+        g.DrawString(text, font, Brushes.Black, (pageW - textSize.Width) / 2f, y);
+        y += textSize.Height + 1f;
     }
 
     private static void DrawLeftText(Graphics g, string text, Font font, ref float y, float margin, float contentW)
