@@ -13,7 +13,7 @@ public static class AppStorage
 /// <summary>Field delimiter of the local audit chain's hashed text.</summary>
 public static class AppDelimiters
 {
-    public const string M2 = "|";
+    public const string AuditField = "|";
 }
 
 /// <summary>Pepper built into the client for the local audit chain's HMAC key.</summary>

@@ -32,13 +32,13 @@ public static class LocalAuditService
         // format with offset; changing any field, the order or the format makes every stored hash
         // fail verification.
         var input =
-            $"{prevHash}{AppDelimiters.M2}" +
-            $"{entry.TenantId}{AppDelimiters.M2}" +
-            $"{entry.UserId}{AppDelimiters.M2}" +
-            $"{entry.Action}{AppDelimiters.M2}" +
-            $"{entry.EntityType}{AppDelimiters.M2}" +
-            $"{entry.EntityId}{AppDelimiters.M2}" +
-            $"{entry.Details}{AppDelimiters.M2}" +
+            $"{prevHash}{AppDelimiters.AuditField}" +
+            $"{entry.TenantId}{AppDelimiters.AuditField}" +
+            $"{entry.UserId}{AppDelimiters.AuditField}" +
+            $"{entry.Action}{AppDelimiters.AuditField}" +
+            $"{entry.EntityType}{AppDelimiters.AuditField}" +
+            $"{entry.EntityId}{AppDelimiters.AuditField}" +
+            $"{entry.Details}{AppDelimiters.AuditField}" +
             $"{entry.OccurredAt:yyyy-MM-ddTHH:mm:ss.fffffffzzz}";
 
         using var hmac = new HMACSHA256(HmacKey());
@@ -199,7 +199,7 @@ public static class LocalAuditService
             int broken = 0;
             for (var i = 0; i < entries.Count; i++)
             {
-                // Each entry is checked against its own PrevHash, and line 188 checks that
+                // Each entry is checked against its own PrevHash, and the last line checks that
                 // PrevHash links to the preceding entry; one tampered entry can therefore add up
                 // to two violations.
                 var expectedHash = ComputeAuditHash(entries[i], entries[i].PrevHash);
