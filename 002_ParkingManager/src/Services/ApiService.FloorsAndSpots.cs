@@ -56,7 +56,7 @@ public sealed partial class ApiService
                 response.StatusCode == System.Net.HttpStatusCode.Forbidden)
                 return false;
 
-            return response.IsSuccessStatusCode ? (bool?)true : null;
+            return response.IsSuccessStatusCode ? true : null;
         }
         catch (System.Net.Http.HttpRequestException)
         {

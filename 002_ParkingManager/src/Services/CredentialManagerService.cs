@@ -120,9 +120,9 @@ public static class CredentialManagerService
 
     public static (string email, string tenantId)? LoadLastKey()
     {
-        string? e = EncryptedConfig.GetLastEmail();
-        string? t = EncryptedConfig.GetLastTenantId();
-        if (string.IsNullOrEmpty(e) || string.IsNullOrEmpty(t))
+        string? lastEmail = EncryptedConfig.GetLastEmail();
+        string? lastTenantId = EncryptedConfig.GetLastTenantId();
+        if (string.IsNullOrEmpty(lastEmail) || string.IsNullOrEmpty(lastTenantId))
         {
             try
             {
@@ -135,7 +135,7 @@ public static class CredentialManagerService
                     if (!string.IsNullOrEmpty(email))
                     {
                         SaveLastKey(email, tenantId);
-                        e = email; t = tenantId;
+                        lastEmail = email; lastTenantId = tenantId;
                     }
                     else return null;
                 }
@@ -143,7 +143,7 @@ public static class CredentialManagerService
             }
             catch { return null; }
         }
-        return (e, t);
+        return (lastEmail, lastTenantId);
     }
 
     // ─── JWT structure validation ───────────────────────────────────────

@@ -92,9 +92,9 @@ public class LocalAppConfig
         catch { }
         // A missing file, an unreadable file or JSON that fails to parse all land here, so a
         // corrupt file is overwritten with defaults and a new ticket secret.
-        var cfg2 = new LocalAppConfig { TicketSecret = Guid.NewGuid().ToString("N").ToUpperInvariant() };
-        try { System.IO.File.WriteAllText(_configPath, System.Text.Json.JsonSerializer.Serialize(cfg2, opts)); } catch { }
-        return cfg2;
+        var fresh = new LocalAppConfig { TicketSecret = Guid.NewGuid().ToString("N").ToUpperInvariant() };
+        try { System.IO.File.WriteAllText(_configPath, System.Text.Json.JsonSerializer.Serialize(fresh, opts)); } catch { }
+        return fresh;
     }
 
     public void Save()

@@ -535,7 +535,7 @@ namespace ParkingManager.Services
                 // Unlike the other methods, this one does nothing without a tenant instead of
                 // falling back to an empty string.
                 if (tenantId == null) return;
-                var floors = LocalSyncService.LoadFloors(tenantId).Item1;
+                var floors = LocalSyncService.LoadFloors(tenantId).floors;
                 if (floors == null) return;
 
                 var spot = floors.SelectMany(f => f.Spots).FirstOrDefault(s => s.ApiId == spotApiId);
