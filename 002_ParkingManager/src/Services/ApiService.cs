@@ -26,7 +26,7 @@ public sealed partial class ApiService
 
     /// <summary>Outer handler that buffers the request body and, on a 401 response,
     /// exchanges the refresh token for a new access token and retries the request once.</summary>
-    private sealed class ContentTimeoutHandler : DelegatingHandler
+    private sealed class TokenRefreshHandler : DelegatingHandler
     {
         /// <summary>Serialises concurrent token-refresh attempts from parallel 401 responses.</summary>
         private static readonly SemaphoreSlim _refreshLock = new(1, 1);
@@ -141,11 +141,11 @@ public sealed partial class ApiService
     private static JsonSerializerOptions JsonOptions => JsonOpts;
     private static JsonSerializerOptions _jsonOpts => JsonOpts;
 
-    /// <summary>Client for <see cref="AppConstants.ApiBaseUrl"/> behind <see cref="ContentTimeoutHandler"/>.
+    /// <summary>Client for <see cref="AppConstants.ApiBaseUrl"/> behind <see cref="TokenRefreshHandler"/>.
     /// While no absolute address is stored, BaseAddress stays unset and each call fails into its
     /// own failure answer.</summary>
     private static HttpClient CreateClient() =>
-        new(new ContentTimeoutHandler { InnerHandler = new HttpClientHandler() })
+        new(new TokenRefreshHandler { InnerHandler = new HttpClientHandler() })
         {
             BaseAddress = Uri.TryCreate(AppConstants.ApiBaseUrl, UriKind.Absolute, out var baseUri) ? baseUri : null
         };
