@@ -137,7 +137,7 @@ namespace ParkingManager.Windows
                 var s = Services.SessionContext.Current.Settings;
                 var nightEnabled = s?.NightHoursEnabled ?? false;
 
-                // §1.10.3: ночной тариф через интервал [NightStart, NightEnd), включая полночь.
+                // Ночной тариф через интервал [NightStart, NightEnd), включая полночь.
                 bool isNightNow = false;
                 if (nightEnabled)
                 {

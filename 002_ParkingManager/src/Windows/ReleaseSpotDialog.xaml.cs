@@ -126,7 +126,7 @@ public partial class ReleaseSpotDialog : Window
         decimal billHours = (decimal)Math.Ceiling(Math.Max(ts.TotalMinutes - freeMinutes, 0) / 60.0);
         decimal rate = _pricing.HourlyRate;
 
-        // Night hours per-session (Γ19)
+        // Night hours per-session
         bool nightHoursEnabled = SessionContext.Current.Settings?.NightHoursEnabled ?? false;
         if (nightHoursEnabled)
         {
