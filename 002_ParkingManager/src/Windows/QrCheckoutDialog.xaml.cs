@@ -23,7 +23,7 @@ namespace ParkingManager.Windows
             InitializeComponent();
         }
         
-        private void W_ContentRendered(object sender, EventArgs e)
+        private void Window_ContentRendered(object sender, EventArgs e)
         {
             QrTBoxManual.Focus();
         }
@@ -115,8 +115,8 @@ namespace ParkingManager.Windows
                 ? Visibility.Visible
                 : Visibility.Collapsed;
 
-            Panel2a.Visibility = Visibility.Collapsed;
-            Panel2b.Visibility = Visibility.Visible;
+            ScanPanel.Visibility = Visibility.Collapsed;
+            TicketPanel.Visibility = Visibility.Visible;
             PermitPanel.Visibility = Visibility.Collapsed;
             PaymentPanel.Visibility = Visibility.Visible;
         }
@@ -202,7 +202,7 @@ namespace ParkingManager.Windows
             _ = ProcessBarcodeAsync();
         }
 
-        private void NoStop_Click(object sender, RoutedEventArgs e)
+        private void ScanNewTicket_Click(object sender, RoutedEventArgs e)
         {
             WarningBorder.Background = new System.Windows.Media.SolidColorBrush(
                 System.Windows.Media.Color.FromRgb(21, 101, 192));
@@ -213,11 +213,11 @@ namespace ParkingManager.Windows
 
             TicketDuration.Text = lr.sr.w();
 
-            Panel2a.Visibility = Visibility.Visible;
+            ScanPanel.Visibility = Visibility.Visible;
 
             PermitPanel.Visibility = Visibility.Visible;
 
-            Panel2b.Visibility = Visibility.Collapsed;
+            TicketPanel.Visibility = Visibility.Collapsed;
             PaymentPanel.Visibility = Visibility.Collapsed;
 
             QrTBoxManual.Clear();
@@ -256,13 +256,13 @@ namespace ParkingManager.Windows
             }
         }
 
-        private void W_KeyDown(object sender, KeyEventArgs e)
+        private void Window_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Escape)
             {
                 this.DialogResult = false;
             }
-            else if (e.Key == Key.Enter && Panel2b.IsVisible)
+            else if (e.Key == Key.Enter && TicketPanel.IsVisible)
             {
                 OnConfirmPaymentClick(sender, e);
                 e.Handled = true;
