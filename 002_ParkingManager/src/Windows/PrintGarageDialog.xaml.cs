@@ -139,8 +139,7 @@ namespace ParkingManager.Windows
                     .Where(p => !p.IsHourly && !string.IsNullOrWhiteSpace(p.OwnerName)).Take(6).ToList();
 
                 // Kept as-is in stored order; the printed table sorts by SpotId instead.
-                var spotsByOrder = spots;
-                int n = spotsByOrder.Count;
+                int n = spots.Count;
 
                 content.Children.Add(new TextBlock
                 {
@@ -160,9 +159,9 @@ namespace ParkingManager.Windows
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.6, GridUnitType.Star) }); // Name
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });  // License
                     AddTableRow(grid, 0, Brushes.LightSteelBlue, lr.sr.En(), lr.sr.EO(), lr.sr.Eo());
-                    for (int i = 0; i < spotsByOrder.Count; i++)
+                    for (int i = 0; i < spots.Count; i++)
                     {
-                        var p = spotsByOrder[i];
+                        var p = spots[i];
                         var bg = i % 2 == 0 ? Brushes.White : Brushes.WhiteSmoke;
                         AddTableRow(grid, i + 1, bg,
                             p.SpotId,
@@ -193,15 +192,15 @@ namespace ParkingManager.Windows
 
         private int CountPages()
         {
-            bool All = rbAll.IsChecked == true;
+            bool allFloors = rbAll.IsChecked == true;
             bool inclLayout = cbLayout.IsChecked == true;
             bool inclTable = cbTable.IsChecked == true;
             // Mirrors BuildPages: one page per floor unless all floors are printed with both parts
             // on separate pages, which doubles it. With 4 floors, both parts and separate pages,
             // 8.
-            int floorCount = All ? garageFloors.Count : 1;
+            int floorCount = allFloors ? garageFloors.Count : 1;
 
-            if (!All || !inclLayout || !inclTable) return floorCount;
+            if (!allFloors || !inclLayout || !inclTable) return floorCount;
 
             return rbSamePage.IsChecked != true ? floorCount * 2 : floorCount;
         }
@@ -286,9 +285,9 @@ namespace ParkingManager.Windows
 
         private List<UIElement> BuildPages(bool includeLayout, bool includeTable, double pageWidth, double pageHeight)
         {
-            bool All = rbAll.IsChecked == true;
+            bool allFloors = rbAll.IsChecked == true;
             List<ParkingFloor> floors;
-            if (!All)
+            if (!allFloors)
             {
                 // An out-of-range selection falls back to the first floor, and to no pages at all
                 // when the list is empty.
@@ -301,13 +300,13 @@ namespace ParkingManager.Windows
             var result = new List<UIElement>();
             // Anything except all floors with both parts shown prints one combined page per floor;
             // page-order options apply only to that case.
-            if (!All || !includeLayout || !includeTable)
+            if (!allFloors || !includeLayout || !includeTable)
             {
-                foreach (var f2 in floors) result.Add(BuildFloorPage(f2, includeLayout, includeTable, pageWidth, pageHeight));
+                foreach (var floor in floors) result.Add(BuildFloorPage(floor, includeLayout, includeTable, pageWidth, pageHeight));
             }
             else if (rbSamePage.IsChecked == true)
             {
-                foreach (var f2 in floors) result.Add(BuildFloorPage(f2, true, true, pageWidth, pageHeight));
+                foreach (var floor in floors) result.Add(BuildFloorPage(floor, true, true, pageWidth, pageHeight));
             }
             else
             {
@@ -316,13 +315,13 @@ namespace ParkingManager.Windows
                 bool sep = rbSeparatePages.IsChecked == true;
                 if (sep)
                 {
-                    foreach (var f2 in floors) result.Add(BuildFloorPage(f2, true, false, pageWidth, pageHeight));
-                    foreach (var f2 in floors) result.Add(BuildFloorPage(f2, false, true, pageWidth, pageHeight));
+                    foreach (var floor in floors) result.Add(BuildFloorPage(floor, true, false, pageWidth, pageHeight));
+                    foreach (var floor in floors) result.Add(BuildFloorPage(floor, false, true, pageWidth, pageHeight));
                 }
                 else
                 {
-                    foreach (var f2 in floors) result.Add(BuildFloorPage(f2, false, true, pageWidth, pageHeight));
-                    foreach (var f2 in floors) result.Add(BuildFloorPage(f2, true, false, pageWidth, pageHeight));
+                    foreach (var floor in floors) result.Add(BuildFloorPage(floor, false, true, pageWidth, pageHeight));
+                    foreach (var floor in floors) result.Add(BuildFloorPage(floor, true, false, pageWidth, pageHeight));
                 }
             }
             return result;
@@ -346,9 +345,9 @@ namespace ParkingManager.Windows
 
             if (includeLayout)
             {
-                // Despite its name this is the layout Viewbox height: 53% of the page when a table
+                // The layout Viewbox height is 53% of the page when a table
                 // follows, 87% when the layout is alone.
-                double tableHeight = includeTable ? height * 0.53 : height * 0.87;
+                double layoutHeight = includeTable ? height * 0.53 : height * 0.87;
                 var layoutCanvas = BuildLayoutCanvas(floor);
 
                 var border = new Border
@@ -359,7 +358,7 @@ namespace ParkingManager.Windows
                     Child = new Viewbox
                     {
                         Width = width - 18,
-                        Height = tableHeight,
+                        Height = layoutHeight,
                         Stretch = Stretch.Uniform,
                         Child = layoutCanvas
                     }
