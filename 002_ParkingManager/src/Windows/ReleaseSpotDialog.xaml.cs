@@ -42,7 +42,7 @@ public partial class ReleaseSpotDialog : Window
     private void LoadData()
     {
         TxtSpotId.Text = lr.sr.en() + _spot.SpotId;
-        TxtSpotType.Text = _spot.Floor != 0 ? $"{lr.sr.ci()}{_spot.Floor}" : lr.sr.dD();
+        TxtFloor.Text = _spot.Floor != 0 ? $"{lr.sr.ci()}{_spot.Floor}" : lr.sr.dD();
 
         var now = DateTime.Now;
         // A spot with no start time is treated as starting now, so an hourly charge comes out as
@@ -68,7 +68,7 @@ public partial class ReleaseSpotDialog : Window
             BtnPdf.Visibility = Visibility.Visible;
         }
 
-        (string t, string c) = _spot.Type switch
+        (string badgeText, string badgeColor) = _spot.Type switch
         {
             SpotType.VIP => (lr.sr.eO(), lr.sr.eo()),
             SpotType.EV => (lr.sr.eP(), lr.sr.ep()),
@@ -77,11 +77,11 @@ public partial class ReleaseSpotDialog : Window
             _ => (lr.sr.w(), lr.sr.w())
         };
 
-        if (!string.IsNullOrEmpty(t))
+        if (!string.IsNullOrEmpty(badgeText))
         {
-            TxtTypeBadge.Text = t;
+            TxtTypeBadge.Text = badgeText;
             BadgeType.Background = new SolidColorBrush(
-                (Color)ColorConverter.ConvertFromString(c));
+                (Color)ColorConverter.ConvertFromString(badgeColor));
             TxtTypeBadge.Foreground = Brushes.White;
         }
         else
