@@ -113,7 +113,7 @@ namespace ParkingManager.Windows
             DiscountRow.Visibility = SessionContext.Current.Settings?.DiscountEnabled == true
                 ? Visibility.Visible : Visibility.Collapsed;
 
-            UpdateDoneButtonVisibility();
+            UpdatePdfButtonVisibility();
 
             // Timer: keeps the exit time and the amount current for an occupied hourly spot
             if (_spot.Status == SpotStatus.Occupied && _spot.IsHourly)
@@ -153,24 +153,23 @@ namespace ParkingManager.Windows
         {
             UpdatePanelsVisibility();
             UpdateHeaderStyle();
-            UpdateDoneButtonVisibility();
+            UpdatePdfButtonVisibility();
         }
 
         private void UpdatePanelsVisibility()
         {
             // Index 0 is Available; any other status shows the vehicle and period fields.
             bool isActive = StatusCombo.SelectedIndex > 0;
-            var newRes = RbSubscription;
-            bool isNew = newRes?.IsChecked == true;
+            bool isSubscription = RbSubscription?.IsChecked == true;
 
             // Owner fields are shown only for an active spot on a subscription. Hourly entries
             // keep the owner boxes hidden, but their text is still saved.
-            OwnerPanel.Visibility = (isActive && isNew) ? Visibility.Visible : Visibility.Collapsed;
+            OwnerPanel.Visibility = (isActive && isSubscription) ? Visibility.Visible : Visibility.Collapsed;
             VehiclePanel.Visibility = isActive ? Visibility.Visible : Visibility.Collapsed;
             PeriodPanel.Visibility = isActive ? Visibility.Visible : Visibility.Collapsed;
         }
 
-        private void UpdateDoneButtonVisibility()
+        private void UpdatePdfButtonVisibility()
         {
             if (GenPdfBtn == null) return;
 
@@ -229,7 +228,7 @@ namespace ParkingManager.Windows
             UpdatePanelsVisibility();
             RecalculateAmount();
             UpdateDurationInfo();
-            UpdateDoneButtonVisibility();
+            UpdatePdfButtonVisibility();
         }
 
         private void PaidCheck_Changed(object s, RoutedEventArgs e)
@@ -249,10 +248,10 @@ namespace ParkingManager.Windows
             if (DurationInfoPanel == null) return;
 
             bool isSub = RbSubscription?.IsChecked == true;
-            bool validType = StatusCombo.SelectedIndex > 0;
+            bool isActive = StatusCombo.SelectedIndex > 0;
 
-            DurationInfoPanel.Visibility = (isSub && validType) ? Visibility.Visible : Visibility.Collapsed;
-            if (!isSub || !validType) return;
+            DurationInfoPanel.Visibility = (isSub && isActive) ? Visibility.Visible : Visibility.Collapsed;
+            if (!isSub || !isActive) return;
 
             var today = DateTime.Today;
             var from = DateFromSubPicker.SelectedDate ?? today;
@@ -374,7 +373,7 @@ namespace ParkingManager.Windows
 
             // A comma is turned into a dot and the text is parsed with the invariant culture, so
             // "5,5" and "5.5" both give 5.5. Negative or unparsable input counts as no discount.
-            decimal discount = decimal.TryParse(DiscountTypeBox?.Text?.Replace(",", "."), System.Globalization.NumberStyles.Any,
+            decimal discount = decimal.TryParse(DiscountBox?.Text?.Replace(",", "."), System.Globalization.NumberStyles.Any,
                 System.Globalization.CultureInfo.InvariantCulture, out var d)
                 ? Math.Max(d, 0m) : 0m;
 
