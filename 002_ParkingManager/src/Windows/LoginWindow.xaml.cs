@@ -53,12 +53,12 @@ namespace ParkingManager.Windows
          {
          }
       }
-       private void TrySaveLogin(string name,string password)
+       private void TrySaveLogin(string email,string password)
                  {
             try
             {
-               EncryptedConfig.SetLastEmail(name);
-               CredentialManagerService.SavePassword(name,password);
+               EncryptedConfig.SetLastEmail(email);
+               CredentialManagerService.SavePassword(email,password);
             }
             catch
             {
