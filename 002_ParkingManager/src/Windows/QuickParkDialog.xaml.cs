@@ -147,11 +147,11 @@ public partial class QuickParkDialog : Window
         if (_updatingContracts || dateFromPicker.SelectedDate is not { } newFrom || dateToPicker.SelectedDate is not { } to) return;
 
         // Zachovat KALENDÁŘNÍ den (Od 15 → Do 15), ne konstantních 30 dnů.
-        var from = newFrom.Day;
+        var fromDay = newFrom.Day;
         int lastDayOfTarget = DateTime.DaysInMonth(to.Year, to.Month);
         // Keeps From's day of month, clamped to the length of the target month. From 31 Jan with
         // To picked in Feb gives 28 Feb, or 29 Feb in a leap year.
-        var desired = new DateTime(to.Year, to.Month, Math.Min(from, lastDayOfTarget));
+        var desired = new DateTime(to.Year, to.Month, Math.Min(fromDay, lastDayOfTarget));
 
         // Pokud normalizace shodila datum na Od (nebo před něj) → tichý posun o +1 měsíc.
         if (desired <= newFrom) desired = newFrom.AddMonths(1);
