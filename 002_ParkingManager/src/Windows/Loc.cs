@@ -23,29 +23,29 @@ public static class Loc
 
     public static class SR
     {
-        public const string A_Tax3 = "—";
+        public const string NoValue = "—";
 
-        public static string MS_Update27(string? version) => $"Obavezno ažuriranje na verziju {version}";
-        public static string MS_Update28() => "Preuzimanje ažuriranja...";
-        public static string MS_Update29() => "0%";
-        public static string MS_Update30() => "100%";
-        public static string MS_Update31() => "Ažuriranje je preuzeto i spremno za instalaciju.";
-        public static string MS_Update32() => "Ažuriranje je spremno";
-        public static string MS_Update33(string? error) => $"Preuzimanje nije uspjelo: {error}";
-        public static string MS_Update34() => "Ažuriranje nije preuzeto";
-        public static string MS_Update35(double percent) => $"{percent:0}%";
-        public static string MS_Update36(double percent) => $"Preuzimanje... {percent:0}%";
-        public static string MS_Update37() => "Provjera preuzetih datoteka...";
+        public static string MandatoryUpdateTitle(string? version) => $"Obavezno ažuriranje na verziju {version}";
+        public static string UpdateDownloading() => "Preuzimanje ažuriranja...";
+        public static string UpdateZeroPercent() => "0%";
+        public static string UpdateFullPercent() => "100%";
+        public static string UpdateReadyToInstall() => "Ažuriranje je preuzeto i spremno za instalaciju.";
+        public static string UpdateReadyTitle() => "Ažuriranje je spremno";
+        public static string UpdateDownloadFailed(string? error) => $"Preuzimanje nije uspjelo: {error}";
+        public static string UpdateFailedTitle() => "Ažuriranje nije preuzeto";
+        public static string UpdatePercent(double percent) => $"{percent:0}%";
+        public static string UpdateDownloadingPercent(double percent) => $"Preuzimanje... {percent:0}%";
+        public static string UpdateVerifying() => "Provjera preuzetih datoteka...";
 
         // Header colours and icons of MessageDialog: error, warning, question and info.
-        public static string WD_MessageDialog1() => "#C62828";
-        public static string WD_MessageDialog3() => "✖";
-        public static string WD_MessageDialog4() => "#C62828";
-        public static string WD_MessageDialog5() => "#EF6C00";
-        public static string WD_MessageDialog6() => "⚠";
-        public static string WD_MessageDialog7() => "#1565C0";
-        public static string WD_MessageDialog8() => "?";
-        public static string WD_MessageDialog9() => "ℹ";
+        public static string ErrorHeaderColor() => "#C62828";
+        public static string ErrorIcon() => "✖";
+        public static string ErrorButtonColor() => "#C62828";
+        public static string WarningColor() => "#EF6C00";
+        public static string WarningIcon() => "⚠";
+        public static string InfoColor() => "#1565C0";
+        public static string QuestionIcon() => "?";
+        public static string InfoIcon() => "ℹ";
     }
 }
 

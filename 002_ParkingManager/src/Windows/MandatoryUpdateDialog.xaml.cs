@@ -46,9 +46,9 @@ namespace ParkingManager.Windows
             var rel = _svc.LatestRelease;
             // LatestRelease may be null, so every use below goes through the null-conditional
             // operator.
-            LblTitle.Text = Loc.SR.MS_Update27(rel?.Version); 
+            LblTitle.Text = Loc.SR.MandatoryUpdateTitle(rel?.Version); 
             LblCurrentVersion.Text = _svc.CurrentVersionString;
-            LblNewVersion.Text     = rel?.Version ?? Loc.SR.A_Tax3;
+            LblNewVersion.Text     = rel?.Version ?? Loc.SR.NoValue;
 
             // The notes panel stays collapsed when the release has no notes or only whitespace.
             if (!string.IsNullOrWhiteSpace(rel?.ReleaseNotes))
@@ -70,8 +70,8 @@ namespace ParkingManager.Windows
             BtnTryAgain.Visibility = Visibility.Collapsed;
             BtnExit.Visibility    = Visibility.Collapsed;
             LblStatus.Foreground  = Brushes.Gray;
-            LblStatus.Text        = Loc.SR.MS_Update28(); 
-            LblPercent.Text       = Loc.SR.MS_Update29(); 
+            LblStatus.Text        = Loc.SR.UpdateDownloading(); 
+            LblPercent.Text       = Loc.SR.UpdateZeroPercent(); 
             SetProgress(0);
             ProgressMain.Background = new SolidColorBrush(Color.FromRgb(33, 150, 243));
 
@@ -83,9 +83,9 @@ namespace ParkingManager.Windows
             {
                 // Success — show install button
                 SetProgress(1.0);
-                LblPercent.Text       = Loc.SR.MS_Update30(); 
-                LblStatus.Text        = Loc.SR.MS_Update31(); 
-                LblTitle.Text         = Loc.SR.MS_Update32(); 
+                LblPercent.Text       = Loc.SR.UpdateFullPercent(); 
+                LblStatus.Text        = Loc.SR.UpdateReadyToInstall(); 
+                LblTitle.Text         = Loc.SR.UpdateReadyTitle(); 
                 BtnInstall.Visibility = Visibility.Visible;
                 BtnInstall.Focus();
             }
@@ -94,8 +94,8 @@ namespace ParkingManager.Windows
                 // Failed — offer retry or exit
                 ProgressMain.Background = Brushes.OrangeRed;
                 LblStatus.Foreground    = Brushes.OrangeRed;
-                LblStatus.Text          = Loc.SR.MS_Update33(_svc.LastError); 
-                LblTitle.Text           = Loc.SR.MS_Update34(); 
+                LblStatus.Text          = Loc.SR.UpdateDownloadFailed(_svc.LastError); 
+                LblTitle.Text           = Loc.SR.UpdateFailedTitle(); 
                 BtnTryAgain.Visibility  = Visibility.Visible;
                 BtnExit.Visibility      = Visibility.Visible;
             }
@@ -111,8 +111,8 @@ namespace ParkingManager.Windows
             Dispatcher.Invoke(() =>
             {
                 SetProgress(p);
-                LblPercent.Text = Loc.SR.MS_Update35(p * 100); 
-                LblStatus.Text  = p < 1.0 ? Loc.SR.MS_Update36(p * 100) : Loc.SR.MS_Update37(); 
+                LblPercent.Text = Loc.SR.UpdatePercent(p * 100); 
+                LblStatus.Text  = p < 1.0 ? Loc.SR.UpdateDownloadingPercent(p * 100) : Loc.SR.UpdateVerifying(); 
             });
         }
 

@@ -16,38 +16,38 @@ namespace ParkingManager.Windows
         private MessageDialog(MessageDialogType type, string title, string msg)
         {
             InitializeComponent();
-            LblMessage.Text = title;
-            LblMessageBox.Text = msg;
+            LblTitle.Text = title;
+            LblMessage.Text = msg;
 
             switch (type)
             {
                 case MessageDialogType.Error:
                     // Header and button colours come from localized strings and must parse as
                     // colour text, or ConvertFromString throws before the dialog appears.
-                    BorderB.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.WD_MessageDialog1()));
-                    LblHeaderIcon.Text = Loc.SR.WD_MessageDialog3();
+                    HeaderBorder.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.ErrorHeaderColor()));
+                    LblHeaderIcon.Text = Loc.SR.ErrorIcon();
                     BtnOk.Visibility = Visibility.Visible;
-                    BtnOk.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.WD_MessageDialog4()));
+                    BtnOk.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.ErrorButtonColor()));
                     break;
 
                 case MessageDialogType.Warning:
-                    BorderB.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.WD_MessageDialog5()));
-                    LblHeaderIcon.Text = Loc.SR.WD_MessageDialog6();
+                    HeaderBorder.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.WarningColor()));
+                    LblHeaderIcon.Text = Loc.SR.WarningIcon();
                     BtnOk.Visibility = Visibility.Visible;
-                    BtnOk.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.WD_MessageDialog5()));
+                    BtnOk.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.WarningColor()));
                     break;
 
                 case MessageDialogType.Question:
-                    BorderB.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.WD_MessageDialog7()));
-                    LblHeaderIcon.Text = Loc.SR.WD_MessageDialog8();
+                    HeaderBorder.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.InfoColor()));
+                    LblHeaderIcon.Text = Loc.SR.QuestionIcon();
                     BtnYes.Visibility = Visibility.Visible;
                     BtnNo.Visibility = Visibility.Visible;
                     break;
 
                 // Any type not handled above is shown as Info, with a single OK button.
                 default: // Info
-                    BorderB.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.WD_MessageDialog7()));
-                    LblHeaderIcon.Text = Loc.SR.WD_MessageDialog9();
+                    HeaderBorder.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(Loc.SR.InfoColor()));
+                    LblHeaderIcon.Text = Loc.SR.InfoIcon();
                     BtnOk.Visibility = Visibility.Visible;
                     break;
             }
