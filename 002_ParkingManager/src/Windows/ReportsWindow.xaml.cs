@@ -60,7 +60,7 @@ namespace ParkingManager.Windows
 
         private void SetupControlVisibility()
         {
-            DateFromBox.ItemsSource = new[]
+            MonthBox.ItemsSource = new[]
             {
                 lr.sr.ez(),lr.sr.FA(),lr.sr.Fa(),lr.sr.FB(),
                 lr.sr.Fb(),lr.sr.FC(),lr.sr.Fc(),lr.sr.FD(),
@@ -88,7 +88,7 @@ namespace ParkingManager.Windows
 
             DayPicker.SelectedDate = _selectedDate;
             // The month combo box index is zero-based, while _selectedMonth runs from 1 to 12.
-            DateFromBox.SelectedIndex = _selectedMonth - 1;
+            MonthBox.SelectedIndex = _selectedMonth - 1;
             MonthYearBox.Text = _selectedYear.ToString();
             YearBox.Text = _selectedYear.ToString();
             RangeFromPicker.SelectedDate = _rangeFrom;
@@ -232,7 +232,7 @@ namespace ParkingManager.Windows
                     var prev = new DateTime(_selectedYear, _selectedMonth, 1).AddMonths(-1);
                     _selectedMonth = prev.Month;
                     _selectedYear = prev.Year;
-                    DateFromBox.SelectedIndex = _selectedMonth - 1;
+                    MonthBox.SelectedIndex = _selectedMonth - 1;
                     MonthYearBox.Text = _selectedYear.ToString();
                     break;
                 case ReportType.Yearly:
@@ -260,7 +260,7 @@ namespace ParkingManager.Windows
                     var next = new DateTime(_selectedYear, _selectedMonth, 1).AddMonths(1);
                     _selectedMonth = next.Month;
                     _selectedYear = next.Year;
-                    DateFromBox.SelectedIndex = _selectedMonth - 1;
+                    MonthBox.SelectedIndex = _selectedMonth - 1;
                     MonthYearBox.Text = _selectedYear.ToString();
                     break;
                 case ReportType.Yearly:
@@ -283,7 +283,7 @@ namespace ParkingManager.Windows
                     break;
                 case ReportType.Monthly:
                     // With no month selected, SelectedIndex is -1, which gives month 0.
-                    _selectedMonth = DateFromBox.SelectedIndex + 1;
+                    _selectedMonth = MonthBox.SelectedIndex + 1;
                     // A year outside 2000–2099 or non-numeric text is ignored, and the previous
                     // year stays in effect.
                     if (int.TryParse(MonthYearBox.Text, out int year) && year >= 2000 && year <= 2099)
