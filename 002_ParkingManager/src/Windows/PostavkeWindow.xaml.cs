@@ -33,48 +33,48 @@ public partial class PostavkeWindow : Window
         };
     }
 
-    private void FillLocal(LocalAppConfig c)
+    private void FillLocal(LocalAppConfig config)
     {
-        ChkShowTodayRevenue.IsChecked = c.ShowTodayRevenue;
-        ChkAutoRefreshTimer.IsChecked = c.AutoRefreshTimerEnabled;
-        TxtAutoRefreshSeconds.Text = c.AutoRefreshIntervalSeconds.ToString();
-        TxtLockTimeout.Text = c.LockTimeoutMinutes.ToString();
-        ChkQuickParkFromGarage.IsChecked = c.QuickParkFromGarage;
-        ChkDisableMonthlyPrintPopup.IsChecked = c.DisableMonthlyPrintPopup;
-        ChkToast.IsChecked = c.ToastNotificationsEnabled;
+        ChkShowTodayRevenue.IsChecked = config.ShowTodayRevenue;
+        ChkAutoRefreshTimer.IsChecked = config.AutoRefreshTimerEnabled;
+        TxtAutoRefreshSeconds.Text = config.AutoRefreshIntervalSeconds.ToString();
+        TxtLockTimeout.Text = config.LockTimeoutMinutes.ToString();
+        ChkQuickParkFromGarage.IsChecked = config.QuickParkFromGarage;
+        ChkDisableMonthlyPrintPopup.IsChecked = config.DisableMonthlyPrintPopup;
+        ChkToast.IsChecked = config.ToastNotificationsEnabled;
         try { CmbPrinter.ItemsSource = PrinterSettings.InstalledPrinters.Cast<string>().ToList(); }
         catch { /* no print spooler: the name can still be typed */ }
-        CmbPrinter.Text = c.ThermalPrinterName;
-        ChkPrintEntryTicket.IsChecked = c.PrintEntryTicket;
-        ChkBackup.IsChecked = c.BackupEnabled;
-        TxtBackupDays.Text = c.BackupRetentionDays.ToString();
-        ChkAutoUpdateOnClose.IsChecked = c.AutoUpdateOnClose;
+        CmbPrinter.Text = config.ThermalPrinterName;
+        ChkPrintEntryTicket.IsChecked = config.PrintEntryTicket;
+        ChkBackup.IsChecked = config.BackupEnabled;
+        TxtBackupDays.Text = config.BackupRetentionDays.ToString();
+        ChkAutoUpdateOnClose.IsChecked = config.AutoUpdateOnClose;
     }
 
-    private void FillServer(TenantSettingsDto s)
+    private void FillServer(TenantSettingsDto settings)
     {
-        TxtTheme.Text = s.Theme;
-        ChkAutoRefresh.IsChecked = s.AutoRefresh;
-        ChkFullscreen.IsChecked = s.IsFullscreen;
-        ChkWindowCentered.IsChecked = s.WindowCentered;
-        ChkDiscount.IsChecked = s.DiscountEnabled;
-        TxtFreeMinutes.Text = s.FreeMinutes.ToString();
-        ChkNightHours.IsChecked = s.NightHoursEnabled;
-        ChkAllowNightHoursEditing.IsChecked = s.AllowNightHoursEditing;
-        ChkBlockMonthlyRelease.IsChecked = s.BlockMonthlyRelease;
-        TxtExpiryWarnDays.Text = s.ExpiryWarnDays.ToString();
-        TxtExpiryAlertDays.Text = s.ExpiryAlertDays.ToString();
-        ChkLongParking.IsChecked = s.LongParkingWarningEnabled;
-        TxtLongParkingHours.Text = s.LongParkingWarningHours.ToString();
-        ChkAllowPermanentDelete.IsChecked = s.AllowTenantAdminPermanentDelete;
-        ChkAllowPermanentDeleteParking.IsChecked = s.AllowTenantAdminPermanentDeleteParking;
-        TxtTimeZone.Text = s.TimeZoneId;
-        TxtShift1Name.Text = s.Shift1Name;
-        TxtShift1Hour.Text = s.Shift1StartHour.ToString();
-        TxtShift2Name.Text = s.Shift2Name;
-        TxtShift2Hour.Text = s.Shift2StartHour.ToString();
-        TxtShift3Name.Text = s.Shift3Name;
-        TxtShift3Hour.Text = s.Shift3StartHour.ToString();
+        TxtTheme.Text = settings.Theme;
+        ChkAutoRefresh.IsChecked = settings.AutoRefresh;
+        ChkFullscreen.IsChecked = settings.IsFullscreen;
+        ChkWindowCentered.IsChecked = settings.WindowCentered;
+        ChkDiscount.IsChecked = settings.DiscountEnabled;
+        TxtFreeMinutes.Text = settings.FreeMinutes.ToString();
+        ChkNightHours.IsChecked = settings.NightHoursEnabled;
+        ChkAllowNightHoursEditing.IsChecked = settings.AllowNightHoursEditing;
+        ChkBlockMonthlyRelease.IsChecked = settings.BlockMonthlyRelease;
+        TxtExpiryWarnDays.Text = settings.ExpiryWarnDays.ToString();
+        TxtExpiryAlertDays.Text = settings.ExpiryAlertDays.ToString();
+        ChkLongParking.IsChecked = settings.LongParkingWarningEnabled;
+        TxtLongParkingHours.Text = settings.LongParkingWarningHours.ToString();
+        ChkAllowPermanentDelete.IsChecked = settings.AllowTenantAdminPermanentDelete;
+        ChkAllowPermanentDeleteParking.IsChecked = settings.AllowTenantAdminPermanentDeleteParking;
+        TxtTimeZone.Text = settings.TimeZoneId;
+        TxtShift1Name.Text = settings.Shift1Name;
+        TxtShift1Hour.Text = settings.Shift1StartHour.ToString();
+        TxtShift2Name.Text = settings.Shift2Name;
+        TxtShift2Hour.Text = settings.Shift2StartHour.ToString();
+        TxtShift3Name.Text = settings.Shift3Name;
+        TxtShift3Hour.Text = settings.Shift3StartHour.ToString();
     }
 
     private static int Number(TextBox box) => int.Parse(box.Text.Trim());
@@ -121,20 +121,20 @@ public partial class PostavkeWindow : Window
             return;
         }
 
-        var c = LocalAppConfig.Instance;
-        c.ShowTodayRevenue = ChkShowTodayRevenue.IsChecked == true;
-        c.AutoRefreshTimerEnabled = ChkAutoRefreshTimer.IsChecked == true;
-        c.AutoRefreshIntervalSeconds = refreshSeconds;
-        c.LockTimeoutMinutes = lockMinutes;
-        c.QuickParkFromGarage = ChkQuickParkFromGarage.IsChecked == true;
-        c.DisableMonthlyPrintPopup = ChkDisableMonthlyPrintPopup.IsChecked == true;
-        c.ToastNotificationsEnabled = ChkToast.IsChecked == true;
-        c.ThermalPrinterName = CmbPrinter.Text.Trim();
-        c.PrintEntryTicket = ChkPrintEntryTicket.IsChecked == true;
-        c.BackupEnabled = ChkBackup.IsChecked == true;
-        c.BackupRetentionDays = backupDays;
-        c.AutoUpdateOnClose = ChkAutoUpdateOnClose.IsChecked == true;
-        c.Save();
+        var config = LocalAppConfig.Instance;
+        config.ShowTodayRevenue = ChkShowTodayRevenue.IsChecked == true;
+        config.AutoRefreshTimerEnabled = ChkAutoRefreshTimer.IsChecked == true;
+        config.AutoRefreshIntervalSeconds = refreshSeconds;
+        config.LockTimeoutMinutes = lockMinutes;
+        config.QuickParkFromGarage = ChkQuickParkFromGarage.IsChecked == true;
+        config.DisableMonthlyPrintPopup = ChkDisableMonthlyPrintPopup.IsChecked == true;
+        config.ToastNotificationsEnabled = ChkToast.IsChecked == true;
+        config.ThermalPrinterName = CmbPrinter.Text.Trim();
+        config.PrintEntryTicket = ChkPrintEntryTicket.IsChecked == true;
+        config.BackupEnabled = ChkBackup.IsChecked == true;
+        config.BackupRetentionDays = backupDays;
+        config.AutoUpdateOnClose = ChkAutoUpdateOnClose.IsChecked == true;
+        config.Save();
 
         // Disabled while the request runs so a second click cannot send the update twice.
         BtnSacuvaj.IsEnabled = false;
