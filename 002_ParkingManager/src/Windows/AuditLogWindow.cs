@@ -34,8 +34,7 @@ public partial class AuditLogWindow : Window
         ApplyFilter();
     }
 
-    private void Combo_SelectionChanged(object sender, SelectionChangedEventArgs e) => ApplyFilter();
-    private void DateFilter_Changed(object sender, SelectionChangedEventArgs e) => ApplyFilter();
+    private void Filter_Changed(object sender, SelectionChangedEventArgs e) => ApplyFilter();
 
     private void BtnClearDate_Click(object sender, RoutedEventArgs e)
     {
