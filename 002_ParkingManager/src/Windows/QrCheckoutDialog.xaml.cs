@@ -104,7 +104,7 @@ namespace ParkingManager.Windows
                 ? $"{hours}{lr.sr.aG()}{minutes.ToString(lr.sr.ag())}{lr.sr.Bf()}"
                 : $"{minutes}{lr.sr.Bf()}";
 
-            WarningEarly.Visibility = Visibility.Visible;
+            DurationBadge.Visibility = Visibility.Visible;
 
             TotalEntry.Text = _entryTime.ToString(lr.sr.eb());
             TotalExit.Text = now.ToString(lr.sr.Ev());
@@ -117,7 +117,7 @@ namespace ParkingManager.Windows
 
             ScanPanel.Visibility = Visibility.Collapsed;
             TicketPanel.Visibility = Visibility.Visible;
-            PermitPanel.Visibility = Visibility.Collapsed;
+            ScanButtonsPanel.Visibility = Visibility.Collapsed;
             PaymentPanel.Visibility = Visibility.Visible;
         }
 
@@ -209,13 +209,13 @@ namespace ParkingManager.Windows
 
             WarningTitle.Text = lr.sr.eC();
             TicketId.Text = lr.sr.ec();
-            WarningEarly.Visibility = Visibility.Collapsed;
+            DurationBadge.Visibility = Visibility.Collapsed;
 
             TicketDuration.Text = lr.sr.w();
 
             ScanPanel.Visibility = Visibility.Visible;
 
-            PermitPanel.Visibility = Visibility.Visible;
+            ScanButtonsPanel.Visibility = Visibility.Visible;
 
             TicketPanel.Visibility = Visibility.Collapsed;
             PaymentPanel.Visibility = Visibility.Collapsed;
