@@ -20,19 +20,19 @@ namespace ParkingManager.Windows
 
         private void Reflect()
         {
-            var m = _svc.LatestManifest;
-            CurrentVersion.Text = $"Current: {_svc.CurrentVersionString}  →  Latest: {m?.Version}";
+            var manifest = _svc.LatestManifest;
+            CurrentVersion.Text = $"Current: {_svc.CurrentVersionString}  →  Latest: {manifest?.Version}";
             CurrentValue.Text = _svc.CurrentVersionString;
             // Without a manifest the latest value shows a dash.
-            LatestValue.Text = m?.Version ?? "—";
+            LatestValue.Text = manifest?.Version ?? "—";
 
             // The notes controls start collapsed in XAML and are only ever revealed here, never
             // hidden again.
-            if (!string.IsNullOrWhiteSpace(m?.Notes))
+            if (!string.IsNullOrWhiteSpace(manifest?.Notes))
             {
                 NotesLabel.Visibility = Visibility.Visible;
                 NotesPanel.Visibility = Visibility.Visible;
-                NotesText.Text = m.Notes;
+                NotesText.Text = manifest.Notes;
             }
 
             UpdateStatus();

@@ -63,9 +63,9 @@ namespace ParkingManager.Windows
             TxtPeakMultiplier.Text = _pricing.PeakMultiplier.ToString("F2");
 
             // Null settings mean night hours are off and not editable.
-            var s = Services.SessionContext.Current.Settings;
-            var nightEnabled = s?.NightHoursEnabled ?? false;
-            var nightEditable = s?.AllowNightHoursEditing ?? false;
+            var settings = Services.SessionContext.Current.Settings;
+            var nightEnabled = settings?.NightHoursEnabled ?? false;
+            var nightEditable = settings?.AllowNightHoursEditing ?? false;
 
             TxtNightHoursInfo.Text = nightEnabled ? Strings.NightHoursEnabledInfo() : Strings.NightHoursDisabledInfo();
             TxtNightHoursInfo.Foreground = nightEnabled
@@ -134,8 +134,8 @@ namespace ParkingManager.Windows
                 // Unparsable, zero or negative preview hours fall back to 1.
                 if (hours <= 0) hours = 1;
 
-                var s = Services.SessionContext.Current.Settings;
-                var nightEnabled = s?.NightHoursEnabled ?? false;
+                var settings = Services.SessionContext.Current.Settings;
+                var nightEnabled = settings?.NightHoursEnabled ?? false;
 
                 // Ночной тариф через интервал [NightStart, NightEnd), включая полночь.
                 bool isNightNow = false;
