@@ -398,10 +398,10 @@ namespace ParkingManager.Windows
 
         private void GenPdf_Click(object sender, RoutedEventArgs e)
         {
-            var t = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.Electric, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
+            var type = TypeCombo.SelectedIndex switch { 1 => SpotType.VIP, 2 => SpotType.EV, 3 => SpotType.Electric, 4 => SpotType.Camper, 5 => SpotType.Large, _ => SpotType.Standard };
             string name = (FirstNameBox.Text.Trim() + Strings.NameSeparator + LastNameBox.Text.Trim()).Trim();
             string path = ReservationPdfGenerator.Generate(_spot.SpotId, PlateBox.Text.Trim(), ModelBox.Text.Trim(),
-                string.IsNullOrWhiteSpace(name) ? null : name, DateFromSubPicker.SelectedDate, DateToSubPicker.SelectedDate, t);
+                string.IsNullOrWhiteSpace(name) ? null : name, DateFromSubPicker.SelectedDate, DateToSubPicker.SelectedDate, type);
 
             // A null path means the PDF was not produced. UseShellExecute opens the file with its
             // default associated program.

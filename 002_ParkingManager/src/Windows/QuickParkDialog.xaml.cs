@@ -43,10 +43,10 @@ public partial class QuickParkDialog : Window
         _spot    = spot;
 
         // Popis místa v horním pruhu
-        var fn = floorName ?? (spot.Floor != 0 ? $"Level {spot.Floor}" : "Ground Floor");
+        var floorLabel = floorName ?? (spot.Floor != 0 ? $"Level {spot.Floor}" : "Ground Floor");
         // A given floorName wins. Otherwise floor 0 shows as Ground Floor and any other floor as
         // Level n.
-        headerText.Text = $"{spot.TypeIcon} Spot {spot.SpotId}  ·  {fn}";
+        headerText.Text = $"{spot.TypeIcon} Spot {spot.SpotId}  ·  {floorLabel}";
 
         // Typ místa — přednastav ComboBox na aktuální typ místa
         spotTypeCombo.SelectedIndex = spot.Type switch
