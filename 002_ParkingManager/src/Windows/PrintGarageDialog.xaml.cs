@@ -450,14 +450,14 @@ namespace ParkingManager.Windows
         private static UIElement CreateShapeElement(CanvasShape shape)
         {
             var fill = ParseBrush(shape.FillColor, 0.6);
-            var border = ParseBrush(shape.StrokeColor, 1.0);
+            var stroke = ParseBrush(shape.StrokeColor, 1.0);
             var type = shape.ShapeType;
             if (type == lr.sr.BH())
-                return new Rectangle { Width = shape.Width, Height = shape.Height, Fill = fill, Stroke = border, StrokeThickness = shape.StrokeThickness };
+                return new Rectangle { Width = shape.Width, Height = shape.Height, Fill = fill, Stroke = stroke, StrokeThickness = shape.StrokeThickness };
             if (type == lr.sr.Bh())
-                return new Ellipse { Width = shape.Width, Height = shape.Height, Fill = fill, Stroke = border, StrokeThickness = shape.StrokeThickness };
+                return new Ellipse { Width = shape.Width, Height = shape.Height, Fill = fill, Stroke = stroke, StrokeThickness = shape.StrokeThickness };
             if (type == lr.sr.BI())
-                return new Line { X1 = shape.X, Y1 = shape.Y, X2 = shape.X2, Y2 = shape.Y2, Stroke = border, StrokeThickness = shape.StrokeThickness };
+                return new Line { X1 = shape.X, Y1 = shape.Y, X2 = shape.X2, Y2 = shape.Y2, Stroke = stroke, StrokeThickness = shape.StrokeThickness };
             if (type == lr.sr.Bi())
                 return new TextBlock { Text = shape.Content ?? lr.sr.w(), Foreground = Brushes.Black, FontSize = 12, FontWeight = FontWeights.Bold };
             if (type == lr.sr.DF())
