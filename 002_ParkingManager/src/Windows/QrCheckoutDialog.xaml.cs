@@ -23,7 +23,7 @@ namespace ParkingManager.Windows
             InitializeComponent();
         }
         
-        private void W_ContentRendered(object sender, EventArgs e)
+        private void Window_ContentRendered(object sender, EventArgs e)
         {
             QrTBoxManual.Focus();
         }
@@ -104,7 +104,7 @@ namespace ParkingManager.Windows
                 ? $"{hours}{lr.sr.aG()}{minutes.ToString(lr.sr.ag())}{lr.sr.Bf()}"
                 : $"{minutes}{lr.sr.Bf()}";
 
-            WarningEarly.Visibility = Visibility.Visible;
+            DurationBadge.Visibility = Visibility.Visible;
 
             TotalEntry.Text = _entryTime.ToString(lr.sr.eb());
             TotalExit.Text = now.ToString(lr.sr.Ev());
@@ -115,9 +115,9 @@ namespace ParkingManager.Windows
                 ? Visibility.Visible
                 : Visibility.Collapsed;
 
-            Panel2a.Visibility = Visibility.Collapsed;
-            Panel2b.Visibility = Visibility.Visible;
-            PermitPanel.Visibility = Visibility.Collapsed;
+            ScanPanel.Visibility = Visibility.Collapsed;
+            TicketPanel.Visibility = Visibility.Visible;
+            ScanButtonsPanel.Visibility = Visibility.Collapsed;
             PaymentPanel.Visibility = Visibility.Visible;
         }
 
@@ -202,22 +202,22 @@ namespace ParkingManager.Windows
             _ = ProcessBarcodeAsync();
         }
 
-        private void NoStop_Click(object sender, RoutedEventArgs e)
+        private void ScanNewTicket_Click(object sender, RoutedEventArgs e)
         {
             WarningBorder.Background = new System.Windows.Media.SolidColorBrush(
                 System.Windows.Media.Color.FromRgb(21, 101, 192));
 
             WarningTitle.Text = lr.sr.eC();
             TicketId.Text = lr.sr.ec();
-            WarningEarly.Visibility = Visibility.Collapsed;
+            DurationBadge.Visibility = Visibility.Collapsed;
 
             TicketDuration.Text = lr.sr.w();
 
-            Panel2a.Visibility = Visibility.Visible;
+            ScanPanel.Visibility = Visibility.Visible;
 
-            PermitPanel.Visibility = Visibility.Visible;
+            ScanButtonsPanel.Visibility = Visibility.Visible;
 
-            Panel2b.Visibility = Visibility.Collapsed;
+            TicketPanel.Visibility = Visibility.Collapsed;
             PaymentPanel.Visibility = Visibility.Collapsed;
 
             QrTBoxManual.Clear();
@@ -256,13 +256,13 @@ namespace ParkingManager.Windows
             }
         }
 
-        private void W_KeyDown(object sender, KeyEventArgs e)
+        private void Window_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Escape)
             {
                 this.DialogResult = false;
             }
-            else if (e.Key == Key.Enter && Panel2b.IsVisible)
+            else if (e.Key == Key.Enter && TicketPanel.IsVisible)
             {
                 OnConfirmPaymentClick(sender, e);
                 e.Handled = true;
