@@ -4,22 +4,17 @@ using ParkingManager.DataModel.Enums;
 using ParkingManager.Models;
 using ParkingManager.Windows;
 using ParkingManagement.Shared.DTOs;
-using DataModel = ParkingManager.DataModel;
 using System.Text.RegularExpressions;
 using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Media;
-using ParkingManager.DataModel.Enums;
 using ParkingManager.LocalDb;
 using ParkingManager.LocalDb.Entities;
-using ParkingManager.Models;
 using ParkingManager.Services;
-using ParkingManager.Windows;
 using QRCoder;
 using System.Security.Cryptography;
-using System.Windows.Input;
 using System.Windows.Input;
 
 namespace ParkingManager
@@ -504,7 +499,7 @@ namespace ParkingManager
             StartIdleLockTimer();
 
             // The renderer takes this field's value, so it is assigned first.
-            _shellHostAppendConstructTile = ref_RenderParkinggridSingleSpot;
+            _shellHostAppendConstructTile = UpdateSpotAndRedrawSections;
 
             // Callbacks the renderer asks for during construction are queued and run only after
             // the shell-host fields below are assigned, because they rely on them.
@@ -802,7 +797,7 @@ namespace ParkingManager
             });
         }
 
-        private void EditCurrentFloorscsv_Click(object sender, RoutedEventArgs e)
+        private void MergeFloorPayload_Click(object sender, RoutedEventArgs e)
         {
             if (!_isLoggedInAsAdmin || !_isEditMode) return;
             try
@@ -1053,7 +1048,7 @@ namespace ParkingManager
         /// Hierdoor dus uitgeschakelt de eigenschap binding van Spotclass via INotfiyPropertyChnaged en OnNotifyPropertyChanged eigenschap.
         /// </summary>
         /// <param name="_spot"> De spot instantie die aangepast of geladen word vanuit Parkingfloor instantie.</param>
-        private void ref_RenderParkinggridSingleSpot(ParkingSpot _spot)
+        private void UpdateSpotAndRedrawSections(ParkingSpot _spot)
         {
 
             RenderParkinggrid? render = null;
@@ -1135,10 +1130,10 @@ namespace ParkingManager
         #endregion Floors
 
 
-        private void Passwordpin_Form_Click(object sender, RoutedEventArgs e)
+        private void ClaimPin_Click(object sender, RoutedEventArgs e)
         {
             // Without admin rights the click is retried after a successful admin login.
-            if (!_isLoggedInAsAdmin) { RequireAdminLogin(() => Passwordpin_Form_Click(sender, e)); return; }
+            if (!_isLoggedInAsAdmin) { RequireAdminLogin(() => ClaimPin_Click(sender, e)); return; }
             if (sender is Button btn && btn.DataContext is ParkingSpot spot)
             {
                 // Toggles the claim PIN: an empty PIN gets a random six-digit one (leading zeros
@@ -1147,7 +1142,7 @@ namespace ParkingManager
             }
         }
 
-        private void Checkintime_Form_Click(object sender, RoutedEventArgs e)
+        private void ToggleTimeBadges_Click(object sender, RoutedEventArgs e)
         {
             if (sender is Button btn && btn.DataContext is ParkingSpot spot)
             {
