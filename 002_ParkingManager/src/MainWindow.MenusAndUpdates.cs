@@ -429,7 +429,7 @@ public partial class MainWindow : Window
             ApplyForcedUpdate();
             RefreshUpdateIndicator();
         }
-        catch (global::System.Threading.Tasks.TaskCanceledException)
+        catch (TaskCanceledException)
         {
             DebugWindow.Log("Update " + lr.AppInfo.Ze + ": greљЕѕa deadline check.");
             _updateForced = true;
@@ -449,7 +449,7 @@ public partial class MainWindow : Window
             return;
         }
         _mandatoryCountdownStarted = true;
-        // The deadline is taken in local time, 30 minutes from now, and each tick in B compares
+        // The deadline is taken in local time, 30 minutes from now, and each tick compares
         // against it.
         _mandatoryDeadline = DateTime.Now.AddMinutes(30.0);
         MandatoryUpdateBanner!.Visibility = Visibility.Visible;
@@ -551,8 +551,8 @@ public partial class MainWindow : Window
     {
         StopBackgroundWork();
 
-        var s = ParkingManager.Services.UpdateService.Instance;
-        if (!s.UpdateReady || _updateDeclinedOnClose || _mandatoryCountdownStarted)
+        var updateService = UpdateService.Instance;
+        if (!updateService.UpdateReady || _updateDeclinedOnClose || _mandatoryCountdownStarted)
         {
             return;
         }
@@ -562,7 +562,7 @@ public partial class MainWindow : Window
             // The close is held while the dialog is open. If the user declines, the flag is set
             // and the close goes ahead.
             e.Cancel = true;
-            bool? result = new UpdateReadyDialog(s) { Owner = this }.ShowDialog();
+            bool? result = new UpdateReadyDialog(updateService) { Owner = this }.ShowDialog();
             if (result != true)
             {
                 _updateDeclinedOnClose = true;
@@ -573,7 +573,7 @@ public partial class MainWindow : Window
 
         // This is reached when auto-update on close is enabled, or when the dialog returned true.
         // The process exits right after the installer is launched.
-        s.LaunchInstallerAndExit();
+        updateService.LaunchInstallerAndExit();
         Environment.Exit(0);
     }
 }

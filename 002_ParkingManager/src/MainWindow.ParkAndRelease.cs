@@ -92,7 +92,7 @@ namespace ParkingManager
                 // quick park below read _allSpots, not _floors.
                 this._allSpots = this._floors.SelectMany(floor => floor.Spots).ToList();
                 this.RenderLayout();
-                this.RefreshStats((decimal?)null!);
+                this.RefreshStats(null);
                 this.UpdateStatusBar();
 
                 if (garage.ApiId is { } apiId)

@@ -15,8 +15,8 @@ namespace ParkingManager
     {
         private async void SyncNowButton_Click(object sender, RoutedEventArgs e)
         {
-            // The button stays disabled for the whole sync; line 49 re-enables it only while _isOfflineMode is
-            // false.
+            // The button stays disabled for the whole sync; the end of the handler re-enables it only
+            // while _isOfflineMode is false.
             BtnSyncNow.IsEnabled = false;
             SetSyncIndicator(true);
             int pendingCount = OfflineSyncService.GetPendingCount();
@@ -83,7 +83,7 @@ namespace ParkingManager
                 if (tenantId != null)
                     Task.Run(() => StartRealtime(tenantId));
                 if (_isOfflineMode)
-                    SetOfflineMode(false);
+                    SetConnectionState(true);
             }
 
             var pricing = pricingTask.Result;

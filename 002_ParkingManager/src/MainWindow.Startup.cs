@@ -98,11 +98,6 @@ namespace ParkingManager
             }
         }
 
-        private void ReportSyncStatusFromWorker(string text)
-        {
-            ShowSyncMessage(text);
-        }
-
         private void Panel_Click(object? sender, EventArgs e)
         {
             TogglePanel();

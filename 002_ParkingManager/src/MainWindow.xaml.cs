@@ -418,7 +418,7 @@ namespace ParkingManager
         /// Only queues the request on the background PDF worker and returns a completed task.
         /// Printing happens later, so an error raised during generation is not caught here.
         /// </summary>
-        private System.Threading.Tasks.Task PrintReceiptPdfAsync(ParkingSpot spot, string plate, string model,
+        private Task PrintReceiptPdfAsync(ParkingSpot spot, string plate, string model,
     PaymentMethod method, SpotType rateType = SpotType.Standard,
     bool isDisabled = false, bool isSubscriber = false,
     string ownerName = "", string ownerTC = "", string ownerPhone = "", string ownerEmail = "",
@@ -465,7 +465,7 @@ namespace ParkingManager
             }
 
             DebugWindow.Log($"[DEBUG PDF] PrintReceiptPdf TAMAMLANDI - spotId={spot?.SpotId ?? "NULL"}");
-            return System.Threading.Tasks.Task.CompletedTask;
+            return Task.CompletedTask;
         }
 
         public void RefreshLayoutAndRevenue(decimal? revenue)
@@ -477,7 +477,7 @@ namespace ParkingManager
             RefreshStats(revenue);
         }
 
-        private void RefreshStats(System.Nullable<decimal> revenue = null)
+        private void RefreshStats(decimal? revenue = null)
         {
             int total = _allSpots.Count;
             int reserved = _allSpots.Count(s => IsReservedNotLate(s));
@@ -956,8 +956,6 @@ namespace ParkingManager
             UpdateSyncButton(false, online);
             UpdateStatusBar();
         }
-
-        private void SetOfflineMode(bool offline) => SetConnectionState(!offline);
 
         private void TogglePanel() =>
             StatsPanel.Visibility = StatsPanel.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
