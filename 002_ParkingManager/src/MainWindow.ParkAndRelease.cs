@@ -19,11 +19,11 @@ namespace ParkingManager
         /// Opens the release dialog for an occupied spot and the park dialog for a free one. Only
         /// the release path changes state directly in this method.
         /// </summary>
-        private async Task OpenSpotAsync(ParkingSpot garage, UIElement? sourceElement = null)
+        private async Task OpenSpotAsync(ParkingSpot spot, UIElement? sourceElement = null)
         {
-            if (garage.Status != SpotStatus.Free)
+            if (spot.Status != SpotStatus.Free)
             {
-                ReleaseSpotDialog dialog = new(garage, this._pricingRule)
+                ReleaseSpotDialog dialog = new(spot, this._pricingRule)
                 {
                     Owner = this
                 };
@@ -36,54 +36,54 @@ namespace ParkingManager
                 // These values are captured now because the reset below clears the plate, the
                 // session id and ReservedFrom. The sync calls and the audit line still need them
                 // afterwards.
-                var licensePlate = garage.LicensePlate;
-                var sessionApiId = garage.ActiveSessionApiId;
+                var licensePlate = spot.LicensePlate;
+                var sessionApiId = spot.ActiveSessionApiId;
                 // A spot with no start time uses the current moment. The offline session then
                 // covers zero time instead of failing on a null.
-                var reservedFrom = garage.ReservedFrom ?? DateTime.Now;
+                var reservedFrom = spot.ReservedFrom ?? DateTime.Now;
 
                 // Zapisz completed session offline (przed czyszczeniem miejsca).
-                if (garage.ApiId is { } attId && dialog.IsPaid && dialog.FinalAmount > 0)
+                if (spot.ApiId is { } completedApiId && dialog.IsPaid && dialog.FinalAmount > 0)
                 {
                     OfflineSyncService.SaveCompletedSession(
-                        spotApiId: attId,
-                        spotId: garage.SpotId,
+                        spotApiId: completedApiId,
+                        spotId: spot.SpotId,
                         licensePlate: licensePlate,
                         startTime: reservedFrom,
                         endTime: DateTime.Now,
-                        isMonthly: !garage.IsHourly,
+                        isMonthly: !spot.IsHourly,
                         isPaid: dialog.IsPaid,
                         amountPaid: dialog.FinalAmount);
                 }
 
                 // This resets the spot to an empty free state. IsHourly and ApiId are deliberately
-                // left alone, so the later !garage.IsHourly and ApiId checks still describe the
+                // left alone, so the later !spot.IsHourly and ApiId checks still describe the
                 // session that just ended.
-                garage.Status = SpotStatus.Free;
-                garage.ActiveSessionApiId = null;
-                garage.LicensePlate = string.Empty;
-                garage.CarModel = string.Empty;
-                garage.OwnerName = string.Empty;
-                garage.OwnerLastName = string.Empty;
-                garage.OwnerPhone = garage.OwnerEmail = string.Empty;
-                garage.ReservedFrom = garage.ReservedTo = null;
-                garage.IsPaid = false;
+                spot.Status = SpotStatus.Free;
+                spot.ActiveSessionApiId = null;
+                spot.LicensePlate = string.Empty;
+                spot.CarModel = string.Empty;
+                spot.OwnerName = string.Empty;
+                spot.OwnerLastName = string.Empty;
+                spot.OwnerPhone = spot.OwnerEmail = string.Empty;
+                spot.ReservedFrom = spot.ReservedTo = null;
+                spot.IsPaid = false;
 
-                if (garage.ApiId is { } a_releaseBlock)
+                if (spot.ApiId is { } releasedApiId)
                 {
                     // The released ApiId is kept both in memory and in the local store, so the
                     // release survives a restart.
-                    this._releasedSpotIds.Add(a_releaseBlock);
-                    LocalReleasedSpotsService.Add(a_releaseBlock);
+                    this._releasedSpotIds.Add(releasedApiId);
+                    LocalReleasedSpotsService.Add(releasedApiId);
                 }
 
                 // Only a paid release with a positive amount is recorded in _cctvPendingPickup. A free or unpaid
                 // release leaves no entry, and releasing the same spot again overwrites its
                 // earlier amount.
-                if (garage.ApiId is { } id_release && dialog.IsPaid && dialog.FinalAmount > 0)
-                    this._cctvPendingPickup[id_release] = dialog.FinalAmount;
+                if (spot.ApiId is { } paidApiId && dialog.IsPaid && dialog.FinalAmount > 0)
+                    this._cctvPendingPickup[paidApiId] = dialog.FinalAmount;
 
-                this.ShowToast($"Kierowco, zwolniono miejsce {garage.SpotId} - {licensePlate} - {dialog.FinalAmount:F2} PLN");
+                this.ShowToast($"Kierowco, zwolniono miejsce {spot.SpotId} - {licensePlate} - {dialog.FinalAmount:F2} PLN");
                 // The selection is cleared before the views are refreshed, so nothing keeps
                 // pointing at the spot that was just released.
                 this._selectedSpot = null;
@@ -95,42 +95,42 @@ namespace ParkingManager
                 this.RefreshStats(null);
                 this.UpdateStatusBar();
 
-                if (garage.ApiId is { } apiId)
+                if (spot.ApiId is { } apiId)
                 {
                     // If the matching park has not reached the server yet, it is turned into a
                     // closed session in the queue. Only when nothing is pending to convert is a
                     // separate release queued, so one departure never produces both.
                     if (!OfflineSyncService.TryConvertPendingParkToClose(
                             apiId, dialog.SelectedPayment, dialog.IsPaid, dialog.FinalAmount,
-                            garage.SpotId, licensePlate, DateTime.Now, !garage.IsHourly))
+                            spot.SpotId, licensePlate, DateTime.Now, !spot.IsHourly))
                     {
                         OfflineSyncService.EnqueueRelease(apiId, sessionApiId, dialog.SelectedPayment, dialog.IsPaid,
-                            dialog.FinalAmount, garage.SpotId, licensePlate, reservedFrom, !garage.IsHourly);
+                            dialog.FinalAmount, spot.SpotId, licensePlate, reservedFrom, !spot.IsHourly);
                     }
 
                     // The audit entry is written only for spots that have an ApiId. It records the
                     // paid flag, the amount and the current user.
                     LocalAuditService.Log(AuditAction.SessionEnded, "Wymeldowanie",
-                        garage.SpotId,
-                        $"{garage.SpotId} - {licensePlate} - {(dialog.IsPaid ? "Opłacono" : "Nieopłacono")} - {dialog.FinalAmount:F2} PLN - wg: {SessionContext.Current.UserName}",
+                        spot.SpotId,
+                        $"{spot.SpotId} - {licensePlate} - {(dialog.IsPaid ? "Opłacono" : "Nieopłacono")} - {dialog.FinalAmount:F2} PLN - wg: {SessionContext.Current.UserName}",
                         this._isOfflineMode);
                     this.SetSyncIndicator(false);
                 }
 
                 // This runs for every release, including spots without an ApiId. It receives the
                 // values captured before the reset.
-                this.ReleaseVehicleAsync(garage.ApiId, sessionApiId, garage.SpotId, licensePlate, reservedFrom, !garage.IsHourly, dialog.SelectedPayment, dialog.IsPaid, dialog.FinalAmount);
+                this.ReleaseVehicleAsync(spot.ApiId, sessionApiId, spot.SpotId, licensePlate, reservedFrom, !spot.IsHourly, dialog.SelectedPayment, dialog.IsPaid, dialog.FinalAmount);
             }
             else
             {
                 // The floor name is null when no floor contains this spot instance.
-                var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this._pricingRule, this._floors.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
+                var dialog = new ParkingManager.Windows.QuickParkDialog(spot, this._pricingRule, this._floors.FirstOrDefault(f => f.Spots.Contains(spot))?.Name)
                 {
                     Owner = this
                 };
 
                 if (dialog.ShowDialog() is true)
-                    await this.ParkVehicleAsync(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
+                    await this.ParkVehicleAsync(spot, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
             }
         }
 
@@ -170,11 +170,11 @@ namespace ParkingManager
 
         private async Task QuickParkOnFreeSpotAsync()
         {
-            ParkingSpot? garage;
+            ParkingSpot? spot;
             // A free spot that is already selected wins over any automatic choice.
             if (this._selectedSpot?.Status == SpotStatus.Free)
             {
-                garage = this._selectedSpot;
+                spot = this._selectedSpot;
             }
             else
             {
@@ -183,34 +183,34 @@ namespace ParkingManager
                 // This picks the free spot with the lowest SpotId on the current floor, skipping
                 // spots with a future reservation. For example, free spots B3 and A7 on the floor
                 // give A7 if it sorts first by SpotId.
-                garage = this._allSpots
+                spot = this._allSpots
                     .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !IsFutureReservation(g))
                     .OrderBy(g => g.SpotId)
                     .FirstOrDefault();
 
                 // Fallback: from whole garage
-                if (garage == null && LocalAppConfig.Instance.QuickParkFromGarage)
-                    garage = this._allSpots
+                if (spot == null && LocalAppConfig.Instance.QuickParkFromGarage)
+                    spot = this._allSpots
                         .Where(g => g.Status == SpotStatus.Free && !IsFutureReservation(g))
                         .OrderBy(g => g.Floor)
                         .ThenBy(g => g.SpotId)
                         .FirstOrDefault();
             }
 
-            if (garage == null)
+            if (spot == null)
             {
                 MessageBox.Show("Brak wolnych miejsc parkingowych.",
                                 "Informacja", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
-            var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this._pricingRule, this._floors.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
+            var dialog = new ParkingManager.Windows.QuickParkDialog(spot, this._pricingRule, this._floors.FirstOrDefault(f => f.Spots.Contains(spot))?.Name)
             {
                 Owner = this
             };
 
             if (dialog.ShowDialog() is true)
-                await this.ParkVehicleAsync(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
+                await this.ParkVehicleAsync(spot, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
         }
 
         private async void BtnPark_Click(object? sender, RoutedEventArgs routedEventArgs)
@@ -222,43 +222,43 @@ namespace ParkingManager
                 return;
             }
 
-            ParkingSpot? garage;
+            ParkingSpot? spot;
             if (this._selectedSpot?.Status == SpotStatus.Free)
             {
-                garage = this._selectedSpot;
+                spot = this._selectedSpot;
             }
             else
             {
                 // Prefer free spot on currently selected floor
                 var currentFloor = this._floors.ElementAtOrDefault(this._currentFloor)?.FloorNumber ?? 0;
-                garage = this._allSpots
+                spot = this._allSpots
                     .Where(g => g.Status == SpotStatus.Free && g.Floor == currentFloor && !IsFutureReservation(g))
                     .OrderBy(g => g.SpotId)
                     .FirstOrDefault();
 
                 // Fallback: from whole garage
-                if (garage == null && LocalAppConfig.Instance.QuickParkFromGarage)
-                    garage = this._allSpots
+                if (spot == null && LocalAppConfig.Instance.QuickParkFromGarage)
+                    spot = this._allSpots
                         .Where(g => g.Status == SpotStatus.Free && !IsFutureReservation(g))
                         .OrderBy(g => g.Floor)
                         .ThenBy(g => g.SpotId)
                         .FirstOrDefault();
             }
 
-            if (garage == null)
+            if (spot == null)
             {
                 MessageBox.Show("Brak wolnych miejsc parkingowych dostępnych do rezerwacji.",
                                 "Informacja", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
-            var dialog = new ParkingManager.Windows.QuickParkDialog(garage, this._pricingRule, this._floors.FirstOrDefault(f => f.Spots.Contains(garage))?.Name)
+            var dialog = new ParkingManager.Windows.QuickParkDialog(spot, this._pricingRule, this._floors.FirstOrDefault(f => f.Spots.Contains(spot))?.Name)
             {
                 Owner = this
             };
 
             if (dialog.ShowDialog() is true)
-                await this.ParkVehicleAsync(garage, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
+                await this.ParkVehicleAsync(spot, dialog.LicensePlate, dialog.CarModel, dialog.SelectedPayment, dialog.SelectedType, dialog.IsMonthly, dialog.IsPaid, dialog.OwnerName, dialog.OwnerPhone, dialog.OwnerEmail, dialog.OwnerAddress, dialog.DateFrom, dialog.DateTo, dialog.Notes, dialog.CalculatedAmount, dialog.IsDaily);
         }
 
         private async Task QuickReleaseAsync()
