@@ -391,12 +391,12 @@ namespace ParkingManager
                 if (e.ClickCount != 2)
                     return;
 
-                StackPanel? texblockUi = border.Child as StackPanel;
-                if (texblockUi == null)
+                StackPanel? panel = border.Child as StackPanel;
+                if (panel == null)
                     return;
-                var idx = texblockUi.Children;
+                var children = panel.Children;
 
-                foreach (var child in idx.OfType<FrameworkElement>())
+                foreach (var child in children.OfType<FrameworkElement>())
                 {
                     child.Visibility = Visibility.Hidden;
                 }
@@ -420,13 +420,13 @@ namespace ParkingManager
                 combo.Cursor = System.Windows.Input.Cursors.Arrow;
                 AutomationProperties.SetName(combo, "Ingang " + spot.SpotId);
 
-                texblockUi.Children.Add(combo);
+                panel.Children.Add(combo);
 
                 async Task DoSave()
                 {
                     // Hidden children are restored before the save, so the card reappears even
                     // when nothing changed.
-                    foreach (var child in idx.OfType<FrameworkElement>())
+                    foreach (var child in children.OfType<FrameworkElement>())
                     {
                         child.Visibility = Visibility.Visible;
                     }
@@ -435,13 +435,13 @@ namespace ParkingManager
                     {
                         spot.Name = combo.Text;
                         await LogActionAsync("ZITPLAATS_AANGEPAST", $"Parkeerplaats '{spot.Name}' is hernoemd", spot.SpotId);
-                        var idNameForce = spot.Name;
+                        var newName = spot.Name;
                         // The local save and partial sync are fire-and-forget; the sync is limited
                         // to the renamed spot's id.
                         _ = LocalSyncService.SaveFloorsAsync(SessionContext.Current.TenantId?.ToString() ?? string.Empty, _floors);
-                        _ = ShowSyncStatusAsync(async () => await SyncFloorsPartialAsync(_tenantName!, _floors, onlyIfId: idNameForce));
+                        _ = ShowSyncStatusAsync(async () => await SyncFloorsPartialAsync(_tenantName!, _floors, onlyIfId: newName));
                     }
-                    texblockUi.Children.Remove(combo);
+                    panel.Children.Remove(combo);
                 }
 
                 combo.LostFocus += async (x, y) => await DoSave();
@@ -761,12 +761,12 @@ namespace ParkingManager
 
             // An empty or zero value starts at 1 month for the expanded spot.
             txt_monthsNum.Text = "1";
-            var ts = _floors.SelectMany(f => f.Spots).FirstOrDefault(s => s.IsExpanded);
-            if (ts?.CurrentSession != null)
+            var expandedSpot = _floors.SelectMany(f => f.Spots).FirstOrDefault(s => s.IsExpanded);
+            if (expandedSpot?.CurrentSession != null)
             {
-                ts.IsMonthly = true;
-                ts.MonthsNumber = 1;
-                ts.ReservedTo = null;
+                expandedSpot.IsMonthly = true;
+                expandedSpot.MonthsNumber = 1;
+                expandedSpot.ReservedTo = null;
             }
             UpdateSpotListCollection();
         }
@@ -880,8 +880,8 @@ namespace ParkingManager
 
         public void UpdateMainFormColors(List<ParkingFloor> floors)
         {
-            int _scrollX = 0;
-            int _scrollY = 1;
+            int column = 0;
+            int row = 1;
             bool _hasTransformed = false;
 
             foreach (var floor in floors)
@@ -915,21 +915,21 @@ namespace ParkingManager
                         bool _isDown = false;
                         bool _isMid = spot.IsBiggerY;
                         var commonSpots = new List<string>();
-                        foreach (var multirampspot in floor.Spots)
+                        foreach (var otherSpot in floor.Spots)
                         {
-                            if (multirampspot.SpotId != spot.SpotId)
+                            if (otherSpot.SpotId != spot.SpotId)
                             {
                                 // Spots are grouped by the non-digit prefix before their first
                                 // digit; an empty prefix matches other empty prefixes.
-                                if (Regex.Match(multirampspot.SpotId, @"\D+(?=\d)").Value
+                                if (Regex.Match(otherSpot.SpotId, @"\D+(?=\d)").Value
                                     == Regex.Match(spot.SpotId, @"\D+(?=\d)").Value)
                                 {
-                                    commonSpots.Add(multirampspot.SpotId);
+                                    commonSpots.Add(otherSpot.SpotId);
                                     // The numbers after the prefix decide the side; e.g. spot "A3"
                                     // next to "A2" sets right-of. An id without a number, such as
                                     // "Boven" or "Onder", sets neither.
                                     var spotNumber = Regex.Match(spot.SpotId, @"\d+").Value;
-                                    var otherNumber = Regex.Match(multirampspot.SpotId, @"\d+").Value;
+                                    var otherNumber = Regex.Match(otherSpot.SpotId, @"\d+").Value;
                                     if (spotNumber.Length > 0 && otherNumber.Length > 0)
                                     {
                                         _isRight = int.Parse(spotNumber) - int.Parse(otherNumber) == 1;
@@ -937,8 +937,8 @@ namespace ParkingManager
                                     }
 
                                     if (spot.SpotId == "Boven" || spot.SpotId == "Onder")
-                                        _isDown = multirampspot.SpotId == "";
-                                    else if(multirampspot.SpotId == "Boven" || multirampspot.SpotId == "Onder")
+                                        _isDown = otherSpot.SpotId == "";
+                                    else if(otherSpot.SpotId == "Boven" || otherSpot.SpotId == "Onder")
                                      _isUp = spot.SpotId == "";
 
                                 }
@@ -958,14 +958,14 @@ namespace ParkingManager
                         // ramp shifts the column by one and flips the row between 1 and 0.
                         if (_hasTransformed == false)
                         {
-                            _scrollX = 0;
-                            _scrollY = 1;
+                            column = 0;
+                            row = 1;
                             _hasTransformed = true;
                         }
                         else
                         {
-                            _scrollX = _isDown || _isUp ? _scrollX : 1 + _scrollX;
-                            _scrollY = _isDown || _isUp ? _scrollY : 1 - _scrollY;
+                            column = _isDown || _isUp ? column : 1 + column;
+                            row = _isDown || _isUp ? row : 1 - row;
 
                         }
 
@@ -1001,7 +1001,7 @@ namespace ParkingManager
                             colorState = RampWarningStatus.Normal;
                         }
 
-                        int arrow_hb = 0;
+                        int arrowHead = 0;
 
                         // With exactly two grouped spots, a non-negative sum of their numbers
                         // means no arrow head.
@@ -1010,32 +1010,32 @@ namespace ParkingManager
                             var sumCommonSpotVal = commonSpots.Sum(x => int.Parse(x.Replace("Boven", "").Replace("Onder", "")));
                             if (sumCommonSpotVal >= 0)
                             {
-                                arrow_hb = 0;
+                                arrowHead = 0;
                             }
                             else
                             {
-                                arrow_hb = _scrollX % 2 == 0 ? 1 : 2;
+                                arrowHead = column % 2 == 0 ? 1 : 2;
                             }
                         }
                         else
                         {
                             if (spot.SpotId == "Boven" || spot.SpotId == "Onder")
                             {
-                                arrow_hb = 0;
+                                arrowHead = 0;
                             }
                             else
                             {
-                                arrow_hb = spot.SpotId == "" ? 1 : 2;
+                                arrowHead = spot.SpotId == "" ? 1 : 2;
                             }
                         }
 
                         StrokeDashArray strokedasharray = _top == 1 ? StrokeDashArray.Strokedash_Up : StrokeDashArray.Strokedash_Down;
-                        var rs = new RampSpec(DataModel.Enums.TilePartType.ArrowStep, scale, _scrollY, _scrollX, arrow_hb, _isLeft,
+                        var rampSpec = new RampSpec(DataModel.Enums.TilePartType.ArrowStep, scale, row, column, arrowHead, _isLeft,
                            spot.RampTypeConfigLeft!, colorState, _isRight, spot.RampTypeConfigRight!, strokedasharray, Orientation.Vertical);
 
                         // Every ramp spec is attached to the first "Boven" or "Onder" spot of the
                         // floor, which must exist.
-                        floor.Spots.FirstOrDefault(x => x.SpotId == "Boven" || x.SpotId == "Onder")!.RampsSpec.Add(rs);
+                        floor.Spots.FirstOrDefault(x => x.SpotId == "Boven" || x.SpotId == "Onder")!.RampsSpec.Add(rampSpec);
                     }
                 }
             }
@@ -1106,11 +1106,11 @@ namespace ParkingManager
                 // the highest-numbered section grid is also removed.
                 for (int i = 0, gridCount = _floorGridContainers.Count(); i < gridCount + 1; i++)
                 {
-                    var _delgrids = _floorGridContainers.Where(x => x.Name == $"SectionGrid{i}").ToList();
-                    foreach (var delgrid in _delgrids)
+                    var staleGrids = _floorGridContainers.Where(x => x.Name == $"SectionGrid{i}").ToList();
+                    foreach (var staleGrid in staleGrids)
                     {
-                        ParkingCanvas.Children.Remove(delgrid);
-                        _floorGridContainers.Remove(delgrid);
+                        ParkingCanvas.Children.Remove(staleGrid);
+                        _floorGridContainers.Remove(staleGrid);
                     }
                 }
 
