@@ -279,14 +279,14 @@ namespace ParkingManager
             bool serverOnly = this.ToggleSearchMode.IsChecked == true;
             // Both sides are lowercased, so the match is a case-insensitive substring. For
             // example, "kr1" finds "KR12345". Free spots and spots without a plate never match.
-            string escaped = licensePlate.ToLower();
+            string lowered = licensePlate.ToLower();
             var results = serverOnly
                 ? this._allSpots.Where(s => s.Status != SpotStatus.Free
                                      && !string.IsNullOrWhiteSpace(s.LicensePlate)
-                                     && s.LicensePlate.ToLower().Contains(escaped)).ToList()
+                                     && s.LicensePlate.ToLower().Contains(lowered)).ToList()
                 : this._allSpots.Where(s => s.Status != SpotStatus.Free
                                      && !string.IsNullOrWhiteSpace(s.LicensePlate)
-                                     && s.LicensePlate.ToLower().Contains(escaped)).ToList();
+                                     && s.LicensePlate.ToLower().Contains(lowered)).ToList();
 
             if (results.Count == 0)
             {

@@ -238,9 +238,9 @@ namespace ParkingManager
                         }
                         catch (Exception payEx)
                         {
-                            string guidMsg = $"[Ödeme Yansıtma] ConfirmPayment tetikleme hatası: {payEx.Message}";
-                            DebugWindow.Log(guidMsg);
-                            LocalLogService.Add($"{LocalLogService.Warning} {guidMsg}");
+                            string message = $"[Ödeme Yansıtma] ConfirmPayment tetikleme hatası: {payEx.Message}";
+                            DebugWindow.Log(message);
+                            LocalLogService.Add($"{LocalLogService.Warning} {message}");
                         }
                     }
                 }
@@ -330,9 +330,9 @@ namespace ParkingManager
                         }
                         catch (Exception payEx)
                         {
-                            string guidMsg2 = $"[Pre-Pay] ConfirmPayment hatası: {payEx.Message}";
-                            DebugWindow.Log(guidMsg2);
-                            LocalLogService.Add($"{LocalLogService.Warning} {guidMsg2}");
+                            string message = $"[Pre-Pay] ConfirmPayment hatası: {payEx.Message}";
+                            DebugWindow.Log(message);
+                            LocalLogService.Add($"{LocalLogService.Warning} {message}");
                         }
                     }
                 }
@@ -568,12 +568,12 @@ namespace ParkingManager
         {
             if (!LocalAppConfig.Instance.ToastNotificationsEnabled) return;
 
-            bool longParkBanC = SessionContext.Current.Settings?.LongParkingWarningEnabled ?? false;
+            bool longParkingWarning = SessionContext.Current.Settings?.LongParkingWarningEnabled ?? false;
             // Collects the ids of every spot currently counted as a late pickup. Only ids not yet
             // notified produce a toast, so each late spot is announced once while it stays late.
             var longSpots = _allSpots.Where(IsLatePickup).Select(s => s.SpotId).ToHashSet();
 
-            if (longParkBanC)
+            if (longParkingWarning)
             {
                 foreach (var spotId in longSpots.Except(_notifiedLongParkingSpots))
                 {
