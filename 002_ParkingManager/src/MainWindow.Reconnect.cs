@@ -67,9 +67,8 @@ namespace ParkingManager
             catch { }
 
             // Sessions are marked synced only when the queue sent something and the reload
-            // succeeded, so a failed reload leaves them to be retried. Both operands are plain
-            // bools, so the non-short-circuit & behaves like &&.
-            if (synced > 0 & reloaded)
+            // succeeded, so a failed reload leaves them to be retried.
+            if (synced > 0 && reloaded)
                 OfflineSyncService.MarkSessionsSynced();
         }
 

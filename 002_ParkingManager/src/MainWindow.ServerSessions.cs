@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using ParkingManagement.Shared.Requests.Spots;
@@ -140,7 +139,7 @@ namespace ParkingManager
             RefreshFloorTabs();
             _allSpots = _floors.SelectMany(floor => floor.Spots).ToList();
             RenderLayout();
-            RefreshStats(default(decimal?));
+            RefreshStats(null);
             UpdateStatusBar();
             ShowToast(lr.sr.hz() + spot.SpotId + lr.sr.W() + licensePlate + (string.IsNullOrEmpty(carModel) ? lr.sr.w() : lr.sr.an() + carModel + lr.sr.Cj()));
 
@@ -257,7 +256,7 @@ namespace ParkingManager
             // already downloading.
             if (!UpdateService.Instance.HasUpdate || UpdateService.Instance.UpdateReady || UpdateService.Instance.IsDownloading)
                 return;
-            await UpdateService.Instance.DownloadAsync(null, default(CancellationToken));
+            await UpdateService.Instance.DownloadAsync(null);
             RefreshUpdateIndicator();
         }
     }
