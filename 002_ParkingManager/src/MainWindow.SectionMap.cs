@@ -1114,8 +1114,7 @@ namespace ParkingManager
                     }
                 }
 
-                var keeps = GridViewUtils.RenderGridSections(ParkingCanvas, spot, _floors, _floorGridContainers);
-                _floorGridContainers = keeps;
+                _floorGridContainers = GridViewUtils.RenderGridSections(ParkingCanvas, spot, _floors, _floorGridContainers);
 
                 render.RefreshGridVisuals();
 
