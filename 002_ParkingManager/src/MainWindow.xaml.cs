@@ -238,9 +238,9 @@ namespace ParkingManager
                         }
                         catch (Exception payEx)
                         {
-                            string guidMsg = $"[Ödeme Yansıtma] ConfirmPayment tetikleme hatası: {payEx.Message}";
-                            DebugWindow.Log(guidMsg);
-                            LocalLogService.Add($"{LocalLogService.Warning} {guidMsg}");
+                            string message = $"[Ödeme Yansıtma] ConfirmPayment tetikleme hatası: {payEx.Message}";
+                            DebugWindow.Log(message);
+                            LocalLogService.Add($"{LocalLogService.Warning} {message}");
                         }
                     }
                 }
@@ -330,9 +330,9 @@ namespace ParkingManager
                         }
                         catch (Exception payEx)
                         {
-                            string guidMsg2 = $"[Pre-Pay] ConfirmPayment hatası: {payEx.Message}";
-                            DebugWindow.Log(guidMsg2);
-                            LocalLogService.Add($"{LocalLogService.Warning} {guidMsg2}");
+                            string message = $"[Pre-Pay] ConfirmPayment hatası: {payEx.Message}";
+                            DebugWindow.Log(message);
+                            LocalLogService.Add($"{LocalLogService.Warning} {message}");
                         }
                     }
                 }
@@ -418,7 +418,7 @@ namespace ParkingManager
         /// Only queues the request on the background PDF worker and returns a completed task.
         /// Printing happens later, so an error raised during generation is not caught here.
         /// </summary>
-        private System.Threading.Tasks.Task PrintReceiptPdfAsync(ParkingSpot spot, string plate, string model,
+        private Task PrintReceiptPdfAsync(ParkingSpot spot, string plate, string model,
     PaymentMethod method, SpotType rateType = SpotType.Standard,
     bool isDisabled = false, bool isSubscriber = false,
     string ownerName = "", string ownerTC = "", string ownerPhone = "", string ownerEmail = "",
@@ -465,7 +465,7 @@ namespace ParkingManager
             }
 
             DebugWindow.Log($"[DEBUG PDF] PrintReceiptPdf TAMAMLANDI - spotId={spot?.SpotId ?? "NULL"}");
-            return System.Threading.Tasks.Task.CompletedTask;
+            return Task.CompletedTask;
         }
 
         public void RefreshLayoutAndRevenue(decimal? revenue)
@@ -477,7 +477,7 @@ namespace ParkingManager
             RefreshStats(revenue);
         }
 
-        private void RefreshStats(System.Nullable<decimal> revenue = null)
+        private void RefreshStats(decimal? revenue = null)
         {
             int total = _allSpots.Count;
             int reserved = _allSpots.Count(s => IsReservedNotLate(s));
@@ -568,12 +568,12 @@ namespace ParkingManager
         {
             if (!LocalAppConfig.Instance.ToastNotificationsEnabled) return;
 
-            bool longParkBanC = SessionContext.Current.Settings?.LongParkingWarningEnabled ?? false;
+            bool longParkingWarning = SessionContext.Current.Settings?.LongParkingWarningEnabled ?? false;
             // Collects the ids of every spot currently counted as a late pickup. Only ids not yet
             // notified produce a toast, so each late spot is announced once while it stays late.
             var longSpots = _allSpots.Where(IsLatePickup).Select(s => s.SpotId).ToHashSet();
 
-            if (longParkBanC)
+            if (longParkingWarning)
             {
                 foreach (var spotId in longSpots.Except(_notifiedLongParkingSpots))
                 {
@@ -956,8 +956,6 @@ namespace ParkingManager
             UpdateSyncButton(false, online);
             UpdateStatusBar();
         }
-
-        private void SetOfflineMode(bool offline) => SetConnectionState(!offline);
 
         private void TogglePanel() =>
             StatsPanel.Visibility = StatsPanel.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using ParkingManagement.Shared.Requests.Spots;
@@ -15,8 +14,8 @@ namespace ParkingManager
     {
         private async void SyncNowButton_Click(object sender, RoutedEventArgs e)
         {
-            // The button stays disabled for the whole sync; line 49 re-enables it only while _isOfflineMode is
-            // false.
+            // The button stays disabled for the whole sync; the end of the handler re-enables it only
+            // while _isOfflineMode is false.
             BtnSyncNow.IsEnabled = false;
             SetSyncIndicator(true);
             int pendingCount = OfflineSyncService.GetPendingCount();
@@ -83,7 +82,7 @@ namespace ParkingManager
                 if (tenantId != null)
                     Task.Run(() => StartRealtime(tenantId));
                 if (_isOfflineMode)
-                    SetOfflineMode(false);
+                    SetConnectionState(true);
             }
 
             var pricing = pricingTask.Result;
@@ -140,7 +139,7 @@ namespace ParkingManager
             RefreshFloorTabs();
             _allSpots = _floors.SelectMany(floor => floor.Spots).ToList();
             RenderLayout();
-            RefreshStats(default(decimal?));
+            RefreshStats(null);
             UpdateStatusBar();
             ShowToast(lr.sr.hz() + spot.SpotId + lr.sr.W() + licensePlate + (string.IsNullOrEmpty(carModel) ? lr.sr.w() : lr.sr.an() + carModel + lr.sr.Cj()));
 
@@ -257,7 +256,7 @@ namespace ParkingManager
             // already downloading.
             if (!UpdateService.Instance.HasUpdate || UpdateService.Instance.UpdateReady || UpdateService.Instance.IsDownloading)
                 return;
-            await UpdateService.Instance.DownloadAsync(null, default(CancellationToken));
+            await UpdateService.Instance.DownloadAsync(null);
             RefreshUpdateIndicator();
         }
     }
