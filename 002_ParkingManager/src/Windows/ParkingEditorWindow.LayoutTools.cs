@@ -12,7 +12,7 @@ namespace ParkingManager.Windows;
 
 public partial class ParkingEditorWindow : Window
 {
-    private void L(object y, RoutedEventArgs z)
+    private void RenumberFloor_Click(object sender, RoutedEventArgs e)
     {
         // Renumbering works on the current floor only. It stops before the dialog opens when that
         // floor is missing or has no spots, which keeps the averages below from running on an
@@ -231,19 +231,19 @@ public partial class ParkingEditorWindow : Window
         SpotsChanged?.Invoke(GetAllSpots());
     }
 
-    private void UpdateSpotInfo(ParkingSpot y)
+    private void UpdateSpotInfo(ParkingSpot spot)
     {
         // Finds the element by reference to the spot object. If the spot has no element on the
         // canvas, nothing is redrawn.
-        UIElement uIElement = _elementMap.FirstOrDefault(kvp => kvp.Value == y).Key;
+        UIElement uIElement = _elementMap.FirstOrDefault(kvp => kvp.Value == spot).Key;
         if (uIElement == null)
         {
             return;
         }
-        UpdateSpotElement(uIElement, y);
+        UpdateSpotElement(uIElement, spot);
     }
 
-    private void l(object y, RoutedEventArgs z)
+    private void CircularLayout_Click(object sender, RoutedEventArgs e)
     {
         CircularLayoutDialog circularLayoutDialog = new CircularLayoutDialog();
         circularLayoutDialog.Owner = this;
@@ -344,7 +344,7 @@ public partial class ParkingEditorWindow : Window
                 // If an ID repeats one already on the floor, the old spot is replaced and its data
                 // carried over. Regenerating a layout therefore keeps owners, status and sessions
                 // for IDs that are reused.
-                A(parkingSpot, parkingFloor);
+                AddOrReplaceSpot(parkingSpot, parkingFloor);
                 _spotsOutsideRect.Add(parkingSpot);
                 num++;
             }
@@ -391,7 +391,7 @@ public partial class ParkingEditorWindow : Window
                     Type = spotType3,
                     IsEvCharging = (spotType3 == SpotType.EV)
                 };
-                A(parkingSpot, parkingFloor);
+                AddOrReplaceSpot(parkingSpot, parkingFloor);
                 _spotsInRect.Add(parkingSpot);
                 num++;
             }
@@ -405,48 +405,48 @@ public partial class ParkingEditorWindow : Window
     }
 
     /// <summary>
-    /// Adds y to floor z and to the canvas. Any existing spot with the same SpotId is removed from
+    /// Adds the spot to the floor and the canvas. Any existing spot with the same SpotId is removed from
     /// the floor, the canvas, the element map and both ring lists, after its API, status, owner,
-    /// vehicle and session fields are copied to y.
+    /// vehicle and session fields are copied to the new spot.
     /// </summary>
-    private void A(ParkingSpot y, ParkingFloor z)
+    private void AddOrReplaceSpot(ParkingSpot spot, ParkingFloor floor)
     {
         ParkingSpot oldSpot;
-        if ((oldSpot = z.Spots.FirstOrDefault(s => s.SpotId == y.SpotId)) != null)
+        if ((oldSpot = floor.Spots.FirstOrDefault(s => s.SpotId == spot.SpotId)) != null)
         {
-            y.ApiId = oldSpot.ApiId;
-            y.Status = oldSpot.Status;
-            y.Notes = oldSpot.Notes;
-            y.OwnerName = oldSpot.OwnerName;
-            y.OwnerPhone = oldSpot.OwnerPhone;
-            y.OwnerEmail = oldSpot.OwnerEmail;
-            y.LicensePlate = oldSpot.LicensePlate;
-            y.CarModel = oldSpot.CarModel;
-            y.ActiveSessionApiId = oldSpot.ActiveSessionApiId;
+            spot.ApiId = oldSpot.ApiId;
+            spot.Status = oldSpot.Status;
+            spot.Notes = oldSpot.Notes;
+            spot.OwnerName = oldSpot.OwnerName;
+            spot.OwnerPhone = oldSpot.OwnerPhone;
+            spot.OwnerEmail = oldSpot.OwnerEmail;
+            spot.LicensePlate = oldSpot.LicensePlate;
+            spot.CarModel = oldSpot.CarModel;
+            spot.ActiveSessionApiId = oldSpot.ActiveSessionApiId;
             UIElement uIElement = _elementMap.FirstOrDefault(kvp => kvp.Value.SpotId == oldSpot.SpotId).Key;
             if (uIElement != null)
             {
                 ParkingCanvas.Children.Remove(uIElement);
                 _elementMap.Remove(uIElement);
             }
-            z.Spots.Remove(oldSpot);
+            floor.Spots.Remove(oldSpot);
             _spotsInRect.Remove(oldSpot);
             _spotsOutsideRect.Remove(oldSpot);
         }
-        Grid spotElement = RenderSpot(y);
-        Canvas.SetLeft(spotElement, y.CanvasX);
-        Canvas.SetTop(spotElement, y.CanvasY);
+        Grid spotElement = RenderSpot(spot);
+        Canvas.SetLeft(spotElement, spot.CanvasX);
+        Canvas.SetTop(spotElement, spot.CanvasY);
         // Spots are drawn at z-index 10 so they sit above lower-layer canvas content.
         Panel.SetZIndex(spotElement, 10);
         ParkingCanvas.Children.Add(spotElement);
-        _elementMap[spotElement] = y;
-        z.Spots.Add(y);
+        _elementMap[spotElement] = spot;
+        floor.Spots.Add(spot);
         // Pressing on a spot records it as the element being dragged. The add-mode toggle clears
         // this state.
-        spotElement.MouseLeftButtonDown += (_, e) => OnSpotMouseDown(y, spotElement, e);
+        spotElement.MouseLeftButtonDown += (_, e) => OnSpotMouseDown(spot, spotElement, e);
     }
 
-    private void m(object y, RoutedEventArgs z)
+    private void ToggleAddMode_Click(object sender, RoutedEventArgs e)
     {
         // Toggling add mode also clears any spot that was being dragged, so a drag that started
         // before the switch doesn't carry over.
@@ -459,18 +459,18 @@ public partial class ParkingEditorWindow : Window
         TxtStatusBar.Text = (_addMode ? sr.da() : sr.dA());
     }
 
-    private void N(object y, RoutedEventArgs z)
+    private void ToggleGridStyle_Click(object sender, RoutedEventArgs e)
     {
         _denseGrid = !_denseGrid;
         BtnGridStyle.Content = (_denseGrid ? sr.db() : sr.dB());
-        ParkingCanvas.Background = (Brush)(_denseGrid ? H() : g());
+        ParkingCanvas.Background = _denseGrid ? CreateDenseGridBrush() : CreateGridBrush();
     }
 
     /// <summary>
     /// Background grid with 25-unit tiles and a thin, faint line. The tile size is in absolute
     /// units, so the grid doesn't stretch with the canvas size.
     /// </summary>
-    private static DrawingBrush g()
+    private static DrawingBrush CreateGridBrush()
     {
         GeometryDrawing val = new GeometryDrawing((Brush)new SolidColorBrush(Color.FromRgb(13, 13, 26)), new Pen((Brush)new SolidColorBrush(Color.FromRgb(26, 26, 46)), 0.5), (Geometry)new RectangleGeometry(new Rect(0.0, 0.0, 25.0, 25.0)));
         DrawingBrush val2 = new DrawingBrush();
@@ -485,7 +485,7 @@ public partial class ParkingEditorWindow : Window
     /// Denser background grid with 10-unit tiles and a brighter 1-unit line, shown while the
     /// alternate grid toggle is on.
     /// </summary>
-    private static DrawingBrush H()
+    private static DrawingBrush CreateDenseGridBrush()
     {
         GeometryDrawing val = new GeometryDrawing((Brush)new SolidColorBrush(Color.FromRgb(13, 13, 26)), new Pen((Brush)new SolidColorBrush(Color.FromRgb(60, 60, 120)), 1.0), (Geometry)new RectangleGeometry(new Rect(0.0, 0.0, 10.0, 10.0)));
         DrawingBrush val2 = new DrawingBrush();
@@ -499,17 +499,17 @@ public partial class ParkingEditorWindow : Window
     /// <summary>
     /// Zoom changes by 0.1 per click from the current level. Any limits are left to SetZoom.
     /// </summary>
-    private void n(object y, RoutedEventArgs z)
+    private void ZoomIn_Click(object sender, RoutedEventArgs e)
     {
         SetZoom(_gridSize + 0.1);
     }
 
-    private void O(object y, RoutedEventArgs z)
+    private void ZoomOut_Click(object sender, RoutedEventArgs e)
     {
         SetZoom(_gridSize - 0.1);
     }
 
-    private void o(object y, RoutedEventArgs z)
+    private void ResetZoom_Click(object sender, RoutedEventArgs e)
     {
         SetZoom(1.0);
     }
