@@ -37,7 +37,7 @@ public partial class ParkingEditorWindow : Window
         {
             Margin = new Thickness(16.0)
         };
-        Func<string, TextBlock> func = delegate(string t)
+        Func<string, TextBlock> makeLabel = delegate(string t)
         {
             TextBlock textBlock = new TextBlock();
             textBlock.Text = t;
@@ -46,18 +46,18 @@ public partial class ParkingEditorWindow : Window
             textBlock.Margin = new Thickness(0.0, 0.0, 0.0, 4.0);
             return textBlock;
         };
-        Func<string, TextBox> func2 = (string h) => new TextBox
+        Func<string, TextBox> makeTextBox = (string h) => new TextBox
         {
             Text = h,
             Margin = new Thickness(0.0, 0.0, 0.0, 10.0),
             Foreground = Brushes.White,
-            Background = (Brush)(object)new SolidColorBrush(Color.FromRgb(15, 52, 96)),
-            BorderBrush = (Brush)(object)new SolidColorBrush(Color.FromRgb(30, 60, 114))
+            Background = new SolidColorBrush(Color.FromRgb(15, 52, 96)),
+            BorderBrush = new SolidColorBrush(Color.FromRgb(30, 60, 114))
         };
-        stackPanel.Children.Add(func(sr.Dn()));
-        TextBox textBox = func2(sr.DO());
+        stackPanel.Children.Add(makeLabel(sr.Dn()));
+        TextBox textBox = makeTextBox(sr.DO());
         stackPanel.Children.Add(textBox);
-        stackPanel.Children.Add(func(sr.Do()));
+        stackPanel.Children.Add(makeLabel(sr.Do()));
         var comboBox = new ComboBox
         {
             Margin = new Thickness(0.0, 0.0, 0.0, 10.0)
@@ -73,7 +73,7 @@ public partial class ParkingEditorWindow : Window
         });
         comboBox.SelectedIndex = 0;
         stackPanel.Children.Add(comboBox);
-        stackPanel.Children.Add(func(sr.DQ()));
+        stackPanel.Children.Add(makeLabel(sr.DQ()));
         var comboBox2 = new ComboBox
         {
             Margin = new Thickness(0.0, 0.0, 0.0, 10.0)
@@ -111,14 +111,14 @@ public partial class ParkingEditorWindow : Window
         });
         prefixGrid.ColumnDefinitions.Add(new ColumnDefinition());
         StackPanel stackPanel2 = new StackPanel();
-        stackPanel2.Children.Add(func(sr.DS()));
-        TextBox firstPrefix = func2(sr.bV());
-        stackPanel2.Children.Add(firstPrefix);
+        stackPanel2.Children.Add(makeLabel(sr.DS()));
+        TextBox txtFirstPrefix = makeTextBox(sr.bV());
+        stackPanel2.Children.Add(txtFirstPrefix);
         Grid.SetColumn(stackPanel2, 0);
         prefixGrid.Children.Add(stackPanel2);
         StackPanel stackPanel3 = new StackPanel();
-        stackPanel3.Children.Add(func(sr.Ds()));
-        TextBox txtSecondPrefix = func2(sr.bv());
+        stackPanel3.Children.Add(makeLabel(sr.Ds()));
+        TextBox txtSecondPrefix = makeTextBox(sr.bv());
         stackPanel3.Children.Add(txtSecondPrefix);
         Grid.SetColumn(stackPanel3, 2);
         prefixGrid.Children.Add(stackPanel3);
@@ -147,11 +147,10 @@ public partial class ParkingEditorWindow : Window
         Button button2 = new Button();
         button2.Content = sr.Dt();
         button2.Width = 80.0;
-        button2.Background = (Brush)(object)Application.Current.Resources[sr.av()];
+        button2.Background = (Brush)Application.Current.Resources[sr.av()];
         button2.Foreground = Brushes.White;
         button2.BorderThickness = new Thickness(0.0);
         button2.Padding = new Thickness(10.0, 7.0, 10.0, 7.0);
-        Button cancelButton = button2;
         button.Click += delegate
         {
             window.DialogResult = true;
@@ -161,7 +160,7 @@ public partial class ParkingEditorWindow : Window
             window.Close();
         };
         stackPanel4.Children.Add(button);
-        stackPanel4.Children.Add(cancelButton);
+        stackPanel4.Children.Add(button2);
         stackPanel.Children.Add(stackPanel4);
         window.Content = stackPanel;
         if (window.ShowDialog() != true)
@@ -180,54 +179,54 @@ public partial class ParkingEditorWindow : Window
         bool usePrefix = checkBox.IsChecked == true;
         // A blank prefix box falls back to the same default text the box started with, rather than
         // to an empty prefix.
-        string firstPrefix2 = (string.IsNullOrWhiteSpace(firstPrefix.Text) ? sr.bV() : firstPrefix.Text.Trim());
+        string firstPrefix = (string.IsNullOrWhiteSpace(txtFirstPrefix.Text) ? sr.bV() : txtFirstPrefix.Text.Trim());
         string secondPrefix = (string.IsNullOrWhiteSpace(txtSecondPrefix.Text) ? sr.bv() : txtSecondPrefix.Text.Trim());
         List<ParkingSpot> allSpots = parkingFloor.Spots.ToList();
         // Centroid and mean rotation of all spots on the floor. The split into two blocks and the
         // ordering inside each block are both measured against these values.
-        double num = allSpots.Average((ParkingSpot s) => s.CanvasX);
-        double num2 = allSpots.Average((ParkingSpot s) => s.CanvasY);
-        double num3 = allSpots.Average((ParkingSpot s) => s.Rotation);
+        double centerX = allSpots.Average((ParkingSpot s) => s.CanvasX);
+        double centerY = allSpots.Average((ParkingSpot s) => s.CanvasY);
+        double meanRotation = allSpots.Average((ParkingSpot s) => s.Rotation);
 
         // Signed distance from the floor's centroid along the normal of the mean rotation.
         // Negative values form one block and zero or more form the other, so a spot on the axis
         // goes with the second. With a mean rotation of 0 this is just CanvasY minus the mean Y.
         double SideOf(ParkingSpot ps)
         {
-            double rad = num3 * Math.PI / 180.0;
-            return (ps.CanvasY - num2) * Math.Cos(rad) - (ps.CanvasX - num) * Math.Sin(rad);
+            double rad = meanRotation * Math.PI / 180.0;
+            return (ps.CanvasY - centerY) * Math.Cos(rad) - (ps.CanvasX - centerX) * Math.Sin(rad);
         }
 
         // Sorts a block by its projection onto the mean rotation axis. The first direction option
         // keeps ascending order and the other reverses it, so both blocks run the same way.
         List<ParkingSpot> OrderAlongAxis(List<ParkingSpot> block)
         {
-            double rad = num3 * Math.PI / 180.0;
-            IEnumerable<ParkingSpot> ordered = block.OrderBy(ps => (ps.CanvasX - num) * Math.Cos(rad) + (ps.CanvasY - num2) * Math.Sin(rad));
+            double rad = meanRotation * Math.PI / 180.0;
+            IEnumerable<ParkingSpot> ordered = block.OrderBy(ps => (ps.CanvasX - centerX) * Math.Cos(rad) + (ps.CanvasY - centerY) * Math.Sin(rad));
             return isSpiralStart ? ordered.ToList() : ordered.Reverse().ToList();
         }
 
-        List<ParkingSpot> list = allSpots.Where((ParkingSpot ps) => SideOf(ps) < 0.0).ToList();
-        List<ParkingSpot> list2 = allSpots.Where((ParkingSpot ps) => SideOf(ps) >= 0.0).ToList();
-        List<ParkingSpot> spots = OrderAlongAxis(list2);
-        List<ParkingSpot> spots2 = OrderAlongAxis(list);
+        List<ParkingSpot> negativeSide = allSpots.Where((ParkingSpot ps) => SideOf(ps) < 0.0).ToList();
+        List<ParkingSpot> positiveSide = allSpots.Where((ParkingSpot ps) => SideOf(ps) >= 0.0).ToList();
+        List<ParkingSpot> firstBlock = OrderAlongAxis(positiveSide);
+        List<ParkingSpot> secondBlock = OrderAlongAxis(negativeSide);
         // The two blocks get consecutive ranges. With start 1, 6 spots in the first block and 4 in
         // the second, the first block is numbered 1–6 and the second 7–10, or 5–10 and 1–4 when
         // the second block comes first.
-        int newOuterStart = (isTopBlockFirst ? startNumber : (startNumber + spots2.Count));
-        int newInnerStart = (isTopBlockFirst ? (startNumber + spots.Count) : startNumber);
+        int newOuterStart = (isTopBlockFirst ? startNumber : (startNumber + secondBlock.Count));
+        int newInnerStart = (isTopBlockFirst ? (startNumber + firstBlock.Count) : startNumber);
         // Every spot keeps its place in the list even when no prefix is used. The filter only
         // drops IDs that end up blank, so the reported count can be lower than the spot count.
-        var list3 = spots.Select((ParkingSpot s, int i) => (Spot: s, Id: usePrefix ? firstPrefix2 + (newOuterStart + i) : (newOuterStart + i).ToString()))
-            .Concat(spots2.Select((ParkingSpot s, int i) => (Spot: s, Id: usePrefix ? secondPrefix + (newInnerStart + i) : (newInnerStart + i).ToString())))
+        var renumbered = firstBlock.Select((ParkingSpot s, int i) => (Spot: s, Id: usePrefix ? firstPrefix + (newOuterStart + i) : (newOuterStart + i).ToString()))
+            .Concat(secondBlock.Select((ParkingSpot s, int i) => (Spot: s, Id: usePrefix ? secondPrefix + (newInnerStart + i) : (newInnerStart + i).ToString())))
             .Where(t => !string.IsNullOrWhiteSpace(t.Id))
             .ToList();
-        foreach (var item6 in list3)
+        foreach (var entry in renumbered)
         {
-            item6.Spot.SpotId = item6.Id;
-            UpdateSpotInfo(item6.Spot);
+            entry.Spot.SpotId = entry.Id;
+            UpdateSpotInfo(entry.Spot);
         }
-        TxtStatusBar.Text = $"{sr.DL()}{list3.Count}{sr.DU()}";
+        TxtStatusBar.Text = $"{sr.DL()}{renumbered.Count}{sr.DU()}";
         SpotsChanged?.Invoke(GetAllSpots());
     }
 
@@ -247,18 +246,17 @@ public partial class ParkingEditorWindow : Window
     {
         CircularLayoutDialog circularLayoutDialog = new CircularLayoutDialog();
         circularLayoutDialog.Owner = this;
-        CircularLayoutDialog circularLayoutDialog2 = circularLayoutDialog;
-        if (circularLayoutDialog2.ShowDialog() != true)
+        if (circularLayoutDialog.ShowDialog() != true)
         {
             return;
         }
-        CircularLayoutParams @params = circularLayoutDialog2.Params;
+        CircularLayoutParams @params = circularLayoutDialog.Params;
         ParkingFloor parkingFloor = _floors.FirstOrDefault(IsCurrentFloor1);
         if (parkingFloor == null)
         {
             return;
         }
-        int num = 0;
+        int created = 0;
         TxtStatusBar.Text = sr.Du();
         _spotsInRect.Clear();
         _spotsOutsideRect.Clear();
@@ -267,141 +265,135 @@ public partial class ParkingEditorWindow : Window
         _sectionAnchor = new SectionAnchor(@params.CenterX, @params.CenterY, @params.FlipTopSpots);
         // Marker radii are ring centrelines. The outer ring is SpiralRadius + InnerDepth + RowGap
         // + OuterDepth/2, and the inner ring is 0 when there are no inner spots.
-        double num2 = @params.SpiralRadius + @params.InnerDepth + @params.RowGap + @params.OuterDepth / 2.0;
-        double num3 = ((@params.InnerCount > 0) ? (@params.SpiralRadius + @params.InnerDepth / 2.0) : 0.0);
+        double markerOuterRadius = @params.SpiralRadius + @params.InnerDepth + @params.RowGap + @params.OuterDepth / 2.0;
+        double markerInnerRadius = @params.InnerCount > 0 ? @params.SpiralRadius + @params.InnerDepth / 2.0 : 0.0;
         parkingFloor.Shapes.RemoveAll(gd => gd.ShapeType == sr.DV());
         parkingFloor.Shapes.Add(new CanvasShape
         {
             ShapeType = sr.DV(),
             X = @params.CenterX,
             Y = @params.CenterY,
-            Content = $"{(@params.FlipTopSpots ? sr.cL() : sr.ck())}{sr.Dv()}{num2.ToString(sr.DW())}{sr.Dv()}{num3.ToString(sr.DW())}",
+            Content = $"{(@params.FlipTopSpots ? sr.cL() : sr.ck())}{sr.Dv()}{markerOuterRadius.ToString(sr.DW())}{sr.Dv()}{markerInnerRadius.ToString(sr.DW())}",
             Floor = _currentFloor
         });
-        int num4 = @params.StartNumber;
+        int outerStart = @params.StartNumber;
         // The outer ring gets the first range when OuterFirst is set, and the inner ring gets it
         // otherwise. With start 1, 12 outer and 8 inner spots, outer is 1–12 and inner 13–20, or
         // inner 1–8 and outer 9–20.
-        int num5 = (@params.OuterFirst ? (@params.StartNumber + @params.OuterCount) : @params.StartNumber);
+        int innerStart = @params.OuterFirst ? @params.StartNumber + @params.OuterCount : @params.StartNumber;
         if (@params.OuterFirst)
         {
-            num5 = @params.StartNumber + @params.OuterCount;
+            innerStart = @params.StartNumber + @params.OuterCount;
         }
         else
         {
-            num5 = @params.StartNumber;
-            num4 = @params.StartNumber + @params.InnerCount;
+            innerStart = @params.StartNumber;
+            outerStart = @params.StartNumber + @params.InnerCount;
         }
-        double num6 = ((!@params.ClockWise) ? (-1.0) : 1.0);
+        double direction = @params.ClockWise ? 1.0 : -1.0;
         if (@params.OuterCount > 0)
         {
-            double num7 = @params.SpiralRadius + @params.InnerDepth + @params.RowGap + @params.OuterDepth / 2.0;
+            double outerRadius = @params.SpiralRadius + @params.InnerDepth + @params.RowGap + @params.OuterDepth / 2.0;
             // Spot width is 85% of the arc length for each spot, which leaves gaps between them.
             // With radius 100 and 20 spots: 2π·100/20·0.85 ≈ 26.7.
-            double num8 = 6.283185307179586 * num7 / (double)@params.OuterCount * 0.85;
-            double depth = @params.OuterDepth;
+            double outerSpotWidth = 2 * Math.PI * outerRadius / @params.OuterCount * 0.85;
+            double outerDepth = @params.OuterDepth;
             for (int i = 0; i < @params.OuterCount; i++)
             {
-                double num9 = @params.OuterStartAngle + num6 * 360.0 * (double)i / (double)@params.OuterCount;
-                double num10 = num9 * 3.141592653589793 / 180.0;
-                double num11 = @params.CenterX + num7 * Math.Cos(num10);
-                double num12 = @params.CenterY + num7 * Math.Sin(num10);
+                double angleDeg = @params.OuterStartAngle + direction * 360.0 * i / @params.OuterCount;
+                double angleRad = angleDeg * Math.PI / 180.0;
+                double spotCenterX = @params.CenterX + outerRadius * Math.Cos(angleRad);
+                double spotCenterY = @params.CenterY + outerRadius * Math.Sin(angleRad);
                 // Outer spots are rotated 90° from the radial angle and inner spots are rotated
                 // the other way. When flipping is on, any spot whose rotation, as normalised by
                 // CircularLayoutDialog.NormAngle, is beyond ±90° is turned a further 180° so it
                 // doesn't read upside down.
-                double num13 = num9 - 90.0;
-                if (@params.FlipTopSpots && Math.Abs(CircularLayoutDialog.NormAngle(num13)) > 90.0)
+                double rotation = angleDeg - 90.0;
+                if (@params.FlipTopSpots && Math.Abs(CircularLayoutDialog.NormAngle(rotation)) > 90.0)
                 {
-                    num13 += 180.0;
+                    rotation += 180.0;
                 }
-                string text;
+                string spotId;
                 if (!@params.UsePrefix)
                 {
-                    int num14 = num4 + i;
-                    text = num14.ToString(sr.Dw());
+                    int number = outerStart + i;
+                    spotId = number.ToString(sr.Dw());
                 }
                 else
                 {
-                    int num14 = num4 + i;
-                    text = @params.OuterPrefix + num14.ToString(sr.Dw());
+                    int number = outerStart + i;
+                    spotId = @params.OuterPrefix + number.ToString(sr.Dw());
                 }
-                string text2 = text;
                 SpotType spotType = @params.SpotType;
-                SpotType spotType2 = spotType;
                 ParkingSpot parkingSpot = new ParkingSpot
                 {
-                    SpotId = text2,
-                    CanvasX = num11 - num8 / 2.0,
-                    CanvasY = num12 - depth / 2.0,
-                    Width = num8,
-                    Height = depth,
-                    Rotation = num13,
+                    SpotId = spotId,
+                    CanvasX = spotCenterX - outerSpotWidth / 2.0,
+                    CanvasY = spotCenterY - outerDepth / 2.0,
+                    Width = outerSpotWidth,
+                    Height = outerDepth,
+                    Rotation = rotation,
                     Floor = _currentFloor,
-                    Type = spotType2,
-                    IsEvCharging = (spotType2 == SpotType.EV)
+                    Type = spotType,
+                    IsEvCharging = spotType == SpotType.EV
                 };
                 // If an ID repeats one already on the floor, the old spot is replaced and its data
                 // carried over. Regenerating a layout therefore keeps owners, status and sessions
                 // for IDs that are reused.
                 AddOrReplaceSpot(parkingSpot, parkingFloor);
                 _spotsOutsideRect.Add(parkingSpot);
-                num++;
+                created++;
             }
         }
         if (@params.InnerCount > 0)
         {
-            double num15 = @params.SpiralRadius + @params.InnerDepth / 2.0;
-            double num16 = 6.283185307179586 * num15 / (double)@params.InnerCount * 0.85;
-            double depth2 = @params.InnerDepth;
+            double innerRadius = @params.SpiralRadius + @params.InnerDepth / 2.0;
+            double innerSpotWidth = 2 * Math.PI * innerRadius / @params.InnerCount * 0.85;
+            double innerDepth = @params.InnerDepth;
             for (int i = 0; i < @params.InnerCount; i++)
             {
-                double num17 = @params.InnerStartAngle + num6 * 360.0 * (double)i / (double)@params.InnerCount;
-                double num18 = num17 * 3.141592653589793 / 180.0;
-                double num19 = @params.CenterX + num15 * Math.Cos(num18);
-                double num20 = @params.CenterY + num15 * Math.Sin(num18);
-                double num21 = num17 + 90.0;
-                if (@params.FlipTopSpots && Math.Abs(CircularLayoutDialog.NormAngle(num21)) > 90.0)
+                double angleDeg = @params.InnerStartAngle + direction * 360.0 * i / @params.InnerCount;
+                double angleRad = angleDeg * Math.PI / 180.0;
+                double spotCenterX = @params.CenterX + innerRadius * Math.Cos(angleRad);
+                double spotCenterY = @params.CenterY + innerRadius * Math.Sin(angleRad);
+                double rotation = angleDeg + 90.0;
+                if (@params.FlipTopSpots && Math.Abs(CircularLayoutDialog.NormAngle(rotation)) > 90.0)
                 {
-                    num21 += 180.0;
+                    rotation += 180.0;
                 }
-                string text;
+                string spotId;
                 if (!@params.UsePrefix)
                 {
-                    int num14 = num5 + i;
-                    text = num14.ToString(sr.Dw());
+                    int number = innerStart + i;
+                    spotId = number.ToString(sr.Dw());
                 }
                 else
                 {
-                    int num14 = num5 + i;
-                    text = @params.InnerPrefix + num14.ToString(sr.Dw());
+                    int number = innerStart + i;
+                    spotId = @params.InnerPrefix + number.ToString(sr.Dw());
                 }
-                string text3 = text;
                 SpotType spotType = @params.SpotType;
-                SpotType spotType3 = spotType;
                 ParkingSpot parkingSpot = new ParkingSpot
                 {
-                    SpotId = text3,
-                    CanvasX = num19 - num16 / 2.0,
-                    CanvasY = num20 - depth2 / 2.0,
-                    Width = num16,
-                    Height = depth2,
-                    Rotation = num21,
+                    SpotId = spotId,
+                    CanvasX = spotCenterX - innerSpotWidth / 2.0,
+                    CanvasY = spotCenterY - innerDepth / 2.0,
+                    Width = innerSpotWidth,
+                    Height = innerDepth,
+                    Rotation = rotation,
                     Floor = _currentFloor,
-                    Type = spotType3,
-                    IsEvCharging = (spotType3 == SpotType.EV)
+                    Type = spotType,
+                    IsEvCharging = spotType == SpotType.EV
                 };
                 AddOrReplaceSpot(parkingSpot, parkingFloor);
                 _spotsInRect.Add(parkingSpot);
-                num++;
+                created++;
             }
         }
         TransformBorder.Visibility = Visibility.Visible;
-        TxtStatusBar.Text = $"{sr.DX()}{num}{sr.Dx()}";
+        TxtStatusBar.Text = $"{sr.DX()}{created}{sr.Dx()}";
         SpotsChanged?.Invoke(GetAllSpots());
-        AuditAction auditAction = AuditAction.SpotAdded;
-        string details = sr.w();
-        LogAudit(auditAction, details, $"{sr.DY()}{num}{sr.Dy()}{_currentFloor}");
+        LogAudit(AuditAction.SpotAdded, sr.w(), $"{sr.DY()}{created}{sr.Dy()}{_currentFloor}");
     }
 
     /// <summary>
@@ -472,13 +464,13 @@ public partial class ParkingEditorWindow : Window
     /// </summary>
     private static DrawingBrush CreateGridBrush()
     {
-        GeometryDrawing val = new GeometryDrawing((Brush)new SolidColorBrush(Color.FromRgb(13, 13, 26)), new Pen((Brush)new SolidColorBrush(Color.FromRgb(26, 26, 46)), 0.5), (Geometry)new RectangleGeometry(new Rect(0.0, 0.0, 25.0, 25.0)));
-        DrawingBrush val2 = new DrawingBrush();
-        val2.TileMode = TileMode.Tile;
-        val2.Viewport = new Rect(0.0, 0.0, 25.0, 25.0);
-        val2.ViewportUnits = BrushMappingMode.Absolute;
-        val2.Drawing = (Drawing)(object)val;
-        return val2;
+        GeometryDrawing tile = new GeometryDrawing(new SolidColorBrush(Color.FromRgb(13, 13, 26)), new Pen(new SolidColorBrush(Color.FromRgb(26, 26, 46)), 0.5), new RectangleGeometry(new Rect(0.0, 0.0, 25.0, 25.0)));
+        DrawingBrush brush = new DrawingBrush();
+        brush.TileMode = TileMode.Tile;
+        brush.Viewport = new Rect(0.0, 0.0, 25.0, 25.0);
+        brush.ViewportUnits = BrushMappingMode.Absolute;
+        brush.Drawing = tile;
+        return brush;
     }
 
     /// <summary>
@@ -487,13 +479,13 @@ public partial class ParkingEditorWindow : Window
     /// </summary>
     private static DrawingBrush CreateDenseGridBrush()
     {
-        GeometryDrawing val = new GeometryDrawing((Brush)new SolidColorBrush(Color.FromRgb(13, 13, 26)), new Pen((Brush)new SolidColorBrush(Color.FromRgb(60, 60, 120)), 1.0), (Geometry)new RectangleGeometry(new Rect(0.0, 0.0, 10.0, 10.0)));
-        DrawingBrush val2 = new DrawingBrush();
-        val2.TileMode = TileMode.Tile;
-        val2.Viewport = new Rect(0.0, 0.0, 10.0, 10.0);
-        val2.ViewportUnits = BrushMappingMode.Absolute;
-        val2.Drawing = (Drawing)(object)val;
-        return val2;
+        GeometryDrawing tile = new GeometryDrawing(new SolidColorBrush(Color.FromRgb(13, 13, 26)), new Pen(new SolidColorBrush(Color.FromRgb(60, 60, 120)), 1.0), new RectangleGeometry(new Rect(0.0, 0.0, 10.0, 10.0)));
+        DrawingBrush brush = new DrawingBrush();
+        brush.TileMode = TileMode.Tile;
+        brush.Viewport = new Rect(0.0, 0.0, 10.0, 10.0);
+        brush.ViewportUnits = BrushMappingMode.Absolute;
+        brush.Drawing = tile;
+        return brush;
     }
 
     /// <summary>
