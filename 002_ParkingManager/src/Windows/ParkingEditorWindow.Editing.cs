@@ -15,11 +15,6 @@ namespace ParkingManager.Windows;
 
 public partial class ParkingEditorWindow : Window
 {
-    private async void StartPrimaryTask()
-    {
-        await UndoAsync();
-    }
-
     private async Task HandleCanvasMouseDownAsync(MouseButtonEventArgs e)
     {
         Point p = e.GetPosition(ParkingCanvas);
@@ -205,11 +200,6 @@ public partial class ParkingEditorWindow : Window
         UpdateUndoRedoState();
         await SaveSpotAsync(move.Spot);
         TxtStatusBar.Text = lr.sr.JO() + move.Spot.SpotId + lr.sr.Jo() + move.NewX.ToString(lr.sr.aS()) + lr.sr.@do() + move.NewY.ToString(lr.sr.aS()) + lr.sr.JP();
-    }
-
-    private async void StartSecondaryTask()
-    {
-        await RestoreMoveAsync();
     }
 
     private async void RenameFloor_Click(object sender, RoutedEventArgs e)
