@@ -188,7 +188,7 @@ public partial class ParkingEditorWindow : Window
     /// <summary>Removes the current floor's entrance marks that contain the point and saves the floor's shapes.</summary>
     private void DeleteEntrance(Point pos)
     {
-        ParkingFloor? floor = _floors.FirstOrDefault(IsCurrentFloor1);
+        ParkingFloor? floor = _floors.FirstOrDefault(IsCurrentFloor);
         int removed = floor?.Shapes.RemoveAll(s => IsEntranceOnCurrentFloor(s)
             && pos.X >= s.X && pos.X <= s.X + s.Width && pos.Y >= s.Y && pos.Y <= s.Y + s.Height) ?? 0;
         if (removed > 0)

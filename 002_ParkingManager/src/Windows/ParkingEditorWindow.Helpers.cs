@@ -9,17 +9,7 @@ namespace ParkingManager.Windows;
 
 public partial class ParkingEditorWindow : Window
 {
-    private bool IsCurrentFloor1(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
-    private bool IsCurrentFloor2(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
-    private bool IsCurrentFloor3(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
-    private bool IsCurrentFloor4(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
-    private bool IsCurrentFloor5(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
-    private bool IsCurrentFloor6(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
+    private bool IsCurrentFloor(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
     private bool IsOnCurrentFloor(KeyValuePair<UIElement, ParkingSpot> entry) => entry.Value.Floor == this._currentFloor;
 
@@ -30,8 +20,6 @@ public partial class ParkingEditorWindow : Window
     /// Unsaved spots never count as renamed.
     /// </summary>
     private bool HasRenamedSpotId(ParkingSpot spot) => spot.ApiId.HasValue && this._apiSpotIds.TryGetValue(spot.ApiId.Value, out string? origId) && origId != spot.SpotId;
-
-    private bool IsCurrentFloor7(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
     private void SetZoom(double zoom)
     {
@@ -68,8 +56,6 @@ public partial class ParkingEditorWindow : Window
         return this._gridVisible ? Math.Round(value / 10.0) * 10.0 : value;
     }
 
-    private bool IsCurrentFloor8(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
     private record SnapPoint(double X, double Y, bool IsSnapped);
 
     private static partial class Selectors
@@ -79,18 +65,16 @@ public partial class ParkingEditorWindow : Window
 
         internal static ParkingFloor FirstOfGroup(IGrouping<string, ParkingFloor> group) => group.First();
 
-        internal static IEnumerable<ParkingSpot> SpotsOfFloor1(ParkingFloor floor) => floor.Spots;
+        internal static IEnumerable<ParkingSpot> SpotsOfFloor(ParkingFloor floor) => floor.Spots;
 
         internal static int SpotNumber(ParkingSpot spot) =>
             int.TryParse(spot.SpotId.TrimStart('P', 'p'), out int number) ? number : 0;
-
-        internal static IEnumerable<ParkingSpot> SpotsOfFloor2(ParkingFloor floor) => floor.Spots;
 
         internal static bool HasApiId(ParkingSpot spot) => spot.ApiId.HasValue;
 
         internal static string FloorName(ParkingFloor floor) => floor.Name;
 
-        internal static int FloorNumberOf1(ParkingFloor floor) => floor.FloorNumber;
+        internal static int FloorNumberOf(ParkingFloor floor) => floor.FloorNumber;
 
         internal static bool IsEntrance(CanvasShape shape) => shape.ShapeType == "Entrance";
 
@@ -99,9 +83,5 @@ public partial class ParkingEditorWindow : Window
             floor.Spots.Clear();
             floor.Shapes.Clear();
         }
-
-        internal static IEnumerable<ParkingSpot> SpotsOfFloor3(ParkingFloor floor) => floor.Spots;
-
-        internal static int FloorNumberOf2(ParkingFloor floor) => floor.FloorNumber;
     }
 }

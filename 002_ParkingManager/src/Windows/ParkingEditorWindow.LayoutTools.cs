@@ -251,7 +251,7 @@ public partial class ParkingEditorWindow : Window
             return;
         }
         CircularLayoutParams @params = circularLayoutDialog.Params;
-        ParkingFloor parkingFloor = _floors.FirstOrDefault(IsCurrentFloor1);
+        ParkingFloor parkingFloor = _floors.FirstOrDefault(IsCurrentFloor);
         if (parkingFloor == null)
         {
             return;

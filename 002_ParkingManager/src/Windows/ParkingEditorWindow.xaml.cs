@@ -254,7 +254,7 @@ namespace ParkingManager.Windows
         /// </summary>
         private void DeleteFloor_Click(object sender, RoutedEventArgs e)
         {
-            var floor = _floors.FirstOrDefault(IsCurrentFloor1);
+            var floor = _floors.FirstOrDefault(IsCurrentFloor);
             if (floor == null || _floors.Count < 2) return;
             if (floor.ApiId is Guid apiId) _deletedFloorApiIds.Add(apiId);
             _floors.Remove(floor);
