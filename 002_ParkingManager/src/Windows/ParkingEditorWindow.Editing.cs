@@ -19,8 +19,8 @@ public partial class ParkingEditorWindow : Window
     {
         Point p = e.GetPosition(ParkingCanvas);
         HitTestResult hitTestResult = VisualTreeHelper.HitTest(ParkingCanvas, p);
-        // Clicks on rectangles held in _gridRectangles are ignored before any selection changes.
-        if (hitTestResult?.VisualHit is Rectangle rectangle && _gridRectangles.Contains(rectangle))
+        // Clicks on rectangles held in _resizeHandles are ignored before any selection changes.
+        if (hitTestResult?.VisualHit is Rectangle rectangle && _resizeHandles.Contains(rectangle))
         {
             return;
         }
@@ -29,8 +29,8 @@ public partial class ParkingEditorWindow : Window
         {
             UIElement uIElement = FindCanvasChild(hit);
             // Hits are resolved with FindCanvasChild(hit) first, so a child shape of an element
-            // listed in _gridRectangles is ignored too.
-            if (Enumerable.Contains(_gridRectangles, uIElement))
+            // listed in _resizeHandles is ignored too.
+            if (Enumerable.Contains(_resizeHandles, uIElement))
             {
                 return;
             }

@@ -25,16 +25,16 @@ public partial class ParkingEditorWindow : Window
     {
         // Clamps the zoom factor to the range 0.3 to 3.0, so a request of 5.0 becomes 3.0 and one
         // of 0.1 becomes 0.3.
-        this._gridSize = Math.Max(0.3, Math.Min(3.0, zoom));
-        this.ParkingCanvas.RenderTransform = new ScaleTransform(this._gridSize, this._gridSize);
+        this._zoom = Math.Max(0.3, Math.Min(3.0, zoom));
+        this.ParkingCanvas.RenderTransform = new ScaleTransform(this._zoom, this._zoom);
         // Resizes the canvas along with the render transform so the layout grows to match the
         // scaled drawing, which keeps scrolling in step with it. At 1.5 the canvas is 1800 by
         // 1200.
-        this.ParkingCanvas.Width = 1200 * this._gridSize;
-        this.ParkingCanvas.Height = 800 * this._gridSize;
+        this.ParkingCanvas.Width = 1200 * this._zoom;
+        this.ParkingCanvas.Height = 800 * this._zoom;
 
         // Shows the zoom as a whole percentage, so 0.75 reads "75%".
-        this.TxtZoom.Text = $"{this._gridSize * 100:0}%";
+        this.TxtZoom.Text = $"{this._zoom * 100:0}%";
     }
 
     private bool IsOnCurrentFloor(CanvasShape shape) => shape.Floor == this._currentFloor;
@@ -46,14 +46,14 @@ public partial class ParkingEditorWindow : Window
     private void SnappingCheckBox_Changed(object sender, RoutedEventArgs e)
     {
         // An indeterminate or unset check box counts as snapping off.
-        this._gridVisible = this.ChkShowGrid.IsChecked.GetValueOrDefault();
+        this._snapToGrid = this.ChkSnapToGrid.IsChecked.GetValueOrDefault();
     }
 
     private double Snap(double value)
     {
         // Rounds to the nearest multiple of 10 only while snapping is on, so 47 becomes 50 and 44
         // becomes 40.
-        return this._gridVisible ? Math.Round(value / 10.0) * 10.0 : value;
+        return this._snapToGrid ? Math.Round(value / GridCellSize) * GridCellSize : value;
     }
 
     private record SnapPoint(double X, double Y, bool IsSnapped);

@@ -493,12 +493,12 @@ public partial class ParkingEditorWindow : Window
     /// </summary>
     private void ZoomIn_Click(object sender, RoutedEventArgs e)
     {
-        SetZoom(_gridSize + 0.1);
+        SetZoom(_zoom + 0.1);
     }
 
     private void ZoomOut_Click(object sender, RoutedEventArgs e)
     {
-        SetZoom(_gridSize - 0.1);
+        SetZoom(_zoom - 0.1);
     }
 
     private void ResetZoom_Click(object sender, RoutedEventArgs e)

@@ -262,25 +262,25 @@ public partial class ParkingEditorWindow : Window
             Panel.SetZIndex(handle, 100);
             handle.MouseLeftButtonDown += Handle_MouseLeftButtonDown;
             ParkingCanvas.Children.Add(handle);
-            _gridRectangles.Add(handle);
+            _resizeHandles.Add(handle);
         }
     }
 
     private void ClearHandles()
     {
-        foreach (var h in _gridRectangles)
+        foreach (var h in _resizeHandles)
         {
             // The handler is detached before removal, so cleared handles do not keep a
             // subscription to this window.
             h.MouseLeftButtonDown -= Handle_MouseLeftButtonDown;
             ParkingCanvas.Children.Remove(h);
         }
-        _gridRectangles.Clear();
+        _resizeHandles.Clear();
     }
 
     private void RepositionHandles()
     {
-        if (clickedUIElement is not FrameworkElement fe || _gridRectangles.Count == 0) return;
+        if (clickedUIElement is not FrameworkElement fe || _resizeHandles.Count == 0) return;
         double l = Canvas.GetLeft(clickedUIElement), t = Canvas.GetTop(clickedUIElement);
         double w = fe.Width, h = fe.Height;
         (double x, double y)[] pts =
@@ -289,10 +289,10 @@ public partial class ParkingEditorWindow : Window
             (l+w-4, t+h/2-4), (l+w-4, t+h-4), (l+w/2-4, t+h-4),
             (l-4, t+h-4), (l-4, t+h/2-4)
         ];
-        for (int i = 0; i < _gridRectangles.Count && i < pts.Length; i++)
+        for (int i = 0; i < _resizeHandles.Count && i < pts.Length; i++)
         {
-            Canvas.SetLeft(_gridRectangles[i], pts[i].x);
-            Canvas.SetTop( _gridRectangles[i], pts[i].y);
+            Canvas.SetLeft(_resizeHandles[i], pts[i].x);
+            Canvas.SetTop( _resizeHandles[i], pts[i].y);
         }
     }
 

@@ -61,12 +61,12 @@ namespace ParkingManager.Windows
 
         // ── Spot numbering ───────────────────────────────────────────────
         private int _nextSpotNumber = 1;
-        private double _gridSize = 1.0;
-        private bool _gridVisible = true;
+        private double _zoom = 1.0;
+        private bool _snapToGrid = true;
         private const double GridCellSize = 10d;
 
         // ── Grid ──────────────────────────────────────────────────────────
-        private readonly List<MediaRectangle> _gridRectangles = new List<MediaRectangle>();
+        private readonly List<MediaRectangle> _resizeHandles = new List<MediaRectangle>();
         private bool _isPanning;
 
         private string _currentUser = "SYSTEM";
