@@ -390,7 +390,7 @@ public partial class ParkingEditorWindow : Window
                 created++;
             }
         }
-        TransformBorder.Visibility = Visibility.Visible;
+        SpotGroupsPanel.Visibility = Visibility.Visible;
         TxtStatusBar.Text = $"{sr.DX()}{created}{sr.Dx()}";
         SpotsChanged?.Invoke(GetAllSpots());
         LogAudit(AuditAction.SpotAdded, sr.w(), $"{sr.DY()}{created}{sr.Dy()}{_currentFloor}");

@@ -351,7 +351,7 @@ public partial class ParkingEditorWindow : Window
     private void NumberFirstGroup_Click(object s, RoutedEventArgs e)
     {
         // Non-numeric, zero and negative start numbers are rejected before any label is touched.
-        if (!int.TryParse(SecScaleX.Text, out int startNumber) || startNumber < 1)
+        if (!int.TryParse(TxtFirstGroupStart.Text, out int startNumber) || startNumber < 1)
         {
             TxtStatusBar.Text = BackToBack.DJ();
             return;
@@ -361,7 +361,7 @@ public partial class ParkingEditorWindow : Window
 
     private void NumberSecondGroup_Click(object s, RoutedEventArgs e)
     {
-        if (!int.TryParse(CandidateSpot.Text, out int startNumber) || startNumber < 1)
+        if (!int.TryParse(TxtSecondGroupStart.Text, out int startNumber) || startNumber < 1)
         {
             TxtStatusBar.Text = BackToBack.DJ();
             return;

@@ -275,7 +275,7 @@ namespace ParkingManager.Windows
             _spotsInRect.Clear();
             _spotsOutsideRect.Clear();
             _sectionAnchor = null;
-            TransformBorder.Visibility = Visibility.Collapsed;
+            SpotGroupsPanel.Visibility = Visibility.Collapsed;
             var currentFloor = _floors.FirstOrDefault(f=> f.FloorNumber == _currentFloor);
             if (currentFloor == null)
             {
@@ -287,7 +287,7 @@ namespace ParkingManager.Windows
 
         /// <summary>
         /// Recomputes which current-floor spots lie inside or outside the section line from the
-        /// first Section shape; TransformBorder stays hidden unless there is a section and at least
+        /// first Section shape; SpotGroupsPanel stays hidden unless there is a section and at least
         /// one spot.
         /// </summary>
         private void RefreshSectionSpots()
@@ -296,7 +296,7 @@ namespace ParkingManager.Windows
             _spotsInRect.Clear();
             _spotsOutsideRect.Clear();
             _sectionAnchor = null;
-            TransformBorder.Visibility = Visibility.Collapsed;
+            SpotGroupsPanel.Visibility = Visibility.Collapsed;
             var currentFloor = _floors.FirstOrDefault(f => f.FloorNumber == _currentFloor);
             if (currentFloor == null)
             {
@@ -368,7 +368,7 @@ namespace ParkingManager.Windows
                         _spotsOutsideRect.Add(spot);
                 }
             }
-            TransformBorder.Visibility = Visibility.Visible;
+            SpotGroupsPanel.Visibility = Visibility.Visible;
         }
 
         #region Visibility management
@@ -402,7 +402,7 @@ namespace ParkingManager.Windows
         {
             // Every tool button is reset to ToolBtn before the active one gets ToolBtnActive, so
             // only one looks active.
-            foreach (var b in new[] { BtnModeSpot, BtnModeSection, BtnModeEntrance, BtnModeExit, BtnModeGate, BtnModeLane, BtnModeUturn, BtnModeFloor, BtnModeWall, BtnModeDrag, BtnModeLabel, BtnModeSelect })
+            foreach (var b in new[] { BtnModeSpot, BtnModeArea, BtnModeRemoveEntrance, BtnModeDisabled, BtnModeVip, BtnModeVip2, BtnModeDisabled2, BtnModeRectangle, BtnModeLine, BtnModeEv, BtnModeEllipse, BtnModeSelect })
                 b.Style = (Style)Application.Current.Resources["ToolBtn"];
             active.Style = (Style)Application.Current.Resources["ToolBtnActive"];
         }
