@@ -4,20 +4,20 @@ namespace ParkingManager.Windows;
 /// Tool keys of the layout editor: the Tag of each mode button and the cases of its canvas click.
 /// The default placement mode (<see cref="ShapeType.Spot"/>) is the standard-spot tool.
 /// </summary>
-internal static class StrTypes
+internal static class ToolKeys
 {
-    public const string s = nameof(s);
-    public const string b = nameof(ShapeType.Spot);
-    public const string l = nameof(l);
-    public const string u = nameof(u);
-    public const string c = nameof(c);
-    public const string d = nameof(d);
-    public const string f = nameof(f);
-    public const string e = nameof(e);
-    public const string n = nameof(n);
-    public const string r = nameof(r);
-    public const string o = nameof(o);
-    public const string t = nameof(t);
+    public const string Select = "s";
+    public const string Spot = nameof(ShapeType.Spot);
+    public const string DisabledSpot = "l";
+    public const string VipSpot = "u";
+    public const string VipSpot2 = "c";
+    public const string DisabledSpot2 = "d";
+    public const string EvSpot = "f";
+    public const string RemoveEntrance = "e";
+    public const string Area = "n";
+    public const string Rectangle = "r";
+    public const string Ellipse = "o";
+    public const string Line = "t";
 }
 
 /// <summary>Placement mode of the layout editor.</summary>

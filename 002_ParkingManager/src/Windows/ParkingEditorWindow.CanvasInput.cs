@@ -55,31 +55,31 @@ public partial class ParkingEditorWindow : Window
 
         switch (_placementMode)
         {
-            case StrTypes.s:
+            case ToolKeys.Select:
                 await HandleCanvasMouseDownAsync(e);
                 break;
-            case StrTypes.l:
+            case ToolKeys.DisabledSpot:
                 await AddSpotAt(_last, SpotType.Disabled);
                 break;
-            case StrTypes.b:
+            case ToolKeys.Spot:
                 await AddSpotAt(_last, SpotType.Standard);
                 break;
-            case StrTypes.u:
+            case ToolKeys.VipSpot:
                 await AddSpotAt(_last, SpotType.VIP);
                 break;
-            case StrTypes.c:
+            case ToolKeys.VipSpot2:
                 await AddSpotAt(_last, SpotType.VIP);
                 break;
-            case StrTypes.d:
+            case ToolKeys.DisabledSpot2:
                 await AddSpotAt(_last, SpotType.Disabled);
                 break;
-            case StrTypes.f:
+            case ToolKeys.EvSpot:
                 await AddSpotAt(_last, SpotType.EV);
                 break;
-            case StrTypes.e:
+            case ToolKeys.RemoveEntrance:
                 DeleteEntrance(_last);
                 break;
-            case StrTypes.n:
+            case ToolKeys.Area:
                 await AddShapeAt(_last);
                 break;
             default:
@@ -92,21 +92,21 @@ public partial class ParkingEditorWindow : Window
 
                 Shape? shape = _placementMode switch
                 {
-                    StrTypes.r => new Rectangle
+                    ToolKeys.Rectangle => new Rectangle
                     {
                         Stroke = new SolidColorBrush(_textColor),
                         StrokeThickness = 2,
                         Fill = new SolidColorBrush(_fillColor),
                         Opacity = 0.85
                     },
-                    StrTypes.o => new Ellipse
+                    ToolKeys.Ellipse => new Ellipse
                     {
                         Stroke = new SolidColorBrush(_textColor),
                         StrokeThickness = 2,
                         Fill = new SolidColorBrush(_fillColor),
                         Opacity = 0.85
                     },
-                    StrTypes.t => new Line
+                    ToolKeys.Line => new Line
                     {
                         Stroke = new SolidColorBrush(_textColor),
                         StrokeThickness = 3,
