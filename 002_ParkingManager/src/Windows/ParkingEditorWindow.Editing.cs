@@ -168,7 +168,7 @@ public partial class ParkingEditorWindow : Window
                 spot.ActiveSessionApiId = null;
             }
             // Only the first open session for this spot label is closed locally.
-            ParkingSession parkingSession = Enumerable.FirstOrDefault(_sessions, (ParkingSession x) => x.SpotId == spot.SpotId && !x.EndTime.HasValue);
+            ParkingSession parkingSession = _sessions.FirstOrDefault(x => x.SpotId == spot.SpotId && !x.EndTime.HasValue);
             if (parkingSession != null)
             {
                 parkingSession.EndTime = DateTime.Now;
@@ -204,7 +204,7 @@ public partial class ParkingEditorWindow : Window
 
     private async void RenameFloor_Click(object sender, RoutedEventArgs e)
     {
-        ParkingFloor parkingFloor = Enumerable.FirstOrDefault(_floors, (ParkingFloor f) => f.FloorNumber == _currentFloor);
+        ParkingFloor parkingFloor = _floors.FirstOrDefault(f => f.FloorNumber == _currentFloor);
         if (parkingFloor == null)
         {
             return;

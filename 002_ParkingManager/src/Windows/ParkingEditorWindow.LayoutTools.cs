@@ -184,9 +184,9 @@ public partial class ParkingEditorWindow : Window
         List<ParkingSpot> allSpots = parkingFloor.Spots.ToList();
         // Centroid and mean rotation of all spots on the floor. The split into two blocks and the
         // ordering inside each block are both measured against these values.
-        double centerX = allSpots.Average((ParkingSpot s) => s.CanvasX);
-        double centerY = allSpots.Average((ParkingSpot s) => s.CanvasY);
-        double meanRotation = allSpots.Average((ParkingSpot s) => s.Rotation);
+        double centerX = allSpots.Average(s => s.CanvasX);
+        double centerY = allSpots.Average(s => s.CanvasY);
+        double meanRotation = allSpots.Average(s => s.Rotation);
 
         // Signed distance from the floor's centroid along the normal of the mean rotation.
         // Negative values form one block and zero or more form the other, so a spot on the axis
@@ -206,8 +206,8 @@ public partial class ParkingEditorWindow : Window
             return isSpiralStart ? ordered.ToList() : ordered.Reverse().ToList();
         }
 
-        List<ParkingSpot> negativeSide = allSpots.Where((ParkingSpot ps) => SideOf(ps) < 0.0).ToList();
-        List<ParkingSpot> positiveSide = allSpots.Where((ParkingSpot ps) => SideOf(ps) >= 0.0).ToList();
+        List<ParkingSpot> negativeSide = allSpots.Where(ps => SideOf(ps) < 0.0).ToList();
+        List<ParkingSpot> positiveSide = allSpots.Where(ps => SideOf(ps) >= 0.0).ToList();
         List<ParkingSpot> firstBlock = OrderAlongAxis(positiveSide);
         List<ParkingSpot> secondBlock = OrderAlongAxis(negativeSide);
         // The two blocks get consecutive ranges. With start 1, 6 spots in the first block and 4 in
@@ -217,8 +217,8 @@ public partial class ParkingEditorWindow : Window
         int newInnerStart = (isTopBlockFirst ? (startNumber + firstBlock.Count) : startNumber);
         // Every spot keeps its place in the list even when no prefix is used. The filter only
         // drops IDs that end up blank, so the reported count can be lower than the spot count.
-        var renumbered = firstBlock.Select((ParkingSpot s, int i) => (Spot: s, Id: usePrefix ? firstPrefix + (newOuterStart + i) : (newOuterStart + i).ToString()))
-            .Concat(secondBlock.Select((ParkingSpot s, int i) => (Spot: s, Id: usePrefix ? secondPrefix + (newInnerStart + i) : (newInnerStart + i).ToString())))
+        var renumbered = firstBlock.Select((s, i) => (Spot: s, Id: usePrefix ? firstPrefix + (newOuterStart + i) : (newOuterStart + i).ToString()))
+            .Concat(secondBlock.Select((s, i) => (Spot: s, Id: usePrefix ? secondPrefix + (newInnerStart + i) : (newInnerStart + i).ToString())))
             .Where(t => !string.IsNullOrWhiteSpace(t.Id))
             .ToList();
         foreach (var entry in renumbered)
@@ -447,7 +447,7 @@ public partial class ParkingEditorWindow : Window
         clickedUIElement = null;
         _isDraggingSpot = false;
         BtnAddMode.Content = (_addMode ? sr.Dz() : sr.DZ());
-        BtnAddMode.Foreground = (Brush)(_addMode ? new SolidColorBrush(Colors.OrangeRed) : Brushes.White);
+        BtnAddMode.Foreground = _addMode ? new SolidColorBrush(Colors.OrangeRed) : Brushes.White;
         TxtStatusBar.Text = (_addMode ? sr.da() : sr.dA());
     }
 

@@ -33,7 +33,7 @@ public partial class ParkingEditorWindow : Window
         panel.Children.Add(new TextBlock
         {
             Text = StringsResources.AddParkingType(),
-            Foreground = (Brush)Brushes.LightGray, FontSize = 11,
+            Foreground = Brushes.LightGray, FontSize = 11,
             Margin = new Thickness(0, 0, 0, 4)
         });
         var typeCombo = new ComboBox { Margin = new Thickness(0, 0, 0, 10) };
@@ -48,11 +48,11 @@ public partial class ParkingEditorWindow : Window
         sizeGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(10) });
         sizeGrid.ColumnDefinitions.Add(new ColumnDefinition());
         var wPanel = new StackPanel();
-        wPanel.Children.Add(new TextBlock { Text = StringsResources.AddParkingWidth(), Foreground = (Brush)Brushes.LightGray, FontSize = 11, Margin = new Thickness(0, 0, 0, 3) });
+        wPanel.Children.Add(new TextBlock { Text = StringsResources.AddParkingWidth(), Foreground = Brushes.LightGray, FontSize = 11, Margin = new Thickness(0, 0, 0, 3) });
         var wBox = new TextBox { Text = StringsResources.AddParkingDefaultWidth(), Padding = new Thickness(6, 4, 6, 4), Foreground = Brushes.White, Background = (Brush)Application.Current.Resources[nameof(DesignTokens.BgTertiary)], BorderBrush = (Brush)Application.Current.Resources[nameof(DesignTokens.BorderLight)] };
         wPanel.Children.Add(wBox);
         var hPanel = new StackPanel();
-        hPanel.Children.Add(new TextBlock { Text = StringsResources.AddParkingHeight(), Foreground = (Brush)Brushes.LightGray, FontSize = 11, Margin = new Thickness(0, 0, 0, 3) });
+        hPanel.Children.Add(new TextBlock { Text = StringsResources.AddParkingHeight(), Foreground = Brushes.LightGray, FontSize = 11, Margin = new Thickness(0, 0, 0, 3) });
         var hBox = new TextBox { Text = StringsResources.AddParkingDefaultHeight(), Padding = new Thickness(6, 4, 6, 4), Foreground = Brushes.White, Background = (Brush)Application.Current.Resources[nameof(DesignTokens.BgTertiary)], BorderBrush = (Brush)Application.Current.Resources[nameof(DesignTokens.BorderLight)] };
         hPanel.Children.Add(hBox);
         Grid.SetColumn(wPanel, 0); sizeGrid.Children.Add(wPanel);

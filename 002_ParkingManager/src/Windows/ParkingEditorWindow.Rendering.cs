@@ -47,8 +47,8 @@ public partial class ParkingEditorWindow : Window
                 model.ShapeType = BackToBack.BH();
                 model.X     = Canvas.GetLeft(shape);
                 model.Y     = Canvas.GetTop(shape);
-                model.Width  = ((FrameworkElement)shape).Width;
-                model.Height = ((FrameworkElement)shape).Height;
+                model.Width  = shape.Width;
+                model.Height = shape.Height;
                 // Rectangles and ellipses under 4 units on either side count as accidental clicks
                 // and are not stored.
                 if (model.Width < 4 || model.Height < 4) return null;
@@ -58,8 +58,8 @@ public partial class ParkingEditorWindow : Window
                 model.ShapeType = BackToBack.Bh();
                 model.X     = Canvas.GetLeft(shape);
                 model.Y     = Canvas.GetTop(shape);
-                model.Width  = ((FrameworkElement)shape).Width;
-                model.Height = ((FrameworkElement)shape).Height;
+                model.Width  = shape.Width;
+                model.Height = shape.Height;
                 if (model.Width < 4 || model.Height < 4) return null;
                 break;
 

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using ParkingManager.Models;
 using ParkingManager.Services;
-using W = Microsoft.Win32;
 
 namespace ParkingManager.Windows;
 
