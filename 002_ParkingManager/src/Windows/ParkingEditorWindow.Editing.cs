@@ -27,14 +27,14 @@ public partial class ParkingEditorWindow : Window
         var hit = hitTestResult?.VisualHit as UIElement;
         if (hit != null && hit != ParkingCanvas)
         {
-            UIElement uIElement = FindCanvasChild(hit);
+            UIElement canvasChild = FindCanvasChild(hit);
             // Hits are resolved with FindCanvasChild(hit) first, so a child shape of an element
             // listed in _resizeHandles is ignored too.
-            if (Enumerable.Contains(_resizeHandles, uIElement))
+            if (Enumerable.Contains(_resizeHandles, canvasChild))
             {
                 return;
             }
-            clickedUIElement = uIElement;
+            clickedUIElement = canvasChild;
             _dragStartLeft = Canvas.GetLeft(clickedUIElement);
             _dragStartTop = Canvas.GetTop(clickedUIElement);
             // When _addMode is set no drag starts, but the double-click edit below still runs.
@@ -57,9 +57,9 @@ public partial class ParkingEditorWindow : Window
             {
                 TxtStatusBar.Text = lr.sr.Jk();
             }
-            if (e.ClickCount == 2 && _elementMap.TryGetValue(clickedUIElement, out var value))
+            if (e.ClickCount == 2 && _elementMap.TryGetValue(clickedUIElement, out var clickedSpot))
             {
-                await EditSpotAsync(value, clickedUIElement);
+                await EditSpotAsync(clickedSpot, clickedUIElement);
             }
         }
         else
@@ -161,9 +161,9 @@ public partial class ParkingEditorWindow : Window
         {
             if (_apiService != null && spot.ActiveSessionApiId.HasValue)
             {
-                Guid value = spot.ActiveSessionApiId.Value;
-                await _apiService.EndSessionAsync(value, dialog.SelectedPayment, dialog.IsPaid);
-                _apiService.LogAuditAsync(AuditAction.SessionEnded, lr.sr.Jl(), value.ToString(), lr.sr.hI() + spot.SpotId + lr.sr.W() + spot.LicensePlate + lr.sr.Jm() + dialog.CalculatedAmount.ToString(lr.sr.Bj()) + lr.sr.BK());
+                Guid sessionId = spot.ActiveSessionApiId.Value;
+                await _apiService.EndSessionAsync(sessionId, dialog.SelectedPayment, dialog.IsPaid);
+                _apiService.LogAuditAsync(AuditAction.SessionEnded, lr.sr.Jl(), sessionId.ToString(), lr.sr.hI() + spot.SpotId + lr.sr.W() + spot.LicensePlate + lr.sr.Jm() + dialog.CalculatedAmount.ToString(lr.sr.Bj()) + lr.sr.BK());
                 // Cleared only after the server call; with no server the id is left as it was.
                 spot.ActiveSessionApiId = null;
             }
@@ -287,9 +287,9 @@ public partial class ParkingEditorWindow : Window
             textBox.Focus();
             textBox.SelectAll();
         };
-        var value = window.ShowDialog();
+        var dialogResult = window.ShowDialog();
         // Cancel, Escape, closing the window, or a blank name all leave the floor unchanged.
-        if (value != true || string.IsNullOrWhiteSpace(textBox.Text))
+        if (dialogResult != true || string.IsNullOrWhiteSpace(textBox.Text))
         {
             return;
         }
@@ -300,8 +300,8 @@ public partial class ParkingEditorWindow : Window
         LblFloorInfo.Text = lr.sr.cK() + parkingFloor.Name;
         if (_apiService != null && parkingFloor.ApiId.HasValue)
         {
-            bool flag = await _apiService.RenameFloorAsync(parkingFloor.ApiId.Value, text);
-            TxtStatusBar.Text = (flag ? (lr.sr.JS() + text + lr.sr.Js()) : lr.sr.Jr());
+            bool renamed = await _apiService.RenameFloorAsync(parkingFloor.ApiId.Value, text);
+            TxtStatusBar.Text = (renamed ? (lr.sr.JS() + text + lr.sr.Js()) : lr.sr.Jr());
         }
         // A copy is passed, so handlers never hold the window's own list.
         FloorsChanged?.Invoke(new List<ParkingFloor>(_floors));

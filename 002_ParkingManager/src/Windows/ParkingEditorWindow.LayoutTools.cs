@@ -234,12 +234,12 @@ public partial class ParkingEditorWindow : Window
     {
         // Finds the element by reference to the spot object. If the spot has no element on the
         // canvas, nothing is redrawn.
-        UIElement uIElement = _elementMap.FirstOrDefault(kvp => kvp.Value == spot).Key;
-        if (uIElement == null)
+        UIElement element = _elementMap.FirstOrDefault(kvp => kvp.Value == spot).Key;
+        if (element == null)
         {
             return;
         }
-        UpdateSpotElement(uIElement, spot);
+        UpdateSpotElement(element, spot);
     }
 
     private void CircularLayout_Click(object sender, RoutedEventArgs e)
@@ -415,11 +415,11 @@ public partial class ParkingEditorWindow : Window
             spot.LicensePlate = oldSpot.LicensePlate;
             spot.CarModel = oldSpot.CarModel;
             spot.ActiveSessionApiId = oldSpot.ActiveSessionApiId;
-            UIElement uIElement = _elementMap.FirstOrDefault(kvp => kvp.Value.SpotId == oldSpot.SpotId).Key;
-            if (uIElement != null)
+            UIElement element = _elementMap.FirstOrDefault(kvp => kvp.Value.SpotId == oldSpot.SpotId).Key;
+            if (element != null)
             {
-                ParkingCanvas.Children.Remove(uIElement);
-                _elementMap.Remove(uIElement);
+                ParkingCanvas.Children.Remove(element);
+                _elementMap.Remove(element);
             }
             floor.Spots.Remove(oldSpot);
             _spotsInRect.Remove(oldSpot);
