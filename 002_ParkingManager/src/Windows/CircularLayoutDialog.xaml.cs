@@ -156,14 +156,14 @@ namespace ParkingManager.Windows
 
             // Canvas geometry: fit spiral into the canvas with a 14px margin
             double availW = _preview.Width;
-            double canvasR = 14;
+            double margin = 14;
             double maxTotal = radius + innerDepth + rowGap + outerDepth;
             // Scales the outermost ring radius (radius + innerDepth + rowGap + outerDepth) to fit
             // inside half the canvas less the margin. For example, a 200 px canvas with radius
             // 100, depths 20 and 20, and gap 10 gives scale = (100 - 14) / 150 ≈ 0.573. maxTotal
             // is at least 20 because of the earlier range checks, so the division never divides by
             // zero.
-            double scale = (availW / 2 - canvasR) / maxTotal;
+            double scale = (availW / 2 - margin) / maxTotal;
 
             double cvx = availW / 2;
             double cvy = availW / 2;
@@ -229,7 +229,7 @@ namespace ParkingManager.Windows
             // Connector label
             var connLabel = new TextBlock { Text = sr.by(), Foreground = new SolidColorBrush(Color.FromArgb(120, 200, 200, 200)), FontSize = 10 };
             Canvas.SetLeft(connLabel, cvx - 8);
-            Canvas.SetTop(connLabel, canvasR - 4);
+            Canvas.SetTop(connLabel, margin - 4);
             _preview.Children.Add(connLabel);
 
             // Legend
