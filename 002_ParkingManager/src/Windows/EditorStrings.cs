@@ -56,8 +56,8 @@ internal static class LangRes
 {
     internal static class Strings
     {
-        public const string MenuEditStartSelectableText = "Uređuje se:";
-        public const string EditLaneCountText = "Dodan sprat";
-        public const string EditSelectModeText = "Alat:";
+        public const string EditingFloorText = "Uređuje se:";
+        public const string FloorAddedText = "Dodan sprat";
+        public const string ToolText = "Alat:";
     }
 }

@@ -336,7 +336,7 @@ public partial class ParkingEditorWindow : Window
         TxtStatusBar.Text = $"{BackToBack.DI()}{Math.Max(0, z - 1)}";
     }
 
-    private void Canvas_BackClick(object s, RoutedEventArgs e)
+    private void SpotsOnTop_Click(object s, RoutedEventArgs e)
     {
         // Bay elements go to 10 and the other set goes to 1, so bays always end up drawn above
         // those shapes.

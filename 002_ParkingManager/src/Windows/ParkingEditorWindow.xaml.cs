@@ -119,7 +119,7 @@ namespace ParkingManager.Windows
 
                 if (uniqueFloors.Count != existingFloors.Count)
                 {
-                    LblLaneHint.Text = $"⚠ Removed {existingFloors.Count - uniqueFloors.Count} duplicate floor(s) during load";
+                    LblEditorHint.Text = $"⚠ Removed {existingFloors.Count - uniqueFloors.Count} duplicate floor(s) during load";
                 }
 
                 _floors.AddRange(uniqueFloors);
@@ -226,7 +226,7 @@ namespace ParkingManager.Windows
                 // The combo index matches _floors order because RefreshFloorList builds the items
                 // from _floors in sequence.
                 _currentFloor = _floors[CmbFloors.SelectedIndex].FloorNumber;
-                LblFloorInfo.Text = $"{LangRes.Strings.MenuEditStartSelectableText} {_floors[CmbFloors.SelectedIndex].Name}";
+                LblFloorInfo.Text = $"{LangRes.Strings.EditingFloorText} {_floors[CmbFloors.SelectedIndex].Name}";
                 RefreshVisibility();
                 RefreshSectionSpots();
             }
@@ -241,7 +241,7 @@ namespace ParkingManager.Windows
             _floors.Add(newFloor);
             RefreshFloorList();
 
-            LblLaneHint.Text = $"{LangRes.Strings.EditLaneCountText} {nextFloorNum}";
+            LblEditorHint.Text = $"{LangRes.Strings.FloorAddedText} {nextFloorNum}";
             LogAudit(AuditAction.FloorAdded, "SYSTEM", $"Floor {nextFloorNum}");
             // Subscribers get a copy of the list, so later edits to _floors do not change what
             // they were handed.
@@ -387,13 +387,13 @@ namespace ParkingManager.Windows
 
         #region Mode / color controls
 
-        private void ModeChangedForPath(object sender, RoutedEventArgs e)
+        private void ModeButton_Click(object sender, RoutedEventArgs e)
         {
             // The tool name comes from the button Tag; buttons without a string Tag are ignored.
             if (sender is Button btn && btn.Tag is string tag)
             {
                 _placementMode = tag;
-                LblLaneHint.Text = $"{LangRes.Strings.EditSelectModeText} {tag}";
+                LblEditorHint.Text = $"{LangRes.Strings.ToolText} {tag}";
                 SetActiveButton(btn);
             }
         }
