@@ -90,7 +90,7 @@ public partial class ParkingEditorWindow : Window
                 // canvas.
                 ParkingCanvas.CaptureMouse();
 
-                Shape? shape = _placementMode switch
+                _draft = _placementMode switch
                 {
                     ToolKeys.Rectangle => new Rectangle
                     {
@@ -117,8 +117,6 @@ public partial class ParkingEditorWindow : Window
                     },
                     _ => null
                 };
-
-                _draft = shape;
 
                 if (_draft is not null)
                 {

@@ -58,37 +58,37 @@ public partial class ParkingEditorWindow : Window
         TextBox textBox = makeTextBox(sr.DO());
         stackPanel.Children.Add(textBox);
         stackPanel.Children.Add(makeLabel(sr.Do()));
-        var comboBox = new ComboBox
+        var directionCombo = new ComboBox
         {
             Margin = new Thickness(0.0, 0.0, 0.0, 10.0)
         };
-        comboBox.Items.Add(new ComboBoxItem
+        directionCombo.Items.Add(new ComboBoxItem
         {
             Content = sr.DP(),
             IsSelected = true
         });
-        comboBox.Items.Add(new ComboBoxItem
+        directionCombo.Items.Add(new ComboBoxItem
         {
             Content = sr.Dp()
         });
-        comboBox.SelectedIndex = 0;
-        stackPanel.Children.Add(comboBox);
+        directionCombo.SelectedIndex = 0;
+        stackPanel.Children.Add(directionCombo);
         stackPanel.Children.Add(makeLabel(sr.DQ()));
-        var comboBox2 = new ComboBox
+        var blockOrderCombo = new ComboBox
         {
             Margin = new Thickness(0.0, 0.0, 0.0, 10.0)
         };
-        comboBox2.Items.Add(new ComboBoxItem
+        blockOrderCombo.Items.Add(new ComboBoxItem
         {
             Content = sr.Dq(),
             IsSelected = true
         });
-        comboBox2.Items.Add(new ComboBoxItem
+        blockOrderCombo.Items.Add(new ComboBoxItem
         {
             Content = sr.DR()
         });
-        comboBox2.SelectedIndex = 0;
-        stackPanel.Children.Add(comboBox2);
+        blockOrderCombo.SelectedIndex = 0;
+        stackPanel.Children.Add(blockOrderCombo);
         var checkBox = new CheckBox
         {
             IsChecked = true,
@@ -174,8 +174,8 @@ public partial class ParkingEditorWindow : Window
         {
             startNumber = 1;
         }
-        bool isSpiralStart = comboBox.SelectedIndex == 0;
-        bool isTopBlockFirst = comboBox2.SelectedIndex == 0;
+        bool isSpiralStart = directionCombo.SelectedIndex == 0;
+        bool isTopBlockFirst = blockOrderCombo.SelectedIndex == 0;
         bool usePrefix = checkBox.IsChecked == true;
         // A blank prefix box falls back to the same default text the box started with, rather than
         // to an empty prefix.
