@@ -61,12 +61,12 @@ namespace ParkingManager.Windows
 
         // ── Spot numbering ───────────────────────────────────────────────
         private int _nextSpotNumber = 1;
-        private double _gridSize = 1.0;
-        private bool _gridVisible = true;
+        private double _zoom = 1.0;
+        private bool _snapToGrid = true;
         private const double GridCellSize = 10d;
 
         // ── Grid ──────────────────────────────────────────────────────────
-        private readonly List<MediaRectangle> _gridRectangles = new List<MediaRectangle>();
+        private readonly List<MediaRectangle> _resizeHandles = new List<MediaRectangle>();
         private bool _isPanning;
 
         private string _currentUser = "SYSTEM";
@@ -119,7 +119,7 @@ namespace ParkingManager.Windows
 
                 if (uniqueFloors.Count != existingFloors.Count)
                 {
-                    LblLaneHint.Text = $"⚠ Removed {existingFloors.Count - uniqueFloors.Count} duplicate floor(s) during load";
+                    LblEditorHint.Text = $"⚠ Removed {existingFloors.Count - uniqueFloors.Count} duplicate floor(s) during load";
                 }
 
                 _floors.AddRange(uniqueFloors);
@@ -226,7 +226,7 @@ namespace ParkingManager.Windows
                 // The combo index matches _floors order because RefreshFloorList builds the items
                 // from _floors in sequence.
                 _currentFloor = _floors[CmbFloors.SelectedIndex].FloorNumber;
-                LblFloorInfo.Text = $"{LangRes.Strings.MenuEditStartSelectableText} {_floors[CmbFloors.SelectedIndex].Name}";
+                LblFloorInfo.Text = $"{LangRes.Strings.EditingFloorText} {_floors[CmbFloors.SelectedIndex].Name}";
                 RefreshVisibility();
                 RefreshSectionSpots();
             }
@@ -241,7 +241,7 @@ namespace ParkingManager.Windows
             _floors.Add(newFloor);
             RefreshFloorList();
 
-            LblLaneHint.Text = $"{LangRes.Strings.EditLaneCountText} {nextFloorNum}";
+            LblEditorHint.Text = $"{LangRes.Strings.FloorAddedText} {nextFloorNum}";
             LogAudit(AuditAction.FloorAdded, "SYSTEM", $"Floor {nextFloorNum}");
             // Subscribers get a copy of the list, so later edits to _floors do not change what
             // they were handed.
@@ -254,7 +254,7 @@ namespace ParkingManager.Windows
         /// </summary>
         private void DeleteFloor_Click(object sender, RoutedEventArgs e)
         {
-            var floor = _floors.FirstOrDefault(IsCurrentFloor1);
+            var floor = _floors.FirstOrDefault(IsCurrentFloor);
             if (floor == null || _floors.Count < 2) return;
             if (floor.ApiId is Guid apiId) _deletedFloorApiIds.Add(apiId);
             _floors.Remove(floor);
@@ -275,7 +275,7 @@ namespace ParkingManager.Windows
             _spotsInRect.Clear();
             _spotsOutsideRect.Clear();
             _sectionAnchor = null;
-            TransformBorder.Visibility = Visibility.Collapsed;
+            SpotGroupsPanel.Visibility = Visibility.Collapsed;
             var currentFloor = _floors.FirstOrDefault(f=> f.FloorNumber == _currentFloor);
             if (currentFloor == null)
             {
@@ -287,7 +287,7 @@ namespace ParkingManager.Windows
 
         /// <summary>
         /// Recomputes which current-floor spots lie inside or outside the section line from the
-        /// first Section shape; TransformBorder stays hidden unless there is a section and at least
+        /// first Section shape; SpotGroupsPanel stays hidden unless there is a section and at least
         /// one spot.
         /// </summary>
         private void RefreshSectionSpots()
@@ -296,7 +296,7 @@ namespace ParkingManager.Windows
             _spotsInRect.Clear();
             _spotsOutsideRect.Clear();
             _sectionAnchor = null;
-            TransformBorder.Visibility = Visibility.Collapsed;
+            SpotGroupsPanel.Visibility = Visibility.Collapsed;
             var currentFloor = _floors.FirstOrDefault(f => f.FloorNumber == _currentFloor);
             if (currentFloor == null)
             {
@@ -368,7 +368,7 @@ namespace ParkingManager.Windows
                         _spotsOutsideRect.Add(spot);
                 }
             }
-            TransformBorder.Visibility = Visibility.Visible;
+            SpotGroupsPanel.Visibility = Visibility.Visible;
         }
 
         #region Visibility management
@@ -387,13 +387,13 @@ namespace ParkingManager.Windows
 
         #region Mode / color controls
 
-        private void ModeChangedForPath(object sender, RoutedEventArgs e)
+        private void ModeButton_Click(object sender, RoutedEventArgs e)
         {
             // The tool name comes from the button Tag; buttons without a string Tag are ignored.
             if (sender is Button btn && btn.Tag is string tag)
             {
                 _placementMode = tag;
-                LblLaneHint.Text = $"{LangRes.Strings.EditSelectModeText} {tag}";
+                LblEditorHint.Text = $"{LangRes.Strings.ToolText} {tag}";
                 SetActiveButton(btn);
             }
         }
@@ -402,7 +402,7 @@ namespace ParkingManager.Windows
         {
             // Every tool button is reset to ToolBtn before the active one gets ToolBtnActive, so
             // only one looks active.
-            foreach (var b in new[] { BtnModeSpot, BtnModeSection, BtnModeEntrance, BtnModeExit, BtnModeGate, BtnModeLane, BtnModeUturn, BtnModeFloor, BtnModeWall, BtnModeDrag, BtnModeLabel, BtnModeSelect })
+            foreach (var b in new[] { BtnModeSpot, BtnModeArea, BtnModeRemoveEntrance, BtnModeDisabled, BtnModeVip, BtnModeVip2, BtnModeDisabled2, BtnModeRectangle, BtnModeLine, BtnModeEv, BtnModeEllipse, BtnModeSelect })
                 b.Style = (Style)Application.Current.Resources["ToolBtn"];
             active.Style = (Style)Application.Current.Resources["ToolBtnActive"];
         }

@@ -9,17 +9,7 @@ namespace ParkingManager.Windows;
 
 public partial class ParkingEditorWindow : Window
 {
-    private bool IsCurrentFloor1(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
-    private bool IsCurrentFloor2(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
-    private bool IsCurrentFloor3(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
-    private bool IsCurrentFloor4(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
-    private bool IsCurrentFloor5(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
-    private bool IsCurrentFloor6(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
+    private bool IsCurrentFloor(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
     private bool IsOnCurrentFloor(KeyValuePair<UIElement, ParkingSpot> entry) => entry.Value.Floor == this._currentFloor;
 
@@ -31,22 +21,20 @@ public partial class ParkingEditorWindow : Window
     /// </summary>
     private bool HasRenamedSpotId(ParkingSpot spot) => spot.ApiId.HasValue && this._apiSpotIds.TryGetValue(spot.ApiId.Value, out string? origId) && origId != spot.SpotId;
 
-    private bool IsCurrentFloor7(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
-
     private void SetZoom(double zoom)
     {
         // Clamps the zoom factor to the range 0.3 to 3.0, so a request of 5.0 becomes 3.0 and one
         // of 0.1 becomes 0.3.
-        this._gridSize = Math.Max(0.3, Math.Min(3.0, zoom));
-        this.ParkingCanvas.RenderTransform = new ScaleTransform(this._gridSize, this._gridSize);
+        this._zoom = Math.Max(0.3, Math.Min(3.0, zoom));
+        this.ParkingCanvas.RenderTransform = new ScaleTransform(this._zoom, this._zoom);
         // Resizes the canvas along with the render transform so the layout grows to match the
         // scaled drawing, which keeps scrolling in step with it. At 1.5 the canvas is 1800 by
         // 1200.
-        this.ParkingCanvas.Width = 1200 * this._gridSize;
-        this.ParkingCanvas.Height = 800 * this._gridSize;
+        this.ParkingCanvas.Width = 1200 * this._zoom;
+        this.ParkingCanvas.Height = 800 * this._zoom;
 
         // Shows the zoom as a whole percentage, so 0.75 reads "75%".
-        this.TxtZoom.Text = $"{this._gridSize * 100:0}%";
+        this.TxtZoom.Text = $"{this._zoom * 100:0}%";
     }
 
     private bool IsOnCurrentFloor(CanvasShape shape) => shape.Floor == this._currentFloor;
@@ -58,17 +46,15 @@ public partial class ParkingEditorWindow : Window
     private void SnappingCheckBox_Changed(object sender, RoutedEventArgs e)
     {
         // An indeterminate or unset check box counts as snapping off.
-        this._gridVisible = this.ChkShowGrid.IsChecked.GetValueOrDefault();
+        this._snapToGrid = this.ChkSnapToGrid.IsChecked.GetValueOrDefault();
     }
 
     private double Snap(double value)
     {
         // Rounds to the nearest multiple of 10 only while snapping is on, so 47 becomes 50 and 44
         // becomes 40.
-        return this._gridVisible ? Math.Round(value / 10.0) * 10.0 : value;
+        return this._snapToGrid ? Math.Round(value / GridCellSize) * GridCellSize : value;
     }
-
-    private bool IsCurrentFloor8(ParkingFloor floor) => floor.FloorNumber == this._currentFloor;
 
     private record SnapPoint(double X, double Y, bool IsSnapped);
 
@@ -79,18 +65,16 @@ public partial class ParkingEditorWindow : Window
 
         internal static ParkingFloor FirstOfGroup(IGrouping<string, ParkingFloor> group) => group.First();
 
-        internal static IEnumerable<ParkingSpot> SpotsOfFloor1(ParkingFloor floor) => floor.Spots;
+        internal static IEnumerable<ParkingSpot> SpotsOfFloor(ParkingFloor floor) => floor.Spots;
 
         internal static int SpotNumber(ParkingSpot spot) =>
             int.TryParse(spot.SpotId.TrimStart('P', 'p'), out int number) ? number : 0;
-
-        internal static IEnumerable<ParkingSpot> SpotsOfFloor2(ParkingFloor floor) => floor.Spots;
 
         internal static bool HasApiId(ParkingSpot spot) => spot.ApiId.HasValue;
 
         internal static string FloorName(ParkingFloor floor) => floor.Name;
 
-        internal static int FloorNumberOf1(ParkingFloor floor) => floor.FloorNumber;
+        internal static int FloorNumberOf(ParkingFloor floor) => floor.FloorNumber;
 
         internal static bool IsEntrance(CanvasShape shape) => shape.ShapeType == "Entrance";
 
@@ -99,9 +83,5 @@ public partial class ParkingEditorWindow : Window
             floor.Spots.Clear();
             floor.Shapes.Clear();
         }
-
-        internal static IEnumerable<ParkingSpot> SpotsOfFloor3(ParkingFloor floor) => floor.Spots;
-
-        internal static int FloorNumberOf2(ParkingFloor floor) => floor.FloorNumber;
     }
 }

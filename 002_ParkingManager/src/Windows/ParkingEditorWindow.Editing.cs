@@ -15,31 +15,26 @@ namespace ParkingManager.Windows;
 
 public partial class ParkingEditorWindow : Window
 {
-    private async void StartPrimaryTask()
-    {
-        await UndoAsync();
-    }
-
     private async Task HandleCanvasMouseDownAsync(MouseButtonEventArgs e)
     {
         Point p = e.GetPosition(ParkingCanvas);
         HitTestResult hitTestResult = VisualTreeHelper.HitTest(ParkingCanvas, p);
-        // Clicks on rectangles held in _gridRectangles are ignored before any selection changes.
-        if (hitTestResult?.VisualHit is Rectangle rectangle && _gridRectangles.Contains(rectangle))
+        // Clicks on rectangles held in _resizeHandles are ignored before any selection changes.
+        if (hitTestResult?.VisualHit is Rectangle rectangle && _resizeHandles.Contains(rectangle))
         {
             return;
         }
         var hit = hitTestResult?.VisualHit as UIElement;
         if (hit != null && hit != ParkingCanvas)
         {
-            UIElement uIElement = FindCanvasChild(hit);
+            UIElement canvasChild = FindCanvasChild(hit);
             // Hits are resolved with FindCanvasChild(hit) first, so a child shape of an element
-            // listed in _gridRectangles is ignored too.
-            if (Enumerable.Contains(_gridRectangles, uIElement))
+            // listed in _resizeHandles is ignored too.
+            if (Enumerable.Contains(_resizeHandles, canvasChild))
             {
                 return;
             }
-            clickedUIElement = uIElement;
+            clickedUIElement = canvasChild;
             _dragStartLeft = Canvas.GetLeft(clickedUIElement);
             _dragStartTop = Canvas.GetTop(clickedUIElement);
             // When _addMode is set no drag starts, but the double-click edit below still runs.
@@ -62,9 +57,9 @@ public partial class ParkingEditorWindow : Window
             {
                 TxtStatusBar.Text = lr.sr.Jk();
             }
-            if (e.ClickCount == 2 && _elementMap.TryGetValue(clickedUIElement, out var value))
+            if (e.ClickCount == 2 && _elementMap.TryGetValue(clickedUIElement, out var clickedSpot))
             {
-                await EditSpotAsync(value, clickedUIElement);
+                await EditSpotAsync(clickedSpot, clickedUIElement);
             }
         }
         else
@@ -166,14 +161,14 @@ public partial class ParkingEditorWindow : Window
         {
             if (_apiService != null && spot.ActiveSessionApiId.HasValue)
             {
-                Guid value = spot.ActiveSessionApiId.Value;
-                await _apiService.EndSessionAsync(value, dialog.SelectedPayment, dialog.IsPaid);
-                _apiService.LogAuditAsync(AuditAction.SessionEnded, lr.sr.Jl(), value.ToString(), lr.sr.hI() + spot.SpotId + lr.sr.W() + spot.LicensePlate + lr.sr.Jm() + dialog.CalculatedAmount.ToString(lr.sr.Bj()) + lr.sr.BK());
+                Guid sessionId = spot.ActiveSessionApiId.Value;
+                await _apiService.EndSessionAsync(sessionId, dialog.SelectedPayment, dialog.IsPaid);
+                _apiService.LogAuditAsync(AuditAction.SessionEnded, lr.sr.Jl(), sessionId.ToString(), lr.sr.hI() + spot.SpotId + lr.sr.W() + spot.LicensePlate + lr.sr.Jm() + dialog.CalculatedAmount.ToString(lr.sr.Bj()) + lr.sr.BK());
                 // Cleared only after the server call; with no server the id is left as it was.
                 spot.ActiveSessionApiId = null;
             }
             // Only the first open session for this spot label is closed locally.
-            ParkingSession parkingSession = Enumerable.FirstOrDefault(_sessions, (ParkingSession x) => x.SpotId == spot.SpotId && !x.EndTime.HasValue);
+            ParkingSession parkingSession = _sessions.FirstOrDefault(x => x.SpotId == spot.SpotId && !x.EndTime.HasValue);
             if (parkingSession != null)
             {
                 parkingSession.EndTime = DateTime.Now;
@@ -207,14 +202,9 @@ public partial class ParkingEditorWindow : Window
         TxtStatusBar.Text = lr.sr.JO() + move.Spot.SpotId + lr.sr.Jo() + move.NewX.ToString(lr.sr.aS()) + lr.sr.@do() + move.NewY.ToString(lr.sr.aS()) + lr.sr.JP();
     }
 
-    private async void StartSecondaryTask()
-    {
-        await RestoreMoveAsync();
-    }
-
     private async void RenameFloor_Click(object sender, RoutedEventArgs e)
     {
-        ParkingFloor parkingFloor = Enumerable.FirstOrDefault(_floors, (ParkingFloor f) => f.FloorNumber == _currentFloor);
+        ParkingFloor parkingFloor = _floors.FirstOrDefault(f => f.FloorNumber == _currentFloor);
         if (parkingFloor == null)
         {
             return;
@@ -297,9 +287,9 @@ public partial class ParkingEditorWindow : Window
             textBox.Focus();
             textBox.SelectAll();
         };
-        var value = window.ShowDialog();
+        var dialogResult = window.ShowDialog();
         // Cancel, Escape, closing the window, or a blank name all leave the floor unchanged.
-        if (value != true || string.IsNullOrWhiteSpace(textBox.Text))
+        if (dialogResult != true || string.IsNullOrWhiteSpace(textBox.Text))
         {
             return;
         }
@@ -310,8 +300,8 @@ public partial class ParkingEditorWindow : Window
         LblFloorInfo.Text = lr.sr.cK() + parkingFloor.Name;
         if (_apiService != null && parkingFloor.ApiId.HasValue)
         {
-            bool flag = await _apiService.RenameFloorAsync(parkingFloor.ApiId.Value, text);
-            TxtStatusBar.Text = (flag ? (lr.sr.JS() + text + lr.sr.Js()) : lr.sr.Jr());
+            bool renamed = await _apiService.RenameFloorAsync(parkingFloor.ApiId.Value, text);
+            TxtStatusBar.Text = (renamed ? (lr.sr.JS() + text + lr.sr.Js()) : lr.sr.Jr());
         }
         // A copy is passed, so handlers never hold the window's own list.
         FloorsChanged?.Invoke(new List<ParkingFloor>(_floors));

@@ -47,8 +47,8 @@ public partial class ParkingEditorWindow : Window
                 model.ShapeType = BackToBack.BH();
                 model.X     = Canvas.GetLeft(shape);
                 model.Y     = Canvas.GetTop(shape);
-                model.Width  = ((FrameworkElement)shape).Width;
-                model.Height = ((FrameworkElement)shape).Height;
+                model.Width  = shape.Width;
+                model.Height = shape.Height;
                 // Rectangles and ellipses under 4 units on either side count as accidental clicks
                 // and are not stored.
                 if (model.Width < 4 || model.Height < 4) return null;
@@ -58,8 +58,8 @@ public partial class ParkingEditorWindow : Window
                 model.ShapeType = BackToBack.Bh();
                 model.X     = Canvas.GetLeft(shape);
                 model.Y     = Canvas.GetTop(shape);
-                model.Width  = ((FrameworkElement)shape).Width;
-                model.Height = ((FrameworkElement)shape).Height;
+                model.Width  = shape.Width;
+                model.Height = shape.Height;
                 if (model.Width < 4 || model.Height < 4) return null;
                 break;
 
@@ -262,25 +262,25 @@ public partial class ParkingEditorWindow : Window
             Panel.SetZIndex(handle, 100);
             handle.MouseLeftButtonDown += Handle_MouseLeftButtonDown;
             ParkingCanvas.Children.Add(handle);
-            _gridRectangles.Add(handle);
+            _resizeHandles.Add(handle);
         }
     }
 
     private void ClearHandles()
     {
-        foreach (var h in _gridRectangles)
+        foreach (var h in _resizeHandles)
         {
             // The handler is detached before removal, so cleared handles do not keep a
             // subscription to this window.
             h.MouseLeftButtonDown -= Handle_MouseLeftButtonDown;
             ParkingCanvas.Children.Remove(h);
         }
-        _gridRectangles.Clear();
+        _resizeHandles.Clear();
     }
 
     private void RepositionHandles()
     {
-        if (clickedUIElement is not FrameworkElement fe || _gridRectangles.Count == 0) return;
+        if (clickedUIElement is not FrameworkElement fe || _resizeHandles.Count == 0) return;
         double l = Canvas.GetLeft(clickedUIElement), t = Canvas.GetTop(clickedUIElement);
         double w = fe.Width, h = fe.Height;
         (double x, double y)[] pts =
@@ -289,10 +289,10 @@ public partial class ParkingEditorWindow : Window
             (l+w-4, t+h/2-4), (l+w-4, t+h-4), (l+w/2-4, t+h-4),
             (l-4, t+h-4), (l-4, t+h/2-4)
         ];
-        for (int i = 0; i < _gridRectangles.Count && i < pts.Length; i++)
+        for (int i = 0; i < _resizeHandles.Count && i < pts.Length; i++)
         {
-            Canvas.SetLeft(_gridRectangles[i], pts[i].x);
-            Canvas.SetTop( _gridRectangles[i], pts[i].y);
+            Canvas.SetLeft(_resizeHandles[i], pts[i].x);
+            Canvas.SetTop( _resizeHandles[i], pts[i].y);
         }
     }
 
@@ -336,7 +336,7 @@ public partial class ParkingEditorWindow : Window
         TxtStatusBar.Text = $"{BackToBack.DI()}{Math.Max(0, z - 1)}";
     }
 
-    private void Canvas_BackClick(object s, RoutedEventArgs e)
+    private void SpotsOnTop_Click(object s, RoutedEventArgs e)
     {
         // Bay elements go to 10 and the other set goes to 1, so bays always end up drawn above
         // those shapes.
@@ -351,7 +351,7 @@ public partial class ParkingEditorWindow : Window
     private void NumberFirstGroup_Click(object s, RoutedEventArgs e)
     {
         // Non-numeric, zero and negative start numbers are rejected before any label is touched.
-        if (!int.TryParse(SecScaleX.Text, out int startNumber) || startNumber < 1)
+        if (!int.TryParse(TxtFirstGroupStart.Text, out int startNumber) || startNumber < 1)
         {
             TxtStatusBar.Text = BackToBack.DJ();
             return;
@@ -361,7 +361,7 @@ public partial class ParkingEditorWindow : Window
 
     private void NumberSecondGroup_Click(object s, RoutedEventArgs e)
     {
-        if (!int.TryParse(CandidateSpot.Text, out int startNumber) || startNumber < 1)
+        if (!int.TryParse(TxtSecondGroupStart.Text, out int startNumber) || startNumber < 1)
         {
             TxtStatusBar.Text = BackToBack.DJ();
             return;
